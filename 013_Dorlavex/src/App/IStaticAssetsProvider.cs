@@ -1,0 +1,10 @@
+namespace Dorlavex.App
+{
+    /// <summary>
+    /// Supplies static asset locations for outgoing emails.
+    /// </summary>
+    public interface IStaticAssetsProvider
+    {
+        string GetEmailLogoUrl();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dorlavex.Controllers.API
+{
+	public class ApiUserDefinedSource
+	{
+		public string Name { get; set; }
+		public string Type { get; set; }
+		public string Notes { get; set; }
+	}
+}

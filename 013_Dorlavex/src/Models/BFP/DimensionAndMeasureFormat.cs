@@ -1,0 +1,11 @@
+namespace Dorlavex.Models.BFP
+{
+    /// <summary>
+    /// Chooses whether dimensions and measures are identified by name or by GlobalId.
+    /// </summary>
+    public enum DimensionAndMeasureFormat
+    {
+        Name,
+        GlobalId
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dorlavex.Models.QueryExecution
+{
+    public interface IGetClassicQueryResult
+    {
+        /// <summary>
+        /// Handles one classic query request.
+        /// </summary>
+        GetClassicQueryResultResult Handle(GetClassicQueryResultQuery query);
+    }
+}

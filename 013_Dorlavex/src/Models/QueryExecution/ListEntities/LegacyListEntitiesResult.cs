@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Dorlavex.Query.ListEntities;
+using Dorlavex.Query.ListEntities.Models;
+
+namespace Dorlavex.Models.QueryExecution.ListEntities
+{
+    /// <summary>
+    /// Limit is the limit applied, and Limited is true when matches exceeded it.
+    /// </summary>
+    public record LegacyListEntitiesResult(
+        int Limit,
+        bool Limited,
+        IEnumerable<DatabaseEntityResult> Values
+    );
+}

@@ -1,0 +1,61 @@
+using Dorlavex.Models.API;
+using Swashbuckle.Examples;
+using System.Collections.Generic;
+
+namespace Dorlavex.Models.Swagger
+{
+    /// <summary>
+    /// Both sample users have budgeting access; they differ only in whether they can manage budgets
+    /// and forecasts.
+    /// </summary>
+    public class ApiUserBFExampleMultiple : IExamplesProvider
+    {
+        public object GetExamples() => new List<ApiUser>
+        {
+            new ApiUser
+            {
+                // Alice holds a full licence with budget management, while Bob is a viewer with
+                // access but no management rights.
+                CRMLicence = false,
+                Email = "alice.smith@example.com",
+                Group = "Finance",
+                ID = 23,
+                IsLDAPAuthenticated = false,
+                Name = "Alice Smith",
+                DorlavexLicence = "Full",
+                ProfileID = 1,
+                RebatesLicence = true,
+                Team = "Sales",
+                Territory = "NSW",
+                Timezone = "Australia/Sydney",
+                Username = "alice_smith",
+                BudgetingAndForecasting = new ApiUserBudgetingAndForecastingPermissions
+                {
+                    HasAccess = true,
+                    CanManageBudgetsAndForecasts = true
+                }
+            },
+            new ApiUser
+            {
+                CRMLicence = true,
+                Email = "bob.smith@example.com",
+                Group = "Marketing",
+                ID = 56,
+                IsLDAPAuthenticated = false,
+                Name = "Bob Smith",
+                DorlavexLicence = "Viewer",
+                ProfileID = 4,
+                RebatesLicence = false,
+                Team = "Newsletters",
+                Territory = "NSW",
+                Timezone = "Australia/Sydney",
+                Username = "bob_smith",
+                BudgetingAndForecasting = new ApiUserBudgetingAndForecastingPermissions
+                {
+                    HasAccess = true,
+                    CanManageBudgetsAndForecasts = false
+                }
+            },
+        };
+    }
+}

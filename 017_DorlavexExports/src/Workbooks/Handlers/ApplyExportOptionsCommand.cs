@@ -1,0 +1,11 @@
+using Dorlavex.Exports.Workbooks.FinancialStatements;
+using Syncfusion.XlsIO;
+
+namespace Dorlavex.Exports.Workbooks.Handlers
+{
+	internal class ApplyExportOptionsCommand
+	{
+		internal StatementExportOptions StatementExportOptions { get; set; }
+		internal IWorkbook Workbook { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Dorlavex.FluentSql.Function
+{
+    /// <summary>
+    /// Takes no arguments and has no children, so only the fixed text is overridden.
+    /// </summary>
+    internal class DenseRankMethod : WindowMethod
+    {
+        public override string SQL => "DENSE_RANK()";
+    }
+}

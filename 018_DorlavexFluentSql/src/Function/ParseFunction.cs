@@ -1,0 +1,25 @@
+using Dorlavex.FluentSql.Expression;
+
+namespace Dorlavex.FluentSql.Function
+{
+    /// <summary>
+    /// Renders PARSE with an optional USING culture clause.
+    /// </summary>
+    public class ParseFunction : ConversionFunction
+    {
+        private readonly string _culture;
+
+        /// <summary>
+        /// When culture is null, the USING clause is omitted.
+        /// </summary>
+        internal ParseFunction(SQLExpression expression, IDataType dataType, string culture = null) : base(expression, dataType) {
+            _culture = culture;
+        }
+
+        /// <summary>
+        /// The culture is appended as given, so the caller must supply it as valid SQL, such as a
+        /// quoted literal.
+        /// </summary>
+        public override string SQL => "PARSE(" + _expression.SQL + " AS " + _dataType.SQL + (_culture == null ? "" : " USING " + _culture) + ")";
+    }
+}

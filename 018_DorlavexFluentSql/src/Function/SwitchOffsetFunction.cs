@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using CSharpFunctionalExtensions;
+using Dorlavex.FluentSql.Expression;
+
+namespace Dorlavex.FluentSql.Function
+{
+    /// <summary>
+    /// Renders SWITCHOFFSET. It changes the offset of a datetimeoffset while keeping the same
+    /// instant.
+    /// </summary>
+    public class SwitchOffsetFunction : DateExpressionFunction
+    {
+        private readonly SQLExpression _offset;
+
+        internal SwitchOffsetFunction(SQLExpression expression, SQLExpression offset)
+            : base(expression)
+        {
+            _offset = offset;
+        }
+
+        /// <summary>
+        /// The offset is rendered as given, so it must already be a valid SQL offset expression.
+        /// </summary>
+        public override string SQL => $"SWITCHOFFSET({_dateExpression.SQL}, {_offset.SQL})";
+
+        public override IEnumerable<ISQLElement> Children
+        {
+            get
+            {
+                // Children are yielded in the same order as the SQL arguments.
+                yield return _dateExpression;
+                yield return _offset;
+            }
+        }
+    }
+}

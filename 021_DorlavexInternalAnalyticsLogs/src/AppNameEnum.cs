@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+namespace Dorlavex.InternalAnalytics.Logs
+{
+    /// <summary>
+    /// Names of applications that can emit records.
+    /// </summary>
+    public enum AppNameEnum
+    {
+        CORE_DORLAVEX,
+        CONSOLE,
+    }
+}

@@ -1,0 +1,55 @@
+namespace Dorlavex.InternalAnalytics.Logs {
+    /// <summary>
+    /// Names are:
+    /// - Code
+    /// - Name
+    /// </summary>
+    public class GPNominalClass : INoOrganisationEventLog {
+        /// <summary>
+        /// This is a mutable static field shared by all instances and returned by GetLogType.
+        /// </summary>
+        public static TypeEnum LogType = TypeEnum.GREATPLAINS_NOMINAL_CLASS;
+
+        public static string Source = "Great Plains";
+
+        public TypeEnum GetLogType() {
+            return LogType;
+        }
+
+        public string GetSource() {
+            return Source;
+        }
+
+        public class GPNominalClassStructure:ILogStructure {
+            public string Code { get; set; }
+            public string Name { get; set; }
+        }
+
+        /// <summary>
+        /// This keeps the caller's structure object and does not copy it.
+        /// </summary>
+        public GPNominalClass(GPNominalClassStructure properties) {
+            LogStructure = properties;
+        }
+
+        /// <summary>
+        /// Both values default to null, so new GPNominalClass() gives a payload with both fields
+        /// unset.
+        /// </summary>
+        public GPNominalClass(string code = default(string), string name = default(string)) { 
+            
+            LogStructure = new GPNominalClassStructure() { Code = code, Name = name };
+        }
+
+        public ILogStructure LogStructure { get; }
+
+        /// <summary>
+        /// The text format is decided by MetricsLogger.PayloadToString.
+        /// </summary>
+        public string PayloadToString () {
+            return MetricsLogger.PayloadToString(LogStructure);
+        } 
+        
+    }
+    
+}

@@ -1,0 +1,21 @@
+using System;
+using Dorlavex.Database.Metadata;
+using Dorlavex.Query.MeasureFormatting;
+using Dorlavex.QueryModels.QueryXml;
+using Shared.CQS;
+
+namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
+{
+    internal class TotalModeQueryCustomiserQuery : IQuery<TotalModeQueryCustomiserResult>
+    {
+        public DateTime CurrentDate { get; set; }
+
+        public Dorlavex.QueryModels.QueryXml.Query QueryXml { get; set; }
+
+        public IMeasureFormattingProvider MeasureFormattingProvider { get; set; }
+
+        public IDefinedPeriod DefinedPeriod { get; set; }
+
+        public DatabaseMetadata DatabaseMetadata { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Dorlavex.QueryModels.Restrictions;
+using Shared.CQS;
+
+namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased
+{
+    /// <summary>
+    /// Input for ConvertEntityCriteriaToPropertySelection.
+    /// </summary>
+    internal class ConvertEntityCriteriaToPropertySelectionQuery : IQuery<PropertySelection>
+    {
+        public NormalizedRestriction.EntityCriteria EntityCriteria { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dorlavex.Query.QueryProcessing.WorkingDaysFiltering
+{
+    /// <summary>
+    /// Post-processes a finished result in place by way of the tables on the command.
+    /// </summary>
+    public interface IWorkingDaysFilter
+    {
+        void Apply(WorkingDaysFilterCommand command);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client
+{
+    public interface IHasDatabaseDetails
+    {
+        DatabaseProperties DatabaseProperties { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client
+{
+    public interface IMd5Hashable
+    {
+        string GetItemsMD5Hash();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Dorlavex.Sync.Client
+{
+    public interface ISyncClientInfo
+    {
+        string GetName();
+
+        Version GetVersion();
+    }
+}

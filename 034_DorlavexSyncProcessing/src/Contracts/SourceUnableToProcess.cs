@@ -1,0 +1,18 @@
+namespace Dorlavex.Sync.Processing.Contracts
+{
+using Dorlavex.Sync.Server.Util;
+using System;
+
+public class SourceUnableToProcess : ProcessingTaskStatusChangedEvent
+{
+    public SourceUnableToProcess(int entityID, long taskID, string subdomain, Guid correlationId, UnableToProcessReason reason, string reasonMessage) : base(entityID, taskID, subdomain, correlationId)
+    {
+        Reason = reason;
+        // Capped at 1000 characters before it is passed on when the task is requeued.
+        ReasonMessage = reasonMessage.FriendlyTruncateIfOverLimit(1000);
+    }
+
+    public UnableToProcessReason Reason { get; }
+    public string ReasonMessage { get; }
+}
+}

@@ -1,0 +1,16 @@
+namespace Dorlavex.Sync.Processing.Settings
+{
+    /// <summary>
+    /// Specifies which processing strategy is to be applied when processing source items.
+    /// </summary>
+    public enum SyncProcessingStrategy
+    {
+        /// <summary>
+        /// How source items are processed.
+        /// </summary>
+        Classic,
+        Deferred_BlockOnItem,
+        Deferred_BlockOnSource,
+        Deferred_NoBlocking
+    }
+}

@@ -1,0 +1,10 @@
+using Dorlavex.Master.Abstractions.Connection;
+
+namespace Dorlavex.Master.Connections;
+
+/// <summary>
+/// Only a read-committed factory is accepted, so every cached connection uses that isolation level.
+/// </summary>
+public class IsolatedReadCommittedSqlConnectionCache(
+    string connectionString,
+    IIsolatedReadCommittedSqlConnectionFactory wrappedSqlConnectionFactory) : SqlConnectionCache(connectionString, wrappedSqlConnectionFactory);

@@ -1,0 +1,13 @@
+namespace Dorlavex.Master.Connectors.Configuration
+{
+    public class ConnectorRequestDto
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Comment { get; set; }
+        public string Channel { get; set; }
+        public string Branch { get; set; }
+        public string Bundle { get; set; }
+        public string Configuration { get; set; }
+    }
+}

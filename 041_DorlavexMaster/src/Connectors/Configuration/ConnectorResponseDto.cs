@@ -1,0 +1,19 @@
+using Newtonsoft.Json.Linq;
+using Dorlavex.ETL.Connectors.Configuration;
+using Shared.Models;
+
+namespace Dorlavex.Master.Connectors.Configuration
+{
+    public class ConnectorResponseDto
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Schedule { get; set; }
+        public int LatestVersionID { get; set; }
+        public string Bundle { get; set; }
+        public string Channel { get; set; }
+        public string Branch { get; set; }
+        public string Configuration { get; set; }
+    }
+}

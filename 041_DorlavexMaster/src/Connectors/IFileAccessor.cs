@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using Dorlavex.Master.Models;
+
+namespace Dorlavex.Master.Connectors
+{
+    public interface IFileAccessor
+    {
+        /// <summary>
+        /// The flag decides whether private bundles are included.
+        /// </summary>
+        IEnumerable<DorlavexConnectBundle> GetBundles(bool returnPrivate);
+        /// <summary>
+        /// Searches private actions too when the flag is set.
+        /// </summary>
+        DorlavexAction GetAction(string channel, string branch, bool searchPrivate);
+        IEnumerable<string> GetBranchNames(string channelName, bool returnPrivate);
+        IEnumerable<string> GetChannelNames(bool returnPrivate);
+    }
+}

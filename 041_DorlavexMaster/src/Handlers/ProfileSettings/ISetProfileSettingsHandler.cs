@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Shared.Http.Nancy;
+using Dorlavex.Master.Models;
+
+namespace Dorlavex.Master.Handlers.ProfileSettings
+{
+    /// <summary>
+    /// Applies the given profile settings.
+    /// </summary>
+    public interface ISetProfileSettingsHandler
+    {
+        void SetSettings(IEnumerable<ProfileSetting> profileSettings);
+    }
+}

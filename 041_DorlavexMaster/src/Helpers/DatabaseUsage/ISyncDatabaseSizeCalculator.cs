@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Helpers.DatabaseUsage
+{
+    public interface ISyncDatabaseSizeCalculator
+    {
+        DatabaseSizeDetails GetSize();
+    }
+}

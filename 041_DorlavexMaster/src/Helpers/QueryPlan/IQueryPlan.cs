@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Helpers.QueryPlan
+{
+    public interface IQueryPlan
+    {
+        string Xml { get; }
+    }
+}

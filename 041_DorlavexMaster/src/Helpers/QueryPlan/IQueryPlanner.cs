@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Helpers.QueryPlan
+{
+    public interface IQueryPlanner
+    {
+        IQueryPlan Plan(string sql);
+    }
+}

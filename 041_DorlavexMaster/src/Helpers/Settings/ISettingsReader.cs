@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Helpers.Settings
+{
+    public interface ISettingsReader
+    {
+        string GetSettingValue(string settingName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Models
+{
+    public enum AppGeneratedDataType
+    {
+        Grouping
+    }
+}

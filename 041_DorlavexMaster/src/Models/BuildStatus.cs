@@ -1,0 +1,16 @@
+namespace Dorlavex.Master.Models
+{
+    /// <summary>
+    /// Results and states a database build can report.
+    /// </summary>
+    public enum BuildStatus
+    {
+        Success,
+        Failure,
+        Cancelled,
+        SyncPending,
+        AlreadyBuilding,
+        Verified,
+        Suspended
+    }
+}

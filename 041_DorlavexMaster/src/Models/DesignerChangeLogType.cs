@@ -1,0 +1,8 @@
+namespace Dorlavex.Master.Models
+{
+    public enum DesignerChangeLogType
+    {
+        DatabaseDesign,
+        SyncView
+    }
+}

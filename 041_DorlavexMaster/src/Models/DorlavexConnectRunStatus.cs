@@ -1,0 +1,12 @@
+namespace Dorlavex.Master.Models
+{
+    public enum DorlavexConnectRunStatus
+    {
+        Submitted,
+        Queued,
+        Started,
+        Finished,
+        Cancelled,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dorlavex.Master.Models
+{
+    public interface ICustomAction
+    {
+        int ID { get; }
+
+        string Code { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dorlavex.Master.Models
+{
+    public interface IDashboard
+    {
+        int ID { get; set; }
+
+        int? OwnerID { get; set; }
+
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Dorlavex.Master.Models
+{
+    public interface IFolder<TDashboard>
+	{
+		int ID { get; set; }
+		ICollection<TDashboard> Dashboards { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Dorlavex.Master.Models
+{
+    public interface IUserFolder
+    {
+        int FolderID { get; set; }
+        int UserID { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Dorlavex.Master.Models.Users;
+using Shared.LinqToSql;
+
+namespace Dorlavex.Master.Models
+{
+    public interface IUserLoginAttempt
+    {
+        string Username { get; set; }
+        DateTimeOffset LastAttemptTime { get; set; }
+        int FailedLoginAttempts { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorlavex.Master.Models.Project
+{
+    internal interface ILockable
+	{
+		bool IsLocked { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dorlavex.Master.Models.Users
+{
+ 
+    public interface IUserCommunication
+    {
+        string Email { get; set; }
+        string Phone { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dorlavex.Master.Models.Users.Restrictions
+{
+    public enum Comparison
+    {
+        Equal,
+        NotEqual
+    }
+}

@@ -1,0 +1,9 @@
+using Dorlavex.Master.PostSyncActions.Execution;
+
+namespace Dorlavex.Master.PostSyncActions
+{
+    public interface IViewColumnResolver
+	{
+		ResolveColumnsResponse ResolveColumns(PostSyncActionPreviewRequest request);
+	}
+}

@@ -1,0 +1,12 @@
+using Dorlavex.Master.Models.Project;
+
+namespace Dorlavex.Master.Services.DatabaseBuild
+{
+	/// <summary>
+	/// Reports nothing and never excludes a data item.
+	/// </summary>
+	class NoOpDataItemErrorReporter : IDataItemErrorReporter
+	{
+		public bool ReportAndExclude(DataItems dataItem) => false;
+	}
+}

@@ -1,0 +1,27 @@
+using CSharpFunctionalExtensions;
+using LinqKit;
+using Shared.ExpressionHelpers;
+using Shared.Helpers;
+using Shared.Logging;
+using Shared.Models;
+using System.Linq;
+using System.Linq.Expressions;
+
+namespace Shared.ContextHelpers
+{
+    #region Types
+
+    /// <summary>
+    /// Builds queries for one entity type. The paging methods return the page query paired with an
+    /// int count.
+    /// </summary>
+    public interface IEntityQueryFactory<EntityType>
+        where EntityType : class
+    {
+        IQueryable<EntityType> GetDBSetQuery();
+        (IQueryable<EntityType>, int) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, PageRequest pageRequest = null);
+        (IQueryable<EntityType>, int) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, string sortColumn = null, bool sortDescending = false, int skip = 0, int take = 0);
+    }
+
+    #endregion
+}
