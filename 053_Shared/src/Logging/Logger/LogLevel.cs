@@ -1,0 +1,10 @@
+namespace Shared.Logging.Logger
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Warn,
+        Error
+    }
+}
