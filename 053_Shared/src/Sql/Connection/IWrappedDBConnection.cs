@@ -11,7 +11,7 @@ namespace Shared.Sql.Connection
     /// A database connection that opens itself on first use and runs SQL with parameters, an
     /// optional timeout and the connection's current transaction.
     /// </summary>
-    public interface IWrappedDBConnection : IDisposable
+    public interface IWrappedDBConnection : IDBQueryableConnection, IDBModificationConnection, IDisposable
     {
         string DatabaseName { get; }
         string ConnectionString { get; }
@@ -27,8 +27,13 @@ namespace Shared.Sql.Connection
 
         object ExecuteScalar(string sql, TimeSpan? timeout = null, params DbParameter[] parameters);
 
-        DataTable DataTable(string sql, params DbParameter[] parameters);
-        DataTable DataTable(string sql, TimeSpan? timeout, params DbParameter[] parameters);
+        new DataTable DataTable(string sql, params DbParameter[] parameters);
+        new DataTable DataTable(string sql, TimeSpan? timeout, params DbParameter[] parameters);
+
+        /// <summary>
+        /// Like DataTable, but a failing command throws the <see cref="System.Data.SqlClient.SqlException"/> itself.
+        /// </summary>
+        DataTable NoExceptionHandling_DataTable(string sql, TimeSpan? timeout = null, params DbParameter[] parameters);
 
         int Integer(string sql, params DbParameter[] parameters);
         int Integer(string sql, TimeSpan? timeout, params DbParameter[] parameters);
@@ -48,6 +53,27 @@ namespace Shared.Sql.Connection
         List<T> List<T>(string sql, params DbParameter[] parameters);
         List<T> List<T>(string sql, TimeSpan? timeout, params DbParameter[] parameters);
         List<int> IntList(string sql, params DbParameter[] parameters);
+
+        /// <summary>
+        /// Runs a script that may hold several batches separated by GO lines.
+        /// </summary>
+        void ExecuteScript(string sql, TimeSpan? timeout = null);
+
+        void ChangeDatabaseAndOpen(string databaseName);
+        new bool DatabaseExists(string databaseName);
+        bool DatabaseExistsAndIsOnline(string databaseName);
+
+        /// <summary>
+        /// Drops the database; pass <paramref name="isOnline"/> for an online database so that open
+        /// sessions are ended first.
+        /// </summary>
+        new void DatabaseDrop(string databaseName, bool isOnline = false);
+        void DropTable(string tableName, string schema = "dbo");
+
+        /// <summary>
+        /// Creates a SQL Server login with a password.
+        /// </summary>
+        void CreateLogin(string loginName, string password);
 
         bool IsExistingTransaction { get; }
         void StartNewTransaction();

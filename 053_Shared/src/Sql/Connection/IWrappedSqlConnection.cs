@@ -13,27 +13,43 @@ namespace Shared.Sql.Connection
     /// </summary>
     public interface IWrappedSqlConnection : IWrappedDBConnection
     {
-        /// <summary>
-        /// Runs a script that may hold several batches separated by GO lines.
-        /// </summary>
-        void ExecuteScript(string sql, TimeSpan? timeout = null);
-
         void ChangeDatabase(string databaseName);
-        void ChangeDatabaseAndOpen(string databaseName);
 
-        bool DatabaseExists(string databaseName);
-        bool DatabaseExistsAndIsOnline(string databaseName);
-        void DatabaseDrop(string databaseName, bool isOnline);
         void DatabaseRename(string databaseName, string newDatabaseName);
+
+        /// <summary>
+        /// Exchanges the names of two databases, e.g. puts a freshly built database in place of the live one.
+        /// </summary>
+        void DatabaseSwap(string databaseName, string otherDatabaseName);
+        void DatabaseShrink(string databaseName, TimeSpan? timeout = null);
+
+        /// <summary>
+        /// True when the database exists, is online and open to all users.
+        /// </summary>
+        bool DorlavexDatabaseIsReady(string databaseName);
+
+        /// <summary>
+        /// The size of the current database's files in MB.
+        /// </summary>
+        decimal GetDatabaseSize();
+
+        /// <summary>
+        /// "Windows" or "Linux".
+        /// </summary>
+        string GetSQLServerHostPlatform();
+
+        /// <summary>
+        /// Runs a stored procedure with (name, value) parameters; returns the rows affected.
+        /// </summary>
+        int ExecuteStoredProcedure(string procedureName, TimeSpan? timeout, params (string name, object value)[] parameters);
         bool LoginExists(string loginName);
 
         bool DoesTableExist(string tableName, string schema = "dbo", TimeSpan? timeout = null);
         bool DoesViewExist(string viewName, string schema = "dbo");
         bool ColumnExists(string tableName, string columnName, string schema = "dbo");
         bool IsSelectable(string schema, string objectName);
-        void DropTable(string tableName, string schema = "dbo");
         void DropView(string viewName, string schema = "dbo");
-        void CreateTable(string tableName, IEnumerable<string> columnDefinitions, string schema = "dbo");
+        void CreateTable(string tableName, IEnumerable<(string, string)> columns, string schema = "dbo");
         IEnumerable<string> GetColumnNames(string tableName, string schema = "dbo");
         IEnumerable<(string name, string type)> GetColumnNamesWithType(string tableName, string schema = "dbo");
 

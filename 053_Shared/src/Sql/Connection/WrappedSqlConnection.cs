@@ -253,6 +253,18 @@ namespace Shared.Sql.Connection
             });
         }
 
+        public DataTable NoExceptionHandling_DataTable(string sql, TimeSpan? timeout = null, params DbParameter[] parameters)
+        {
+            try
+            {
+                return DataTable(sql, timeout, parameters);
+            }
+            catch (SqlExecutionException e) when (e.InnerException is SqlException)
+            {
+                throw (SqlException)e.InnerException;
+            }
+        }
+
         public DataTable RowLimitedDataTable(string sql, int maxRows, TimeSpan? timeout = null, params DbParameter[] parameters)
         {
             return Run(sql, timeout, parameters, c =>
@@ -405,7 +417,7 @@ namespace Shared.Sql.Connection
         /// <summary>
         /// Drops the database; an online one is first set to single user so open sessions do not block the drop.
         /// </summary>
-        public void DatabaseDrop(string databaseName, bool isOnline)
+        public void DatabaseDrop(string databaseName, bool isOnline = false)
         {
             var quoted = QuoteName(databaseName);
             if (isOnline)
@@ -416,6 +428,80 @@ namespace Shared.Sql.Connection
         public void DatabaseRename(string databaseName, string newDatabaseName)
         {
             ExecuteSqlCommand($"alter database {QuoteName(databaseName)} modify name = {QuoteName(newDatabaseName)}");
+        }
+
+        /// <summary>
+        /// Both databases are set to single user (ending their sessions), renamed through a
+        /// temporary name, and opened to all users again; a failure rolls the names back.
+        /// </summary>
+        public void DatabaseSwap(string databaseName, string otherDatabaseName)
+        {
+            var a = QuoteName(databaseName);
+            var b = QuoteName(otherDatabaseName);
+            var temporaryName = databaseName + "_swap_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var temporary = QuoteName(temporaryName);
+            string Literal(string name) => "N'" + name.Replace("'", "''") + "'";
+
+            ExecuteScript($@"
+alter database {a} set single_user with rollback immediate;
+alter database {b} set single_user with rollback immediate;
+begin try
+    alter database {a} modify name = {temporary};
+    alter database {b} modify name = {a};
+    alter database {temporary} modify name = {b};
+end try
+begin catch
+    if db_id({Literal(temporaryName)}) is not null
+    begin
+        if db_id({Literal(databaseName)}) is not null
+            alter database {a} modify name = {b};
+        alter database {temporary} modify name = {a};
+    end;
+    alter database {a} set multi_user;
+    alter database {b} set multi_user;
+    throw;
+end catch
+alter database {a} set multi_user;
+alter database {b} set multi_user;");
+        }
+
+        public void DatabaseShrink(string databaseName, TimeSpan? timeout = null)
+        {
+            ExecuteSqlCommand($"dbcc shrinkdatabase ({QuoteName(databaseName)})", default, timeout);
+        }
+
+        public bool DorlavexDatabaseIsReady(string databaseName)
+        {
+            return Integer("select count(*) from sys.databases where [name] = @name and [state_desc] = 'ONLINE' and [user_access_desc] = 'MULTI_USER'",
+                new SqlParameter("@name", databaseName)) > 0;
+        }
+
+        public decimal GetDatabaseSize()
+        {
+            // sys.database_files.size is in 8 KB pages.
+            var pages = ExecuteScalar("select sum(cast([size] as bigint)) from sys.database_files");
+            return pages == null || pages is DBNull ? 0m : Convert.ToDecimal(pages) * 8m / 1024m;
+        }
+
+        public string GetSQLServerHostPlatform()
+        {
+            return StringOrDefault("select [host_platform] from sys.dm_os_host_info") ?? "Windows";
+        }
+
+        public void CreateLogin(string loginName, string password)
+        {
+            // DDL takes no parameters, so the password is written as an escaped literal.
+            ExecuteSqlCommand($"create login {QuoteName(loginName)} with password = N'{(password ?? string.Empty).Replace("'", "''")}'");
+        }
+
+        public int ExecuteStoredProcedure(string procedureName, TimeSpan? timeout, params (string name, object value)[] parameters)
+        {
+            var sqlParameters = parameters.Select(p => (DbParameter)new SqlParameter(p.name, p.value ?? DBNull.Value)).ToArray();
+            return Run(procedureName, timeout, sqlParameters, c =>
+            {
+                c.CommandType = CommandType.StoredProcedure;
+                return c.ExecuteNonQuery();
+            });
         }
 
         public bool LoginExists(string loginName)
@@ -467,9 +553,9 @@ namespace Shared.Sql.Connection
             ExecuteSqlCommand($"drop view if exists {QuoteName(schema ?? "dbo")}.{QuoteName(viewName)}");
         }
 
-        public void CreateTable(string tableName, IEnumerable<string> columnDefinitions, string schema = "dbo")
+        public void CreateTable(string tableName, IEnumerable<(string, string)> columns, string schema = "dbo")
         {
-            ExecuteSqlCommand($"create table {QuoteName(schema ?? "dbo")}.{QuoteName(tableName)} ({string.Join(", ", columnDefinitions)})");
+            ExecuteSqlCommand(Shared.Extensions.SqlExtensions.CreateTableSql(tableName, columns, schema));
         }
 
         public IEnumerable<string> GetColumnNames(string tableName, string schema = "dbo")
