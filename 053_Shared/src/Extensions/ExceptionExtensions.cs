@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace Shared.Extensions
@@ -37,6 +38,35 @@ namespace Shared.Extensions
             }
 
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// The messages of the exception and its inner exceptions on one line, with line breaks
+        /// and control characters replaced by spaces, for places that take a single line of text.
+        /// </summary>
+        public static string GetSanitisedMessage(this Exception exception)
+        {
+            var message = string.Join(" ", exception.GetExceptionChain().Select(e => e.Message).Where(m => !string.IsNullOrWhiteSpace(m)));
+            return new string(message.Select(c => char.IsControl(c) ? ' ' : c).ToArray()).Trim();
+        }
+
+        /// <summary>
+        /// Writes the exception, with its inner exceptions and stack traces, at Error level to the
+        /// NLog logger named after <paramref name="source"/>, after the detail when one is given.
+        /// </summary>
+        public static void Log(this Exception exception, string source = null, string detail = null)
+        {
+            var logger = NLog.LogManager.GetLogger(string.IsNullOrWhiteSpace(source) ? "Application" : source);
+            logger.Error(exception, string.IsNullOrWhiteSpace(detail) ? exception.GetMessage(true) : detail);
+        }
+
+        /// <summary>
+        /// Rethrows the first exception inside an AggregateException that is not itself an AggregateException.
+        /// </summary>
+        public static void ThrowFirstActualException(this AggregateException exception)
+        {
+            var actual = exception.Flatten().InnerExceptions.FirstOrDefault() ?? exception;
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(actual).Throw();
         }
 
         /// <summary>

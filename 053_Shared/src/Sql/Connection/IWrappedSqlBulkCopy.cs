@@ -8,9 +8,14 @@ namespace Shared.Sql.Connection
     /// </summary>
     public interface IWrappedSqlBulkCopy : IDisposable
     {
-        string DestinationTableName { get; set; }
-        int BulkCopyTimeout { get; set; }
-        int BatchSize { get; set; }
+        void SetDestinationTableName(string destinationTableName);
+        void SetTimeout(TimeSpan timeout);
+
+        /// <summary>
+        /// Streams rows from an <see cref="IDataReader"/> instead of buffering them first.
+        /// </summary>
+        void SetEnableStreaming(bool enableStreaming);
+
         void AddColumnMapping(string sourceColumn, string destinationColumn);
         void WriteToServer(DataTable table);
         void WriteToServer(IDataReader reader);

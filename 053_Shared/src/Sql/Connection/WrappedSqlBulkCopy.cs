@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -12,33 +13,18 @@ namespace Shared.Sql.Connection
 
         private SqlBulkCopy BulkCopy { get; }
 
-        public string DestinationTableName
-        {
-            get => BulkCopy.DestinationTableName;
-            set => BulkCopy.DestinationTableName = value;
-        }
+        public void SetDestinationTableName(string destinationTableName) => BulkCopy.DestinationTableName = destinationTableName;
 
-        public int BulkCopyTimeout
-        {
-            get => BulkCopy.BulkCopyTimeout;
-            set => BulkCopy.BulkCopyTimeout = value;
-        }
+        public void SetTimeout(TimeSpan timeout) => BulkCopy.BulkCopyTimeout = WrappedSqlConnection.ToCommandTimeout(timeout);
 
-        public int BatchSize
-        {
-            get => BulkCopy.BatchSize;
-            set => BulkCopy.BatchSize = value;
-        }
+        public void SetEnableStreaming(bool enableStreaming) => BulkCopy.EnableStreaming = enableStreaming;
 
-        public void AddColumnMapping(string sourceColumn, string destinationColumn)
-        {
-            BulkCopy.ColumnMappings.Add(sourceColumn, destinationColumn);
-        }
+        public void AddColumnMapping(string sourceColumn, string destinationColumn) => BulkCopy.ColumnMappings.Add(sourceColumn, destinationColumn);
 
         public void WriteToServer(DataTable table) => BulkCopy.WriteToServer(table);
 
         public void WriteToServer(IDataReader reader) => BulkCopy.WriteToServer(reader);
 
-        public void Dispose() => ((System.IDisposable)BulkCopy).Dispose();
+        public void Dispose() => ((IDisposable)BulkCopy).Dispose();
     }
 }

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Shared.Extensions
+{
+    public static class CollectionExtensions
+    {
+        /// <summary>
+        /// The value for the key, or the type's default when the key is absent (or the dictionary is null).
+        /// </summary>
+        public static TValue ValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
+        {
+            if (dictionary == null || key == null) return default;
+            return dictionary.TryGetValue(key, out var value) ? value : default;
+        }
+
+        public static void AddIfNotNull<T>(this ICollection<T> collection, T item)
+        {
+            if (item != null) collection.Add(item);
+        }
+
+        public static void AddMany<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items) collection.Add(item);
+        }
+
+        /// <summary>
+        /// Adds the item unless an equal one is already there.
+        /// </summary>
+        public static void AddUnique<T>(this ICollection<T> collection, T item)
+        {
+            if (!collection.Contains(item)) collection.Add(item);
+        }
+
+        /// <summary>
+        /// Copies every entry of <paramref name="other"/> in, replacing the values of keys already present.
+        /// </summary>
+        public static void Merge<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IDictionary<TKey, TValue> other)
+        {
+            if (other == null) return;
+            foreach (var pair in other) dictionary[pair.Key] = pair.Value;
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (var item in items) action(item);
+        }
+
+        /// <summary>
+        /// True when both hold the same distinct items, in any order.
+        /// </summary>
+        public static bool SetEquals<T>(this IEnumerable<T> items, IEnumerable<T> other) => new HashSet<T>(items).SetEquals(other);
+
+        /// <summary>
+        /// Selects the value of each item whose selector says to keep it.
+        /// </summary>
+        public static IEnumerable<TResult> SelectWhere<T, TResult>(this IEnumerable<T> items, Func<T, (bool, TResult)> selector)
+        {
+            foreach (var item in items)
+            {
+                var (keep, value) = selector(item);
+                if (keep) yield return value;
+            }
+        }
+
+        public static IEnumerable<T> AppendSingle<T>(this IEnumerable<T> items, T item) => items.Concat(new[] { item });
+
+        public static IEnumerable<T> OrEmpty<T>(this IEnumerable<T> items) => items ?? Enumerable.Empty<T>();
+
+        public static IEnumerable<T> OrEmptyIfNull<T>(this IEnumerable<T> items) => items ?? Enumerable.Empty<T>();
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Data;
+
+namespace Shared.Extensions
+{
+    public static class DataColumnExtensions
+    {
+        public static bool IsTypeDateTime(this DataColumn column) => column.DataType == typeof(DateTime) || column.DataType == typeof(DateTimeOffset);
+
+        public static bool IsTypeText(this DataColumn column) => column.DataType == typeof(string) || column.DataType == typeof(char);
+
+        public static bool IsTypeNumber(this DataColumn column) => column.DataType.IsNumericType();
+
+        public static bool IsTypeBoolean(this DataColumn column) => column.DataType == typeof(bool);
+    }
+}

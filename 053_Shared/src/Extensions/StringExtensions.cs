@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+
+namespace Shared.Extensions
+{
+    public static class StringExtensions
+    {
+        private const string Ellipsis = "...";
+
+        /// <summary>
+        /// Cuts the text to at most <paramref name="maxLength"/> characters; with
+        /// <paramref name="addEllipsis"/> a cut text ends in "..." (within the limit).
+        /// </summary>
+        public static string Truncate(this string text, int maxLength, bool addEllipsis = true)
+        {
+            if (text == null || text.Length <= maxLength) return text;
+            if (maxLength <= 0) return string.Empty;
+            if (!addEllipsis || maxLength <= Ellipsis.Length) return text.Substring(0, maxLength);
+            return text.Substring(0, maxLength - Ellipsis.Length) + Ellipsis;
+        }
+
+        /// <summary>
+        /// Parses a number written with or without thousands separators, in the invariant culture.
+        /// </summary>
+        public static double ToDouble(this string text)
+        {
+            return double.Parse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
+        }
+
+        public static bool EqualsOneOf(this string text, params string[] values) => values.Contains(text, StringComparer.Ordinal);
+
+        public static bool CaseInsensitiveEquals(this string text, string other) => string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
+
+        public static string ReplaceInsensitive(this string text, string oldValue, string newValue)
+        {
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldValue)) return text;
+            return Regex.Replace(text, Regex.Escape(oldValue), (newValue ?? string.Empty).Replace("$", "$$"), RegexOptions.IgnoreCase);
+        }
+
+        public static string NullIfWhiteSpace(this string text) => string.IsNullOrWhiteSpace(text) ? null : text;
+
+        public static string WithoutInvalidFileNameChars(this string fileName)
+        {
+            if (fileName == null) return null;
+            var invalid = Path.GetInvalidFileNameChars();
+            return new string(fileName.Where(c => !invalid.Contains(c)).ToArray());
+        }
+
+        /// <summary>
+        /// Ends the path with a directory separator.
+        /// </summary>
+        public static string AsPathWithTrailingSlash(this string path)
+        {
+            if (string.IsNullOrEmpty(path)) return path;
+            var last = path[path.Length - 1];
+            return last == Path.DirectorySeparatorChar || last == Path.AltDirectorySeparatorChar ? path : path + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// A CSV field: quoted, with quotes doubled, when it holds a comma, quote or line break.
+        /// </summary>
+        public static string CleanField(this string field)
+        {
+            if (field == null) return string.Empty;
+            if (field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0) return field;
+            return "\"" + field.Replace("\"", "\"\"") + "\"";
+        }
+
+        public static string HtmlEncode(this string text) => WebUtility.HtmlEncode(text);
+
+        public static string HtmlDecode(this string text) => WebUtility.HtmlDecode(text);
+
+        public static string FormatInvariantCulture(this string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+    }
+}
