@@ -1,7 +1,6 @@
 using CSharpFunctionalExtensions;
 using NLog;
 using System;
-using System.Text.Json.Serialization;
 using Vogen;
 
 namespace Dorlavex.Identity

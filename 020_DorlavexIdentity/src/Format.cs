@@ -1,0 +1,11 @@
+namespace Dorlavex.Identity
+{
+    /// <summary>
+    /// The form an identifier is written in.
+    /// </summary>
+    public enum Format
+    {
+        Ordinal,
+        Global
+    }
+}
