@@ -4,7 +4,7 @@ using NLog;
 
 namespace Dorlavex.Identity
 {
-    [Vogen.ValueObject<Guid>(conversions: Vogen.Conversions.Default)]
+    [Vogen.ValueObject(underlyingType: typeof(Guid), conversions: Vogen.Conversions.Default)]
     [Vogen.Instance("None", "System.Guid.Empty")]
     public partial struct DatabaseGuid :
         IGlobalIdentifier<DatabaseGuid, DatabaseId>

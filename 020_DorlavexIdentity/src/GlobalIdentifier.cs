@@ -5,7 +5,7 @@ using Vogen;
 
 namespace Dorlavex.Identity
 {
-    [ValueObject<string>(conversions: Conversions.TypeConverter)]
+    [ValueObject(underlyingType: typeof(string), conversions: Conversions.TypeConverter)]
     [Instance("None", "0")]
     public partial struct GlobalIdentifier
     {
