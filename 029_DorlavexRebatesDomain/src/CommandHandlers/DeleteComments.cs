@@ -16,6 +16,10 @@ public class DeleteCommentsCommand(IList<int> commentIds)
 
 public sealed record DeleteCommentsResult(bool Success, IList<IList<Error>> Errors);
 
+#if DELETE_COMMENTS_SINGLE_CALL
+// Older version of DeleteComments, left out of the build: DeleteComments.2.cs holds the version
+// that checks each comment exists and belongs to the current user, and the comment repository
+// offers no DeleteMultiAsync for this one.
 /// <summary>
 /// Deletes all ids in a single repository call, with no unit of work and no per-id validation.
 /// </summary>
@@ -35,3 +39,4 @@ public class DeleteComments : IDeleteComments
         return new(await _commentRepository.DeleteMultiAsync(command.CommentIds), []);
     }
 }
+#endif

@@ -7,6 +7,10 @@ namespace Dorlavex.Rebates.Domain.CommandHandlers
     /// <summary>
     /// Errors holds one error list per patch that failed, alongside the rules that were patched.
     /// </summary>
+    public interface IPatchRules : IAsyncCommandHandler<PatchRulesCommand, PatchRulesResult>
+    {
+    }
+
     public sealed record PatchRulesResult(IList<Rule> Rules, IList<IList<Error>> Errors);
     public class PatchRulesCommand
     {

@@ -274,7 +274,7 @@ namespace Dorlavex.Rebates.Domain.CommandHandlers
 
         private static Result<Rule, IList<Error>> Failure(UnitResult<IList<Error>> updateRuleResult) {
             // Only reached on failure, so the error part is populated.
-            var (_, _, error) = updateRuleResult;
+            var error = updateRuleResult.Error;
 
             return Result.Failure<Rule, IList<Error>>(error);
         }

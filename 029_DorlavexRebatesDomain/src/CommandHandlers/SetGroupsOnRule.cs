@@ -5,7 +5,6 @@ using Dorlavex.Rebates.CoreServices;
 using Dorlavex.Rebates.Domain.CQS;
 using Dorlavex.Rebates.Domain.Entities.Audit;
 using Dorlavex.Rebates.Domain.Helpers;
-using Dorlavex.Rebates.Domain.Helpers.DataAccessHelpers;
 using Dorlavex.Rebates.Domain.QueryHandlers;
 using Dorlavex.Rebates.Domain.Services;
 

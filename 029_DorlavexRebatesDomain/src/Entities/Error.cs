@@ -19,7 +19,7 @@ namespace Dorlavex.Rebates.Domain.Entities {
 		
 		public ImmutableList<string> Paths { get; private set; }
 		
-		protected override IEnumerable<System.IComparable> GetEqualityComponents()
+		protected override IEnumerable<object> GetEqualityComponents()
 		{
 			yield return Code;
         

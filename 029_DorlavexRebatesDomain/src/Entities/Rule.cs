@@ -424,14 +424,14 @@ namespace Dorlavex.Rebates.Domain.Entities
             // this switch with no period requirement.
             switch (calculationType)
             {
-                case CalculationType.Absolute:
+                case Rebates.CalculationType.Absolute:
                     if (cumulativePeriod == null)
                     {
                         errors.Add(Errors.Rule.AbsoluteBracketsMustHaveBracketPeriod(id));
                     }
 
                     break;
-                case CalculationType.Growth:
+                case Rebates.CalculationType.Growth:
                     if (previousPeriod == null)
                     {
                         errors.Add(Errors.Rule.GrowthBracketsMustHavePreviousPeriod(id));
@@ -443,7 +443,7 @@ namespace Dorlavex.Rebates.Domain.Entities
                     break;
             }
 
-            if (calculationType == CalculationType.Growth
+            if (calculationType == Rebates.CalculationType.Growth
                 && previousPeriod == PreviousPeriodType.Custom)
             {
                 if (previousPeriodStart == null)
@@ -472,7 +472,7 @@ namespace Dorlavex.Rebates.Domain.Entities
             // Growth rules measured against the transaction start/end must accumulate monthly.
             // Every other growth basis must accumulate yearly (next check), so each growth rule
             // meets exactly one of these two rules.
-            if (calculationType == CalculationType.Growth
+            if (calculationType == Rebates.CalculationType.Growth
                 && previousPeriod == PreviousPeriodType.TransactionStartEnd
                 && cumulativePeriod != BracketPeriodType.Month)
             {
@@ -481,7 +481,7 @@ namespace Dorlavex.Rebates.Domain.Entities
 
             // This also fires when previousPeriod is null. In that case the growth rule collects
             // both this error and GrowthBracketsMustHavePreviousPeriod.
-            if (calculationType == CalculationType.Growth
+            if (calculationType == Rebates.CalculationType.Growth
                 && previousPeriod != PreviousPeriodType.TransactionStartEnd
                 && cumulativePeriod != BracketPeriodType.Year)
             {
@@ -514,12 +514,12 @@ namespace Dorlavex.Rebates.Domain.Entities
                 errors.Add(Errors.General.RequiredField(nameof(RetrospectiveType), id));
             }
 
-            if (isRetrospective && retrospectiveType == RetrospectiveType.Off)
+            if (isRetrospective && retrospectiveType == Entities.RetrospectiveType.Off)
             {
                 errors.Add(Errors.Rule.RetrospectiveTypeCanNotBeOffForRetrospectiveRule(id));
             }
 
-            if (!isRetrospective && retrospectiveType == RetrospectiveType.AllTransactions)
+            if (!isRetrospective && retrospectiveType == Entities.RetrospectiveType.AllTransactions)
             {
                 errors.Add(Errors.Rule.RetrospectiveTypeMustBeOffForNonRetrospectiveRule(id));
             }

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dorlavex.Rebates.Domain.CQS;
+using Dorlavex.Rebates.Domain.Entities;
+
+namespace Dorlavex.Rebates.Domain.QueryHandlers
+{
+    public interface IGetGroupsByProjects : IAsyncQueryHandler<GetGroupsByProjectsQuery, ILookup<int, Group>>
+    {
+    }
+}
