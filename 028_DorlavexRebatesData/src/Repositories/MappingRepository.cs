@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Dorlavex.Rebates.CoreServices;
 using Dorlavex.Rebates.Domain.Entities;
+using MappingType = Dorlavex.Rebates.Domain.Entities.MappingType;
 
 namespace Dorlavex.Rebates.Data.Repositories
 {
