@@ -43,7 +43,7 @@ namespace Dorlavex.Rebates.API.InputTypes
             Field<EnumTypes.RetrospectiveType>("RetrospectiveType");
             Field<DecimalGraphType>("RetrospectiveThreshold");
             Field<ProRataType>(ProRataField);
-            Field<PreviousPeriodType>("PreviousPeriod");
+            Field<EnumTypes.PreviousPeriodType>("PreviousPeriod");
             Field<DateTimeGraphType>("PreviousPeriodStart");
             Field<DateTimeGraphType>("PreviousPeriodEnd");
             Field<IntGraphType>("SeasonalCalendarId");

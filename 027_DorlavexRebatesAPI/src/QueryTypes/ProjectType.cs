@@ -1,3 +1,4 @@
+using GraphQL;
 using GraphQL.DataLoader;
 
 using Dorlavex.Rebates.Domain.QueryHandlers;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 
 using Autofac;
 
+using GraphQL;
 using GraphQL.DataLoader;
 using GraphQL.Types;
 

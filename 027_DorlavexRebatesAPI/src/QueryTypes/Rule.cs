@@ -1,4 +1,5 @@
 using Autofac;
+using GraphQL;
 using GraphQL.DataLoader;
 using GraphQL.Types;
 using Dorlavex.Rebates.API.EnumTypes;

@@ -1,0 +1,11 @@
+using GraphQL.Types;
+
+namespace Dorlavex.Rebates.API.EnumTypes
+{
+    /// <summary>
+    /// How often a rule pays out.
+    /// </summary>
+    public sealed class PaymentFrequency : EnumerationGraphType<PaymentFrequencyEnum>
+    {
+    }
+}
