@@ -26,7 +26,9 @@ namespace Dorlavex.Rebates.API
     {
       // IServiceProvider is added only when none is registered yet, so a provider from the host
       // wins; the schema resolves graph types through it.
-      containerBuilder.Register(c => new FuncServiceProvider(c.Resolve))
+      // The provider outlives this resolve, so it holds the scope's own context, not 'c'; like any
+      // IServiceProvider it gives null for a type the container does not hold (GraphQL's built-in types).
+      containerBuilder.Register(c => new FuncServiceProvider(c.Resolve<IComponentContext>().ResolveOptional))
         .As<IServiceProvider>()
         .InstancePerDependency()
         .IfNotRegistered(typeof(IServiceProvider));

@@ -4,9 +4,10 @@ using GraphQL.Types;
 namespace Dorlavex.Rebates.API.InputTypes
 {
     /// <summary>
-    /// A change to one comment: its id and new body. Parses straight into a domain Comment.
+    /// A change to one comment: its id and new body. Like CommentInput, it is read as a domain
+    /// Comment, whose properties share the field names.
     /// </summary>
-    public class UpdateCommentInput : InputObjectGraphType<Domain.Entities.Comment>
+    public class UpdateCommentInput : InputObjectGraphType
     {
         public UpdateCommentInput()
         {

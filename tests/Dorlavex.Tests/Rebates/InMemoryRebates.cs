@@ -39,9 +39,9 @@ namespace Dorlavex.Tests.Rebates
 
         public int NextId() => _nextId++;
 
-        public IContainer BuildContainer(string username = Username)
+        public IContainer BuildContainer(ContainerBuilder builder = null, string username = Username)
         {
-            var builder = new ContainerBuilder();
+            builder ??= new ContainerBuilder();
             builder.RegisterRebatesDomainComponents();
             builder.RegisterInstance(UnitOfWork).As<IUnitOfWork>();
             builder.RegisterInstance(new User(7, username)).As<IUser>();
