@@ -30,7 +30,7 @@ namespace Dorlavex.FluentSql.DataManipulation
         /// </summary>
         public IResult<DeleteFiltered, Error> Where(Predicate searchCondition)
         {
-            return new DeleteFiltered(_ctes, _top, _tableSource, new WhereClause(searchCondition));
+            return (Result<DeleteFiltered, Error>)new DeleteFiltered(_ctes, _top, _tableSource, new WhereClause(searchCondition));
         }
 
         public IResult<DeleteFiltered, Error> Where(IResult<Predicate, Error> searchCondition)

@@ -17,7 +17,7 @@ namespace Dorlavex.FluentSql.DataManipulation
         public IResult<DeleteStatementCore, Error> From(Table table)
         {
             // Always returns success; the result wrapper only lets the call join a result chain.
-            return new DeleteStatement(new List<CommonTableExpression>(), Maybe.From(_topClause), table);
+            return (Result<DeleteStatementCore, Error>)new DeleteStatement(new List<CommonTableExpression>(), Maybe.From(_topClause), table);
         }
 
         public string SQL => _topClause.SQL;

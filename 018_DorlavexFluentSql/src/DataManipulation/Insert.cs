@@ -175,12 +175,12 @@ namespace Dorlavex.FluentSql.DataManipulation
         {
             if (expressions.Length == 0)
             {
-                return RowValueExpressionListCantBeEmpty;
+                return (Result<InsertWithTableValue, Error>)RowValueExpressionListCantBeEmpty;
             }
 
             if (_columnNames.Count > 0 && expressions.Length != _columnNames.Count)
             {
-                return RowValueExpressionListMustMatchSize;
+                return (Result<InsertWithTableValue, Error>)RowValueExpressionListMustMatchSize;
             }
 
             // WithValues can fail, and that error is passed through. On success a new statement is

@@ -2,6 +2,7 @@ namespace Dorlavex.FluentSql.Function
 {
     using System.Collections.Generic;
     using Dorlavex.FluentSql.Expression;
+    using Dorlavex.FluentSql.Expression.Literal;
 
     /// <summary>
     /// FORMAT takes the format and optional culture as plain strings and wraps them as literals.

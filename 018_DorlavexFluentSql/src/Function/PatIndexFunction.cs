@@ -2,6 +2,7 @@ namespace Dorlavex.FluentSql.Function
 {
     using System.Collections.Generic;
     using Dorlavex.FluentSql.Expression;
+    using Dorlavex.FluentSql.Expression.Literal;
 
     /// <summary>
     /// PATINDEX; the pattern string is wrapped as a literal and rendered after the expression.

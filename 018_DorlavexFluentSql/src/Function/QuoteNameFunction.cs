@@ -2,6 +2,7 @@ namespace Dorlavex.FluentSql.Function
 {
     using System.Collections.Generic;
     using Dorlavex.FluentSql.Expression;
+    using Dorlavex.FluentSql.Expression.Literal;
 
     /// <summary>
     /// QUOTENAME takes the name as a string and renders it as a literal.

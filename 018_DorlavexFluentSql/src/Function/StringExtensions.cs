@@ -100,10 +100,10 @@ namespace Dorlavex.FluentSql.Function
         /// CHECKSUM_AGG shares one node class, with the IsDistinct flag choosing the form.
         /// </summary>
         public static SQLExpression ChecksumAgg(this string expression)
-            => new ChecksumAggFunction(expression, IsDistinct: false);
+            => new ChecksumAggFunction(expression, distinct: false);
 
         public static SQLExpression ChecksumAggDistinct(this string expression)
-            => new ChecksumAggFunction(expression, IsDistinct: true);
+            => new ChecksumAggFunction(expression, distinct: true);
 
         public static WindowableAggregateFunction Count(this string expression)
             => new CountFunction(expression);

@@ -2,6 +2,7 @@ namespace Dorlavex.FluentSql.Function
 {
     using System.Collections.Generic;
     using Dorlavex.FluentSql.Expression;
+    using Dorlavex.FluentSql.Expression.Literal;
 
     /// <summary>
     /// STUFF; start and length are expressions, while the replacement is a plain string wrapped as

@@ -2,6 +2,7 @@ namespace Dorlavex.FluentSql.Function
 {
     using System.Collections.Generic;
     using Dorlavex.FluentSql.Expression;
+    using Dorlavex.FluentSql.Expression.Literal;
 
     /// <summary>
     /// TRANSLATE; the characters and translations are plain strings, each wrapped as a literal.

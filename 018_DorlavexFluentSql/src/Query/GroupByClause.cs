@@ -23,7 +23,7 @@ namespace Dorlavex.FluentSql.Query
 			}
 
 			// Null entries become a NULL literal rather than failing later when SQL is rendered.
-			_expressions = expressions.Select(e => e ?? Literal.Null.Value).ToList();
+			_expressions = expressions.Select(e => e ?? Expression.Literal.Null.Value).ToList();
 			_searchCondition = Maybe<SQLExpression>.None;
 		}
 

@@ -266,6 +266,16 @@ namespace Dorlavex.FluentSql.Query
         /// </summary>
         internal SelectFiltered(IEnumerable<CommonTableExpression> commonTableExpressions, SelectClause selectClause, CSharpFunctionalExtensions.Maybe<ITableSource> tableSource, WhereClause whereClause)
             : base(commonTableExpressions, selectClause, tableSource, whereClause, CSharpFunctionalExtensions.Maybe<GroupByClause>.None, CSharpFunctionalExtensions.Maybe<OrderByClause>.None) { }
+
+        internal override SelectStatementCore WithCTE(CommonTableExpression cte)
+        {
+            return new SelectFiltered(_ctes.With(cte), _selectClause, _tableSource, _whereClause.Value);
+        }
+
+        internal override SelectStatementCore WithCTEs(IEnumerable<CommonTableExpression> ctes)
+        {
+            return new SelectFiltered(_ctes.Concat(ctes), _selectClause, _tableSource, _whereClause.Value);
+        }
     }
 
     /// <summary>
@@ -303,6 +313,26 @@ namespace Dorlavex.FluentSql.Query
         /// </summary>
         internal SelectGrouped(IEnumerable<CommonTableExpression> commonTableExpressions, SelectClause selectClause, CSharpFunctionalExtensions.Maybe<ITableSource> tableSource, CSharpFunctionalExtensions.Maybe<WhereClause> whereClause, GroupByClause groupByClause)
             : base(commonTableExpressions, selectClause, tableSource, whereClause, groupByClause, CSharpFunctionalExtensions.Maybe<OrderByClause>.None) { }
+
+        internal override SelectStatementCore WithCTE(CommonTableExpression cte)
+        {
+            return new SelectGrouped(_ctes.With(cte), _selectClause, _tableSource, _whereClause, _groupByClause.Value);
+        }
+
+        internal override SelectStatementCore WithCTEs(IEnumerable<CommonTableExpression> ctes)
+        {
+            return new SelectGrouped(_ctes.Concat(ctes), _selectClause, _tableSource, _whereClause, _groupByClause.Value);
+        }
+
+        /// <summary>
+        /// The HAVING condition is kept in the GROUP BY clause, which renders it after the grouping
+        /// expressions.
+        /// </summary>
+        public IResult<SelectGroupFiltered, Error> Having(Expression.SQLExpression searchCondition)
+        {
+            return Result.Success<SelectGroupFiltered, Error>(new SelectGroupFiltered(_ctes, _selectClause, _tableSource,
+                _whereClause, _groupByClause.Value.WithHaving(searchCondition)));
+        }
     }
 
     /// <summary>
@@ -341,6 +371,16 @@ namespace Dorlavex.FluentSql.Query
         /// </summary>
         internal SelectGroupFiltered(IEnumerable<CommonTableExpression> commonTableExpressions, SelectClause selectClause, CSharpFunctionalExtensions.Maybe<ITableSource> tableSource, CSharpFunctionalExtensions.Maybe<WhereClause> whereClause, GroupByClause groupByClause)
             : base(commonTableExpressions, selectClause, tableSource, whereClause, groupByClause, CSharpFunctionalExtensions.Maybe<OrderByClause>.None) { }
+
+        internal override SelectStatementCore WithCTE(CommonTableExpression cte)
+        {
+            return new SelectGroupFiltered(_ctes.With(cte), _selectClause, _tableSource, _whereClause, _groupByClause.Value);
+        }
+
+        internal override SelectStatementCore WithCTEs(IEnumerable<CommonTableExpression> ctes)
+        {
+            return new SelectGroupFiltered(_ctes.Concat(ctes), _selectClause, _tableSource, _whereClause, _groupByClause.Value);
+        }
     }
 
     /// <summary>
@@ -509,6 +549,16 @@ namespace Dorlavex.FluentSql.Query
         /// </summary>
         internal SelectOrdered(IEnumerable<CommonTableExpression> commonTableExpressions, SelectClause selectClause, CSharpFunctionalExtensions.Maybe<ITableSource> tableSource, CSharpFunctionalExtensions.Maybe<WhereClause> whereClause, CSharpFunctionalExtensions.Maybe<GroupByClause> groupByClause, OrderByClause orderByClause)
             : base(commonTableExpressions, selectClause, tableSource, whereClause, groupByClause, orderByClause) { }
+
+        internal override SelectStatementCore WithCTE(CommonTableExpression cte)
+        {
+            return new SelectOrdered(_ctes.With(cte), _selectClause, _tableSource, _whereClause, _groupByClause, _orderByClause.Value);
+        }
+
+        internal override SelectStatementCore WithCTEs(IEnumerable<CommonTableExpression> ctes)
+        {
+            return new SelectOrdered(_ctes.Concat(ctes), _selectClause, _tableSource, _whereClause, _groupByClause, _orderByClause.Value);
+        }
     }
 
     /// <summary>
@@ -522,6 +572,16 @@ namespace Dorlavex.FluentSql.Query
         /// </summary>
         internal SelectStatement(IEnumerable<CommonTableExpression> commonTableExpressions, SelectClause selectClause, ITableSource tableSource)
             : base(commonTableExpressions, selectClause, tableSource, CSharpFunctionalExtensions.Maybe<WhereClause>.None, CSharpFunctionalExtensions.Maybe<GroupByClause>.None, CSharpFunctionalExtensions.Maybe<OrderByClause>.None) { }
+
+        internal override SelectStatementCore WithCTE(CommonTableExpression cte)
+        {
+            return new SelectStatement(_ctes.With(cte), _selectClause, _tableSource.Value);
+        }
+
+        internal override SelectStatementCore WithCTEs(IEnumerable<CommonTableExpression> ctes)
+        {
+            return new SelectStatement(_ctes.Concat(ctes), _selectClause, _tableSource.Value);
+        }
     }
 
     /// <summary>

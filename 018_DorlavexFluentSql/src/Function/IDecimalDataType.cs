@@ -1,0 +1,9 @@
+namespace Dorlavex.FluentSql.Function
+{
+    /// <summary>
+    /// Marks the DECIMAL and NUMERIC, which allow a decimal identity.
+    /// </summary>
+    public interface IDecimalDataType : IDataType
+    {
+    }
+}

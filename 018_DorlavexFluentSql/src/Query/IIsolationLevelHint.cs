@@ -1,0 +1,9 @@
+namespace Dorlavex.FluentSql.Query
+{
+    /// <summary>
+    /// Marks the table hints that set the isolation level.
+    /// </summary>
+    public interface IIsolationLevelHint
+    {
+    }
+}
