@@ -1,6 +1,6 @@
 namespace Dorlavex.QueryModels
 {
-    using Dorlavex.QueryModels.Mapping;
+    using static Dorlavex.QueryModels.Mapping;
 
     /// <summary>
     /// Encapsulates mapping names and expressions within a query to new mapped names. Modifies the query models in place.

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 
 namespace Dorlavex.QueryModels
 {
-    using Dorlavex.QueryModels.QueryXml;
+    using static Dorlavex.QueryModels.QueryXml;
 
     /// <summary>
     /// Financial statement layout stored as XML; equality compares Columns in order, so the same

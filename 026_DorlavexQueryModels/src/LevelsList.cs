@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Dorlavex.QueryModels
 {
-    using QueryXml;
+    using static QueryXml;
 
     /// <summary>
     /// The level list of a view; level N maps to this[N-1], and level Count+1 is the detail

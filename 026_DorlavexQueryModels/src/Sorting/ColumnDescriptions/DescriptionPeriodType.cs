@@ -1,0 +1,13 @@
+namespace Dorlavex.QueryModels.Sorting.ColumnDescriptions
+{
+    /// <summary>
+    /// How a described column's period is set.
+    /// </summary>
+    public enum DescriptionPeriodType
+    {
+        Base,
+        Period,
+        IndependantStart,
+        IndependantEnd
+    }
+}
