@@ -267,10 +267,11 @@ namespace Dorlavex.QueryModels
 					{
 						var serializer = new XmlSerializer(typeof(T));
 						serializer.Serialize(writer, thingToSerialize, namespaces);
-						// This runs after Serialize but before the writers are disposed. It works
-						// only if XmlWriter flushes through the StreamWriter into the stream on
-						// Serialize. A UTF-8 BOM written by the StreamWriter would appear at the
-						// start of the returned string.
+						// The writers are flushed into the stream before it is read, as Serialize
+						// does not always do so (Mono's does not). A UTF-8 BOM written by the
+						// StreamWriter would appear at the start of the returned string.
+						writer.Flush();
+						textWriter.Flush();
 						return Encoding.UTF8.GetString(ms.ToArray());
 					}
 				}

@@ -168,7 +168,12 @@ namespace Dorlavex.QueryModels
                 return copy.ToXmlString(false);
             }
 
-            public override int GetHashCode() => this.ToXmlString(false).GetHashCode();
+            /// <summary>
+            /// Made from the column's own values only, and without the header, which a tolerant
+            /// comparison ignores: XmlSerializer asks for hash codes while it writes, so hashing
+            /// through the XML would never end.
+            /// </summary>
+            public override int GetHashCode() => System.HashCode.Combine(Type, Expression, Group, BudgetMappingName);
         }
 
         public enum ColumnType

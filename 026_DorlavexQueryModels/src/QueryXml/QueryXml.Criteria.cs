@@ -161,7 +161,11 @@ namespace Dorlavex.QueryModels
                 return ReferenceEquals(this, other) || this.ToXmlString(false) == other.ToXmlString(false);
             }
 
-            public override int GetHashCode() => this.ToXmlString(false).GetHashCode();
+            /// <summary>
+            /// Made from the criteria's own values only: XmlSerializer asks for hash codes while it
+            /// writes, so hashing through the XML would never end.
+            /// </summary>
+            public override int GetHashCode() => HashCode.Combine(Type, Dimension, Condition, SearchType, Search1, Value);
         }
 
         public enum CriteriaType

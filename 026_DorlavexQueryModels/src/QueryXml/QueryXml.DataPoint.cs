@@ -111,6 +111,11 @@ namespace Dorlavex.QueryModels
 
             [XmlAttribute]
             public int Year { get; set; }
+
+            /// <summary>
+            /// The day itself; an offset moment has no day of its own and must be resolved first.
+            /// </summary>
+            public DateTime ToDateTime() => new DateTime(Year, Month, Day);
         }
 
         public class Measure
