@@ -41,13 +41,14 @@ namespace Shared.Extensions
         }
 
         /// <summary>
-        /// The messages of the exception and its inner exceptions on one line, with line breaks
-        /// and control characters replaced by spaces, for places that take a single line of text.
+        /// The messages of the exception and its inner exceptions on one line, with line breaks,
+        /// control characters and runs of spaces made single spaces, for places that take a single line of text.
         /// </summary>
         public static string GetSanitisedMessage(this Exception exception)
         {
             var message = string.Join(" ", exception.GetExceptionChain().Select(e => e.Message).Where(m => !string.IsNullOrWhiteSpace(m)));
-            return new string(message.Select(c => char.IsControl(c) ? ' ' : c).ToArray()).Trim();
+            var singleLine = new string(message.Select(c => char.IsControl(c) ? ' ' : c).ToArray());
+            return System.Text.RegularExpressions.Regex.Replace(singleLine, @"\s+", " ").Trim();
         }
 
         /// <summary>
