@@ -20,6 +20,15 @@ namespace Dorlavex.Tests.SharedB
         }
 
         [Fact]
+        public void Identifier_prints_quoted_and_connection_string_gets_its_application_name()
+        {
+            Assert.Equal("[Sales]]View]", Shared.Sql.Identifier.Create("Sales]View").ToString());
+            var changed = Shared.Sql.Utilities.ChangeApplicationName("Data Source=127.0.0.1;Initial Catalog=Master", "Dorlavex_Hangfire");
+            Assert.Equal("Dorlavex_Hangfire", new SqlConnectionStringBuilder(changed).ApplicationName);
+            Assert.Equal("Master", new SqlConnectionStringBuilder(changed).InitialCatalog);
+        }
+
+        [Fact]
         public void Scripts_split_on_GO_lines_only()
         {
             var batches = WrappedSqlConnection.SplitBatches("create table a (x int)\r\nGO\r\nselect 'GOOD'\n  go  \n\nGO -- end\nselect 1").ToList();
