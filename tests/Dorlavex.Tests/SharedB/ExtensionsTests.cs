@@ -57,6 +57,39 @@ namespace Dorlavex.Tests.SharedB
             Assert.Null(settings.ValueOrDefault("b"));
         }
 
+        private class Model
+        {
+            public int ID { get; set; }
+            public string Name { get; set; }
+            public int JobStatus { get; set; }
+            public DateTime Moment { get; set; }
+            public List<string> Tags { get; set; }
+        }
+
+        private class Dto
+        {
+            public int ID { get; set; }
+            public string Name { get; set; }
+            public int JobStatus { get; set; }
+            public DateTime? Moment { get; set; }
+            public List<int> Tags { get; set; }
+            public string Computed => "x";
+        }
+
+        [Fact]
+        public void CopyProperties_copies_matching_properties_and_honours_exclusions()
+        {
+            var model = new Model { ID = 3, Name = "n", JobStatus = 2, Moment = new DateTime(2024, 1, 2), Tags = new List<string> { "a" } };
+
+            var dto = new Dto { JobStatus = 9 }.CopyProperties(model, null, new[] { "JobStatus" });
+
+            Assert.Equal(3, dto.ID);
+            Assert.Equal("n", dto.Name);
+            Assert.Equal(9, dto.JobStatus);
+            Assert.Equal(new DateTime(2024, 1, 2), dto.Moment);
+            Assert.Null(dto.Tags);
+        }
+
         private static class SampleConstants
         {
             public const string Added = "ADDED";
