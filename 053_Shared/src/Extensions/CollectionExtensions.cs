@@ -64,6 +64,34 @@ namespace Shared.Extensions
             }
         }
 
+        /// <summary>
+        /// Whether the text is among the values, compared as given (e.g. ignoring case).
+        /// </summary>
+        public static bool Contains(this IEnumerable<string> values, string value, StringComparison comparison)
+        {
+            return values.Any(v => string.Equals(v, value, comparison));
+        }
+
+        /// <summary>
+        /// A table with a column for each public readable property of <typeparamref name="T"/>
+        /// (nullable types as their underlying type, null as DBNull) and a row for each item.
+        /// </summary>
+        public static System.Data.DataTable ToDataTable<T>(this IEnumerable<T> items)
+        {
+            var properties = typeof(T).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .ToList();
+
+            var table = new System.Data.DataTable(typeof(T).Name);
+            foreach (var property in properties)
+                table.Columns.Add(property.Name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
+
+            foreach (var item in items)
+                table.Rows.Add(properties.Select(p => p.GetValue(item) ?? DBNull.Value).ToArray());
+
+            return table;
+        }
+
         public static IEnumerable<T> AppendSingle<T>(this IEnumerable<T> items, T item) => items.Concat(new[] { item });
 
         public static IEnumerable<T> OrEmpty<T>(this IEnumerable<T> items) => items ?? Enumerable.Empty<T>();

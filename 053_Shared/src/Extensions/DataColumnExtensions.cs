@@ -11,6 +11,10 @@ namespace Shared.Extensions
 
         public static bool IsTypeNumber(this DataColumn column) => column.DataType.IsNumericType();
 
+        public static bool IsTypeDate(this DataColumn column) => column.IsTypeDateTime();
+
+        public static bool IsTypeInteger(this DataColumn column) => column.DataType.IsIntegralNumericType();
+
         public static bool IsTypeBoolean(this DataColumn column) => column.DataType == typeof(bool);
     }
 }
