@@ -1,6 +1,4 @@
 using Shared.EF.Context;
-using Shared.ExpressionHelpers;
-using Shared.Logging;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 

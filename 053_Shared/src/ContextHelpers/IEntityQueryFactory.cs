@@ -1,8 +1,5 @@
 using CSharpFunctionalExtensions;
-using LinqKit;
-using Shared.ExpressionHelpers;
 using Shared.Helpers;
-using Shared.Logging;
 using Shared.Models;
 using System.Linq;
 using System.Linq.Expressions;
@@ -19,8 +16,8 @@ namespace Shared.ContextHelpers
         where EntityType : class
     {
         IQueryable<EntityType> GetDBSetQuery();
-        (IQueryable<EntityType>, int) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, PageRequest pageRequest = null);
-        (IQueryable<EntityType>, int) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, string sortColumn = null, bool sortDescending = false, int skip = 0, int take = 0);
+        (IQueryable<EntityType> q, int totalCount) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, PageRequest pageRequest = null);
+        (IQueryable<EntityType> q, int totalCount) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, string sortColumn = null, bool sortDescending = false, int skip = 0, int take = 0);
     }
 
     #endregion

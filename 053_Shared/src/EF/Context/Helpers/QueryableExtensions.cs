@@ -1,5 +1,4 @@
 using Shared.Exceptions;
-using Shared.Logging;
 using System;
 using System.Linq;
 using System.Linq.Expressions;

@@ -1,0 +1,9 @@
+namespace Shared.CQS
+{
+    /// <summary>
+    /// Marks a command object.
+    /// </summary>
+    public interface ICommand
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Models
+{
+    public interface IIdentifiable
+    {
+        int ID { get; }
+    }
+}
