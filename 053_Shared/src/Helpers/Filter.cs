@@ -48,6 +48,20 @@ namespace Shared.Helpers
         private bool IsGroup => GroupedFilters != null;
 
         /// <summary>
+        /// Empties the filter: no column, condition, values or grouped filters.
+        /// </summary>
+        public void Clear()
+        {
+            Column = null;
+            Type = null;
+            Value1 = null;
+            Value2 = null;
+            Values = null;
+            Grouping = null;
+            GroupedFilters = null;
+        }
+
+        /// <summary>
         /// Runs the action on this filter and then on every grouped filter below it, depth first.
         /// </summary>
         public void DoRecursive(Action<Filter> action)

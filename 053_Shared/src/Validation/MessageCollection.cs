@@ -20,14 +20,27 @@ namespace Shared.Validation
 
         public MessageCollection(IEnumerable<Message> messages)
         {
-            Messages = messages?.ToList() ?? new List<Message>();
+            // Warnings are kept apart, so Messages holds only the errors.
+            var all = messages?.Where(m => m != null).ToList() ?? new List<Message>();
+            Messages = all.Where(m => !m.IsWarning).ToList();
+            Warnings = all.Where(m => m.IsWarning).ToList();
         }
 
+        /// <summary>
+        /// The errors: messages that are not warnings.
+        /// </summary>
         public List<Message> Messages { get; }
+
+        public List<Message> Warnings { get; }
+
+        /// <summary>
+        /// Valid when there are no errors; warnings do not count.
+        /// </summary>
+        public bool IsValid => Messages.Count == 0;
 
         public override string ToString()
         {
-            return string.Join("; ", Messages);
+            return string.Join("; ", Warnings.Concat(Messages));
         }
     }
 }
