@@ -1,0 +1,54 @@
+using System;
+using System.Web;
+using TimeZoneConverter;
+
+namespace Shared
+{
+    public static partial class Utilities
+    {
+        /// <summary>
+        /// Whole seconds since 1970-01-01 UTC.
+        /// </summary>
+        public static int GetUnixTime()
+        {
+            return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        /// <summary>
+        /// The time zone for an IANA id ("Europe/London") or a Windows id ("GMT Standard Time").
+        /// </summary>
+        public static TimeZoneInfo TimeZoneInfoFromIanaZoneID(string ianaZoneID)
+        {
+            return TZConvert.GetTimeZoneInfo(ianaZoneID);
+        }
+
+        /// <summary>
+        /// As TimeZoneInfoFromIanaZoneID, but a blank or unknown id gives UTC instead of throwing.
+        /// </summary>
+        public static TimeZoneInfo GetTimezoneInfo(string timezone)
+        {
+            if (string.IsNullOrWhiteSpace(timezone))
+            {
+                return TimeZoneInfo.Utc;
+            }
+
+            return TZConvert.TryGetTimeZoneInfo(timezone, out var timeZoneInfo) ? timeZoneInfo : TimeZoneInfo.Utc;
+        }
+
+        /// <summary>
+        /// The current wall-clock time in the zone (Kind Unspecified).
+        /// </summary>
+        public static DateTime DateTimeNowWithTimezone(TimeZoneInfo timeZoneInfo)
+        {
+            return TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, timeZoneInfo ?? TimeZoneInfo.Utc);
+        }
+
+        /// <summary>
+        /// The MIME type for the file name's extension, "application/octet-stream" when unknown.
+        /// </summary>
+        public static string GetMimeTypeFromFilename(string fileName)
+        {
+            return MimeMapping.GetMimeMapping(fileName ?? string.Empty);
+        }
+    }
+}
