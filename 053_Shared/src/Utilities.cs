@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Web;
+using Ionic.Zip;
 using TimeZoneConverter;
 
 namespace Shared
@@ -49,6 +51,21 @@ namespace Shared
         public static string GetMimeTypeFromFilename(string fileName)
         {
             return MimeMapping.GetMimeMapping(fileName ?? string.Empty);
+        }
+
+        /// <summary>
+        /// Extracts every entry of the zip into the folder (created when missing), then deletes the
+        /// zip. The zip is kept when extraction fails.
+        /// </summary>
+        public static void UnzipAndDeleteFile(string zipFilePath, string extractPath, ExtractExistingFileAction existingFileAction)
+        {
+            Directory.CreateDirectory(extractPath);
+            using (var zip = ZipFile.Read(zipFilePath))
+            {
+                zip.ExtractAll(extractPath, existingFileAction);
+            }
+
+            File.Delete(zipFilePath);
         }
     }
 }
