@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
+using CSharpFunctionalExtensions;
 
 namespace Shared.Validation
 {
     /// <summary>
-    /// Validation messages handed around as one value, e.g. as the error of a Result.
+    /// Validation messages handed around as one value, e.g. as the error of a Result. Combining
+    /// failed Results joins their collections.
     /// </summary>
-    public class MessageCollection
+    public class MessageCollection : ICombine
     {
         public MessageCollection()
             : this(Enumerable.Empty<Message>())
@@ -37,6 +39,17 @@ namespace Shared.Validation
         /// Valid when there are no errors; warnings do not count.
         /// </summary>
         public bool IsValid => Messages.Count == 0;
+
+        /// <summary>
+        /// A new collection with this one's messages and warnings followed by the other's.
+        /// </summary>
+        public ICombine Combine(ICombine value)
+        {
+            var other = value as MessageCollection;
+            return other == null
+                ? new MessageCollection(Warnings.Concat(Messages))
+                : new MessageCollection(Warnings.Concat(Messages).Concat(other.Warnings).Concat(other.Messages));
+        }
 
         public override string ToString()
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using CSharpFunctionalExtensions;
 using Shared.Exceptions;
 using Shared.Validation;
 using Xunit;
@@ -86,6 +87,19 @@ namespace Dorlavex.Tests.Shared
             Assert.False(collection.IsValid);
             Assert.Equal("W", collection.Warnings.Single().Value);
             Assert.True(new MessageCollection(new Message("A", "W", true)).IsValid);
+        }
+
+        [Fact]
+        public void Combining_failed_results_joins_their_messages()
+        {
+            var combined = new[]
+            {
+                CSharpFunctionalExtensions.Result.Failure<int, MessageCollection>(new MessageCollection(new Message("A", "NOT_UNIQUE"))),
+                CSharpFunctionalExtensions.Result.Success<int, MessageCollection>(1),
+                CSharpFunctionalExtensions.Result.Failure<int, MessageCollection>(new MessageCollection(new Message("B", "INVALID_VALUE"))),
+            }.Combine();
+
+            Assert.Equal(new[] { "A", "B" }, combined.Error.Messages.Select(m => m.Property));
         }
     }
 }
