@@ -403,6 +403,18 @@ namespace Dorlavex.MultiLingual.LanguageResources {
             }
         }
         
+        public static string WidgetBorderNone {
+            get {
+                return resourceManager.GetString("WidgetBorderNone");
+            }
+        }
+        
+        public static string WidgetBorderSolid {
+            get {
+                return resourceManager.GetString("WidgetBorderSolid");
+            }
+        }
+        
         public static string WidgetDoesNotExist {
             get {
                 return resourceManager.GetString("WidgetDoesNotExist");

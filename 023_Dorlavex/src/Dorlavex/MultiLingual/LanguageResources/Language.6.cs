@@ -793,6 +793,12 @@ namespace Dorlavex.MultiLingual.LanguageResources
             }
         }
 
+        public static string SCHEDULE_CONTAINS_A_LOOP {
+            get {
+                return resourceManager.GetString("SCHEDULE_CONTAINS_A_LOOP");
+            }
+        }
+
         public static string Script {
             get {
                 return resourceManager.GetString("Script");

@@ -1,5 +1,6 @@
 namespace Dorlavex.MultiLingual.LanguageResources {
     using System;
+    using System.CodeDom.Compiler;
     using System.Collections;
     using System.Collections.Generic;
     using System.Collections.Concurrent;

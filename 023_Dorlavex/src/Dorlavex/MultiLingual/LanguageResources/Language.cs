@@ -412,6 +412,11 @@ namespace Dorlavex.MultiLingual.LanguageResources
 				return resourceManager.GetString("Back");
 			}
 		}
+		public static string BackgroundColour {
+			get {
+				return resourceManager.GetString("BackgroundColour");
+			}
+		}
 		public static string BadRequest {
 			get {
 				return resourceManager.GetString("BadRequest");
@@ -584,6 +589,16 @@ namespace Dorlavex.MultiLingual.LanguageResources
 		public static string Boolean {
 			get {
 				return resourceManager.GetString("Boolean");
+			}
+		}
+		public static string BorderColour {
+			get {
+				return resourceManager.GetString("BorderColour");
+			}
+		}
+		public static string BorderHighlight {
+			get {
+				return resourceManager.GetString("BorderHighlight");
 			}
 		}
 		public static string Bottom {
