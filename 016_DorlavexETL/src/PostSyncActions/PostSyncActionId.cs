@@ -25,17 +25,6 @@ namespace Dorlavex.ETL.PostSyncActions
             return Validation.Ok;
         }
 
-        partial class PostSyncActionIdNewtonsoftJsonConverter
-        {
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
-                serializer.Serialize(writer, ((PostSyncActionId)value).Value);
-
-            /// <summary>
-            /// A JSON null gives no value; a number such as 0 or -5 fails validation when read.
-            /// </summary>
-            public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
-                JsonSerializer serializer) =>
-                serializer.Deserialize<int?>(reader) is { } underlying ? Deserialize(underlying) : (PostSyncActionId)null!;
-        }
+        // PostSyncActionIdNewtonsoftJsonConverter: the one Vogen generates from the conversions argument stands (it reads through __Deserialize, so Validate runs and a JSON null gives null).
     }
 }

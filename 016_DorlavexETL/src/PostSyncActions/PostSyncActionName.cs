@@ -39,12 +39,7 @@ namespace Dorlavex.ETL.PostSyncActions
         /// </summary>
         private static string NormalizeInput(string input) => input?.Trim()!;
 
-        partial class PostSyncActionNameNewtonsoftJsonConverter
-        {
-            public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue,
-                JsonSerializer serializer) =>			
-                serializer.Deserialize<string?>(reader) is { } underlying ? Deserialize(underlying) : null!;
-        }
+        // PostSyncActionNameNewtonsoftJsonConverter: the one Vogen generates from the conversions argument stands (it reads through __Deserialize, so Validate runs and a JSON null gives null).
     }
 
     /// <summary>

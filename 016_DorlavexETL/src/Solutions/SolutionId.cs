@@ -24,18 +24,6 @@ namespace Dorlavex.ETL.Solutions
             return Validation.Ok;
         }
 
-        partial class SolutionIdNewtonsoftJsonConverter
-        {
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
-                serializer.Serialize(writer, ((SolutionId)value).Value);
-
-            /// <summary>
-            /// A JSON null reads as no value instead of throwing; any number goes through
-            /// validation, so 0 in JSON fails.
-            /// </summary>
-            public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
-                JsonSerializer serializer) =>
-                serializer.Deserialize<int?>(reader) is { } underlying ? Deserialize(underlying) : (SolutionId)null!;
-        }
+        // SolutionIdNewtonsoftJsonConverter: the one Vogen generates from the conversions argument stands (it reads through __Deserialize, so Validate runs and a JSON null gives null).
     }
 }

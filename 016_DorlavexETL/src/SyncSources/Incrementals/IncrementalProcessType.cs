@@ -37,45 +37,8 @@ namespace Dorlavex.ETL.SyncSources.Incrementals
             return Validation.Ok;
         }
 
-        partial class IncrementalProcessTypeSystemTextJsonConverter
-        {
-            /// <summary>
-            /// Routes through Deserialize rather than From, so JSON input still passes Validate and
-            /// a bad string fails the read.
-            /// </summary>
-            public override IncrementalProcessType Read(ref System.Text.Json.Utf8JsonReader reader, System.Type typeToConvert, System.Text.Json.JsonSerializerOptions options) =>
-                Deserialize(reader.GetString()!);
-        }
+        // IncrementalProcessTypeSystemTextJsonConverter: the one Vogen generates from the conversions argument stands (it reads through __Deserialize, so Validate runs and a JSON null gives null).
         
-        partial class IncrementalProcessTypeTypeConverter : TypeConverter
-        {
-            public override bool CanConvertFrom(ITypeDescriptorContext? context, Type sourceType) =>
-                sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-
-            public override object? ConvertFrom(ITypeDescriptorContext? context, System.Globalization.CultureInfo? culture, object? value)
-            {
-                if (value is string stringValue)
-                {
-                    // Strings from configuration or binding go through the same validation as
-                    // JSON, so an unknown process type throws here.
-                    return Deserialize(stringValue);
-                }
-                return base.ConvertFrom(context, culture, value);
-            }
-
-            public override bool CanConvertTo(ITypeDescriptorContext? context, Type sourceType) =>
-                sourceType == typeof(string) || base.CanConvertTo(context, sourceType);
-
-            public override object? ConvertTo(ITypeDescriptorContext? context, System.Globalization.CultureInfo? culture, object? value, Type destinationType)
-            {
-                if (value is IncrementalProcessType id && destinationType == typeof(string))
-                {
-                    // Writes the bare string, which ConvertFrom reads back unchanged.
-                    return id.Value;
-                }
-
-                return base.ConvertTo(context, culture, value, destinationType);
-            }
-        }
+        // IncrementalProcessTypeTypeConverter: the one Vogen generates from the conversions argument stands (it reads through __Deserialize, so Validate runs and a JSON null gives null).
     }
 }
