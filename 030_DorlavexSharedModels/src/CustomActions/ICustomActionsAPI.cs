@@ -1,4 +1,5 @@
 using Dorlavex.Sync.CrossRuntime;
+using Dorlavex.SharedModels.Sync;
 using Renci.SshNet;
 using Renci.SshNet.Sftp;
 using System;
