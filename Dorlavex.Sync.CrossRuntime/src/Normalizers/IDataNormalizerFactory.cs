@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.CrossRuntime.Normalizers
+{
+    public interface IDataNormalizerFactory
+    {
+        IDataNormalizer GetNormalizerForDataType(string dataType);
+    }
+}
