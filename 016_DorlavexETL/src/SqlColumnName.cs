@@ -8,7 +8,7 @@ namespace Dorlavex.ETL
     /// Compare names with <see cref="SqlColumnNameComparer"/>, which follows SQL Server's
     /// case-insensitive matching, rather than with plain equality.
     /// </summary>
-    [ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
     public partial struct SqlColumnName
     {
         /// <summary>

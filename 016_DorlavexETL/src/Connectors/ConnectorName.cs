@@ -1,7 +1,7 @@
 using Vogen;
 namespace Dorlavex.ETL.Connectors;
 
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 public readonly partial struct ConnectorName
 {
     const string TYPE_NAME = "Connector Name";

@@ -1,7 +1,7 @@
 using Vogen;
 namespace Dorlavex.ETL.Connectors;
 
-[ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
 [Instance("None", 0)]
 public readonly partial struct ConnectorVersionNumber
 {

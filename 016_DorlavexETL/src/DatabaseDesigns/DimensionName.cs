@@ -4,7 +4,7 @@ namespace Dorlavex.ETL.DatabaseDesigns;
 
 // Validation differs to that used by data accessors so the same validation is used during any .NET programmatic
 // calls
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 public partial struct DimensionName
 {
 	/// <summary>

@@ -5,7 +5,7 @@ namespace Dorlavex.ETL.DatabaseDesigns;
 
 // Validation differs to that used by data accessors so the same validation is used during any .NET programmatic
 // calls
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 public readonly partial struct MeasureName
 {
 	static Validation Validate(string? value)

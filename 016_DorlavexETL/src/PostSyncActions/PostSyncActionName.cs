@@ -6,7 +6,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.PostSyncActions
 {
-	[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+	[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
     public partial struct PostSyncActionName
     {
         private static Validation Validate(string value)

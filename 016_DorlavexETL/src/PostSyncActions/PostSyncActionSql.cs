@@ -3,7 +3,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.PostSyncActions;
 
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 public partial struct PostSyncActionSql
 {
     /// <summary>

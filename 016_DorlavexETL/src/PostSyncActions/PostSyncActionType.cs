@@ -7,7 +7,7 @@ namespace Dorlavex.ETL.PostSyncActions;
 
 [Instance("Script", "Script")]
 [Instance("Staging", "Staging")]
-[ValueObject<string>(conversions: Conversions.Default)]
+[ValueObject(typeof(string), conversions: Conversions.Default)]
 public partial struct PostSyncActionType
 {
     /// <summary>

@@ -4,7 +4,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.Solutions
 {
-    [ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
     [Instance(name: "None", value: 0)]
     public partial struct SolutionId : IComparable
     {

@@ -13,7 +13,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.SyncSources
 {
-    [ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
     [Instance("None", 0)]
     public partial struct SyncSourceId
     {
@@ -28,7 +28,7 @@ namespace Dorlavex.ETL.SyncSources
         public static implicit operator SyncSourceId(string value) => SyncSourceId.From(int.Parse(value));
     }
 
-    [ValueObject<string>]
+    [ValueObject(typeof(string))]
     [Instance("Standard", "Standard")]
     [Instance("UserUpload", "UserUpload")]
     [Instance("Staging", "Staging")]
@@ -45,7 +45,7 @@ namespace Dorlavex.ETL.SyncSources
             : Validation.Ok;
     }
 
-    [ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
     public partial struct SyncSourceName
     {
         /// <summary>
@@ -89,7 +89,7 @@ namespace Dorlavex.ETL.SyncSources
             StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Value);
     }
 
-    [ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
     public partial struct SyncViewSql
     {
         private static Validation Validate(string value) =>

@@ -3,7 +3,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.PostSyncActions.Jobs;
 
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 public partial struct JobId
 {
     private const string TYPE_NAME = "Job ID";

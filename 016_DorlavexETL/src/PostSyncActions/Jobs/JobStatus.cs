@@ -4,7 +4,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.PostSyncActions.Jobs;
 
-[ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
 [Instance("Queued", "Queued")]
 [Instance("InProgress", "In Progress")]
 [Instance("Canceled", "Canceled")]

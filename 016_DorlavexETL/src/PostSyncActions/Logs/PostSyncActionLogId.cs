@@ -3,7 +3,7 @@ using Vogen;
 
 namespace Dorlavex.ETL.PostSyncActions.Logs;
 
-[ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
 public partial struct PostSyncActionLogId
 {
     /// <summary>

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Dorlavex.ETL.SyncSources.Incrementals
 {
-    [ValueObject<string>( conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
+    [ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
     [Instance("ByKey", "ByKey", "")]
     [Instance("ByDate", "ByDate", "")]
     [Instance("RealTime", "RealTime", "")]
