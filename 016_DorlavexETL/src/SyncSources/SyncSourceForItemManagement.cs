@@ -1,5 +1,3 @@
-using Dorlavex.Constants.SyncSources;
-
 namespace Dorlavex.ETL.SyncSources
 {
     /// <summary>
