@@ -1,12 +1,11 @@
 using CSharpFunctionalExtensions;
 using NLog;
 using System;
-using System.Text.Json.Serialization;
 using Vogen;
 
 namespace Dorlavex.Identity
 {
-    [ValueObject<string>(conversions: Conversions.TypeConverter)]
+    [ValueObject(underlyingType: typeof(string), conversions: Conversions.TypeConverter)]
     [Instance("None", "0")]
     public partial struct GlobalIdentifier
     {
