@@ -22,8 +22,8 @@ namespace Dorlavex.Tests.SharedB
         [Fact]
         public void Identifier_prints_quoted_and_connection_string_gets_its_application_name()
         {
-            Assert.Equal("[Sales]]View]", Shared.Sql.Identifier.Create("Sales]View").ToString());
-            var changed = Shared.Sql.Utilities.ChangeApplicationName("Data Source=127.0.0.1;Initial Catalog=Master", "Dorlavex_Hangfire");
+            Assert.Equal("[Sales]]View]", global::Shared.Sql.Identifier.Create("Sales]View").ToString());
+            var changed = global::Shared.Sql.Utilities.ChangeApplicationName("Data Source=127.0.0.1;Initial Catalog=Master", "Dorlavex_Hangfire");
             Assert.Equal("Dorlavex_Hangfire", new SqlConnectionStringBuilder(changed).ApplicationName);
             Assert.Equal("Master", new SqlConnectionStringBuilder(changed).InitialCatalog);
         }

@@ -30,6 +30,20 @@ namespace Dorlavex.Tests.SharedB
             Assert.InRange(local, before, DateTime.UtcNow.AddHours(10).AddSeconds(1));
         }
 
+        private class ZoneUser : IHasTimeZoneInfo
+        {
+            public TimeZoneInfo TimeZoneInfo { get; set; }
+        }
+
+        [Fact]
+        public void User_now_is_in_the_users_time_zone()
+        {
+            var time = new FixedDateTimeProvider(new DateTimeOffset(2024, 5, 1, 22, 30, 0, TimeSpan.Zero));
+            var zone = TimeZoneInfo.CreateCustomTimeZone("Plus10", TimeSpan.FromHours(10), "Plus10", "Plus10");
+
+            Assert.Equal(new DateTime(2024, 5, 2, 8, 30, 0), new UserDateTimeProvider(new ZoneUser { TimeZoneInfo = zone }, time).DateTimeNow);
+        }
+
         [Fact]
         public void Offset_clock_reports_local_time_at_its_offset()
         {
