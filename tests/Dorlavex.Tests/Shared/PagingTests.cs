@@ -37,6 +37,15 @@ namespace Dorlavex.Tests.Shared
             Assert.Equal(5, total);
         }
 
+        [Theory]
+        [InlineData("Name", new[] { 2, 4 })]
+        [InlineData("NoSuchColumn", new[] { 2, 3 })]
+        public void Safe_paging_falls_back_to_the_default_sort_column(string sortColumn, int[] expectedIds)
+        {
+            var page = Rows().Reverse().ApplyPageRequestSafely(new PageRequest(sortColumn, false, 1, 2), "ID");
+            Assert.Equal(expectedIds, page.Select(r => r.ID).ToArray());
+        }
+
         [Fact]
         public void Like_filter_on_the_request_narrows_before_counting()
         {
