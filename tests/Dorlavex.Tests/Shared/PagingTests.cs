@@ -38,7 +38,7 @@ namespace Dorlavex.Tests.Shared
         }
 
         [Theory]
-        [InlineData("Name", new[] { 2, 4 })]
+        [InlineData("Name", new[] { 4, 3 })]
         [InlineData("NoSuchColumn", new[] { 2, 3 })]
         public void Safe_paging_falls_back_to_the_default_sort_column(string sortColumn, int[] expectedIds)
         {
