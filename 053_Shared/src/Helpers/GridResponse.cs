@@ -58,7 +58,7 @@ namespace Shared.Helpers
         /// that exist. Without one the table is taken as the page already chosen. TotalRows is
         /// totalRows when above 0, else the table's row count. DBNull becomes null.
         /// </summary>
-        public static GridResponse FromDataTable(DataTable dataTable, GridRequest request, int totalRows = 0, GridResponseDataTableOptions options = null)
+        public static GridResponse FromDataTable(DataTable dataTable, GridRequest request = null, int totalRows = 0, GridResponseDataTableOptions options = null)
         {
             var columns = dataTable.Columns.Cast<DataColumn>().ToList();
             if (request?.Columns != null && request.Columns.Count > 0)
