@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Web;
 using Ionic.Zip;
+using Shared.Extensions;
+using Shared.Sql.Connection;
 using TimeZoneConverter;
 
 namespace Shared
@@ -66,6 +72,71 @@ namespace Shared
             }
 
             File.Delete(zipFilePath);
+        }
+
+        /// <summary>
+        /// A built database is ready when it exists and is online; a build that was cancelled
+        /// part way can leave it missing or offline.
+        /// </summary>
+        public static bool DorlavexDatabaseIsReady(this IWrappedSqlConnection connection, string databaseName)
+        {
+            return connection.DatabaseExistsAndIsOnline(databaseName);
+        }
+
+        /// <summary>
+        /// When the database was created, in UTC: each build creates a new database and swaps it
+        /// in by renaming, so this is the start of the build that produced it. Null when there is
+        /// no such database.
+        /// </summary>
+        public static DateTime? DorlavexDatabaseLastBuilt(this IWrappedSqlConnection connection, string databaseName)
+        {
+            return connection.NullableDateTime(
+                "select dateadd(minute, datediff(minute, getdate(), getutcdate()), create_date) from sys.databases where name = @name",
+                null,
+                new SqlParameter("@name", SqlDbType.NVarChar, 128) { Value = databaseName });
+        }
+
+        /// <summary>
+        /// The size of the connection's current database in MB, data and log files together.
+        /// </summary>
+        public static decimal GetDatabaseSize(this IWrappedSqlConnection connection)
+        {
+            var size = connection.ExecuteScalar("select cast(sum(cast(size as bigint)) * 8 / 1024.0 as decimal(18, 2)) from sys.database_files");
+            return size == null || size == DBNull.Value ? 0m : Convert.ToDecimal(size);
+        }
+
+        /// <summary>
+        /// The columns of the sync table [sync].[tableName] other than the loader's own
+        /// SyncRowNumber, quoted and comma-separated in column order for a select list. The
+        /// connection is opened when closed and left as it was.
+        /// </summary>
+        public static string GetPublicColumnNames(SqlConnection connection, string tableName)
+        {
+            var wasClosed = connection.State == ConnectionState.Closed;
+            if (wasClosed) connection.Open();
+            try
+            {
+                var columns = new List<string>();
+                using (var command = new SqlCommand("select name from sys.columns where object_id = object_id(quotename('sync') + '.' + quotename(@tableName)) order by column_id", connection))
+                {
+                    command.Parameters.Add(new SqlParameter("@tableName", SqlDbType.NVarChar, 128) { Value = tableName });
+                    using (var reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            columns.Add(reader.GetString(0));
+                        }
+                    }
+                }
+
+                return string.Join(", ", columns
+                    .Where(c => !string.Equals(c, "SyncRowNumber", StringComparison.OrdinalIgnoreCase))
+                    .Select(c => c.QuoteIdentifier()));
+            }
+            finally
+            {
+                if (wasClosed) connection.Close();
+            }
         }
     }
 }
