@@ -8,8 +8,18 @@ namespace Dorlavex.Master.Entities
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("CSharp_DbContext_Context_EF6", "0")]
 	public class MasterEntities : DbContext, IMasterEntities
     {
+        static MasterEntities()
+        {
+            // The tables come from the master database script (Sql/Sql.resx), never from Entity Framework.
+            Database.SetInitializer<MasterEntities>(null);
+        }
+
+        /// <summary>
+        /// Takes either a plain SQL connection string or an entity connection string (metadata=...;provider connection
+        /// string=...); the model is code-first, so only the provider connection string is used.
+        /// </summary>
         public MasterEntities(string entityConnectionString)
-            : base(entityConnectionString)
+            : base(ProviderConnectionString(entityConnectionString))
         {
         }
 
@@ -23,7 +33,16 @@ namespace Dorlavex.Master.Entities
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            MasterEntitiesModel.Configure(modelBuilder);
+        }
+
+        private static string ProviderConnectionString(string connectionString)
+        {
+            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+
+            return builder.ContainsKey("provider connection string")
+                ? (string)builder["provider connection string"]
+                : connectionString;
         }
     
         public Shared.EF.Context.IDbEntityEntryWrapper WrappedEntry(object entity)
