@@ -3,7 +3,6 @@ using Dorlavex.Identity;
 using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.Helpers.LicenceRequestValidation;
 using Dorlavex.SharedModels;
-using Dorlavex.SharedModels.Identity;
 
 namespace Dorlavex.Master.Entities
 {

@@ -1,6 +1,5 @@
 using System.Data.Entity;
 using System.Data.SqlClient;
-using Dorlavex.Master.Context;
 using Shared.EF.Context;
 
 namespace Dorlavex.Master.Entities

@@ -58,7 +58,7 @@ namespace Dorlavex.Master.Entities
 			modelBuilder.Entity<UserFavourite>().ToTable("UserFavourite");
 			modelBuilder.Entity<UserFolder>().ToTable("UserFolder");
 			modelBuilder.Entity<UserMeasureFormatting>().ToTable("UserMeasureFormatting");
-			modelBuilder.Entity<EFUser>().ToTable("User");
+			modelBuilder.Entity<EFUser>().ToTable("Users");
 			modelBuilder.Entity<EFVersion>().ToTable("Version");
 			modelBuilder.Entity<Widget>().ToTable("Widget");
 			modelBuilder.Entity<WorkingDay>().ToTable("WorkingDay");
