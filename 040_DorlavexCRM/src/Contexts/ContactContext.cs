@@ -2,7 +2,6 @@ using Dorlavex.CRM.Entities;
 using Dorlavex.CRM.Helpers;
 using Dorlavex.CRM.Helpers.GridProcessors;
 using Dorlavex.CRM.Models;
-using Dorlavex.CRM.Models.DTOs;
 using Dorlavex.CRM.Models.Metadata;
 using Dorlavex.Identity;
 using Shared.Exceptions;

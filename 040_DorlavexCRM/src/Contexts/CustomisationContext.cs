@@ -6,8 +6,6 @@ namespace Dorlavex.CRM.Contexts
     using System.Data.SqlClient;
     using System.Linq;
     using Entities;
-    using EntityFramework.Extensions;
-    using Extensions;
     using Helpers;
     using Identity;
     using Models;

@@ -6,7 +6,6 @@ namespace Dorlavex.CRM.Contexts
     using Entities;
     using Models;
     using Shared.Helpers;
-    using EntityFramework.Extensions;
 
     public class DeletedContext : CRMEntityContext<Deleted, EFContact>
     {

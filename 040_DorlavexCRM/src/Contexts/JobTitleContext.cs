@@ -4,7 +4,6 @@ namespace Dorlavex.CRM.Contexts
     using Entities;
     using Models;
     using Shared.Helpers;
-    using EntityFramework.Extensions;
 
     public class JobTitleContext : CRMEntityContext<JobTitle, EFContact_JobTitle>
     {

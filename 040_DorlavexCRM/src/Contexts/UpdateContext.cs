@@ -469,7 +469,7 @@ namespace Dorlavex.CRM.Contexts
                 // Office, this can be removed if a field with the name Location is added within the CRM
                 if (targetProperty.ToLower() == "location")
                 {
-                    targetProperty = nameof(Contact.Office);
+                    targetProperty = nameof(EFContact.Office);
                 }
 
                 var syncItemSourceProperty = propertyMapping.Field<string>(SyncItemSourceProperty);

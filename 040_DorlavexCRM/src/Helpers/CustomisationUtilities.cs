@@ -91,7 +91,7 @@ namespace Dorlavex.CRM.Helpers
 		{
 			EFCustomisation customisation = queryableCustomisations.SingleOrDefault(c => c.ID == customisationID);
 
-			EFRelatedEntity relatedEntity = customisation.RelatedEntity;
+			string relatedEntity = customisation.RelatedEntity;
 
 			string selectCols = "SELECT [id]" + customisation.CustomFields.
 				Where((EFCustomField f) => f.CustomisationID == customisationID).
