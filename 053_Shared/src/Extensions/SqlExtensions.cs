@@ -175,6 +175,11 @@ namespace Shared.Extensions
 
         public static List<int> IntList(this SqlConnection connection, string sql, params DbParameter[] parameters) => List<int>(connection, sql, parameters);
 
+        public static bool DatabaseExists(this SqlConnection connection, string databaseName)
+        {
+            return IntegerReturnZero(connection, "select count(*) from sys.databases where [name] = @name", new SqlParameter("@name", databaseName ?? string.Empty)) > 0;
+        }
+
         public static bool IsSelectable(this SqlConnection connection, string schema, string objectName)
         {
             try
