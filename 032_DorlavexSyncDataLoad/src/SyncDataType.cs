@@ -2,7 +2,7 @@ using Vogen;
 
 namespace Dorlavex.Sync.DataLoad
 {
-    [ValueObject<string>(conversions: Conversions.NewtonsoftJson)]
+    [ValueObject(typeof(string), conversions: Conversions.NewtonsoftJson)]
     public partial struct SyncDataType
     {
         /// <summary>

@@ -2,7 +2,7 @@ using Vogen;
 
 namespace Dorlavex.Master.Connectors;
 
-[ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
 [Instance("None", 0)]
 public partial struct ConnectorId
 {

@@ -3,7 +3,7 @@ using Vogen;
 namespace Dorlavex.Master.Databases;
 
 [Instance("None", 0, "")]
-[ValueObject<int>(conversions: Conversions.NewtonsoftJson)]
+[ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
 public readonly partial struct DatabaseId {
     /// <summary>
     /// Non-numeric or non-positive text throws.
