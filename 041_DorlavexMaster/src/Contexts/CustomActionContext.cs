@@ -32,7 +32,6 @@ using Dorlavex.Master.Helpers.CustomAction;
 using Dorlavex.Master.Models.Validation;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Abstractions;
-using Dorlavex.Master.Entities.Core;
 using Dorlavex.Master.Contexts.Database;
 using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Loggers.CustomActions;

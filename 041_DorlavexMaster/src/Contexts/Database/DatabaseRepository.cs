@@ -12,7 +12,6 @@ using Dorlavex.Master.Contexts.DatabaseAction;
 using Dorlavex.Master.Contexts.FinancialStatements;
 using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Entities;
-using Dorlavex.Master.Entities.Apportionment;
 using Dorlavex.Master.Events;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Permissions;

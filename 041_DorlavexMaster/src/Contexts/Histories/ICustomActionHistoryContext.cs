@@ -4,7 +4,6 @@ using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.History;
 using Shared.ContextHelpers;
 using Shared.Helpers;
-using Dorlavex.Master.Entities.Audit;
 using Shared.Extensions;
 
 namespace Dorlavex.Master.Contexts.Histories

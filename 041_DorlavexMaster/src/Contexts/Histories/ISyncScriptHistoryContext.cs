@@ -1,5 +1,4 @@
 using Dorlavex.Master.Entities;
-using Dorlavex.Master.Entities.Audit;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Mappers;

@@ -1,4 +1,3 @@
-using Dorlavex.Master.Entities.Audit;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
 using Shared.Abstractions;
