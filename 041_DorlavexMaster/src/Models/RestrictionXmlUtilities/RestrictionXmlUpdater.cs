@@ -6,6 +6,9 @@ using Dorlavex.Master.Helpers;
 
 namespace Dorlavex.Master.Models.RestrictionXmlUtilities
 {
+    // The history comes from the database entity (EFDatabase.DatabaseHistories), not the model of the same name.
+    using DatabaseHistory = Dorlavex.Master.Entities.DatabaseHistory;
+
     internal class RestrictionXmlUpdater
     {
         private RestrictionXml RestrictionToUpdate { get; }
