@@ -59,7 +59,7 @@ namespace Dorlavex.CRM.Contexts
 
 		public void Delete(List<int> ids)
 		{
-			ProcessBulkOperation(Delete, ids);
+			ProcessBulkOperation(Delete, ids, nameof(EFCampaign.Name));
 		}
 
 		public void Delete(int id)

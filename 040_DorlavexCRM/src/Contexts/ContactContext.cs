@@ -182,7 +182,7 @@ namespace Dorlavex.CRM.Contexts
 
 		public void SetIsDeleted(List<int> ids)
 		{
-			ProcessBulkOperation(SetIsDeleted, ids);
+			ProcessBulkOperation(SetIsDeleted, ids, nameof(EFContact.Name));
 		}
 
 		/// <summary>

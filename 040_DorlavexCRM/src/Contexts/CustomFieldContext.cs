@@ -83,7 +83,7 @@ namespace Dorlavex.CRM.Contexts
 
 		public void Delete(List<int> ids)
 		{
-			ProcessBulkOperation(Delete, ids);
+			ProcessBulkOperation(Delete, ids, nameof(EFCustomField.Name));
 		}
 
 		public PageResponse<CustomField> GetAllForCustomisation(int customisationID, PageRequest request)

@@ -365,7 +365,7 @@ namespace Dorlavex.CRM.Helpers
             // ["A","B"], and null gives an empty list.
             List<string> SplitBySemicolon(string value)
             {
-                return (value ?? string.Empty).Split(";", StringSplitOptions.RemoveEmptyEntries).Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
+                return (value ?? string.Empty).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries).Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
             }
 
             var placeholdersToActualValues = new Dictionary<string, string>

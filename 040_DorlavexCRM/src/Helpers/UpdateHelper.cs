@@ -98,7 +98,7 @@ namespace Dorlavex.CRM.Helpers
 
                         where [RowNumber] > 1";
 
-            return crmConnection.List(sql);
+            return crmConnection.List<string>(sql);
         }
 
         public static List<string> IdentifyDuplicateValuesInDataSource(SqlConnection crmConnection, string syncTableName, string mergeColumn)
@@ -119,7 +119,7 @@ namespace Dorlavex.CRM.Helpers
 
                         where [RowNumber] > 1";
 
-            return crmConnection.List(sql);
+            return crmConnection.List<string>(sql);
         }
 
         public static void MergeContractTransitionTableIntoContactTable(SqlConnection crmConnection, List<string> updateColumnsList, List<string> insertColumnsList, List<string> valuesColumnsList)
