@@ -232,7 +232,7 @@ namespace Dorlavex.Database.Metadata
 		{
 			// Options must be loaded first: the flags, synonyms and the dimension loader below all
 			// read from it.
-			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Value FROM Options").Rows.GetEnumerator())
+			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Value FROM Options").Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
 					var row = (DataRow)dr.Current;
@@ -279,7 +279,7 @@ namespace Dorlavex.Database.Metadata
 				new AdditionalDimensionsForStatementsLoader(databaseSqlConnection, globalIdsExist).Load(this);
 			}
 
-			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Name FROM Scalar").Rows.GetEnumerator())
+			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Name FROM Scalar").Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
 					var row = (DataRow)dr.Current;
@@ -297,7 +297,7 @@ namespace Dorlavex.Database.Metadata
 			var globalHasPeriodQty = globalPeriodTypesTable.Columns.Cast<DataColumn>().Any(c => c.ColumnName == "PeriodQty");
 			var globalHasMovingIndicator = globalPeriodTypesTable.Columns.Cast<DataColumn>().Any(c => c.ColumnName == "Moving");
 
-			using (var dr = globalPeriodTypesTable.Rows.GetEnumerator())
+			using (var dr = globalPeriodTypesTable.Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
 					var row = (DataRow)dr.Current;
@@ -314,7 +314,7 @@ namespace Dorlavex.Database.Metadata
 			// IDs are integers, so joining them into the SQL is fine. With no period types the
 			// list becomes "IN ()", which is invalid SQL.
 			var sql = "SELECT PeriodTypeID, ID, Name, StartAt, EndAt, CustomYear FROM Period WHERE PeriodTypeID IN (" + string.Join(", ",PeriodTypes.Select(t => t.ID)) + ") order by StartAt";
-			using (var dr = databaseSqlConnection.DataTable(sql).Rows.GetEnumerator())
+			using (var dr = databaseSqlConnection.DataTable(sql).Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
 					var row = (DataRow)dr.Current;

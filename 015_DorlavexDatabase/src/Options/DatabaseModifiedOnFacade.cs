@@ -49,9 +49,9 @@ namespace Dorlavex.Database.Options
 			{
 				return null;
 			}
-			// Formats using the current culture; "yyyy-MM-dd HH:mm:ss" has no culture-dependent
-			// separators in common cultures.
-			return value.Value.ToString(DATABASE_MODIFIED_ON_DATE_FORMAT);
+			// Formats with the invariant culture, as the value is parsed, so the calendar and the
+			// time separator don't follow the current culture.
+			return value.Value.ToString(DATABASE_MODIFIED_ON_DATE_FORMAT, CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace Dorlavex.Database.Options
 
 			// Must stay in the same format that ConvertValueToNullableDateTime parses, otherwise
 			// stored values read back as null.
-			return value.Value.ToString(DATABASE_POST_BUILD_MODIFIED_DATE_FORMAT);
+			return value.Value.ToString(DATABASE_POST_BUILD_MODIFIED_DATE_FORMAT, CultureInfo.InvariantCulture);
 		}
 	}
 }

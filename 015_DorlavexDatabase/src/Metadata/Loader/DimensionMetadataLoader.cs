@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
-using Dorlavex.Constants;
-using Dorlavex.Database.Extensions;
 using Shared.Logging;
 using Shared.Sql.Connection;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using CSharpFunctionalExtensions;
-using Dorlavex.Constants;
-using Dorlavex.Database.Extensions;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Database.Metadata.Loader

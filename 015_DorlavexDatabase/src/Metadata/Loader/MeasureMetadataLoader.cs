@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
-using Dorlavex.Database.Extensions;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Database.Metadata.Loader

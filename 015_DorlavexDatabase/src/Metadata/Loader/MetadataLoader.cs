@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
-using Dorlavex.Database.Extensions;
 using Shared.Logging;
 using Shared.Sql;
 using Shared.Sql.Connection;
-using Shared.Sql.Connection.Models;
 
 namespace Dorlavex.Database.Metadata.Loader
 {

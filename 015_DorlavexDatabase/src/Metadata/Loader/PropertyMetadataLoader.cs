@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using CSharpFunctionalExtensions;
-using Dorlavex.Database.Extensions;
 using Shared.Logging;
 using Shared.Sql;
 using Shared.Sql.Connection;

@@ -3,8 +3,6 @@ using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
 using Newtonsoft.Json;
-using Dorlavex.Constants;
-using Dorlavex.Database.Extensions;
 using Dorlavex.Database.Metadata.Loader.Streams;
 using Shared.Sql.Connection;
 
