@@ -10,7 +10,7 @@ namespace Dorlavex.Tests.Database
 {
     /// <summary>
     /// Test stand-in for a SQL Server connection: every call is recorded as (method, SQL, parameters)
-    /// and answered by <see cref="Answer"/>.
+    /// and answered by <see cref="Answer"/> from the method name and the call's arguments.
     /// </summary>
     internal class FakeSqlConnection : RealProxy
     {
@@ -21,7 +21,7 @@ namespace Dorlavex.Tests.Database
         public List<(string Method, string Sql, Dictionary<string, object> Parameters)> Calls { get; } =
             new List<(string, string, Dictionary<string, object>)>();
 
-        public Func<string, string, object> Answer { get; set; } = (method, sql) => null;
+        public Func<string, object[], object> Answer { get; set; } = (method, args) => null;
 
         public override IMessage Invoke(IMessage message)
         {
@@ -32,7 +32,7 @@ namespace Dorlavex.Tests.Database
             Calls.Add((call.MethodName, sql, parameters));
             try
             {
-                return new ReturnMessage(Answer(call.MethodName, sql), null, 0, call.LogicalCallContext, call);
+                return new ReturnMessage(Answer(call.MethodName, call.Args), null, 0, call.LogicalCallContext, call);
             }
             catch (Exception exception)
             {

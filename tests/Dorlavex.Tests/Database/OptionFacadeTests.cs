@@ -16,7 +16,7 @@ namespace Dorlavex.Tests.Database
         {
             object stored = storedValue;
             var fake = new FakeSqlConnection();
-            fake.Answer = (method, sql) =>
+            fake.Answer = (method, args) =>
             {
                 if (method == "StringOrDefault") return stored as string;
                 if (method == "ExecuteSqlCommand")
@@ -103,7 +103,7 @@ namespace Dorlavex.Tests.Database
         [InlineData(true, 17, "update [Options]", 17)]
         public void LatestRealTimeSequenceInsertsOnceThenOnlyMovesUp(bool exists, int? value, string sqlStart, int written)
         {
-            var fake = new FakeSqlConnection { Answer = (method, sql) => method == "Boolean" ? (object)exists : 1 };
+            var fake = new FakeSqlConnection { Answer = (method, args) => method == "Boolean" ? (object)exists : 1 };
             new DatabaseLatestRealTimeSequenceFacade(7, fake.Connection).SetValue(value);
 
             var write = fake.Calls.Last();
@@ -119,7 +119,7 @@ namespace Dorlavex.Tests.Database
         [InlineData(null, null)]
         public void LatestRealTimeSequenceReadsAnIntegerOrNull(int? scalar, int? expected)
         {
-            var fake = new FakeSqlConnection { Answer = (method, sql) => scalar.HasValue ? (object)scalar.Value : DBNull.Value };
+            var fake = new FakeSqlConnection { Answer = (method, args) => scalar.HasValue ? (object)scalar.Value : DBNull.Value };
             Assert.Equal(expected, new DatabaseLatestRealTimeSequenceFacade(3, fake.Connection).GetValue());
         }
     }
