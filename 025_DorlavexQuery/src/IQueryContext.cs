@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query.Logging;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Logging.Destination;
 
 namespace Dorlavex.Query

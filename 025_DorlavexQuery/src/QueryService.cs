@@ -1,7 +1,7 @@
 using Shared.CQS;
 using Dorlavex.FS;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Dorlavex.SharedModels;
 using System;
 using Dorlavex.Query.CQS.GetFsTransactionCustomXmlQuery;

@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Dorlavex.Query.CQS.RetrieveDebugResultQuery;
 using Dorlavex.Query.CQS.RetrieveQueryResultQuery;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.CQS
 {

@@ -4,11 +4,10 @@ namespace Dorlavex.Query.Extensions
     using System.Collections.Generic;
     using System.Linq;
 
-    using Dorlavex.Database.Constants;
+    using static Dorlavex.Database.Constants;
     using Dorlavex.Database.Metadata;
     using Dorlavex.FS.Models;
-    using Dorlavex.QueryModels.QueryXml;
-    using Dorlavex.QueryModels.TableModels;
+    using static Dorlavex.QueryModels.QueryXml;
 
     using Shared.DateTimeProvider;
 

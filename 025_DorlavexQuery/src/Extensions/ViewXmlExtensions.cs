@@ -2,7 +2,7 @@ namespace Dorlavex.Query.Extensions
 {
     using System.Linq;
 
-    using Dorlavex.QueryModels.QueryXml;
+    using static Dorlavex.QueryModels.QueryXml;
 
     public static class ViewXmlExtensions
     {

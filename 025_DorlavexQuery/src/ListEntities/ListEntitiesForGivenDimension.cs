@@ -17,7 +17,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.ListEntities
 {

@@ -11,7 +11,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Refere
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Sql.Connection;
 using System.Collections.Generic;
 using System.Linq;

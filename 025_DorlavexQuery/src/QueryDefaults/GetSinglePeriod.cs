@@ -1,6 +1,6 @@
 using System.Linq;
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Query.QueryDefaults
 {

@@ -32,7 +32,7 @@ using Dorlavex.Query.QueryProcessing.Transactions;
 using Dorlavex.Query.Summary;
 using Dorlavex.SharedModels;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.DateTimeProvider;
 using Dorlavex.QueryModels.Sorting.ColumnDescriptions;
 using Dorlavex.QueryModels.Sorting;

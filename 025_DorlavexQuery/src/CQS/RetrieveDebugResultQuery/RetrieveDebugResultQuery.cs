@@ -1,7 +1,7 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.CQS.RetrieveDebugResultQuery
 {

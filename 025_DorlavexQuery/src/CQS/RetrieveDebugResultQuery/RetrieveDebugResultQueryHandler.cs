@@ -4,7 +4,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Dorlavex.Query.InternalResult;
 using Dorlavex.Query.QueryProcessing;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.DateTimeProvider;
 using Shared.Extensions;

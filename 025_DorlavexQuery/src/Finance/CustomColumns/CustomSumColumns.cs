@@ -9,7 +9,7 @@ using Dorlavex.FS.Models;
 using Dorlavex.Query.Finance.Statement;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.FinancialStatement;
 
 namespace Dorlavex.Query.Finance.CustomColumns
 {
@@ -135,7 +135,7 @@ namespace Dorlavex.Query.Finance.CustomColumns
                         var parsedExpression = statementDetail.ParsedExpression;
                         // NoCache keeps the parameters set for this row from being reused by
                         // another evaluation of the same text.
-                        var formulaForNCalc = new NCalc.Expression(expression, NCalc.EvaluateOptions.NoCache);
+                        var formulaForNCalc = new NCalc.Expression(expression, NCalc.ExpressionOptions.NoCache);
 
                         foreach (var keyword in parsedExpression.Keywords)
                         {

@@ -5,7 +5,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using Dorlavex.Query.Finance.Statement;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.FinancialStatement;
 using Dorlavex.FS.Models;
 using NLog;
 

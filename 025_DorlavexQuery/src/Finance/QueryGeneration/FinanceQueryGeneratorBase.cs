@@ -6,8 +6,6 @@ using Dorlavex.FS.Handlers;
 using Dorlavex.FS.Models;
 using Dorlavex.QueryModels.DataColumnHeader.CustomColumns;
 using Dorlavex.Query.Finance.CustomColumns;
-using Dorlavex.Query.Finance.Models;
-using Dorlavex.Query.Finance.Services;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.MeasureFormatting;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;

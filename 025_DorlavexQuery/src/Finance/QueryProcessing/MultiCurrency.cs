@@ -1,11 +1,9 @@
 using Dorlavex.FS.Models;
-using Dorlavex.Query.Finance.Requests;
-using Dorlavex.Query.Finance.Requests.FinancialReport;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.InternalResult;
 using Dorlavex.Query.QueryProcessing;
-using Dorlavex.Query.ReportProcessing;
-using Dorlavex.QueryModels.QueryXml;
+using Dorlavex.QueryModels;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 using Shared.Extensions;
 using System;

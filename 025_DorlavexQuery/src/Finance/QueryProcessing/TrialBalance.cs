@@ -9,7 +9,7 @@ using Dorlavex.Query.InternalResult;
 using Dorlavex.Query.QueryProcessing;
 using Dorlavex.QueryModels;
 using Shared.CQS;
-using static Dorlavex.Query.Finance.Utilities.Utilities;
+using static Dorlavex.Query.Finance.QueryProcessing.Utilities;
 
 namespace Dorlavex.Query.Finance.QueryProcessing
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.InternalResult;
 using Dorlavex.Query.QueryProcessing;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.Finance.QueryProcessing

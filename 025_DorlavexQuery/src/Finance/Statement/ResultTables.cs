@@ -3,7 +3,7 @@ using Dorlavex.Query.Finance.CustomColumns;
 using Dorlavex.Query.Finance.QueryProcessing;
 using Dorlavex.Query.Finance.Statement.Transformation;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.FinancialStatement;
 using Shared.Extensions;
 using System;
 using System.Collections.Generic;

@@ -212,7 +212,7 @@ namespace Dorlavex.Query.Finance.Statement
 
             // NoCache means the expression is parsed here for each detail and group instead of
             // being taken from NCalc's shared cache.
-            var ncalcExpression = new NCalc.Expression(detail.Expression, NCalc.EvaluateOptions.NoCache);
+            var ncalcExpression = new NCalc.Expression(detail.Expression, NCalc.ExpressionOptions.NoCache);
 
             return measureColumns.Select(column =>
             {

@@ -5,7 +5,7 @@ using Dorlavex.QueryModels;
 using Dorlavex.FS.Handlers.FinancialCurrency;
 using Dorlavex.FS.Handlers.GetAllDetailsForDefaultStatementOfTypeAndDatabaseID;
 using Dorlavex.FS.Handlers.GetStatementsByDatabaseID;
-using Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.FinancialStatement;
 using System.Linq;
 
 namespace Dorlavex.Query.Finance.Utilities
@@ -79,7 +79,7 @@ namespace Dorlavex.Query.Finance.Utilities
             return statements.Single((Statement s) => s.IsDefault && s.Type == "Balance Sheet");
         }
 
-        public static string GetColumnMeasure(QueryXml.Column column)
+        public static string GetColumnMeasure(this QueryXml.Column column)
         {
             // Uses the base data point if set, else the first in the list; an empty list throws.
             var dp = column.DataPointBase ?? column.DataPointList.First();

@@ -61,14 +61,14 @@ namespace Dorlavex.Query.Finance.Utilities
             queryXml.View.FinancialStatement.Columns.ForEach(column => column.Measure ??= measure);
         }
 
-        public static IList<string> GetDimensions(QueryXml queryXml)
+        public static IList<string> GetDimensions(this QueryXml queryXml)
         {
             // The view dimension is always last, after the levels.
             return queryXml.View.Levels.Select((QueryXml.Level l) => l.Name).Concat(new[] {queryXml.View.Dimension})
                 .ToArray();
         }
 
-        public static void PrependIfNotExistLevels(QueryXml query, IEnumerable<string> requiredDimensions)
+        public static void PrependIfNotExistLevels(this QueryXml query, IEnumerable<string> requiredDimensions)
         {
             var originalDimension = GetDimensions(query);
             // Missing required dimensions go in front of the existing ones. For example, required
@@ -84,7 +84,7 @@ namespace Dorlavex.Query.Finance.Utilities
             query.View.Levels.AddRange(newLevels);
         }
 
-        public static IEnumerable<string> GetPrependedLevels(QueryXml originalQuery, QueryXml query)
+        public static IEnumerable<string> GetPrependedLevels(this QueryXml originalQuery, QueryXml query)
         {
             return query.View.Levels.Select(l => l.Name)
                 .TakeWhile(n => n != originalQuery.View.Levels.FirstOrDefault()?.Name);

@@ -1,6 +1,6 @@
 using Dorlavex.Query.MeasureFormatting;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Sql.Connection;
 using System;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.PeriodMode;

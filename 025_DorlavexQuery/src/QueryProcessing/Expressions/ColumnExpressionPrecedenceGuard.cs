@@ -4,7 +4,7 @@ using Dorlavex.Query.QueryProcessing.Expressions.Builders;
 using Dorlavex.Query.QueryProcessing.Expressions.Lexers;
 using Dorlavex.Query.QueryProcessing.Expressions.Parsers;
 using Dorlavex.Query.QueryProcessing.Expressions.Tokenizers;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Query.QueryProcessing.Expressions
 {

@@ -7,7 +7,7 @@ using Dorlavex.FS.Models;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.InternalResult;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.QueryProcessing.Finance
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Query.InternalResult.QueryResult;
-using ResultTables = Dorlavex.Query.InternalResult.QueryResult.ResultTables;
+using Dorlavex.Query.Finance.Statement;
+using ResultTables = Dorlavex.Query.Finance.Statement.ResultTables;
 
 namespace Dorlavex.Query.Finance.Statement.ExpressionKeywords
 {

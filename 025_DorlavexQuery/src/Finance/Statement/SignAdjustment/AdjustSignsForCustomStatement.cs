@@ -1,7 +1,7 @@
 using System.Linq;
 using Dorlavex.Query.Finance.Statement.Transformation;
-using ResultTables = Dorlavex.Query.InternalResult.QueryResult.ResultTables;
-using Key = Dorlavex.Query.InternalResult.QueryResult.ResultTables.Key;
+using ResultTables = Dorlavex.Query.Finance.Statement.ResultTables;
+using Key = Dorlavex.Query.Finance.Statement.ResultTables.Key;
 using Shared.CQS;
 using Dorlavex.FS.Models;
 

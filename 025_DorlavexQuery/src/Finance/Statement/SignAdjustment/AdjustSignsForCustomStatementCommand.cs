@@ -1,5 +1,5 @@
 using Dorlavex.FS.Models;
-using ResultTables = Dorlavex.Query.InternalResult.QueryResult.ResultTables;
+using ResultTables = Dorlavex.Query.Finance.Statement.ResultTables;
 
 namespace Dorlavex.Query.Finance.Statement.SignAdjustment
 {

@@ -27,7 +27,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange
 			return periodStartAndEnd;
 		}
 
-		private PeriodBoundaryGeneratorResult CreateStart(DeterminePeriodStartAndEndQuery query)
+		private PeriodBoundary CreateStart(DeterminePeriodStartAndEndQuery query)
 		{
 			return new PeriodBoundaryGenerator().Handle(new PeriodBoundaryGeneratorQuery
 			{
@@ -39,7 +39,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange
 			});
 		}
 
-		private PeriodBoundaryGeneratorResult CreateEnd(DeterminePeriodStartAndEndQuery query)
+		private PeriodBoundary CreateEnd(DeterminePeriodStartAndEndQuery query)
 		{
 			return new PeriodBoundaryGenerator().Handle(new PeriodBoundaryGeneratorQuery
 			{

@@ -1,5 +1,4 @@
 using System;
-using Dorlavex.Database.Metadata.Interpretation;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange

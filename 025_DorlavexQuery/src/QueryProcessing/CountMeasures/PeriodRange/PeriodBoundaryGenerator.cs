@@ -1,5 +1,5 @@
 using System;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;

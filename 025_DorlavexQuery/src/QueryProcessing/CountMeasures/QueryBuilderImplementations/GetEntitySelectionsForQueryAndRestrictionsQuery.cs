@@ -1,6 +1,6 @@
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations

@@ -1,7 +1,7 @@
 using System;
 using Dorlavex.Database.Metadata;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared;
 using Dorlavex.Query.MeasureFormatting;
 

@@ -12,7 +12,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
     {
         public TotalModeQueryCustomiserResult Handle(TotalModeQueryCustomiserQuery query)
         {
-            var customisedQueryXml = QueryXml.Query.FromXml(query.QueryXml.ToString());
+            var customisedQueryXml = QueryXml.FromXml(query.QueryXml.ToString());
             SetPropertiesForCurrentDimension(customisedQueryXml);
 
             var currentPeriod = new DetermineCurrentPeriodStartAndEnd().Handle(new DeterminePeriodStartAndEndQuery
@@ -111,7 +111,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
             };
         }
 
-        private void SetPropertiesForCurrentDimension(QueryXml.Query query)
+        private void SetPropertiesForCurrentDimension(QueryXml query)
         {
             query.View.PropertyLists = query.View.PropertyLists.Where(properties => properties.Dimension == query.View.Dimension).ToList();
         }

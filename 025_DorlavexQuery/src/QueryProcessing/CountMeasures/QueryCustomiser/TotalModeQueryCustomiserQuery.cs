@@ -1,7 +1,7 @@
 using System;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query.MeasureFormatting;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
@@ -10,7 +10,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
     {
         public DateTime CurrentDate { get; set; }
 
-        public Dorlavex.QueryModels.QueryXml.Query QueryXml { get; set; }
+        public Dorlavex.QueryModels.QueryXml QueryXml { get; set; }
 
         public IMeasureFormattingProvider MeasureFormattingProvider { get; set; }
 

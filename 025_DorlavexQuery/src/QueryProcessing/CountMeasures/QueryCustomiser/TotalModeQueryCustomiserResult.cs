@@ -2,6 +2,6 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryCustomiser
 {
     internal class TotalModeQueryCustomiserResult
     {
-        public Dorlavex.QueryModels.QueryXml.Query QueryXml { get; set; }
+        public Dorlavex.QueryModels.QueryXml QueryXml { get; set; }
     }
 }

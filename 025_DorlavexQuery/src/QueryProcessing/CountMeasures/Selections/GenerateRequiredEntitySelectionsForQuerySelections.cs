@@ -7,7 +7,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.P
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Measures;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.Sql.Connection;
 

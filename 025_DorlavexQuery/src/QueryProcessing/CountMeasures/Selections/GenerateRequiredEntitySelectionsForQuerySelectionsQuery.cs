@@ -3,7 +3,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.Sql.Connection;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Measures;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections
 {

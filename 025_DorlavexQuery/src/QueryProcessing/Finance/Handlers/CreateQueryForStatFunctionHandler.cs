@@ -1,33 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Database.Connection;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.Sql;
-using Dorlavex.Database.Sql.GeneratorTSql;
 using Dorlavex.FS.Models;
-using Dorlavex.Query.Finance.ColumnParser;
-using Dorlavex.Query.Finance.ColumnParser.Function;
 using Dorlavex.Query.InternalResult;
-using Dorlavex.Query.InternalResult.Keyword;
 using Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
-using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Columns;
-using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.FilterBlocks;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
-using Dorlavex.QueryModels.Restrictions;
+using static Dorlavex.QueryModels.QueryXml;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.Sql.Connection;
 using Dorlavex.SharedModels;
-using Dorlavex.SharedModels.Extensions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
 using Shared.DateTimeProvider;
 using Shared.Extensions;
-using Dorlavex.Query.QueryFlags;
+using static Dorlavex.Query.QueryFlags;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
 {

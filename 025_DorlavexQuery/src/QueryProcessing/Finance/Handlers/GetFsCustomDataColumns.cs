@@ -1,5 +1,6 @@
 using Dorlavex.FS.Models;
-using Dorlavex.QueryModels.QueryXml;
+using Dorlavex.QueryModels;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 using Dorlavex.SharedModels;
 using Dorlavex.Database.Metadata;

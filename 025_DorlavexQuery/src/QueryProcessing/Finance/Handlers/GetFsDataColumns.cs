@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Dorlavex.Query.Extensions;
 using Dorlavex.Query.MeasureFormatting;
 using Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration;

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS.Models;
-using Dorlavex.QueryModels.QueryXml;
+using Dorlavex.QueryModels;
+using static Dorlavex.QueryModels.QueryXml;
 
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers

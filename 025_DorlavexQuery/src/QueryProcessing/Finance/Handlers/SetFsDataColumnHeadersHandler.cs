@@ -7,8 +7,8 @@ using Dorlavex.Query.Finance;
 using Dorlavex.Query.Finance.CustomColumns;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.FinancialStatement;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 using Moment = Dorlavex.Database.Metadata.Moment;
 

@@ -2,7 +2,7 @@ using Dorlavex.Database.Metadata;
 using Dorlavex.Query.Extensions;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 using System.Collections.Generic;
 using System.Linq;

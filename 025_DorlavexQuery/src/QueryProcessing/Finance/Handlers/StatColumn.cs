@@ -1,5 +1,5 @@
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
 {

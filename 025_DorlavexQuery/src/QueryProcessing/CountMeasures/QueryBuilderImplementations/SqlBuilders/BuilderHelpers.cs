@@ -9,7 +9,6 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expres
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Functions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.References;
-using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Sections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.QueryColumns;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.SqlBuilders.MonthToDate;

@@ -7,7 +7,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.Q
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.StreamMode.QueryStructure;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
 using Shared.Sql.Connection;
 using Shared.CQS;

@@ -4,7 +4,7 @@ using Dorlavex.QueryModels;
 
 using Shared.CQS;
 using Shared.Sql.Connection;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Dorlavex.Query.MeasureFormatting;
 
 

@@ -1,5 +1,4 @@
 using Dorlavex.Query.Dimensions;
-using Dorlavex.Query.QueryProcessing.CountMeasures.Metadata;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;
 using Shared.CQS;
 

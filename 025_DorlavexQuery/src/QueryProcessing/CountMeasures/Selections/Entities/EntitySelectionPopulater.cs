@@ -1,7 +1,7 @@
 using System.Linq;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.QueryBased;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities
 {

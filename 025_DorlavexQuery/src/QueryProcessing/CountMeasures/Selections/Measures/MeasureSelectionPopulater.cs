@@ -1,6 +1,6 @@
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.QueryBased;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Measures
 {

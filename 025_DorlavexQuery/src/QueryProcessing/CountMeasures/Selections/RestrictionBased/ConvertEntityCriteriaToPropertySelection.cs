@@ -1,5 +1,5 @@
 using System.Linq;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.Dates;
 using Shared.Extensions;

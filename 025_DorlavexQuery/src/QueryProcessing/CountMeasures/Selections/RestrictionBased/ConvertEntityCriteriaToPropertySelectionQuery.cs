@@ -1,4 +1,4 @@
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased

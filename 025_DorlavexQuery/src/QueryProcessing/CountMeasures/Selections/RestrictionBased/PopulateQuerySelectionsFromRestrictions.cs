@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased

@@ -1,4 +1,4 @@
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased
 {

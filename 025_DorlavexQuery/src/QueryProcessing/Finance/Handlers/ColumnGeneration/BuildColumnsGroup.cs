@@ -1,7 +1,7 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration

@@ -2,7 +2,7 @@ using Dorlavex.Database.Metadata;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Query.Extensions;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration

@@ -8,7 +8,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.Q
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.Construction;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.PeriodMode.QueryStructure

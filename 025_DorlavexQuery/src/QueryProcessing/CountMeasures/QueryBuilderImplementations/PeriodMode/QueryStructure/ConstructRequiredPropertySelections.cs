@@ -1,7 +1,7 @@
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities;
-using Dorlavex.Query.QueryProcessing.CountMeasures.Selections.QuerySelections;
+using static Dorlavex.Query.QueryProcessing.CountMeasures.Selections.QuerySelections;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.PeriodMode.QueryStructure

@@ -9,7 +9,6 @@ using SummaryView = Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fr
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.References;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.QueryColumns;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.QueryScalars;
-using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.SqlBuilders.QueryExpression;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.SqlBuilders.Expressions
 {

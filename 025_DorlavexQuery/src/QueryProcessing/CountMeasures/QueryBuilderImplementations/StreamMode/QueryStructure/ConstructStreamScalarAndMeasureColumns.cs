@@ -8,7 +8,6 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.Q
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.QueryScalars;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.StreamMode.QueryStructure.Construction;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml.Columns;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query;
 using System;

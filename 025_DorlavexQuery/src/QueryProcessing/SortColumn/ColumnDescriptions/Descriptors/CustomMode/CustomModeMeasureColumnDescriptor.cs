@@ -1,4 +1,4 @@
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Dorlavex.QueryModels.Sorting.ColumnDescriptions;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ namespace Dorlavex.Query.QueryProcessing.SortColumn.ColumnDescriptions.Descripto
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Dorlavex.QueryModels.QueryXml;
+    using static Dorlavex.QueryModels.QueryXml;
     using Dorlavex.QueryModels.Sorting.ColumnDescriptions;
 
     /// <summary>

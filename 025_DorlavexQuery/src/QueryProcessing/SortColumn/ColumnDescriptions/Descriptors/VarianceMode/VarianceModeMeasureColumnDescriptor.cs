@@ -1,7 +1,7 @@
 namespace Dorlavex.Query.QueryProcessing.SortColumn.ColumnDescriptions.Descriptors.VarianceMode
 {
     using System.Collections.Generic;
-    using Dorlavex.QueryModels.QueryXml;
+    using static Dorlavex.QueryModels.QueryXml;
     using Dorlavex.QueryModels.Sorting.ColumnDescriptions;
 
     /// <summary>

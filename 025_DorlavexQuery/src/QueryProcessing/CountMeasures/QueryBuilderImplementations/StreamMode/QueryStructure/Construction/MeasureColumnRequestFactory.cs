@@ -1,7 +1,6 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.Identity;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml.Columns;
 using Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Measures;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure;

@@ -1,0 +1,9 @@
+namespace Dorlavex.Query
+{
+    /// <summary>
+    /// The result of running a query.
+    /// </summary>
+    public interface IQueryResult
+    {
+    }
+}
