@@ -1,6 +1,7 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS;
 using Dorlavex.QueryModels;
+using Shared.CQS;
 using Shared.DateTimeProvider;
 
 namespace Dorlavex.Query
@@ -8,7 +9,7 @@ namespace Dorlavex.Query
     /// <summary>
     /// A request to run a query: the query, the target database, the user it runs as and the services a handler needs.
     /// </summary>
-    public interface IQueryRequest
+    public interface IQueryRequest : IQuery<QueryResult>, IQuery<QueryXml>, IQuery<QueryDebugResult>
     {
         string Method { get; }
 

@@ -6,6 +6,7 @@ namespace Dorlavex.Query.Extensions
 
     using static Dorlavex.Database.Constants;
     using Dorlavex.Database.Metadata;
+    using Moment = Dorlavex.Database.Metadata.Moment;
     using Dorlavex.FS.Models;
     using static Dorlavex.QueryModels.QueryXml;
 

@@ -41,7 +41,7 @@ using Dorlavex.Query.CQS.RetrieveDebugResultQuery;
 using Dorlavex.Query.CQS.GetCustomXmlQuery;
 using Shared.Logging.Destination;
 using Shared.Sql.Connection;
-using ActivitySource = Shared.Logging.Instrumentation.Tracing.ActivitySource;
+using Tracing = Shared.Logging.Instrumentation.Tracing;
 
 namespace Dorlavex.Query.QueryProcessing
 {
@@ -110,7 +110,7 @@ namespace Dorlavex.Query.QueryProcessing
         /// </summary>
         public void Process(IQueryRequest queryRequest)
         {
-            using (var activity = ActivitySource.StartActivity(ActivityKind.Server)?
+            using (var activity = Tracing.ActivitySource.StartActivity(ActivityKind.Server)?
                 .SetTag("query.method", queryRequest.Method)
                 .SetTag("query.isSummaryChart", Dorlavex.QueryModels.QueryXmlExtensions.IsSummaryChart(queryRequest.InputQueryXml))
                 .SetTag("query.mode", queryRequest.InputQueryXml.View.Mode)
@@ -600,7 +600,7 @@ namespace Dorlavex.Query.QueryProcessing
 
         private void ProcessQueryResultForSingleColumnCustomModeSummary(QueryXml query)
         {
-            using (ActivitySource.StartActivity(ActivityKind.Server))
+            using (Tracing.ActivitySource.StartActivity(ActivityKind.Server))
             {
                 // Expects Average to be non-null here, which holds because AverageRow was forced
                 // on before the SQL was generated.

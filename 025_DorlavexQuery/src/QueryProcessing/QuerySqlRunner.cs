@@ -1,6 +1,5 @@
 using Shared.CQS;
-using Shared.Logging.Instrumentation.Extensions;
-using Shared.Logging.Instrumentation.Tracing;
+using static Shared.Logging.Instrumentation.Tracing;
 using Shared.Sql.Connection;
 using System;
 using System.Data;

@@ -4,7 +4,6 @@ using System.Linq;
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS.Handlers;
 using Dorlavex.FS.Models;
-using Dorlavex.QueryModels.DataColumnHeader.CustomColumns;
 using Dorlavex.Query.Finance.CustomColumns;
 using Dorlavex.Query.Finance.Utilities;
 using Dorlavex.Query.MeasureFormatting;

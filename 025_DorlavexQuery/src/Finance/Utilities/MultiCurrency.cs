@@ -67,7 +67,7 @@ namespace Dorlavex.Query.Finance.Utilities
             return details.Where((StatementDetail d) => d.IsEquity).Select((StatementDetail d) => d.Name).ToArray();
         }
 
-        private static Statement GetDefaultBalanceSheetStatement(IQueryRequest request)
+        private static Dorlavex.FS.Models.Statement GetDefaultBalanceSheetStatement(IQueryRequest request)
         {
             var statements = request.StatementsService.GetStatementsByDatabaseID.Handle(
                 new GetStatementsByDatabaseIDQuery

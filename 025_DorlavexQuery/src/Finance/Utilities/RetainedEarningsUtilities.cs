@@ -12,7 +12,7 @@ using Dorlavex.QueryModels;
 using Shared.CQS;
 using static QueryXmlUtils;
 using static QueryProcessing.Utilities;
-using static MultiLingual.LanguageResources;
+using MultiLingual.LanguageResources;
 
 /// <summary>
 /// Utility methods for retained earnings.

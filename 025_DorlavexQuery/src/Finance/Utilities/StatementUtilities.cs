@@ -8,7 +8,7 @@ using Dorlavex.FS.StatementStructure;
 using Dorlavex.Identity;
 using Dorlavex.Query.Finance;
 using Dorlavex.QueryModels;
-using static Dorlavex.MultiLingual.LanguageResources;
+using Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Query.Finance.Utilities
 {

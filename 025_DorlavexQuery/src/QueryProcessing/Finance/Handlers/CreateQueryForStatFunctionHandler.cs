@@ -282,7 +282,7 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
                 || restrictions.Dimensions.Any(allowed => allowed.Name == dimension.Name);
         }
 
-        private static bool IsValidMeasure(RestrictionXml restrictions, Measure measure)
+        private static bool IsValidMeasure(RestrictionXml restrictions, Dorlavex.Database.Metadata.Measure measure)
         {
             // Throws on a null measure when measure restrictions are present, because measure.Name
             // is then read.

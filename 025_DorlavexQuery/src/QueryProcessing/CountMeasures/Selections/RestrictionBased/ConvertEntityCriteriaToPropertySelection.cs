@@ -1,7 +1,6 @@
 using System.Linq;
 using Dorlavex.SharedModels;
 using Shared.CQS;
-using Shared.Dates;
 using Shared.Extensions;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.RestrictionBased

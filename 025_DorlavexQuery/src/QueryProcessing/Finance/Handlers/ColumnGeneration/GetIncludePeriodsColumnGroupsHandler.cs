@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Database.Metadata;
+using Moment = Dorlavex.Database.Metadata.Moment;
 using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 

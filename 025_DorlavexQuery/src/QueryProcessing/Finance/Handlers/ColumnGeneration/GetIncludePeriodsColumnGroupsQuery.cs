@@ -1,4 +1,5 @@
 using Dorlavex.Database.Metadata;
+using Moment = Dorlavex.Database.Metadata.Moment;
 using System.Collections.Generic;
 using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;

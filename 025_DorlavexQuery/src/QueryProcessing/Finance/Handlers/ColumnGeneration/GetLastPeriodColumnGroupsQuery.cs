@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
+using Moment = Dorlavex.Database.Metadata.Moment;
 using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
+using Moment = Dorlavex.Database.Metadata.Moment;
 using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
