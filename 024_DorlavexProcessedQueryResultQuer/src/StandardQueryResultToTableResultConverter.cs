@@ -30,6 +30,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using static Dorlavex.Models.TableResult;
+using Link = Dorlavex.Models.TableResult.Link;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing
 {

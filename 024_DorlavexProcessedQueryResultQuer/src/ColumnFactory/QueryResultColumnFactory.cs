@@ -1,6 +1,6 @@
 using System.Data;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.QueryModels;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links;
 

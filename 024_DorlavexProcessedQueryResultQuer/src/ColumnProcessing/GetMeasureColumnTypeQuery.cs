@@ -1,4 +1,4 @@
-using Dorlavex.Models.TableResult.MeasureColumn;
+using static Dorlavex.Models.TableResult.MeasureColumn;
 using Dorlavex.QueryModels;
 using Shared.CQS;
 using System.Data;

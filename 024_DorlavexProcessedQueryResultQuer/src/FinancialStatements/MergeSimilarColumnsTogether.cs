@@ -1,5 +1,5 @@
 using Dorlavex.Models;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Shared.CQS;
 using Shared.Extensions;
 using System.Collections.Generic;

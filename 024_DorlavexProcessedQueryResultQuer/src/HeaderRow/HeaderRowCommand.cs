@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.CustomCalculatedTotal;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ValueFormatting.Types;
 using Dorlavex.QueryModels;

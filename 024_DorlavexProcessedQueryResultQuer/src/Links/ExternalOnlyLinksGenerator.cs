@@ -3,7 +3,7 @@ using Dorlavex.Database.Metadata;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links
 {
-    using Models.TableResult;
+    using static Models.TableResult;
 
     /// <summary>
     /// Used for exports which should not generate any internal links.

@@ -3,7 +3,7 @@ using Dorlavex.Database.Metadata;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links
 {
-    using Models.TableResult;
+    using static Models.TableResult;
 
     /// <summary>
     /// Produces both kinds of link; internal links are resolved to URLs through the supplied

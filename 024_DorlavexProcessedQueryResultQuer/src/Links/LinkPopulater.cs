@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing;
 using Dorlavex.QueryModels;
 

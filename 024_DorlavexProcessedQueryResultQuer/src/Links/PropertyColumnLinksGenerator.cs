@@ -3,7 +3,7 @@ using Dorlavex.Database.Metadata;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links
 {
-    using Models.TableResult;
+    using static Models.TableResult;
 
     /// <summary>
     /// Turns a column's metadata links into Link objects. Internal links are kept only when a

@@ -1,6 +1,6 @@
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.Query.Finance.CustomColumns;
-using Dorlavex.QueryModels.FinancialStatement;
+using static Dorlavex.QueryModels.FinancialStatement;
 using Shared.CQS;
 using Shared.Extensions;
 using System.Collections.Generic;

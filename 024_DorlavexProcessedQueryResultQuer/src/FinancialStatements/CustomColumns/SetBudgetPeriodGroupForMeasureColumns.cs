@@ -1,5 +1,5 @@
 using Dorlavex.Models;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.Models.Utilities;
 using Dorlavex.Query;
 using Dorlavex.Query.Finance.CustomColumns;

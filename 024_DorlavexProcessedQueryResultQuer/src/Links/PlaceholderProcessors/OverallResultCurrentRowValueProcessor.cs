@@ -1,6 +1,6 @@
 using System.Data;
 using System.Web;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.QueryModels;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links.PlaceholderProcessors

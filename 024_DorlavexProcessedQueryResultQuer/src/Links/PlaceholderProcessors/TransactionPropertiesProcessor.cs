@@ -3,7 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.QueryModels;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links.PlaceholderProcessors

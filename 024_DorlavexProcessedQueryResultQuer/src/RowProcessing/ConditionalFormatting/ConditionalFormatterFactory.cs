@@ -1,13 +1,12 @@
 using System.Linq;
 using FluentValidation;
 using Dorlavex.QueryModels;
-using Shared.Services;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ConditionalFormatting
 {
     public static class ConditionalFormatterFactory
     {
-        public static IConditionalFormatter Create(ConditionalFormatting cfConfig, System.Data.DataColumnCollection queryResultColumns, bool isFSQuery, string kind)
+        public static IConditionalFormatter Create(Dorlavex.QueryModels.ConditionalFormatting cfConfig, System.Data.DataColumnCollection queryResultColumns, bool isFSQuery, string kind)
         {
             // Only plain grid views outside financial statements get formatting; every other case
             // gets the no-op.

@@ -1,4 +1,4 @@
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using System.Collections.Generic;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation

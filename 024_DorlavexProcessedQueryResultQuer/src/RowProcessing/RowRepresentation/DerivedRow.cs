@@ -1,7 +1,7 @@
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation
 {
     using System.Collections.Generic;
-    using Dorlavex.Models.TableResult;
+    using static Dorlavex.Models.TableResult;
 
     /// <summary>
     /// A base class for creating Derived Rows. Used to reorder rows.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 
 namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation
 {

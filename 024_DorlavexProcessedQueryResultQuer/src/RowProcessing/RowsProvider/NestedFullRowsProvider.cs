@@ -2,7 +2,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Rows
 {
     using System.Collections.Generic;
     using System.Data;
-    using Dorlavex.Models.TableResult;
+    using static Dorlavex.Models.TableResult;
     using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation;
     using Shared.Extensions;
 

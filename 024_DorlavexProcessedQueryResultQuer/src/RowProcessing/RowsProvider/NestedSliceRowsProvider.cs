@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation;
 using Shared.Extensions;
 

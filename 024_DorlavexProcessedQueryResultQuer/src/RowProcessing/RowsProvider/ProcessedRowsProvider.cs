@@ -3,7 +3,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Rows
     using System.Collections.Generic;
     using System.Data;
     using Models.ProcessedQueryResult;
-    using Models.TableResult;
+    using static Models.TableResult;
     using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.RowRepresentation;
 
     /// <summary>

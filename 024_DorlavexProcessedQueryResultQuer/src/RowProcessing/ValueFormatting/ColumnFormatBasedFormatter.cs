@@ -2,7 +2,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Valu
 {
     using System;
     using Dorlavex.Models.ProcessedQueryResult;
-    using Dorlavex.Models.TableResult;
+    using static Dorlavex.Models.TableResult;
     using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ValueFormatting.Types;
     using Shared.CQS;
     using Shared.Extensions;

@@ -3,7 +3,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Valu
     using System;
     using System.Globalization;
     using System.Linq;
-    using Dorlavex.Models.TableResult;
+    using static Dorlavex.Models.TableResult;
     using Shared;
     using Shared.Extensions;
 

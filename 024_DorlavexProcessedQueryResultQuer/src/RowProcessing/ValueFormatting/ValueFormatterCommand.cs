@@ -2,7 +2,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Valu
 {
     using System.Data;
     using Dorlavex.Models.ProcessedQueryResult;
-    using Dorlavex.Models.TableResult;
+    using static Dorlavex.Models.TableResult;
 
     /// <summary>
     /// Everything a value formatter needs for one cell; DataRow gives access to sibling columns
