@@ -19,7 +19,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
         private IQueryRequest Request { get; }
         private IDefinedPeriodRetriever DefinedPeriodRetriever { get; }
         private ICurrentDateTimeProvider CurrentDateTimeProvider { get; }
-        private NormalizedRestriction Restrictions { get; }
+        private Dorlavex.SharedModels.NormalizedRestriction Restrictions { get; }
         private Func<IWrappedDBConnection> DbConnectionRetriever { get; }
         private IQueryContext Context { get; }
         private IQueryGenerator QueryGenerator { get; }
@@ -52,7 +52,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
             IQueryRequest request,
             IDefinedPeriodRetriever definedPeriodRetriever,
             ICurrentDateTimeProvider currentDateTimeProvider,
-            NormalizedRestriction restrictions,
+            Dorlavex.SharedModels.NormalizedRestriction restrictions,
             Func<IWrappedDBConnection> dbConnectionRetriever,
             IQueryGenerator queryGenerator)
         {
