@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Dorlavex.FS.Models;
 using Dorlavex.Identity;
 using Shared.CQS;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Dorlavex.SharedModels;
 using Dorlavex.FS.Handlers;
 using Dorlavex.Master.Handlers.RenameStatement;

@@ -12,7 +12,7 @@ namespace Dorlavex.FS.Entities
         {
             // A null initializer turns off EF's database creation and model checks, so the schema
             // must already exist.
-            Database.SetInitializer<FSEntities>(null);
+            System.Data.Entity.Database.SetInitializer<FSEntities>(null);
         }
 
         /// <summary>
@@ -61,6 +61,6 @@ namespace Dorlavex.FS.Entities
         
         public virtual DbSet<EFRetainedEarningMapping> RetainedEarningMappings { get; set; }
 
-        Database IDbContext.Database => Database;
+        System.Data.Entity.Database IDbContext.Database => Database;
     }
 }

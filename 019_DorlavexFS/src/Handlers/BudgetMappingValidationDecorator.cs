@@ -1,5 +1,5 @@
 using AutoMapper;
-using Dorlavex.FS.Commands;
+
 using Dorlavex.FS.Entities;
 using Dorlavex.FS.Models;
 using Dorlavex.FS.Validation;

@@ -38,12 +38,12 @@ namespace Dorlavex.FS.Handlers
             _decorated.Handle(command);
         }
 
-        private void Validate(FinancialCurrency financialCurrency)
+        private void Validate(Models.FinancialCurrency financialCurrency)
         {
             // Excluding the currency's own ID lets an update compare only against the others, so
             // it is not flagged as a duplicate of itself. A new currency is compared against every
             // stored one that has a different ID.
-            var existingFinancialCurrencies = Mapper.Map<List<FinancialCurrency>>(DbSetFinancialCurrencies.Where(fc => fc.ID != financialCurrency.ID).ToList());
+            var existingFinancialCurrencies = Mapper.Map<List<Models.FinancialCurrency>>(DbSetFinancialCurrencies.Where(fc => fc.ID != financialCurrency.ID).ToList());
 
             List<Message> messages = new FinancialCurrencyValidator(existingFinancialCurrencies).ValidateAndReturnMessages(financialCurrency);
 

@@ -29,7 +29,7 @@ namespace Dorlavex.FS.Handlers
             _decorated.Handle(command);
         }
 
-        private void Validate(FinancialYearBand financialYearBand)
+        private void Validate(Models.FinancialYearBand financialYearBand)
         {
             List<Message> messages = new FinancialYearBandValidator().ValidateAndReturnMessages(financialYearBand);
 

@@ -16,7 +16,7 @@ namespace Dorlavex.FS.Handlers
     /// Validates a statement layout against the other layouts of the same database before the
     /// wrapped handler creates or changes it.
     /// </summary>
-    public class StatementLayoutValidationDecorator<TCommand> : ICommandHandler<TCommand> where TCommand : IStatementLayoutMutationCommand
+    public class StatementLayoutValidationDecorator<TCommand> : ICommandHandler<TCommand> where TCommand : StatementLayout.IStatementLayoutMutationCommand
     {
         private ICommandHandler<TCommand> _decorated;
         private DbSet<EFStatementLayout> _dbStatementLayouts;

@@ -40,7 +40,7 @@ namespace Dorlavex.FS.Validation
             // Parser errors fail the row before NCalc is tried.
             if (statementDetail.ParsedExpression.Errors != null) return false;
 
-            var expression = new Expression(statementDetail.Expression, EvaluateOptions.NoCache);
+            var expression = new Expression(statementDetail.Expression, ExpressionOptions.NoCache);
 
             foreach (var parameter in statementDetail.ParsedExpression.Parameters)
             {

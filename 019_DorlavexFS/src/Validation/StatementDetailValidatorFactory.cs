@@ -1,4 +1,3 @@
-using Shared.Database.Models;
 using System.Collections.Generic;
 
 namespace Dorlavex.FS.Validation

@@ -1,5 +1,4 @@
 using Shared.CQS;
-using Shared.Database.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Dorlavex.FS.Validation;
 using FluentValidation;
-using Shared.Database.Models;
 using Shared.Extensions;
 using Shared.Extensions.Validation;
 using System;

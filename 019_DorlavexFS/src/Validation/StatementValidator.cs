@@ -1,11 +1,9 @@
-using Shared.Database.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Shared.Extensions;
 using FluentValidation;
 using Shared.Extensions.Validation;
-using Dorlavex.FS.Extensions.ModelExtensions;
 
 namespace Dorlavex.FS.Validation
 {

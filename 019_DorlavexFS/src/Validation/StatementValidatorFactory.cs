@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Shared.Database.Models;
 
 namespace Dorlavex.FS.Validation
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Shared.Database.Models;
 using Shared.Validation;
 
 namespace Dorlavex.FS.Validation

@@ -1,7 +1,6 @@
 using Dorlavex.FS.Handlers.GetDetailsByStatementID;
 using Dorlavex.FS.Handlers.GetStatementByID;
 using Shared.CQS;
-using Shared.Database.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

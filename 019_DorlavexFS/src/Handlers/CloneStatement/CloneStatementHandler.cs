@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using AutoMapper;
 using Dorlavex.FS.Entities;
+using Dorlavex.Identity;
 using Dorlavex.FS.Extensions;
 using Dorlavex.FS.Models;
 using Shared.CQS;

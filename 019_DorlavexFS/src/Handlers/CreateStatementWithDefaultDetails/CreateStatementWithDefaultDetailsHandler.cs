@@ -1,6 +1,7 @@
 using System;
 using AutoMapper;
 using Dorlavex.FS.Entities;
+using Dorlavex.Identity;
 using Dorlavex.FS.Extensions;
 using Shared.CQS;
 

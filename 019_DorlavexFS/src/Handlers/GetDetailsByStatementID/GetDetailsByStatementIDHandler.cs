@@ -5,7 +5,6 @@ using System.Linq;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Dorlavex.FS.Entities;
-using Dorlavex.FS.Enumerations;
 using Dorlavex.FS.Extensions;
 using Dorlavex.FS.Models;
 using Shared.CQS;

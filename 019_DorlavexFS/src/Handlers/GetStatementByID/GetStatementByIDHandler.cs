@@ -1,7 +1,6 @@
 using Shared.CQS;
 using System;
 using AutoMapper;
-using Dorlavex.FS.Db;
 using Dorlavex.FS.Entities;
 using Dorlavex.FS.Models;
 using Shared.ContextHelpers;

@@ -4,7 +4,6 @@ using Shared.CQS;
 using System.Linq;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
-using Dorlavex.FS.CypherExpressionParsing.FunctionFormatters;
 using Dorlavex.FS.Extensions;
 using Dorlavex.FS.Models;
 using Shared.ContextHelpers;

@@ -8,10 +8,9 @@ using System.Data.SqlClient;
 using AutoMapper;
 using System.Data;
 using Shared.ContextHelpers;
-using Dorlavex.FS.Db;
 using Dorlavex.FS.Defaults;
 using Dorlavex.FS.Extensions;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.FS.Handlers.GetStatementsByDatabaseID
 {

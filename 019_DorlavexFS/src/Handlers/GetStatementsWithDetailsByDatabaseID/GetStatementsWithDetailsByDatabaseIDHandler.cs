@@ -6,7 +6,7 @@ using AutoMapper;
 using Dorlavex.FS.Defaults;
 using Dorlavex.FS.Entities;
 using Dorlavex.FS.Extensions;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using System.Linq;
 using Dorlavex.QueryModels;
 

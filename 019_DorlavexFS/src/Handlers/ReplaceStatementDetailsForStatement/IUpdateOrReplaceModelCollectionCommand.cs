@@ -3,13 +3,13 @@ using Dorlavex.FS.Validation;
 using Shared.CQS;
 using System.Collections.Generic;
 
-namespace Dorlavex.FS.Handlers.ReplaceStatementDetailsForStatement
+namespace Dorlavex.FS.Handlers
 {
     /// <summary>
     /// A command used to control which models from the database will be modified. Only the models that are missing from
     /// the list will be removed and all new models will be added.
     /// </summary>
-    public interface IUpdateOrReplaceModelCollectionCommand<TModel> : ICommand where TModel : class, IModel
+    public interface IUpdateOrReplaceModelCollectionCommand<TModel> : ICommand where TModel : class, IIdentifiableInValidationResult
     {
 
         /// <summary>

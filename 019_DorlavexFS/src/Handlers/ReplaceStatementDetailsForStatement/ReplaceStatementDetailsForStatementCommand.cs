@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dorlavex.FS.Types;
 using Dorlavex.FS.Validation;
 
 namespace Dorlavex.FS.Handlers.ReplaceStatementDetailsForStatement

@@ -3,8 +3,6 @@ using System.Linq;
 using AutoMapper;
 using Dorlavex.FS.Entities;
 using Dorlavex.FS.Extensions;
-using Dorlavex.FS.Formulas;
-using Dorlavex.FS.Handlers.RetokenizeFormulas;
 using Shared.ContextHelpers;
 using Shared.CQS;
 using Shared.Extensions;

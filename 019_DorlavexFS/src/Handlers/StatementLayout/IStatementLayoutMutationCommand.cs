@@ -8,6 +8,8 @@ namespace Dorlavex.FS.Handlers.StatementLayout
     /// </summary>
     public interface IStatementLayoutMutationCommand : IUpdateModelCommand<Models.StatementLayout>
     {
+        Models.StatementLayout StatementLayout { get; }
 
+        int DatabaseID { get; }
     }
 }

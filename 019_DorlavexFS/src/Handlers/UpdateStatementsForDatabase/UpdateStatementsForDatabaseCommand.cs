@@ -26,5 +26,10 @@ namespace Dorlavex.FS.Handlers.UpdateStatementsForDatabase
         public IEnumerable<ISingularModelValidatorFactory<Statement>> ExternalValidatorFactories { get; set; }
 
         public IEnumerable<Statement> Models { get; set; }
+
+        /// <summary>
+        /// The command covers every statement of a database, so it names no single statement.
+        /// </summary>
+        int IUpdateOrReplaceModelCollectionCommand<Statement>.StatementID { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using Shared.Database.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
