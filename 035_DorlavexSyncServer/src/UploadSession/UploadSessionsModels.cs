@@ -97,7 +97,7 @@ internal static class EFUploadSessionExtensions
                           .Where(itemTask => itemTask != null);
 }
 
-[ValueObject<string>(conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
+[ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
 public readonly partial struct RequeueReason
 {
     private static Validation Validate(string value)
@@ -111,7 +111,7 @@ public readonly partial struct RequeueReason
     private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(127);
 }
 
-[ValueObject<string>(conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
+[ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
 public readonly partial struct IssueDetail
 {
     private static Validation Validate(string value)
@@ -130,7 +130,7 @@ public readonly partial struct IssueDetail
     private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(128);
 }
 
-[ValueObject<string>(conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
+[ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
 [Instance("Queued", "Queued", "")]
 [Instance("Processing", "Processing", "")]
 [Instance("Complete", "Complete", "")]
