@@ -149,7 +149,7 @@ namespace Dorlavex.Sync.Client
             {
                 using (PipeDelimitedFileWriter outputFileWriter = new PipeDelimitedFileWriter(outputStream))
                 {
-                    ProcessHeaderRow(partNumber, outputFileWriter, rows, firstRowNumber);
+                    ProcessHeaderRow(partNumber, outputFileWriter, rows, ref firstRowNumber);
 
                     ProcessDataRows(rows, outputFileWriter, invalidValuesLog, firstRowNumber);
                 }
@@ -202,7 +202,7 @@ namespace Dorlavex.Sync.Client
             return $"{DataItem.GetOutputName(ParametersProvider)}.{partNumber}.psv";
         }
 
-        private void ProcessHeaderRow(int splitPartNumber, PipeDelimitedFileWriter outputFileWriter, LinkedList<string[]> rows, int totalRowCount)
+        private void ProcessHeaderRow(int splitPartNumber, PipeDelimitedFileWriter outputFileWriter, LinkedList<string[]> rows, ref int totalRowCount)
         {
             try
             {

@@ -14,7 +14,6 @@ namespace Dorlavex.Sync.Client
     using Dorlavex.Sync.CrossRuntime.WebApi;
     using Shared.Logging.Logger;
     using Shared.Security;
-    using SpreadSheet;
 
     /// <summary>
     /// Settings root that is written to and read from the .sync file as XML; members marked
@@ -163,7 +162,7 @@ namespace Dorlavex.Sync.Client
 
             // Each entry is key followed by value, and entries are separated by a blank line, e.g.
             // "Invalid parameter name 'a-b'. Parameter name contains special characters."
-            var fullError = $"There are invalid parameters defined in the {nameof(Global.Tabs.Parameters)} tab." + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine + Environment.NewLine, errors);
+            var fullError = $"There are invalid parameters defined in the Parameters tab." + Environment.NewLine + Environment.NewLine + string.Join(Environment.NewLine + Environment.NewLine, errors);
             return fullError;
         }
 

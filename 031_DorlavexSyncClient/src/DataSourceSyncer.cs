@@ -2,7 +2,6 @@ using CSharpFunctionalExtensions;
 using Dorlavex.Sync.Client.Events;
 using Dorlavex.Sync.Client.ParametersProvider;
 using Dorlavex.Sync.CrossRuntime;
-using Dorlavex.Sync.CrossRuntime.Constants;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Shared;
 using Shared.EventBus;
@@ -251,8 +250,8 @@ namespace Dorlavex.Sync.Client
                 .GroupBy(iteration =>
                 {
                     var parametersProvider = GetCompositeParametersProviderForIteration(iteration);
-                    var serviceUrl = new Uri(parametersProvider.ApplyParameters(SessionServiceSourceConfig.ServiceUrl, parameterHasException: false));
-                    var tableName = parametersProvider.ApplyParameters(SessionServiceSourceConfig.SourceName, parameterHasException: false);
+                    var serviceUrl = new Uri(parametersProvider.ApplyParameters(SessionServiceSourceConfig.ServiceUrl));
+                    var tableName = parametersProvider.ApplyParameters(SessionServiceSourceConfig.SourceName);
                     return (serviceUrl, tableName);
                 }, new Utilities.TupleComparer<Uri, string>(EqualityComparer<Uri>.Default, StringComparer.InvariantCultureIgnoreCase))
                 .ToList();

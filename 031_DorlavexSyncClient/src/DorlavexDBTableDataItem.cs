@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using Shared.Extensions;
 using Shared.Logging.Logger;
@@ -56,6 +57,16 @@ namespace Dorlavex.Sync.Client
                        ? GetDimensionName()
                        : GetStreamName()).WithoutInvalidFileNameChars().Replace("'", "");
         }
+
+        // Dorlavex DB items can no longer be previewed or synced (see ItemSyncer); they remain only so
+        // that older .sync files still load.
+        public override List<string> GetColumnDefaultTypes(ILogger logger, IParametersProvider parametersProvider) => throw NoLongerSupported();
+
+        public override List<List<string>> GetFirstRows(int numRows, ILogger logger, IParametersProvider parametersProvider) => throw NoLongerSupported();
+
+        public override List<string> GetHeaderRow(ILogger logger, IParametersProvider parametersProvider) => throw NoLongerSupported();
+
+        private static NotSupportedException NoLongerSupported() => new NotSupportedException("Dorlavex DB items are no longer supported.");
 
         public bool ShouldSerializeStreamID()
         {

@@ -4,7 +4,6 @@ using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Client.ParametersProvider;
 using Shared;
 using Shared.Logging.Logger;
-using Shared.Shared;
 
 namespace Dorlavex.Sync.Client
 {

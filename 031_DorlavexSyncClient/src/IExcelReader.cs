@@ -1,8 +1,9 @@
+using System;
 using System.Collections.Generic;
 
 namespace Dorlavex.Sync.Client
 {
-    public interface IExcelReader : IEnumerable<IExcelRow>
+    public interface IExcelReader : IEnumerable<IExcelRow>, IDisposable
     {
         int CurrentRowNumber { get; }
 

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Dorlavex.Sync.CrossRuntime.WebApi.ChunkNormalization.QueuedStream;
 
 namespace Dorlavex.Sync.Client
 {

@@ -175,7 +175,7 @@ namespace Dorlavex.Sync.Client
             using (var databaseConnection = new SqlConnection(dbConnection))
             {
                 databaseConnection.Open();
-                return databaseConnection.List(GetDatabaseQuery(databaseType));
+                return databaseConnection.List<string>(GetDatabaseQuery(databaseType));
             }
         }
 

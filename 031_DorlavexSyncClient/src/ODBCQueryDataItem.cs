@@ -298,6 +298,14 @@ namespace Dorlavex.Sync.Client
             return ApplyParameters(parametersProvider, Name.WithoutInvalidFileNameChars().Replace("'", ""));
         }
 
+        /// <summary>
+        /// The sync data types of the query's columns, as the resolver for this database works them out.
+        /// </summary>
+        public override List<string> GetColumnDefaultTypes(ILogger logger, IParametersProvider parametersProvider)
+        {
+            return GetAutomaticColumns(parametersProvider, logger).Result.Select(column => column.Type).ToList();
+        }
+
         public string GetSubmittableQuery(IParametersProvider parametersProvider)
         {
             // Items generated from a table listing return their query untouched: no parameter

@@ -1,7 +1,7 @@
 using System;
 using Shared.Logging.Logger;
 using Dorlavex.Sync.Client.ParametersProvider;
-using Column = Dorlavex.Sync.Client.ColumnInfoDetection.Column;
+using Column = Dorlavex.Sync.Client.Column;
 
 namespace Dorlavex.Sync.Client
 {

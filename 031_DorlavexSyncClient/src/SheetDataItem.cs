@@ -177,7 +177,7 @@ namespace Dorlavex.Sync.Client
                 {
                     // When HasHeaderRow is set, the header row is still returned as the first row
                     // here, and GetHeaderRow depends on that.
-                    reader.LoadSheet(SheetNumber, hasHeader: HasHeaderRow);
+                    reader.LoadSheet(SheetNumber, hasHeaderRow: HasHeaderRow);
                     foreach (var row in reader.Take(numRows))
                     {
                         result.Add(row.Select(value => ValueToString(value, false)).ToList());

@@ -513,7 +513,7 @@ namespace Dorlavex.Sync.Client
                 OnCurrentActionProgressIsIndeterminate();
                 // The source name has its parameters applied with decryption before the
                 // high-water-mark provider uses it.
-                HwmValueProvider = new HwmValueProvider(parametersProvider.ApplyParameters(SessionServiceSourceConfig.SourceName, withDecryption: true), SyncApiClient, Logger);
+                HwmValueProvider = new HwmValueProvider(parametersProvider.ApplyParameters(SessionServiceSourceConfig.SourceName, includeMaskedParams: true), SyncApiClient, Logger);
 
                 // Remembers the progress reached in PrepareAsync so that a retry after a service
                 // restart starts again from that point instead of adding the same weights twice.

@@ -28,6 +28,18 @@ namespace Dorlavex.Sync.Client
     {
         public static readonly string[] SupportedExcelFileExtensions = { ".xls", ".xlsx", ".xlsm", ".xlsb" };
         private static readonly string[] TEXT_PREFIXES = { "U", "T" };
+
+        /// <summary>
+        /// Runs the action the given number of times (not at all for zero or less).
+        /// </summary>
+        public static void RepeatAction(int times, Action action)
+        {
+            for (var i = 0; i < times; i++)
+            {
+                action();
+            }
+        }
+
         public class ConnectionStringEntry
         {
             public string ConnectionString

@@ -24,7 +24,7 @@ namespace Dorlavex.Sync.Client
             {
                 using (var reader = new ExcelReader(WorkbookPath))
                 {
-                    reader.LoadSheet(SheetNumber, hasHeader: HasHeaderRow);
+                    reader.LoadSheet(SheetNumber, hasHeaderRow: HasHeaderRow);
                     SheetName = reader.CurrentSheetName;
 
                     // The reader yields the header as a row, so it is skipped to reach the first

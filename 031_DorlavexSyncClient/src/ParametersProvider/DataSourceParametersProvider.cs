@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dorlavex.Sync.CrossRuntime.Contract;
 
 namespace Dorlavex.Sync.Client.ParametersProvider
 {

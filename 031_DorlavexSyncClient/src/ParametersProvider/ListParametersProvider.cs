@@ -1,4 +1,3 @@
-using Dorlavex.Sync.Client.Interfaces;
 using System.Collections.Generic;
 
 namespace Dorlavex.Sync.Client.ParametersProvider

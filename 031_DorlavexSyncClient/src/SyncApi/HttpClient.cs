@@ -8,7 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Dorlavex.Sync.Client.SyncApi
+namespace Dorlavex.Sync.Client.SyncApi.Api
 {
     /// <summary>
     /// Wraps <see cref="HttpClient"/>.

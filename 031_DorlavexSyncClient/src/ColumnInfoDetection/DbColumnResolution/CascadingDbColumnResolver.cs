@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Shared.Logging.Logger;
-using Shared.Shared;
 using System.Collections.Generic;
 
 namespace Dorlavex.Sync.Client.ColumnInfoDetection.DbColumnResolution

@@ -1,4 +1,3 @@
-using Dorlavex.Sync.Client.Extensions;
 using System;
 
 namespace Dorlavex.Sync.Client.DataItems.DBExtraction

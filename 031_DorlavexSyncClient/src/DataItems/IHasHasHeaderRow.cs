@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client.DataItems
+{
+    public interface IHasHasHeaderRow
+    {
+        bool HasHeaderRow { get; set; }
+    }
+}

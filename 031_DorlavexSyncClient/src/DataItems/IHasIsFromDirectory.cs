@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client.DataItems
+{
+    public interface IHasIsFromDirectory
+    {
+        bool IsFromDirectory { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client
+{
+    public interface IUpdateDownloaderService
+    {
+        void StartUpdateDownloadInBackgroundThread(UpdateDownloadStateEventHandler callback);
+    }
+}

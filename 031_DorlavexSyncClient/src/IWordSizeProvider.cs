@@ -1,0 +1,7 @@
+namespace Dorlavex.Sync.Client
+{
+    public interface IWordSizeProvider
+    {
+        bool Is64Bit { get; }
+    }
+}

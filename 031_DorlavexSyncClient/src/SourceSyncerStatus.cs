@@ -1,0 +1,10 @@
+namespace Dorlavex.Sync.Client
+{
+    public enum SourceSyncerStatus
+    {
+        Syncing,
+        Cancelled,
+        Completed,
+        Failed
+    }
+}

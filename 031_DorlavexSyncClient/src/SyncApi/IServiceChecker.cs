@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Dorlavex.Sync.Client.SyncApi
+{
+    public interface IServiceChecker
+    {
+        Task<ServiceStatus> GetStatus();
+    }
+}

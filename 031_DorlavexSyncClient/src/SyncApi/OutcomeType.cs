@@ -1,0 +1,8 @@
+namespace Dorlavex.Sync.Client.SyncApi
+{
+    internal enum OutcomeType
+    {
+        Successful,
+        Failure
+    }
+}
