@@ -43,9 +43,17 @@ namespace Dorlavex.Sync.Client.SyncApi
             return await ReadAsync<TResponse>(response);
         }
 
-        public Task<HttpResponseMessage> HeadAsync(Uri requestUri, CancellationToken cancellationToken)
+        public async Task<HttpResponseMessage> HeadAsync(Uri requestUri, CancellationToken cancellationToken)
         {
-            return SendAsync("HEAD", requestUri.AbsoluteUri, () => HttpClient.HeadAsync(requestUri.AbsoluteUri, cancellationToken));
+            try
+            {
+                return await SendAsync("HEAD", requestUri.AbsoluteUri, () => HttpClient.HeadAsync(requestUri.AbsoluteUri, cancellationToken));
+            }
+            catch (HttpResponseException ex)
+            {
+                // A HEAD only asks whether something exists: its status is the answer, not a failure.
+                return new HttpResponseMessage(ex.StatusCode) { ReasonPhrase = ex.ReasonPhrase };
+            }
         }
 
         public async Task<TResponse> PatchAsync<TRequest, TResponse>(string requestUri, TRequest body)
