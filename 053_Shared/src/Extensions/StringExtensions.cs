@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,11 @@ namespace Shared.Extensions
     public static class StringExtensions
     {
         private const string Ellipsis = "...";
+
+        /// <summary>
+        /// The values joined with the separator between them.
+        /// </summary>
+        public static string Join(this IEnumerable<string> values, string separator) => string.Join(separator, values);
 
         /// <summary>
         /// Cuts the text to at most <paramref name="maxLength"/> characters; with

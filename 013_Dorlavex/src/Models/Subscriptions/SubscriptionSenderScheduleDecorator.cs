@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using NLog;
 using Dorlavex.Master.Contexts.Subscription;
 using Dorlavex.Models.Master;
-using Shared.Extensions.ObjectExtensions;
+using Shared.Extensions;
 
 namespace Dorlavex.Models.Subscriptions
 {

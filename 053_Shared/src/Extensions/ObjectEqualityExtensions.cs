@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Shared.Extensions.ObjectExtensions
+namespace Shared.Extensions
 {
     public static class ObjectEqualityExtensions
     {
