@@ -1,8 +1,9 @@
 using Dorlavex.Database.Metadata;
+using Moment = Dorlavex.Database.Metadata.Moment;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Query.Extensions;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.QueryXml;
+using Moment = Dorlavex.Database.Metadata.Moment;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.CQS;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration
