@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.Models;
+using Shared.DateTimeProvider;
 using Shared.Helpers;
 
 namespace Dorlavex.Master.Entities
@@ -90,7 +91,7 @@ namespace Dorlavex.Master.Entities
 
 			NextRun = schedule == null || string.IsNullOrWhiteSpace(schedule.Frequency) || BuildSchedule.Frequencies.IsOnSync(schedule.Frequency)
 				? (DateTime?)null
-				: ScheduleHelper.CalculateNextRun(schedule);
+				: new ScheduleHelper(StandardDateTimeProvider.INSTANCE).CalculateNextRun(schedule);
 		}
 
 		/// <summary>
