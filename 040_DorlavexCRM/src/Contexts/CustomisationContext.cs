@@ -229,7 +229,7 @@ namespace Dorlavex.CRM.Contexts
         private int? GetRelatedEntityIDForCustomTableRow(EFCustomisation customisation, int rowID)
         {
             var query = $"SELECT {customisation.RelatedIDColumn.QuoteIdentifier()} FROM {customisation.TableName.QuoteIdentifier()} WHERE ID = {rowID}";
-            return CRM.SqlConnection.IntegerOrDefault(query);
+            return new WrappedSqlConnection(CRM.SqlConnection).IntegerOrDefault(query);
         }
 
         public void DeleteCustomCRMViewSyncDBObjects(

@@ -539,7 +539,7 @@ namespace Dorlavex.CRM.Helpers
 
         private static void ValidateFilterType(Filter filter)
         {
-            if (!string.IsNullOrWhiteSpace(filter.Type) && !filter.Type.EqualsOneOf(StringComparison.InvariantCultureIgnoreCase, "All", "Equals", "In"))
+            if (!string.IsNullOrWhiteSpace(filter.Type) && !new[] { "All", "Equals", "In" }.Contains(filter.Type, StringComparison.InvariantCultureIgnoreCase))
             {
                 throw new NotSupportedException("User restrictions only support ALL, IN and EQUALS.");
             }
