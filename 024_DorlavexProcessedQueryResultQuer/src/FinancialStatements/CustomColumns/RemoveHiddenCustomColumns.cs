@@ -30,7 +30,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.FinancialStatement
                 // A type of 'variance-percentage' means the original Profit and Loss column did not
                 // include a 'value' so we should not remove the Percentage Contribution/Revenue columns when
                 // removing the variance-percentage column.
-                if (command.Query.IsProfitAndLoss() && columnIdentifierAndType.Value == FinancialColumnType.Basic)
+                if (command.Query.IsProfitAndLoss() && columnIdentifierAndType.Value == FinancialColumnType.CALCULATION)
                 {
                     // The derived header must be built the same way the percentage columns were
                     // named, or RemoveColumn finds no match.

@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using NCalc;
+using EvaluateOptions = NCalc.ExpressionOptions;
 using static Dorlavex.Models.TableResult;
 using Dorlavex.QueryModels;
 using Shared.Exceptions;

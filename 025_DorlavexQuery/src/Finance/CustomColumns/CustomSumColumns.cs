@@ -207,7 +207,7 @@ namespace Dorlavex.Query.Finance.CustomColumns
             }
         }
 
-        public static bool IsSum(FinancialColumn column) => column.Type == FinancialColumnType.Sum;
+        public static bool IsSum(FinancialColumn column) => column.Type == FinancialColumnType.SUM;
 
         private static string GetColumnName(string @group, string name) => group + "|" + name;
     }

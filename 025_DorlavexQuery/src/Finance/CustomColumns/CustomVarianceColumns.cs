@@ -142,9 +142,9 @@ namespace Dorlavex.Query.Finance.CustomColumns
             return dataColumn;
         }
 
-        public static bool IsValueOnly(FinancialColumn c) => c.Type == FinancialColumnType.ValueVariance;
-        public static bool IsPercentageOnly(FinancialColumn c) => c.Type == FinancialColumnType.VarianceOfPercentage;
-        public static bool IsValueAndPercentage(FinancialColumn c) => c.Type == FinancialColumnType.ValueAndVarianceOfPercentage;
+        public static bool IsValueOnly(FinancialColumn c) => c.Type == FinancialColumnType.VARIANCE_VALUE;
+        public static bool IsPercentageOnly(FinancialColumn c) => c.Type == FinancialColumnType.VARIANCE_PERCENTAGE;
+        public static bool IsValueAndPercentage(FinancialColumn c) => c.Type == FinancialColumnType.VARIANCE_VALUE_PERCENTAGE;
         public static bool IsVariance(FinancialColumn c) => IsValueOnly(c) || IsPercentageOnly(c) || IsValueAndPercentage(c);
 
         static string GetVarianceColumnNameForQueryResultTable(string name, bool isPercentage, string group) => $"{group}|{(isPercentage ? ToVariancePercentColumnName(name) : ToVarianceColumnName(name))}";

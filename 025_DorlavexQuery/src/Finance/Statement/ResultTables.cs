@@ -29,7 +29,7 @@ namespace Dorlavex.Query.Finance.Statement
 
         private static bool IsTotal(FinancialColumn column)
         {
-            return column.Type == FinancialColumnType.Total;
+            return column.Type == FinancialColumnType.TOTAL;
         }
 
         public ResultTables(QueryXml queryXmlXml,

@@ -30,7 +30,7 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
             // Only Total-type financial columns become query columns, and they replace any
             // existing query columns.
             var columns = command.Query.View.FinancialStatement.Columns
-                .Where(c => c.Type == QueryModels.FinancialStatement.FinancialColumnType.Total)
+                .Where(c => c.Type == QueryModels.FinancialStatement.FinancialColumnType.TOTAL)
                 .Select(totalColumn =>
                    new Column
                    {
