@@ -1,4 +1,5 @@
 using CSharpFunctionalExtensions;
+using Dorlavex.FluentSql.Expression;
 using Dorlavex.Sync.Entities;
 using Shared.Sql;
 using Shared.Sql.Connection;

@@ -7,6 +7,7 @@ using System.Linq;
 using CSharpFunctionalExtensions;
 using NLog;
 using Dorlavex.Master.Abstractions;
+using Dorlavex.FluentSql.Expression;
 using Dorlavex.Sync.Entities;
 using Shared;
 using Shared.ContextHelpers;

@@ -6,7 +6,6 @@ using Shared.ContextHelpers;
 using Shared.Extensions;
 using Shared.Validation;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Entities.DbContext;
 
 namespace Dorlavex.Sync.Server.Item.Columns
 {

@@ -7,7 +7,6 @@ using Shared.ContextHelpers;
 using Shared.Exceptions;
 using Shared.CQS;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Entities.DbContext;
 
 namespace Dorlavex.Sync.Server.Item.Columns
 {

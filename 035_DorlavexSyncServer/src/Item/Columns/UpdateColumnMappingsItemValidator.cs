@@ -8,7 +8,6 @@ using Dorlavex.Sync.Entities;
 using Shared.ContextHelpers;
 using Shared.Validation;
 using Shared.Extensions;
-using Dorlavex.Sync.Entities.DbContext;
 
 namespace Dorlavex.Sync.Server.Item.Columns
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using CSharpFunctionalExtensions;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Entities.DbContext;
 using Dorlavex.Sync.Server.Exceptions;
 using Shared.ContextHelpers;
 using Shared.CQS;

@@ -1,0 +1,10 @@
+using System;
+using Dorlavex.Sync.Entities;
+
+namespace Dorlavex.Sync.Server.Source.SyncCancel
+{
+    public interface IDeferredProcessingCancellationHelper
+    {
+        void MarkSessionAsCancelled(EFUploadSession uploadSession, DateTime timestamp);
+    }
+}
