@@ -4,11 +4,11 @@ namespace Dorlavex.Query.Extensions
     using System.Collections.Generic;
     using System.Linq;
 
-    using Dorlavex.Database.Constants;
+    using static Dorlavex.Database.Constants;
     using Dorlavex.Database.Metadata;
+    using Moment = Dorlavex.Database.Metadata.Moment;
     using Dorlavex.FS.Models;
-    using Dorlavex.QueryModels.QueryXml;
-    using Dorlavex.QueryModels.TableModels;
+    using static Dorlavex.QueryModels.QueryXml;
 
     using Shared.DateTimeProvider;
 
