@@ -1,5 +1,4 @@
 using CSharpFunctionalExtensions;
-using Dorlavex.FluentSql.Expression;
 using Dorlavex.Sync.Entities;
 using Shared.Sql;
 using Shared.Sql.Connection;

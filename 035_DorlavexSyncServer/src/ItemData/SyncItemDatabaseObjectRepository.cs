@@ -7,7 +7,6 @@ using System.Linq;
 using CSharpFunctionalExtensions;
 using NLog;
 using Dorlavex.Master.Abstractions;
-using Dorlavex.FluentSql.Expression;
 using Dorlavex.Sync.Entities;
 using Shared;
 using Shared.ContextHelpers;
