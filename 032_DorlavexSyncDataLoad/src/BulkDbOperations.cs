@@ -9,7 +9,6 @@ using Dorlavex.Constants.Sync;
 using Dorlavex.Sync.DataLoad.Tables;
 using Shared.Extensions;
 using Shared.Sql.Connection;
-using Shared.Sql.Connection.Extensions;
 
 namespace Dorlavex.Sync.DataLoad
 {
@@ -26,7 +25,7 @@ namespace Dorlavex.Sync.DataLoad
         /// <param name="sqlConnection">The <see cref="IWrappedSqlConnection"/> on which to perform the bulk insert.</param>
         /// <param name="dataTable">The table of data that will be sent to the database and inserted.</param>
         /// <param name="tableDefinition">Schema and table name of target for bulk insert.</param>
-        public static void BulkInsert(IWrappedSqlConnection sqlConnection, DataTable dataTable, ITableDefinition tableDefinition)
+        public static void BulkInsert(this IWrappedSqlConnection sqlConnection, DataTable dataTable, ITableDefinition tableDefinition)
         {
             // TableLock takes a bulk-update lock on the destination for the whole copy.
             // FireTriggers makes insert triggers on the target run, which SqlBulkCopy skips by

@@ -35,7 +35,7 @@ namespace Dorlavex.Sync.DataLoad.InboundData
 
             sqlConnectionCache.WrappedSqlConnection.ExecuteSqlCommand(
                 insertQuery,
-                timeout: Constants.GetSyncSqlTimeout());
+                timeout: Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
         }
 
         private string GetSelectExpression(Dorlavex.Sync.CrossRuntime.ColumnContract.IColumnContract column)

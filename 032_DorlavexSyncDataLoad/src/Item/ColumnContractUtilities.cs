@@ -10,7 +10,7 @@ public static class ColumnContractUtilities
     /// Maps a contract type code to a SQL column type. Any code starting with "D" maps to DATETIME.
     /// An empty string throws in Substring.
     /// </summary>
-    public static string TransformDataTypeToSQL(string dataType)
+    public static string TransformDataTypeToSQL(this string dataType)
     {
         if (dataType.Substring(0, 1) == "D")
         {

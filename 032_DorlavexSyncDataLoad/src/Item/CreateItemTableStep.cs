@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using Dorlavex.Sync.DataLoad.Tables;
 using Shared.Sql.Connection;
 using static Dorlavex.Constants.Sync.Constants;
+using static Shared.Extensions.SqlExtensions;
 
 namespace Dorlavex.Sync.DataLoad.Item;
 

@@ -5,7 +5,7 @@ using Shared.Sql.Connection;
 namespace Dorlavex.Sync.DataLoad.Item;
 
 /// <summary>
-/// Drops the given table with the sync timeout.
+/// Drops the given table.
 /// </summary>
 internal class DropTableStep : Step
 {
@@ -28,7 +28,6 @@ internal class DropTableStep : Step
     {
         DbConnection.DropTable(
             TableDefinition.TableName,
-            TableDefinition.Schema,
-            GetSyncSqlTimeout());
+            TableDefinition.Schema);
     }
 }

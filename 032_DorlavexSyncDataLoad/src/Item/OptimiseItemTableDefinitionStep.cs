@@ -2,6 +2,7 @@ using System.Data;
 using static Dorlavex.Constants.Sync.Constants;
 using Dorlavex.Sync.DataLoad.Tables;
 using Shared.Sql.Connection;
+using Shared.Extensions;
 
 namespace Dorlavex.Sync.DataLoad.Item;
 
@@ -69,7 +70,7 @@ internal class OptimiseItemTableDefinitionStep : Step
             // we save just max between these two to save space but not execute unnecessary ALTER tables
             var existingDbLengths = PersistedTable
                 .GetExistingTableColumns(DbConnection)
-                .ToDictionary(col => col.COLUMN_NAME, col => int.Parse(col.CHARACTER_MAXIMUM_LENGTH));
+                .ToDictionary(col => col.ColumnName, col => int.Parse(col.MaxLength));
 
             optimisedLengths = existingDbLengths
                 .Concat(bestLengths)
@@ -96,7 +97,7 @@ internal class OptimiseItemTableDefinitionStep : Step
 
         var bestLengths = DbConnection.DataTable(
                 sql,
-                commandTimeout: GetSyncSqlTimeout())
+                timeout: GetSyncSqlTimeout())
             .Rows[0];
 
         var optimisedColumn = allColumnsToOptimise.ToDictionary(

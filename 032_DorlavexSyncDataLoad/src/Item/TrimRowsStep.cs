@@ -44,7 +44,7 @@ namespace Dorlavex.Sync.DataLoad.Item
         {
             // A column counts as text when the first character of its type is in the
             // character-data identifiers; Substring(0, 1) throws on an empty type string.
-            var stringColumnsToTrim = Item.Columns.Where(c => Constants.CharacterDataIdentifiers.Contains(c.Type.Substring(0, 1)));
+            var stringColumnsToTrim = Item.Columns.Where(c => Dorlavex.Constants.Sync.Constants.CharacterDataIdentifiers.Contains(c.Type.Substring(0, 1)));
 
             // No text columns means no UPDATE is issued at all, since an empty SET list would be
             // invalid SQL.
@@ -52,7 +52,7 @@ namespace Dorlavex.Sync.DataLoad.Item
 
             var updateSql = GetTrimRowsSql(stringColumnsToTrim);
 
-            DbConnection.ExecuteScript(updateSql, Constants.GetSyncSqlTimeout());
+            DbConnection.ExecuteScript(updateSql, Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
         }
 
         private string GetTrimRowsSql(IEnumerable<Column> columnsToTrim)

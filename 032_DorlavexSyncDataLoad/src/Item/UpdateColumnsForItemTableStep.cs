@@ -40,7 +40,7 @@ namespace Dorlavex.Sync.DataLoad.Item
             // Column names match case-insensitively, so a load column differing only in case is
             // not added again.
             var newColumns = PersistedTable.DataColumns
-                .Where(dc => !tableColumns.Select(tc => tc.Name).Contains(dc.name, System.StringComparison.OrdinalIgnoreCase)).ToList();
+                .Where(dc => !tableColumns.Select(tc => tc.ColumnName).Contains(dc.ColumnName, System.StringComparison.OrdinalIgnoreCase)).ToList();
 
             if (newColumns.Any())
             {
@@ -65,16 +65,16 @@ namespace Dorlavex.Sync.DataLoad.Item
                     //   and turned columns NOT NULL, however columns that are not present in subsequent data loads would cause issue with insert.
                     // (it's also important when the data is partially loaded, where a fall-over mechanism will drop the temp table and attempt #2 will pick up where #1 left off)
                     var removeNotNullConstraintsSql = $"alter table {quotedSchemaAndTableName} alter column {nameWithQuotes} {dataType} NULL";
-                    DbConnection.ExecuteSqlCommand(removeNotNullConstraintsSql, timeout: Constants.GetSyncSqlTimeout());
+                    DbConnection.ExecuteSqlCommand(removeNotNullConstraintsSql, timeout: Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
                 }
 
                 // Columns in the table but absent from the load are kept as they are, only relaxed
                 // to NULL.
-                var matchingColumns = PersistedTable.DataColumns.Where(tc => tc.name.Equals(name, System.StringComparison.OrdinalIgnoreCase));
+                var matchingColumns = PersistedTable.DataColumns.Where(tc => tc.ColumnName.Equals(name, System.StringComparison.OrdinalIgnoreCase));
 
                 if (matchingColumns.Any())
                 {
-                    var dataColumnType = matchingColumns.First().type;
+                    var dataColumnType = matchingColumns.First().DbDataType;
                     // Whitespace is stripped before comparing, so "decimal(18, 2)" and
                     // "decimal(18,2)" count as the same type and no conversion runs.
                     var emptyStringReplaceRegex = new Regex(@"\s", RegexOptions.IgnoreCase);
@@ -82,11 +82,11 @@ namespace Dorlavex.Sync.DataLoad.Item
                     {
                         // TRY_CONVET etc makes converting data across better when fall-over occurs
                         var convertToInterimType = "update " + quotedSchemaAndTableName + " set " + nameWithQuotes + " = convert(" + dataType + ", try_convert(" + dataColumnType + ", " + nameWithQuotes + "))";
-                        DbConnection.ExecuteSqlCommand(convertToInterimType, timeout: Constants.GetSyncSqlTimeout());
+                        DbConnection.ExecuteSqlCommand(convertToInterimType, timeout: Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
 
                         // convert the column back to its staging type
                         var convertToActualType = "alter table " + quotedSchemaAndTableName + " alter column " + nameWithQuotes + " " + dataColumnType;
-                        DbConnection.ExecuteSqlCommand(convertToActualType, timeout: Constants.GetSyncSqlTimeout());
+                        DbConnection.ExecuteSqlCommand(convertToActualType, timeout: Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
                     }
                 }
             }

@@ -77,7 +77,7 @@ namespace Dorlavex.Sync.DataLoad.Item
             // ltrim catches values made only of spaces.
             var incrementalDataColumnHasNullOrBlankValuesSql = $"select convert(bit, count(*)) from {TempTableDef.QuotedSchemaAndTableName} where {incrementalDataColumnNameExpression} is NULL or ltrim({incrementalDataColumnNameExpression}) = ''";
 
-            var hasNullOrEmptyValuesInIncrementalDataColumn = DbConnection.Boolean(incrementalDataColumnHasNullOrBlankValuesSql, Constants.GetSyncSqlTimeout());
+            var hasNullOrEmptyValuesInIncrementalDataColumn = DbConnection.Boolean(incrementalDataColumnHasNullOrBlankValuesSql, Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
 
             if (hasNullOrEmptyValuesInIncrementalDataColumn)
             {

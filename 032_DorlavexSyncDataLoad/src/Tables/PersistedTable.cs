@@ -4,7 +4,6 @@ using System.Linq;
 using Dorlavex.Constants.ETL;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
 using Dorlavex.Sync.CrossRuntime.WebApi;
-using Dorlavex.Sync.DataLoad.Extensions;
 using Dorlavex.Sync.Entities;
 using Shared.Extensions;
 
@@ -33,7 +32,7 @@ namespace Dorlavex.Sync.DataLoad.Tables
         /// <summary>
         /// A user-defined type, when present, replaces the item column's own type.
         /// </summary>
-        public override List<(string columnName, string columnType)> DataColumns => GetDataColumns(Item.Columns.Select(ApplyUserDefinedTypeToColumn));
+        public override List<(string ColumnName, string DbDataType)> DataColumns => GetDataColumns(Item.Columns.Select(ApplyUserDefinedTypeToColumn));
 
         private static IColumnContract ApplyUserDefinedTypeToColumn(Column columnDefinition)
         {
@@ -50,7 +49,7 @@ namespace Dorlavex.Sync.DataLoad.Tables
         /// <remarks>
         /// Just 'DataColumns' but with the optimised datatypes applied
         /// </remarks>
-        public override List<(string columnName, string columnType)> ColumnDefinitionsForTableCreation
+        public override List<(string ColumnName, string ColumnDefinition)> ColumnDefinitionsForTableCreation
         {
             get
             {
