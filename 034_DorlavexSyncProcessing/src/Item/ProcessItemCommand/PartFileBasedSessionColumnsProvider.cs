@@ -22,7 +22,7 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
         private long? PartsVersion { get; }
         private System.Lazy<IItemProcessingPartsProvider> LazyPartsProvider { get; }
 
-        protected override (IReadOnlyList<IColumnContract> Columns, IEnumerable<InvalidColumnInfo> DroppedColumns) GetValidatedColumns()
+        protected override (IReadOnlyList<IColumnContract> ValidSessionColumns, IEnumerable<InvalidColumnInfo> InvalidColumnInfo) GetValidatedColumns()
         {
             // The parts provider is created on first use. A failed lookup throws instead of
             // returning an empty list.
