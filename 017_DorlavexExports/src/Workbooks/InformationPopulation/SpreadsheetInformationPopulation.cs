@@ -4,12 +4,12 @@ using Syncfusion.XlsIO;
 
 namespace Dorlavex.Exports.Workbooks.InformationPopulation
 {
-	internal class SpreadsheetInformationPopulation
+	internal static class SpreadsheetInformationPopulation
 	{
 		/// <summary>
 		/// Blank or whitespace text leaves the cell untouched; other text is HTML-decoded first.
 		/// </summary>
-		internal static void AddText(IWorksheet currentSheet, int rowIndex, int columnIndex, string text)
+		internal static void AddText(this IWorksheet currentSheet, int rowIndex, int columnIndex, string text)
 		{
 			if (string.IsNullOrWhiteSpace(text))
 			{
