@@ -1,6 +1,5 @@
 using System;
 using Dorlavex.Master.Models.Users;
-using Shared.LinqToSql;
 
 namespace Dorlavex.Master.Models
 {

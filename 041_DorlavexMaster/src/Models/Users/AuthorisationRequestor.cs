@@ -1,5 +1,4 @@
 using Dorlavex.Identity;
-using Dorlavex.IDServices;
 
 using Shared.Exceptions;
 using System.Collections.Generic;

@@ -1,10 +1,9 @@
-using Dorlavex.IDServices;
 
 namespace Dorlavex.Master.Models.Users
 {
     class IsPrivilegedUser
     {
-        public static bool Check(Dorlavex.IDServices.IUserIdentifier userIdentifier, Helpers.LicenceRequestValidation.ILicencedUser userLicense)
+        public static bool Check(IUserIdentifier userIdentifier, Helpers.LicenceRequestValidation.ILicencedUser userLicense)
         {
             if (userIdentifier is Entities.AnonymousAuthorisationUser)
             {

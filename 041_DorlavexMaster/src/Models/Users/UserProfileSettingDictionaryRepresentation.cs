@@ -1,8 +1,6 @@
 #nullable enable
 using Newtonsoft.Json;
-using Dorlavex.IDServices;
 using Dorlavex.Master.Entities;
-using Dorlavex.Vogen;
 using System.Collections.Generic;
 
 using UserEntity = Dorlavex.Master.Entities.EFUser;
