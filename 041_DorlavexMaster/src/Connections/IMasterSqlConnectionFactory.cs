@@ -1,0 +1,12 @@
+using Shared.Sql.Connection;
+
+namespace Dorlavex.Master.Connections
+{
+    /// <summary>
+    /// Opens wrapped connections to the master database.
+    /// </summary>
+    public interface IMasterSqlConnectionFactory
+    {
+        IWrappedSqlConnection CreateSqlConnection();
+    }
+}
