@@ -1,4 +1,3 @@
-using Dorlavex.Master.AWS.Factories;
 
 namespace Dorlavex.Master.AWS.Lambda
 {
