@@ -1,9 +1,11 @@
+using Dorlavex.Identity;
+
 namespace Shared.App
 {
     /// <summary>
     /// The connection strings of one organisation's databases: master, sync, rebates and CRM.
     /// </summary>
-    public class ConnectionStrings
+    public class ConnectionStrings : IConnectionStrings
     {
         public ConnectionStrings(string masterConnectionString, string syncConnectionString, string rebatesConnectionString, string crmConnectionString)
         {

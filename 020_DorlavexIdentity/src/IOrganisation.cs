@@ -1,0 +1,18 @@
+using CSharpFunctionalExtensions;
+
+namespace Dorlavex.Identity
+{
+    /// <summary>
+    /// The organisation a request or job runs for: a cloud tenant (with its subdomain) or the single
+    /// on-premise installation (no subdomain).
+    /// </summary>
+    public interface IOrganisation : IConnectionStrings
+    {
+        OrganisationID ID { get; }
+        Maybe<Subdomain> Subdomain { get; }
+        bool IsCloud { get; }
+        string DatabaseHost { get; }
+        string MasterDatabase { get; }
+        string SyncDatabase { get; }
+    }
+}
