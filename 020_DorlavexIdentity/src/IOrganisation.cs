@@ -6,13 +6,11 @@ namespace Dorlavex.Identity
     /// The organisation a request or job runs for: a cloud tenant (with its subdomain) or the single
     /// on-premise installation (no subdomain).
     /// </summary>
-    public interface IOrganisation : IConnectionStrings
+    public interface IOrganisation : IConnectionStrings, IOrganisationDatabases
     {
         OrganisationID ID { get; }
         Maybe<Subdomain> Subdomain { get; }
         bool IsCloud { get; }
         string DatabaseHost { get; }
-        string MasterDatabase { get; }
-        string SyncDatabase { get; }
     }
 }
