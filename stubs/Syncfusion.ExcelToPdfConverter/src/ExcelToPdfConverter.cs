@@ -174,15 +174,16 @@ namespace Syncfusion.ExcelToPdfConverter
             }
         }
 
-        /// <summary>Turns Excel header/footer codes into text: page number and count; font and style codes are dropped.</summary>
+        /// <summary>Turns Excel header/footer codes into text: page number and count, date and time; font, colour and style codes are dropped.</summary>
         internal static string HeaderFooterText(string text, int pageNumber, int pageCount)
         {
             if (string.IsNullOrEmpty(text))
             {
                 return text;
             }
-            text = text.Replace("&&", "\u0001").Replace("&P", pageNumber.ToString()).Replace("&N", pageCount.ToString());
-            text = Regex.Replace(text, "&\"[^\"]*\"|&[0-9]+|&[A-Za-z]", string.Empty);
+            text = text.Replace("&&", "\u0001").Replace("&P", pageNumber.ToString()).Replace("&N", pageCount.ToString())
+                .Replace("&D", DateTime.Now.ToShortDateString()).Replace("&T", DateTime.Now.ToShortTimeString());
+            text = Regex.Replace(text, "&\"[^\"]*\"|&K[0-9A-Fa-f]{6}|&[0-9]+|&[A-Za-z]", string.Empty);
             return text.Replace("\u0001", "&");
         }
 

@@ -11,7 +11,7 @@ namespace Dorlavex.Exports.Workbooks.PDF.Footer
 		/// </summary>
 		internal static string FooterCentre(string userDisplayName)
 		{
-			return @"&""Arial,Regular""" + ExcelFormattingStrings.Font.Size(8) + ExcelFormattingStrings.Palette.DorlavexGreyDarker;
+			return @"&""Arial,Regular""" + ExcelFormattingStrings.Font.Size(8) + ExcelFormattingStrings.Palette.DorlavexGreyDarker + ExcelFormattingStrings.EscapeFormattingCodes(userDisplayName);
 		}
 
 		internal static string FooterLeft(DateTime datePrinted)
