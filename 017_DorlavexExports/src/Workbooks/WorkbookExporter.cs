@@ -21,6 +21,7 @@ using Syncfusion.XlsIO;
 using Dorlavex.Exports.Workbooks.PDF;
 using Dorlavex.Exports.Colours;
 using Dorlavex.Database.Metadata;
+using ExportOptions = Dorlavex.Exports.Workbooks.FinancialStatements.ExportOptions;
 
 namespace Dorlavex.Exports.Workbooks
 {
@@ -264,7 +265,7 @@ namespace Dorlavex.Exports.Workbooks
 					// a null key gives null, which falls back to CollapseGroupings when the group
 					// is made.
 					var childCollapseOptions = collapseOptions != null && row2.Key != null
-						? collapseOptions.ChildCollapseOptions.GetOrDefault(row2.Key)
+						? collapseOptions.ChildCollapseOptions.ValueOrDefault(row2.Key)
 						: null;
 					AddRow(rowPath.Concat(new[] { row2 }).ToList(), childCollapseOptions);
 				}
@@ -810,7 +811,7 @@ namespace Dorlavex.Exports.Workbooks
 				return null;
 			}
 
-			return _rowCollapseOptions.GetOrDefault(row.Key);
+			return _rowCollapseOptions.ValueOrDefault(row.Key);
 		}
 
 		private List<IColumn> VisibleColumns()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Dorlavex.Models.ProcessedQueryResult;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.Query.Finance.CustomColumns;
 using Dorlavex.QueryModels;
 

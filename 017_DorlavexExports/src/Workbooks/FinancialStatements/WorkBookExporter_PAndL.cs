@@ -1,6 +1,6 @@
 using Dorlavex.FS.Models;
 using Dorlavex.Models.ProcessedQueryResult;
-using Dorlavex.Query.Finance.QueryProcessing.Utilities;
+using static Dorlavex.Query.Finance.QueryProcessing.Utilities;
 using System.Linq;
 
 namespace Dorlavex.Exports.Workbooks.FinancialStatements

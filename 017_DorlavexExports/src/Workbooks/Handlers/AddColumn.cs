@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Dorlavex.Exports.Workbooks.FinancialStatements;
 using Dorlavex.Exports.Workbooks.InformationPopulation;
 using Dorlavex.Models.ProcessedQueryResult;
-using Dorlavex.Models.TableResult;
+using static Dorlavex.Models.TableResult;
 using Dorlavex.QueryModels;
 using Shared.CQS;
 using Syncfusion.XlsIO;
