@@ -32,9 +32,9 @@ namespace Dorlavex.Tests.DataLoad
             Assert.True(columns[0].InvalidColumnInfo.HasNoValue);
             var invalid = columns.Skip(1).Select(c => c.InvalidColumnInfo.GetValueOrThrow()).ToList();
             Assert.Equal(new[] { InvalidColumnReason.DuplicateColumnNames, InvalidColumnReason.UnsupportedX, InvalidColumnReason.InvalidDataType, InvalidColumnReason.Excluded },
-                invalid.Select(i => i.Reason));
+                invalid.Select(i => i.Reason).ToArray());
             Assert.Equal(new[] { InvalidColumnAction.Omit, InvalidColumnAction.Retain, InvalidColumnAction.None, InvalidColumnAction.Retain },
-                invalid.Select(i => i.InvalidColumnAction));
+                invalid.Select(i => i.InvalidColumnAction).ToArray());
             Assert.Equal("geometry", invalid[1].UnsupportedDbDataType);
             // An unusable type is loaded as "X" (CHAR(1)) while the report keeps what was received.
             Assert.Equal("X", columns[3].ColumnContract.Type);
