@@ -48,7 +48,7 @@ namespace Dorlavex.Sync.Processing.Coordination
             UploadSessionsRepository.GetUploadSessionForNewIssues(message.CorrelationId)
                 .Execute(uploadSession =>
                 {
-                    uploadSession.ReportItemIssue(message.IssueDetail, message.TaskID);
+                    uploadSession.ReportItemIssue(IssueDetail.From(message.IssueDetail), message.TaskID);
                     UploadSessionsRepository.Save(uploadSession);
                     // Runs after Save so the pointer and the failure evaluator read the issue just
                     // persisted.
@@ -65,7 +65,7 @@ namespace Dorlavex.Sync.Processing.Coordination
             UploadSessionsRepository.GetUploadSessionForNewIssues(message.CorrelationId)
                 .Execute(uploadSession =>
                 {
-                    uploadSession.ReportSourceIssue(message.IssueDetail);
+                    uploadSession.ReportSourceIssue(IssueDetail.From(message.IssueDetail));
                     UploadSessionsRepository.Save(uploadSession);
                     AttemptWrapUpSession(uploadSession);
                 });

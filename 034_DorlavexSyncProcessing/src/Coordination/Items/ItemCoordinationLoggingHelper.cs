@@ -2,7 +2,6 @@ namespace Dorlavex.Sync.Processing.Coordination.Items
 {
 using CSharpFunctionalExtensions;
 using NLog;
-using EF;
 using Entities;
 using Server;
 using System.Data.Entity;

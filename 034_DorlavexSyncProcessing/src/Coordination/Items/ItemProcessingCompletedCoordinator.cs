@@ -3,6 +3,7 @@ namespace Dorlavex.Sync.Processing.Coordination.Items
 using CSharpFunctionalExtensions;
 using Entities;
 using Processing.Contracts;
+using Processing.Endpoints;
 using Server;
 using Server.Item.SyncEnd;
 using Server.UploadSession;
@@ -15,8 +16,6 @@ using System.Data.Entity;
 using System.Linq;
 using Dorlavex.Constants.Sync;
 using static Util.TimingUtils;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class ItemProcessingCompletedCoordinator : IMessageConsumer<ItemProcessingCompleted>

@@ -9,8 +9,6 @@ using Server.UploadSession;
 using System.Linq;
 using System.Threading.Tasks;
 using Dorlavex.Constants.Sync;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class ItemProcessingFailedCoordinator : IMessageConsumer<ItemProcessingFailed>

@@ -6,8 +6,6 @@ using Processing.Contracts;
 using Processing.Endpoints;
 using Server.UploadSession;
 using System.Threading.Tasks;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class ItemUnableToProcessCoordinator : IMessageConsumer<ItemUnableToProcess>
@@ -43,7 +41,7 @@ internal class ItemUnableToProcessCoordinator : IMessageConsumer<ItemUnableToPro
                     task.Status);
             }
 
-            await QueueFacade.RequeueItemProcessing(transaction, task, message.Reason, message.ReasonMessage, consumeContext);
+            await QueueFacade.RequeueItemProcessing(transaction, task, message.Reason, RequeueReason.From(message.ReasonMessage), consumeContext);
         }
     }
 }

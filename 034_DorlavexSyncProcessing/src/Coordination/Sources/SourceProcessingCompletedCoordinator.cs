@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using System.Data.Entity;
 using System.Linq;
 using Util;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class SourceProcessingCompletedCoordinator : IMessageConsumer<SourceProcessingCompleted>

@@ -10,8 +10,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using Util;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class SourceProcessingFailedCoordinator : IMessageConsumer<SourceProcessingFailed>

@@ -6,8 +6,6 @@ using Processing.Endpoints;
 using Server;
 using Server.UploadSession;
 using System.Threading.Tasks;
-using Dorlavex.Sync.Server.CrossRuntime.Interfaces.RuntimeFacades;
-using RuntimeModels;
 using NLog;
 
 internal class SourceUnableToProcessCoordinator : IMessageConsumer<SourceUnableToProcess>
@@ -44,7 +42,7 @@ internal class SourceUnableToProcessCoordinator : IMessageConsumer<SourceUnableT
                     task.Status);
             }
             
-            await QueueFacade.RequeueSourceProcessing(transaction, task, message.Reason, message.ReasonMessage, consumeContext);
+            await QueueFacade.RequeueSourceProcessing(transaction, task, message.Reason, RequeueReason.From(message.ReasonMessage), consumeContext);
         }
     }
 }
