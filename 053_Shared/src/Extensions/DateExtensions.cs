@@ -9,6 +9,15 @@ namespace Shared.Extensions
         public const string DorlavexDateFormat = "yyyy-MM-dd";
         public const string DorlavexDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
 
+        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        /// <summary>
+        /// Milliseconds since 1970-01-01 (as a browser's Date.getTime() reads a time); an unspecified
+        /// kind is taken as UTC.
+        /// </summary>
+        public static long GetTime(this DateTime value) =>
+            (long)((value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value) - UnixEpoch).TotalMilliseconds;
+
         /// <summary>
         /// Hours (which may pass 24), minutes and seconds: 1 day 2:03:04 is "26:03:04".
         /// </summary>

@@ -1,0 +1,37 @@
+using System;
+using System.Globalization;
+using System.Threading;
+
+namespace Shared
+{
+    /// <summary>
+    /// Runs a block under another culture: the thread's culture and UI culture are set on creation
+    /// and put back when the context is disposed.
+    /// </summary>
+    public sealed class CultureContext : IDisposable
+    {
+        /// <summary>The culture the program reads and writes values in when no user's language applies (English, British).</summary>
+        public static readonly CultureInfo DorlavexStandardCulture = CultureInfo.GetCultureInfo("en-GB");
+
+        private readonly CultureInfo originalCulture;
+        private readonly CultureInfo originalUICulture;
+
+        private CultureContext(CultureInfo culture)
+        {
+            originalCulture = Thread.CurrentThread.CurrentCulture;
+            originalUICulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentUICulture = culture;
+        }
+
+        public static IDisposable AsCulture(CultureInfo culture) => new CultureContext(culture);
+
+        public static IDisposable AsDorlavexStandardCulture() => new CultureContext(DorlavexStandardCulture);
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = originalCulture;
+            Thread.CurrentThread.CurrentUICulture = originalUICulture;
+        }
+    }
+}
