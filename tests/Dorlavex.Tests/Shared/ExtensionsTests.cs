@@ -4,7 +4,7 @@ using CSharpFunctionalExtensions;
 using Shared.Extensions;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class ExtensionsTests
     {

@@ -5,7 +5,7 @@ using Shared.Hashing;
 using Shared.Time;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class TimeAndGuidTests
     {

@@ -6,7 +6,7 @@ using Shared.Sql.Connection;
 using Shared.Sql.MSSqlErrorNumber;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class SqlHelpersTests
     {

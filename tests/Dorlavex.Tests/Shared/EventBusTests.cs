@@ -4,7 +4,7 @@ using Shared.EventBus;
 using Shared.Logging.Logger.ApplicationErrors;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class EventBusTests
     {

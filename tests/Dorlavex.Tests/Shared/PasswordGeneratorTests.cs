@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 using Generator = Shared.PasswordGenerator.PasswordGenerator;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class PasswordGeneratorTests
     {

@@ -3,7 +3,7 @@ using Dorlavex.Cache;
 using Shared.Cache;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class CacheTests
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Shared.Logging.Logger;
 using Xunit;
 
-namespace Dorlavex.Tests.SharedB
+namespace Dorlavex.Tests.Shared
 {
     public class LoggerTests
     {
