@@ -1,15 +1,10 @@
-using Dorlavex.Database.Builder;
-using Dorlavex.Database.Builder.Steps;
-using Dorlavex.Database.Builder.Steps.StepInitializer;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.DatabaseBuild.Steps;
 using Dorlavex.Master.Helpers.Installation;
-using Dorlavex.Master.IntegrityJobs.Support;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Entities;
-using Dorlavex.Vogen.TypeConverters;
 using Shared.Sql;
 using Shared.Sql.Connection;
 using CSharpFunctionalExtensions;

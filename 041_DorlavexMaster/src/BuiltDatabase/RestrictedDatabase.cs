@@ -1,5 +1,5 @@
 using Dorlavex.Database.Metadata;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 namespace Dorlavex.Master.BuiltDatabase
 {

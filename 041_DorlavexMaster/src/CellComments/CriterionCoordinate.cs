@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Dorlavex.Master.Models.CellComments;
+using Column = Dorlavex.Master.Models.CellComments.Column;
+using ColumnType = Dorlavex.Master.Models.CellComments.ColumnType;
 using static Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Master.CellComments

@@ -7,7 +7,7 @@ using Dorlavex.Database.Metadata;
 using Dorlavex.FS.Queries;
 using Dorlavex.Master.Connections;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Dorlavex.Query;
 using Dorlavex.Query.ListEntities;
 using Shared.Sql.Connection;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
-using Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Master.CellComments;
 

@@ -1,9 +1,11 @@
 using Dorlavex.Database;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Models.CellComments;
+using Column = Dorlavex.Master.Models.CellComments.Column;
+using ColumnType = Dorlavex.Master.Models.CellComments.ColumnType;
 using Dorlavex.QueryModels;
 using static Dorlavex.QueryModels.QueryXml;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using System.Text.RegularExpressions;
 using CellCommentDto = Dorlavex.Master.CellComments.CellCommentDto;
 using Criteria = Dorlavex.QueryModels.QueryXml.Criteria;

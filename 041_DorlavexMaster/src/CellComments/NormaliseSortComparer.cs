@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Dorlavex.QueryModels.QueryXml;
 
 namespace Dorlavex.Master.CellComments
 {

@@ -5,9 +5,7 @@ using System.Linq;
 using Dorlavex.FS.Models;
 using Dorlavex.Master.Models.CellComments;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.QueryXml;
-using Dorlavex.QueryModels.QueryXml.Financial;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 
 using Selection = Dorlavex.Master.Models.CellComments.Selection;
 

@@ -3,10 +3,7 @@ using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.Metadata.Property;
-using Dorlavex.Master.Abstractions.AppGeneratedItems;
 using Dorlavex.Master.Contexts;
-using Dorlavex.Master.Handlers.Grouping.CreateGrouping;
 using Dorlavex.Master.Models;
 
 namespace Dorlavex.Master.Groupings

@@ -7,7 +7,6 @@ using Dorlavex.ETL;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Master.Contexts;
-using Dorlavex.Master.Abstractions.AppGeneratedItems;
 using Dorlavex.Master.Databases;
 using Dorlavex.Master.Databases.Design;
 using Dorlavex.Master.Entities;
@@ -19,7 +18,6 @@ using Dorlavex.Sync.Entities;
 using SourceType = Dorlavex.ETL.SyncSources.SourceType;
 using Design = Dorlavex.Master.Databases.Design;
 using Shared.DateTimeProvider;
-using Shared.Sql.Extensions;
 
 namespace Dorlavex.Master.Groupings
 {

@@ -13,7 +13,6 @@ using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Shared.Exceptions;
 using Shared.Sql.Connection;
-using Shared.Sql.Extensions;
 
 namespace Dorlavex.Master.Groupings
 {

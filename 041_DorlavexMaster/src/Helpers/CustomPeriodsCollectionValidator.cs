@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.Entities;
-using Dorlavex.Master.Models.Project.Periods.Custom.Validation;
 using Shared.Exceptions;
 using Shared.Validation;
 

@@ -1,6 +1,6 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.Constants;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Helpers.DatabaseBuild.Repairing;
 using Dorlavex.Master.Helpers.DatabaseBuild.Repositories;

@@ -4,7 +4,6 @@ using Shared.Logging.Destination;
 using Shared.Logging.Destination.EventLog;
 using Shared.Logging.Entry;
 using Shared.Logging.Entry.EventLog;
-using Shared.Logging.Extensions;
 using Shared.Sql.Connection;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.Master.PostSyncActions.Jobs;
 using Dorlavex.Models;
 using Dorlavex.ProcessedQueryResult;

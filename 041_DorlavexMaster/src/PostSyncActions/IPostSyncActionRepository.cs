@@ -3,7 +3,6 @@ using System.Data;
 using CSharpFunctionalExtensions;
 using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.ETL.SyncSources;
-using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Shared.ContextHelpers;
 using Shared.Helpers;

@@ -4,9 +4,7 @@ using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.ETL.PostSyncActions.Jobs;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
-using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
-using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.Revert;
 using Shared.Helpers;
 

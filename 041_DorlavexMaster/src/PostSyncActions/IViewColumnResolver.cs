@@ -1,4 +1,3 @@
-using Dorlavex.Master.PostSyncActions.Execution;
 
 namespace Dorlavex.Master.PostSyncActions
 {

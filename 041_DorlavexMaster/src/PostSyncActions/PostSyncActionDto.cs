@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dorlavex.ETL.Batch;
 using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.Master.Models.Solutions;
 using Dorlavex.Master.PostSyncActions.Jobs;

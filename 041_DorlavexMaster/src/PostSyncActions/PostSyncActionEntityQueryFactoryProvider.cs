@@ -1,4 +1,3 @@
-using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Sync.Entities;
 using Shared.ContextHelpers;

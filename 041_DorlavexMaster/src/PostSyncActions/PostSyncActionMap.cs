@@ -8,9 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.PostSyncActions.Jobs;
-using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
-using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.StagingItemTemplates;
 using Shared.Extensions;
 

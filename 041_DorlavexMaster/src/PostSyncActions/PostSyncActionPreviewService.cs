@@ -4,7 +4,6 @@ using Dorlavex.ETL.PostSyncActions.Jobs;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Master.App;
 using Dorlavex.Master.Handlers.SqlPreview;
-using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.Master.PostSyncActions.Jobs;
 using Dorlavex.Master.PostSyncActions.StagingItemTemplates;
 using Dorlavex.Master.SyncSources;

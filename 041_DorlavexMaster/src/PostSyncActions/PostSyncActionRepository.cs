@@ -3,18 +3,13 @@ using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using CSharpFunctionalExtensions;
-using Dorlavex.DbExceptionEngine;
-using Dorlavex.DbExceptionEngine.Rules.SqlServer;
 using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Master.SyncSources;
 using Dorlavex.Query;
-using Dorlavex.QueryModels.PostgreSql.SpecialCommands.Data;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Server.Sql;
-using Dorlavex.Vogen;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.PostSyncActions

@@ -25,7 +25,7 @@ namespace Dorlavex.Master.PostSyncActions
     /// the guards first, then load the sync source collection and resolve the parent source before
     /// creating or updating an action.
     /// </summary>
-    public class PostSyncActionServiceBase
+    public partial class PostSyncActionServiceBase
     {
         private readonly IAuthorisationRequestor _authorisationRequestor;
         private readonly ISyncSourceRepository _syncSourceRepository;

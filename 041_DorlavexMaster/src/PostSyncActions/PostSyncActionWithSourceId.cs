@@ -1,10 +1,8 @@
-using Dorlavex.ETL.Connections;
 using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Master.PostSyncActions.Jobs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Master.PostSyncActions.StagingItemTemplates;
-using Dorlavex.SharedModels.Connections;
 using CSharpFunctionalExtensions;
 using System;
 using System.Linq;

@@ -12,7 +12,6 @@ using Dorlavex.Sync.DataLoad.SessionColumns;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Processing.Item;
 using Dorlavex.Sync.Processing.Source.PostSyncActions;
-using Dorlavex.SharedModels.Connections;
 using Dorlavex.SharedModels.CustomActions;
 using Dorlavex.SharedModels.Sync;
 using Shared.Exceptions;

@@ -1,6 +1,5 @@
 using Dorlavex.Master.Caches;
 using Dorlavex.Master.Handlers.SqlPreview;
-using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.SharedModels;
 using Shared.Exceptions;
 

@@ -1,14 +1,12 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
-using Dorlavex.Master.Constants.Refresh;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Item;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Helpers.DatabaseBuild.DataItem;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Master.Utilities;
 
 namespace Dorlavex.Master.RealTime
 {

@@ -1,4 +1,3 @@
-using Dorlavex.Master.BFP.BudgetRetrieval.Base;
 using Dorlavex.Master.BFP.Models;
 
 

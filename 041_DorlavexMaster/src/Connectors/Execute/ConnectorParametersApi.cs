@@ -1,7 +1,6 @@
 using System;
 using CSharpFunctionalExtensions;
 using Dorlavex.SharedModels.CustomActions;
-using Dorlavex.SharedModels.Extensions;
 
 namespace Dorlavex.Master.Connectors.Execute;
 

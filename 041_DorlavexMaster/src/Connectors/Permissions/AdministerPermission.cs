@@ -1,5 +1,4 @@
 using Dorlavex.SharedModels;
-using Dorlavex.Master.Values;
 using Dorlavex.Master.Repositories;
 
 namespace Dorlavex.Master.Connectors.Permissions

@@ -1,14 +1,10 @@
 using Dorlavex.Master.Abstractions.DTO;
 using Dorlavex.Master.DataProvenance;
-using Dorlavex.SharedModels.Service.DatabaseService.Request.Groupings;
 using CSharpFunctionalExtensions;
 using Dorlavex.ETL;
 using Dorlavex.ETL.DatabaseDesigns;
-using Dorlavex.Master.Databases.Design.Commands;
-using Dorlavex.Master.Databases.Design.RefreshPlanning;
 using Dorlavex.Master.Groupings;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Master.Models.Schema;
 using RelationalAssociation = Dorlavex.Master.Databases.Design.Commands.RelationalAssociation;
 
 namespace Dorlavex.Master.Databases.Design

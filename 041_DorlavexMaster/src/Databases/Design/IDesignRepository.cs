@@ -1,5 +1,3 @@
-using Dorlavex.Master.Databases.Design.Commands;
-using Dorlavex.Master.Databases.Design.RefreshPlanning;
 using Dorlavex.Master.Models.Project;
 using CSharpFunctionalExtensions;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CSharpFunctionalExtensions;
-using Dorlavex.SharedModels.Service.DatabaseService.Request.Groupings;
 
 namespace Dorlavex.Master.Databases.Design
 {

@@ -1,7 +1,6 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.FluentSql;
 using Dorlavex.FluentSql.Expression;
-using Dorlavex.SqlParser;
 using System;
 using System.Linq;
 

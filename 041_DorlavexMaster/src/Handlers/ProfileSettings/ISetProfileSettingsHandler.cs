@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Shared.Http.Nancy;
 using Dorlavex.Master.Models;
 
 namespace Dorlavex.Master.Handlers.ProfileSettings

@@ -1,4 +1,3 @@
-using Dorlavex.Database.SQL;
 using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Repositories;
 using Shared.Sql.Connection;

@@ -1,11 +1,8 @@
-using Dorlavex.Master.CommunicationWith.WebApis;
 using Dorlavex.Master.Helpers.HTTP;
 using Dorlavex.Master.SyncSources;
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.Sync.CrossRuntime.WebApi;
-using Dorlavex.Sync.Entities.Enums;
 using Dorlavex.Sync.Server.Exceptions;
-using Dorlavex.Sync.Server.Extensions;
 using Dorlavex.Sync.Server.MappingExtensions;
 using Dorlavex.Sync.Server.Services;
 using Dorlavex.SharedModels.CustomActions;

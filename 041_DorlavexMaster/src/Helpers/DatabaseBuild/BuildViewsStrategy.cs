@@ -59,7 +59,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
         /// Equality is by Name alone, so two strategies with the same Name compare equal whatever
         /// their type.
         /// </summary>
-        protected override IEnumerable<IComparable> GetEqualityComponents()
+        protected override IEnumerable<object> GetEqualityComponents()
         {
             yield return this.Name;
         }

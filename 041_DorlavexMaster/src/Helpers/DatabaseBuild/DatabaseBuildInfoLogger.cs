@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using CSharpFunctionalExtensions;
 using NLog;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Entities;

@@ -1,12 +1,11 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.Database;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.BFP.BudgetCatchUp;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Item;
-using Dorlavex.Master.Helpers.Analytics;
 using Dorlavex.Master.Helpers.DatabaseBuild.DataItem;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
 using Dorlavex.Master.Helpers.DatabaseBuild.PhysicalDatabase;
@@ -29,7 +28,6 @@ using System.Threading;
 using NLog;
 using Dorlavex.FS.Models;
 using Dorlavex.Master.Abstractions.Connection;
-using Dorlavex.Sync.Server.ItemData.Statistics;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild;
 

@@ -1,15 +1,12 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.Database;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Contexts.Query;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.PhysicalDatabase;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Models.NewQuery.Analysis;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Master.Models.Query;
-using Dorlavex.Sync.Models;
 using Shared;
 using Shared.CQS;
 using Shared.Extensions;

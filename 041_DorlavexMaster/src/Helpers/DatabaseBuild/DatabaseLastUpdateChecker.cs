@@ -9,7 +9,6 @@ using Dorlavex.Identity;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.DataProvenance;
-using Dorlavex.Master.Helpers.Connection;
 using Dorlavex.Sync.Server.Item;
 using Shared.Extensions;
 using Shared.Logging.Logger.ApplicationErrors;

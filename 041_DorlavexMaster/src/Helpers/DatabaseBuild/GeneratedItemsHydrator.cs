@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using NLog;
 using Dorlavex.Constants.ETL;
-using Dorlavex.Master.Abstractions.AppGeneratedItems;
 using Dorlavex.Master.Abstractions.Connection;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
 using Dorlavex.Sync.CrossRuntime.ColumnContract.Mapping;

@@ -1,4 +1,3 @@
-using Dorlavex.Master.ETL.DimensionTables;
 using Dorlavex.Master.Models.Project;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild

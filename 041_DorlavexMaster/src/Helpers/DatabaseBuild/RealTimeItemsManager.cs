@@ -4,7 +4,6 @@ using System.Linq;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Server.Item;
-using Dorlavex.Sync.Server.ItemData.Statistics;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild

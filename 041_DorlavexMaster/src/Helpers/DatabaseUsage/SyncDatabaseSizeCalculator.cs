@@ -1,4 +1,3 @@
-using Dorlavex.Database.Connection;
 using Shared.Sql.Connection;
 using System.Linq;
 

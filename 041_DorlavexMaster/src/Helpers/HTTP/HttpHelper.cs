@@ -3,7 +3,6 @@ using Flurl.Http;
 using Newtonsoft.Json.Linq;
 using Dorlavex.SharedModels.CustomActions;
 using Shared.Extensions;
-using Shared.Helpers.JArrayToDataTableConverter;
 using System;
 using System.Data;
 using System.Net.Http;

@@ -1,4 +1,3 @@
-using Dorlavex.Database.Connection;
 using NLog;
 using Dorlavex.Database;
 using Shared;

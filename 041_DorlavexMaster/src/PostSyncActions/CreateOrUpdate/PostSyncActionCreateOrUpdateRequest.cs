@@ -10,7 +10,6 @@ using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.PostSyncActions.Jobs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Master.PostSyncActions.StagingItemTemplates;
-using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.Master.SyncSources;
 
 

@@ -1,23 +1,15 @@
 using CSharpFunctionalExtensions;
-using Dorlavex.DbExceptionEngine;
 using Dorlavex.ETL.PostSyncActions;
 using Dorlavex.ETL.SyncSources;
-using Dorlavex.Master.CodeAnalysis;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Query;
-using Dorlavex.Query.SpecialCommands.Filter;
-using Dorlavex.Sharedmodels.PostgreSql.SqlModels;
 using Dorlavex.Sync;
 using Dorlavex.Sync.Server;
-using Dorlavex.Sync.Server.Sql;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using Dorlavex.Database.RepositoryTools;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Scripting.ScriptHistories;
-using Dorlavex.Sync.Server.Mapping;
 
 namespace Dorlavex.Master.PostSyncActions.PostSyncActionHistories
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.Master.Databases.Edit.Commands.Visitors;
-using Dorlavex.Master.Databases.Edit.Values;
 
 namespace Dorlavex.Master.Databases.Edit.Commands
 {

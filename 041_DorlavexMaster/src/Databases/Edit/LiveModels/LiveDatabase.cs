@@ -1,9 +1,7 @@
 using System;
 using Dorlavex.Database;
 using Dorlavex.Database.Options;
-using Dorlavex.Master.Databases.Database.Projects;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Master.Models.Streams;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.Databases.Edit.LiveModels;

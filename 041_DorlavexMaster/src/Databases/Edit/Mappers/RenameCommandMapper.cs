@@ -3,7 +3,6 @@ using CSharpFunctionalExtensions;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.Master.Databases.Edit.Commands;
 using Dorlavex.Master.Databases.Edit.Dto;
-using Dorlavex.Master.Databases.Edit.Values;
 
 using static CSharpFunctionalExtensions.Result;
 

@@ -1,4 +1,3 @@
-using Dorlavex.Master.Abstractions.Connector;
 using Shared.Time;
 using System;
 using System.Text;

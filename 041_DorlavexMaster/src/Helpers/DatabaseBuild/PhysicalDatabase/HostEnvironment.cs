@@ -6,7 +6,6 @@ using CSharpFunctionalExtensions;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
 using Shared.Extensions;
 using Shared.Sql.Connection;
-using Shared.Sql.DTOs;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.PhysicalDatabase;
 

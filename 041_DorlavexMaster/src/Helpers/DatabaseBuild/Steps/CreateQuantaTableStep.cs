@@ -2,7 +2,7 @@ using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Constants.ETL;
 using Shared;
 using Shared.Extensions;

@@ -1,5 +1,4 @@
 using Dorlavex.ETL;
-using Dorlavex.FS.Enums;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
 using Dorlavex.Master.Models.Project;

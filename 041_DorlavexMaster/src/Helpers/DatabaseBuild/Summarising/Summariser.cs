@@ -1,5 +1,5 @@
 using Dorlavex.Constants.ETL;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Quanta;

@@ -1,5 +1,4 @@
 using CSharpFunctionalExtensions;
-using Dorlavex.Master.Databases.Edit.Values;
 using System;
 using System.Collections.Generic;
 

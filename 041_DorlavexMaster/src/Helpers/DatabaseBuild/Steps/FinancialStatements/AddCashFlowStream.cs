@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Master.DBModels;
 using Dorlavex.Master.Models.Project;
 using Shared.CQS;
 

@@ -1,5 +1,4 @@
 using Dorlavex.Master.Contexts.Item;
-using Dorlavex.Master.DBModels;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
 using Dorlavex.Master.Models.Project;
 using Shared.CQS;

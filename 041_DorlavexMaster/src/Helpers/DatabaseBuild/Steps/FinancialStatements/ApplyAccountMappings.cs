@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dorlavex.Master.DBModels;
 using Dorlavex.Master.Models.Project;
 using Shared.CQS;
 

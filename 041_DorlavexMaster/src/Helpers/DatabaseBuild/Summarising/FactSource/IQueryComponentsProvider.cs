@@ -1,4 +1,4 @@
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods;
 using Dorlavex.Master.Models.Project;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Sql;
 using Shared.Sql;

@@ -1,5 +1,5 @@
 using System;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
 {

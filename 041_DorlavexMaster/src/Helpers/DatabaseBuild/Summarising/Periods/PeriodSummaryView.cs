@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource;
 using Dorlavex.Master.Models.Project;
 

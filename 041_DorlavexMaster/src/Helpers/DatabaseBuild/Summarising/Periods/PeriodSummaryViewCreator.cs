@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Query;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Sql;

@@ -1,7 +1,6 @@
 using System;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource;
-using Dorlavex.Query.Constants;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
 {

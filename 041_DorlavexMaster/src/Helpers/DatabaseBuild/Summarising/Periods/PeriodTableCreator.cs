@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Constants.ETL;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Models;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods

@@ -1,6 +1,6 @@
 using System;
 using Dorlavex.Constants.ETL;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
 {

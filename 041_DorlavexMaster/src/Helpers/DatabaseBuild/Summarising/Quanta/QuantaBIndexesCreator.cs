@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dorlavex.Constants.ETL;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Quanta
 {
