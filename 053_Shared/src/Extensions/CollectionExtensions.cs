@@ -97,5 +97,11 @@ namespace Shared.Extensions
         public static IEnumerable<T> OrEmpty<T>(this IEnumerable<T> items) => items ?? Enumerable.Empty<T>();
 
         public static IEnumerable<T> OrEmptyIfNull<T>(this IEnumerable<T> items) => items ?? Enumerable.Empty<T>();
+
+        /// <summary>
+        /// The items without the given instance (compared by reference, so equal copies stay).
+        /// </summary>
+        public static IEnumerable<T> ExceptReference<T>(this IEnumerable<T> items, T item) where T : class =>
+            items.Where(i => !ReferenceEquals(i, item));
     }
 }

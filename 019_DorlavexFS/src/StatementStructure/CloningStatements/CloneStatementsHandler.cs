@@ -30,7 +30,7 @@ namespace Dorlavex.FS.StatementStructure.CloningStatements
 				var efStatement = new EFStatement();
 				// Keys and global IDs are excluded so the copy gets fresh ones rather than
 				// colliding with the source.
-				efStatement.CopyProperties(statementToClone, exclusions: ExcludedStatementProperties);
+				efStatement.CopyProperties(statementToClone, readOnlyProperties: ExcludedStatementProperties);
 				efStatement.GlobalID = Guid.NewGuid();
                 
                 // Category and Classification statements point at the matching dimensions in the
@@ -63,7 +63,7 @@ namespace Dorlavex.FS.StatementStructure.CloningStatements
 			foreach (var statementDetail in statementDetails)
 			{
 				var efStatementDetail = new EFStatementDetail();
-				efStatementDetail.CopyProperties(statementDetail, exclusions: ExcludedStatementDetailProperties);
+				efStatementDetail.CopyProperties(statementDetail, readOnlyProperties: ExcludedStatementDetailProperties);
 				efStatementDetails.Add(efStatementDetail);
 			}
 			return efStatementDetails;
