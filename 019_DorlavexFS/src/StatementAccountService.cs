@@ -29,8 +29,8 @@ namespace Dorlavex.FS
         /// </summary>
         public IEnumerable<string> GetProfitAndLossAccountCodes(Database.Metadata.DatabaseMetadata databaseMetadata)
         {
-            var getP2L = DimensionEntities.GetSql(databaseMetadata, dimensionName: "Account", filter: DimensionEntities.IsProfitAndLossStream,
-                defaultDatabaseAlias: databaseMetadata.DatabaseName);
+            var getP2L = DimensionEntities.GetSql(databaseMetadata, dimensionName: "Account", streamSelector: DimensionEntities.IsProfitAndLossStream,
+                databaseName: databaseMetadata.DatabaseName);
 
                 return MasterSqlConnectionCache.WrappedSqlConnection.DataTable(getP2L)
                     .AsEnumerable()
