@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Shared.EventBus;
-using Shared.ExceptionNotification;
 
 namespace Dorlavex.Sync.Processing.Events
 {

@@ -18,5 +18,10 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
         public string Type { get; set; }
 
         public int Sequence { get; set; }
+
+        /// <summary>
+        /// The type code the user chose for the column in place of <see cref="Type"/>, or null.
+        /// </summary>
+        public string UserDefinedType { get; set; }
     }
 }

@@ -51,7 +51,7 @@ namespace Shared.Sql.Connection
         void DropView(string viewName, string schema = "dbo");
         void CreateTable(string tableName, IEnumerable<(string, string)> columns, string schema = "dbo");
         IEnumerable<string> GetColumnNames(string tableName, string schema = "dbo");
-        IEnumerable<(string name, string type)> GetColumnNamesWithType(string tableName, string schema = "dbo");
+        IEnumerable<(string name, string type, bool isNullable)> GetColumnNamesWithType(string tableName, string schema = "dbo");
 
         DataTable RowLimitedDataTable(string sql, int maxRows, TimeSpan? timeout = null, params DbParameter[] parameters);
 

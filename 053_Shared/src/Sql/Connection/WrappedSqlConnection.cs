@@ -563,11 +563,40 @@ alter database {b} set multi_user;");
             return GetColumnNamesWithType(tableName, schema).Select(c => c.name).ToList();
         }
 
-        public IEnumerable<(string name, string type)> GetColumnNamesWithType(string tableName, string schema = "dbo")
+        /// <summary>
+        /// The table's columns in order, each with its full type (nvarchar(50), decimal(18,2), nvarchar(max)) and whether it allows NULL.
+        /// </summary>
+        public IEnumerable<(string name, string type, bool isNullable)> GetColumnNamesWithType(string tableName, string schema = "dbo")
         {
-            var table = DataTable("select [COLUMN_NAME], [DATA_TYPE] from INFORMATION_SCHEMA.COLUMNS where [TABLE_SCHEMA] = @schema and [TABLE_NAME] = @table order by [ORDINAL_POSITION]",
+            var table = DataTable(@"select [COLUMN_NAME], [DATA_TYPE], [CHARACTER_MAXIMUM_LENGTH], [NUMERIC_PRECISION], [NUMERIC_SCALE], [DATETIME_PRECISION], [IS_NULLABLE]
+from INFORMATION_SCHEMA.COLUMNS where [TABLE_SCHEMA] = @schema and [TABLE_NAME] = @table order by [ORDINAL_POSITION]",
                 new SqlParameter("@schema", schema ?? "dbo"), new SqlParameter("@table", tableName));
-            return table.Rows.Cast<DataRow>().Select(r => ((string)r[0], (string)r[1])).ToList();
+            return table.Rows.Cast<DataRow>().Select(r => ((string)r[0], FullTypeName(r), string.Equals((string)r[6], "YES", StringComparison.OrdinalIgnoreCase))).ToList();
+        }
+
+        private static string FullTypeName(DataRow row)
+        {
+            var dataType = (string)row[1];
+            switch (dataType.ToLowerInvariant())
+            {
+                case "char":
+                case "nchar":
+                case "varchar":
+                case "nvarchar":
+                case "binary":
+                case "varbinary":
+                    var length = Convert.ToInt32(row[2]);
+                    return $"{dataType}({(length == -1 ? "max" : length.ToString(System.Globalization.CultureInfo.InvariantCulture))})";
+                case "decimal":
+                case "numeric":
+                    return $"{dataType}({Convert.ToInt32(row[3])},{Convert.ToInt32(row[4])})";
+                case "datetime2":
+                case "datetimeoffset":
+                case "time":
+                    return $"{dataType}({Convert.ToInt32(row[5])})";
+                default:
+                    return dataType;
+            }
         }
 
         /// <summary>
