@@ -7,7 +7,6 @@ using Dorlavex.Sync.CrossRuntime.ColumnContract;
 using Dorlavex.Sync.CrossRuntime.Normalizers;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Server.Extensions;
 using Dorlavex.Sync.Server.Item.Columns;
 using Shared.Extensions;
 using System;
