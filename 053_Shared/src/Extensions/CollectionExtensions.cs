@@ -15,6 +15,11 @@ namespace Shared.Extensions
             return dictionary.TryGetValue(key, out var value) ? value : default;
         }
 
+        /// <summary>
+        /// Leaves out null elements; stays a query, so a database provider runs the filter.
+        /// </summary>
+        public static IQueryable<T> WhereNotNull<T>(this IQueryable<T> items) where T : class => items.Where(item => item != null);
+
         public static void AddIfNotNull<T>(this ICollection<T> collection, T item)
         {
             if (item != null) collection.Add(item);

@@ -5,8 +5,7 @@ namespace Dorlavex.Master.Abstractions.Connection
     /// <summary>
     /// Opens read-committed connections to the sync database.
     /// </summary>
-    public interface IIsolatedReadCommittedSyncSqlConnectionFactory
+    public interface IIsolatedReadCommittedSyncSqlConnectionFactory : IBoundSqlConnectionFactory
     {
-        IWrappedSqlConnection CreateSqlConnection();
     }
 }
