@@ -103,7 +103,7 @@ namespace Dorlavex.Sync.Processing.Consumers
                     () => SyncEntities.ItemProcessingTasks.Find(message.TaskID),
                     "Fetched item processing task entity.");
 
-                if (checkResult.ResultCode == PreProcessingCheckResultCode.NoProblemsFound)
+                if (checkResult.ResultCode == PreProcessingCheckResultCode.TaskInNonProcessableStatus_Abort)
                 {
                     return;
                 }

@@ -83,7 +83,7 @@ namespace Dorlavex.Sync.Processing.Consumers
 					() => SyncEntities.SourceProcessingTasks.Find(message.TaskID),
 					"Fetched source processing task entity.");
 
-				if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.Continue)
+				if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.AllChecksPassed_Process)
 				{
 					// 1. Proceed with local processing of item
 				}
@@ -106,7 +106,7 @@ namespace Dorlavex.Sync.Processing.Consumers
 					// 2. Reschedule processing until item is available
 					UnableToProcessReason reason = preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.RelatedDatabaseBuildInProgress_CannotProcessYet
 						? UnableToProcessReason.RelatedDatabaseBuildInProgress
-						: UnableToProcessReason.ImportFileIsNotReadyForProcessing;
+						: UnableToProcessReason.UploadSessionNotReadyForProcessing;
 
 					// Not-ready states go to the coordinator with no delay; this consumer does not
 					// requeue the message itself.
