@@ -168,7 +168,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 			// A session that is already complete, failed or cancelled is silently ignored. This
 			// makes a repeated end call a no-op instead of an error.
 			var itemUploadSession = GetItemUploadSession(itemID);
-			if (itemUploadSession.Status == Dorlavex.Constants.Sync.UploadSessionStatus.Open)
+			if (itemUploadSession.Status == Dorlavex.Constants.Sync.UploadSessionStatus.OPEN)
 			{
 				// Items with unprocessed column mappings go through the queued processing path.
 				// Otherwise the item is ended inline without enqueuing a task.
@@ -211,7 +211,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 				// completion here, unlike in FailSource.
 				ValidateContainsOnlyCompletedItemUploadSessionsOrThrow(uploadSession);
 				uploadSession.EndTime = DateTimeProvider.GetDateTimeUtcNow();
-				uploadSession.Status = UploadSessionStatus.Complete;
+				uploadSession.Status = UploadSessionStatus.COMPLETE;
 				if (SyncProcessingStrategy == SyncProcessingStrategy.Deferred_NoBlocking)
 				{
 					uploadSession.SourceLog.Source.Status = Constants.Sync.SourceStatus.ProcessingPending;
@@ -251,7 +251,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 		    // The single SaveChanges below persists both.
 		    var itemUploadSession = GetOpenItemUploadSessionOrThrow(itemID);
 			itemUploadSession.EndTime = DateTimeProvider.GetDateTimeUtcNow();
-			itemUploadSession.Status = UploadSessionStatus.Failed;
+			itemUploadSession.Status = UploadSessionStatus.FAILED;
 			var syncFailCommand = TerminationCommandFactory.CreateItemSyncFailCommandForDeferredProcessing(itemID, itemUploadSession.ItemLogID, message, HasMoreProcessingInFlightForSameItem(itemID));
 			ItemSyncFailCommandHandler.Handle(syncFailCommand);
 			SyncEntities.SaveChanges();
@@ -279,7 +279,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
             // Only still-open item sessions block the failure.
             ValidateContainsOnlyEndStatedItemUploadSessionsOrThrow(uploadSession, message);
 			uploadSession.EndTime = DateTimeProvider.GetDateTimeUtcNow();
-			uploadSession.Status = UploadSessionStatus.Failed;
+			uploadSession.Status = UploadSessionStatus.FAILED;
 			SyncEntities.SaveChanges();
 		    // The failed status is saved before the pointer moves, so the next ordered source does
 		    // not see this session as open. The fail command is handled only afterwards, so if the
@@ -315,7 +315,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
         private EFItemUploadSession GetOpenItemUploadSessionOrThrow(int itemID)
 		{
 			var itemUploadSession = GetItemUploadSession(itemID);
-			if (itemUploadSession.Status != UploadSessionStatus.Open)
+			if (itemUploadSession.Status != UploadSessionStatus.OPEN)
 			{
 				throw new InvalidOperationException($"No open item upload session found for item {itemID}.");
 			}
@@ -325,7 +325,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 		private void ValidateContainsOnlyCompletedItemUploadSessionsOrThrow(EFUploadSession uploadSession)
 		{
 			if (SyncEntities.ItemUploadSessions.Any(itemSession => itemSession.UploadSessionID == uploadSession.ID
-				&& itemSession.Status != UploadSessionStatus.Complete))
+				&& itemSession.Status != UploadSessionStatus.COMPLETE))
 			{
 				throw new InvalidOperationException($"Source {uploadSession.SourceID} Upload Session {uploadSession.ID} contains non complete item upload sessions.");
 			}
@@ -372,7 +372,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 			}
 
 			// A log without an upload session is reported the same way as a closed session.
-			if (sourceLog.UploadSession == null || sourceLog.UploadSession.Status != UploadSessionStatus.Open)
+			if (sourceLog.UploadSession == null || sourceLog.UploadSession.Status != UploadSessionStatus.OPEN)
 			{
 				throw new InvalidOperationException(Combine($"No open upload session found for source {sourceID}.", clientMessage));
 			}
@@ -382,7 +382,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 		private void CloseItemUploadSession(EFItemUploadSession itemUploadSession)
 		{
 			itemUploadSession.EndTime = DateTimeProvider.GetDateTimeUtcNow();
-			itemUploadSession.Status = UploadSessionStatus.Complete;
+			itemUploadSession.Status = UploadSessionStatus.COMPLETE;
 		}
 
 		private bool HasMoreProcessingInFlightForSameItem( int itemID )

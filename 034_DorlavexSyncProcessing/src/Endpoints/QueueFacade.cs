@@ -55,7 +55,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 				JobID = NewId.NextGuid().ToString(),
 				ItemID = itemUploadSession.ItemID,
 				ItemUploadSession = itemUploadSession,
-				Status = Constants.Sync.ProcessingStatus.Queued,
+				Status = Constants.Sync.ProcessingStatus.QUEUED,
 				CreateTime = DateTime.UtcNow
 			};
 			var serverPartition = PartitionStrategy.GetServerItemPartition(Subdomain);
@@ -84,7 +84,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 				JobID = NewId.NextGuid().ToString(),
 				SourceID = uploadSession.SourceID,
 				UploadSession = uploadSession,
-				Status = Constants.Sync.ProcessingStatus.Queued,
+				Status = Constants.Sync.ProcessingStatus.QUEUED,
 				CreateTime = DateTime.UtcNow,
 				
 			};
@@ -128,7 +128,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 		{
 			// RequeueCount grows by one on every requeue and is never reset here.
 			++processingTask.RequeueCount;
-			processingTask.Status = Constants.Sync.ProcessingStatus.Queued;
+			processingTask.Status = Constants.Sync.ProcessingStatus.QUEUED;
 			processingTask.LastRequeueTime = DateTime.UtcNow;
 			processingTask.LastRequeueReason = (string)reasonMessage;
 			SyncDbContext.SaveChanges();
