@@ -86,7 +86,7 @@ internal class ItemProcessingCompletedCoordinator : IMessageConsumer<ItemProcess
             return SynchronisationFactory.Create(
                 SyncEntities,
                 LockNameRegistry.GetForUploadSession(task.ItemUploadSession.UploadSessionID));
-        }, message: "Acquired synchronisation lock for upload session."))
+        }, messageTemplate: "Acquired synchronisation lock for upload session."))
         {
             uploadSession = Time(Logger, () =>
             {
@@ -108,12 +108,12 @@ internal class ItemProcessingCompletedCoordinator : IMessageConsumer<ItemProcess
                 var sourceProcessingTaskExists = Time(
                     Logger, 
                     () => DoesSourceProcessingTaskExist(uploadSession), 
-                    message: "Queried for existence of source processing task entity.");
+                    messageTemplate: "Queried for existence of source processing task entity.");
 
                 var allItemProcessingTasksCompleted = Time(
                     Logger, 
                     () => SyncEntities.ItemUploadSessions.HasAllItemProcessingTasksCompleted(uploadSession.ID), 
-                    message: "Queried for completion of all item processing tasks.");
+                    messageTemplate: "Queried for completion of all item processing tasks.");
 
                 Logger.Debug(
                     "Upload session {uploadSessionID} sourceProcessingTaskExists = {sourceProcessingTaskExists}, hasAllItemProcessingTasksCompleted = {allItemProcessingTasksCompleted}.",
@@ -130,7 +130,7 @@ internal class ItemProcessingCompletedCoordinator : IMessageConsumer<ItemProcess
                     await TimeAsync(
                         Logger,
                         () => QueueFacade.EnqueueSourceProcessing(uploadSession, synchronisation, consumeContext, consumeContext.CancellationToken),
-                        message: "Enqueued source processing and released synchronisation lock for upload session.");
+                        messageTemplate: "Enqueued source processing and released synchronisation lock for upload session.");
                 }
             }
         }
@@ -147,8 +147,8 @@ internal class ItemProcessingCompletedCoordinator : IMessageConsumer<ItemProcess
             var syncEndCommand = TerminationCommandFactory.CreateItemSyncEndCommandForDeferredProcessing(
                 task.ItemID,
                 itemLogForTask.GetValueOrThrow().ID, 
-                diffProcessInputHandlingVersion: null,
-                hasMoreInFlightProcessing: HasMoreProcessingInFlightForSameItem(task));
+                warningCount: null,
+                hasMoreProcessingInFlight: HasMoreProcessingInFlightForSameItem(task));
 
             SyncEndCommandHandler.Handle(syncEndCommand);
         }

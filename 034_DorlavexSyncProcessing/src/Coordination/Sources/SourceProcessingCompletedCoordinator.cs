@@ -73,7 +73,7 @@ internal class SourceProcessingCompletedCoordinator : IMessageConsumer<SourcePro
                 task.SourceID,
                 sourceLog.ID,
                 uploadSession.ID,
-                hasMoreInFlightProcessing: this.InflightProcessingForSourceInspector.HasMoreInFlightProcessing(
+                hasMoreProcessingInFlight: this.InflightProcessingForSourceInspector.HasMoreInFlightProcessing(
                     task.SourceID), syncLogKey);
 
             SyncEndCommandHandler.Handle(syncEndCommand);
