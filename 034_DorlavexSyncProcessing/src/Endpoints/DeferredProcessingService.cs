@@ -148,7 +148,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 				// Values 0 and 1 leave the item status untouched.
 				if ((int)SyncProcessingStrategy > 1)
 				{
-					SyncEntities.EFItems.Find(itemID).Status = Dorlavex.Constants.Sync.ItemStatus.ProcessingPending;
+					SyncEntities.EFItems.Find(itemID).Status = Dorlavex.Constants.Sync.Constants.ItemStatuses.PROCESSING_PENDING;
 				}
 
 				// The transaction is handed to the queue facade, which commits it after scheduling
@@ -214,7 +214,7 @@ namespace Dorlavex.Sync.Processing.Endpoints
 				uploadSession.Status = UploadSessionStatus.COMPLETE;
 				if (SyncProcessingStrategy == SyncProcessingStrategy.Deferred_NoBlocking)
 				{
-					uploadSession.SourceLog.Source.Status = Constants.Sync.SourceStatus.ProcessingPending;
+					uploadSession.SourceLog.Source.Status = Dorlavex.Constants.Sync.Constants.SourceStatuses.PROCESSING_PENDING;
 				}
 
 				var sourceProcessingTaskExists = DoesSourceProcessingTaskExist(uploadSession);
