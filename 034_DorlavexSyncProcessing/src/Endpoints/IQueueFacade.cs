@@ -8,19 +8,24 @@ using Shared.Transactions;
 
 namespace Dorlavex.Sync.Processing.Endpoints
 {
-	/// <summary>
-	/// Puts item and source processing tasks on their queues, first time or again.
-	/// </summary>
-	public interface IQueueFacade
-	{
-		Task<long> EnqueueItemProcessing(EFItemUploadSession itemUploadSession, IUnitOfWork unitOfWork, CancellationToken cancellationToken = default);
-
-		Task<long> EnqueueSourceProcessing(EFUploadSession uploadSession, IUnitOfWork unitOfWork, CancellationToken cancellationToken = default);
-
-		Task<long> EnqueueSourceProcessing(EFUploadSession uploadSession, IUnitOfWork unitOfWork, ConsumeContext consumeContext, CancellationToken cancellationToken);
-
-		Task RequeueItemProcessing(IUnitOfWork unitOfWork, EFItemProcessingTask itemProcessingTask, UnableToProcessReason unableToProcessReason, RequeueReason reasonMessage, ConsumeContext consumeContext);
-
-		Task RequeueSourceProcessing(IUnitOfWork unitOfWork, EFSourceProcessingTask sourceProcessingTask, UnableToProcessReason unableToProcessReason, RequeueReason reasonMessage, ConsumeContext consumeContext);
-	}
+    /// <summary>
+    /// Puts item and source processing tasks on queues in step with a unit of work.
+    /// </summary>
+    public interface IQueueFacade
+    {
+        /// <summary>
+        /// Returns the new task ID as long.
+        /// </summary>
+        Task<long> EnqueueItemProcessing(EFItemUploadSession uploadSession, IUnitOfWork unitOfWork, CancellationToken cancellationToken = default);
+        Task<long> EnqueueSourceProcessing(EFUploadSession uploadSession, IUnitOfWork unitOfWork, CancellationToken cancellationToken = default);
+        /// <summary>
+        /// Overload that sends through the given consume context.
+        /// </summary>
+        Task<long> EnqueueSourceProcessing(EFUploadSession uploadSession, IUnitOfWork unitOfWork, ConsumeContext consumeContext, CancellationToken cancellationToken = default);
+        /// <summary>
+        /// The reason enum picks the delay; RequeueReason carries the message to record.
+        /// </summary>
+        Task RequeueSourceProcessing(IUnitOfWork unitOfWork, EFSourceProcessingTask sourceProcessingTask, Contracts.UnableToProcessReason unableToProcessReason, RequeueReason reasonMessage, ConsumeContext consumeContext);
+        Task RequeueItemProcessing(IUnitOfWork unitOfWork, EFItemProcessingTask itemProcessingTask, Contracts.UnableToProcessReason unableToProcessReason, RequeueReason reasonMessage, ConsumeContext consumeContext);
+    }
 }

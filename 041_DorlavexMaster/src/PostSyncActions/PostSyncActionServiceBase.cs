@@ -1,6 +1,8 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Master.App;
+using Dorlavex.Master.Logging;
+using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.Master.SyncSources;
 using Dorlavex.SharedModels;
 using Shared.Exceptions;
@@ -12,9 +14,45 @@ namespace Dorlavex.Master.PostSyncActions
     /// Shared guards and lookups for the post sync action services. Each of them throws
     /// BadRequestException, so callers can rely on a valid source and action once they return.
     /// </summary>
-    public abstract partial class PostSyncActionServiceBase
+    public abstract class PostSyncActionServiceBase
     {
-        // Fields, constructor, guards and lookups: see PostSyncActionServiceBase.2.cs.
+        private readonly IAuthorisationRequestor _authorisationRequestor;
+        private readonly ISyncSourceRepository _syncSourceRepository;
+        private readonly ISessionSummaryProvider _sessionSummaryProvider;
+
+        protected PostSyncActionServiceBase(IAuthorisationRequestor authorisationRequestor, ISyncSourceRepository syncSourceRepository, ISessionSummaryProvider sessionSummaryProvider)
+        {
+            _authorisationRequestor = authorisationRequestor;
+            _syncSourceRepository = syncSourceRepository;
+            _sessionSummaryProvider = sessionSummaryProvider;
+        }
+
+        protected void GuardAuthorisation()
+        {
+            _authorisationRequestor.RequestAuthorisation(PermissionIdentifiers.ManageSource);
+        }
+
+        /// <summary>
+        /// Only negative values are rejected, so zero passes even though the messages say the ID
+        /// must be greater than zero. Null optional IDs are not checked.
+        /// </summary>
+        protected void GuardIds(int syncSourceId, int? postSyncActionId = null, int? pageToken = null)
+        {
+            if (syncSourceId < 0)
+            {
+                throw new BadRequestException("Sync Source ID must be greater than zero.");
+            }
+
+            if (postSyncActionId.HasValue && postSyncActionId < 0)
+            {
+                throw new BadRequestException("Post Sync Action ID must be greater than zero.");
+            }
+
+            if (pageToken.HasValue && pageToken < 0)
+            {
+                throw new BadRequestException("Page Token must be greater than zero.");
+            }
+        }
 
         protected void GuardValidation(MessageCollection validationResult)
         {
@@ -36,6 +74,43 @@ namespace Dorlavex.Master.PostSyncActions
                 : " ";
 
             throw new BadRequestException(messageOut);
+        }
+
+        protected SyncSourceCollection GetSyncSources()
+        {
+            var sources = _syncSourceRepository.GetCollection();
+
+            if (sources.IsFailure)
+            {
+                throw new BadRequestException(
+                    $"Post Sync Action retrieving Sync Sources failed with exception: {sources.Error}");
+            }
+
+            return sources.Value;
+        }
+
+        /// <summary>
+        /// Does the same as GetExistingSource.
+        /// </summary>
+        protected SyncSource GetParentSource(SyncSourceCollection sources, int sourceId)
+        {
+            if (!sources.HasSource(sourceId))
+            {
+                throw new BadRequestException($"The Source with ID {sourceId} could not be found.");
+            }
+
+            return sources[sourceId];
+        }
+
+        protected PostSyncAction GetExistingAction(SyncSource source, int actionId)
+        {
+            if (!source.Actions.HasAction(actionId))
+            {
+                throw new BadRequestException(
+                    $"The Action with ID {actionId} from Source ID {source.ID} could not be found.");
+            }
+
+            return source.Actions[actionId];
         }
 
         protected SyncSource GetExistingSource(SyncSourceCollection syncSources, int sourceId)
