@@ -1,7 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using Dorlavex.Identity;
-using Dorlavex.InternalAnalytics.Logs.SyncAttempt;
+using static Dorlavex.InternalAnalytics.Logs.SyncAttempt;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Events;
 using Dorlavex.Master.Loggers;

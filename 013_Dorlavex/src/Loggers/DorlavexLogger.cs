@@ -147,8 +147,8 @@ namespace Dorlavex.Loggers
                     using var cloudContext = Models.Master.Cloudy.GetCloudContext();
                     var accountId = cloudContext.Accounts.GetOrCreateIDByLicenceName(appContext.Master.LicenceSettings.Licence_Name);
                     var contactId = cloudContext.Contacts.GetOrCreateIDByUserIDInAccount(accountId, user.ID);
-                    coreLogin.LogStructure.AccountId = accountId.ToString();
-                    coreLogin.LogStructure.ContactId = contactId.ToString();
+                    ((CoreLogin.CoreLoginStructure)coreLogin.LogStructure).AccountId = accountId.ToString();
+                    ((CoreLogin.CoreLoginStructure)coreLogin.LogStructure).ContactId = contactId.ToString();
 
                 }
                 return coreLogin;

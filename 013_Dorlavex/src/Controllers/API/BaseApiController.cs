@@ -127,12 +127,12 @@ namespace Dorlavex.Controllers.API
         }
 
         /// <summary>
-        /// throwException is true, so a global id that cannot be resolved makes the request fail
+        /// allowNoLookup is false, so a global id that cannot be resolved makes the request fail
         /// instead of mapping to a default user. The request path is passed along with it.
         /// </summary>
         protected UserId LookupUserId(GlobalIdentifier userId)
         {
-            return UserId.From(userId.ToId<UserId>(AppContext.GlobalIdentifierLookup, Request.RequestUri.AbsolutePath, throwException: true));
+            return UserId.From(userId.ToId<UserId>(AppContext.GlobalIdentifierLookup, Request.RequestUri.AbsolutePath, allowNoLookup: false));
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace Dorlavex.Controllers.API
         /// </summary>
         protected IEnumerable<UserId> LookupUserIds(IEnumerable<GlobalIdentifier> userIds)
         {
-            return userIds?.ToIds<UserId>(AppContext.GlobalIdentifierLookup, Request.RequestUri.AbsolutePath, throwException: true).Select(UserId.From);
+            return userIds?.ToIds<UserId>(AppContext.GlobalIdentifierLookup, Request.RequestUri.AbsolutePath, allowNoLookup: false).Select(UserId.From);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Hangfire;
-using Dorlavex.InternalAnalytics.Logs.SyncAttempt;
+using static Dorlavex.InternalAnalytics.Logs.SyncAttempt;
 
 using Dorlavex.Master.Repositories;
 
