@@ -8,7 +8,7 @@ using Shared.CQS;
 
 namespace Dorlavex.FS
 {
-    public interface IBudgetMappingsService
+    public interface IBudgetMappingsService : System.IDisposable
     {
         IQueryHandler<GetBudgetMappingByIDQuery, BudgetMapping> GetBudgetMappingByID { get; }
 

@@ -9,5 +9,7 @@ namespace Dorlavex.FS
         IFinancialYearBandService FinancialYearBandService { get; }
 
         IRetainedEarningsMappingService RetainedEarningsMappingService { get; }
+
+        IExchangeRateService ExchangeRateService { get; }
     }
 }

@@ -28,7 +28,7 @@ namespace Dorlavex.FS
     /// <summary>
     /// The financial statements' handlers, each with its authorisation, validation and unit of work.
     /// </summary>
-    public interface IStatementsService
+    public interface IStatementsService : System.IDisposable
     {
         ICommandHandler<CloneStatementCommand> CloneStatement { get; }
 

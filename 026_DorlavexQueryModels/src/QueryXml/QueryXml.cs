@@ -253,6 +253,8 @@ namespace Dorlavex.QueryModels
 
         public bool IsTransaction() => View.Mode == "Transaction";
 
+        public bool IsQuanta() => View.Mode == "Quanta";
+
         /// <summary>
         /// Nested summary levels outside finance views, whose levels come from the statement.
         /// </summary>

@@ -13,6 +13,11 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
         public string Name { get; set; }
 
         /// <summary>
+        /// The name shown for the source; the server sets it for a personal source.
+        /// </summary>
+        public string DisplayName { get; set; }
+
+        /// <summary>
         /// "Standard", "UserUpload", "Staging" or "InternalManaged".
         /// </summary>
         public string Type { get; set; }

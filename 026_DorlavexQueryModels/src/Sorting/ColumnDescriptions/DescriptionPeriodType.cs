@@ -7,6 +7,8 @@ namespace Dorlavex.QueryModels.Sorting.ColumnDescriptions
     {
         Base,
         Period,
+        Period1,
+        Period2,
         IndependantStart,
         IndependantEnd
     }
