@@ -19,14 +19,14 @@ namespace Dorlavex.Models.Swagger
             ResponseTypes excludedResponseTypes = ResponseTypes.None,
             string modelName = null,
             string okDescription = null,
-            string[] potentialNotFoundEntities = null)
+            params string[] parameters)
         {
             BadRequestDescription = badRequestDescription;
             ExcludedResponseTypes = excludedResponseTypes;
             ModelName = modelName;
             OkDescription = okDescription;
             // The array is copied to a list, and a null array stays null.
-            PotentialNotFoundEntities = potentialNotFoundEntities?.ToList();
+            PotentialNotFoundEntities = parameters?.ToList();
         }
 
         public string BadRequestDescription { get; }
