@@ -60,6 +60,7 @@ namespace Dorlavex.SharedModels.CustomActions
     {
         // Methods/Properties
         string Get(string parameterName);
+        TypedParameterDTO GetTypedParameter(string parameterName);
         /// <summary>
         /// Values of any type are accepted, but Get always hands back a string.
         /// </summary>

@@ -1,0 +1,9 @@
+namespace Dorlavex.SharedModels.CustomActions
+{
+    public enum TypedParameterType
+    {
+        Text,
+        Secret,
+        Private
+    }
+}
