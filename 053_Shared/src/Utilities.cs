@@ -46,9 +46,17 @@ namespace Shared
         /// <summary>
         /// The current wall-clock time in the zone (Kind Unspecified).
         /// </summary>
-        public static DateTime DateTimeNowWithTimezone(TimeZoneInfo timeZoneInfo)
+        public static DateTime DateTimeNowWithTimezone(this TimeZoneInfo timeZoneInfo)
         {
             return TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, timeZoneInfo ?? TimeZoneInfo.Utc);
+        }
+
+        /// <summary>
+        /// The Windows time zone id for an IANA id ("Europe/London" gives "GMT Standard Time").
+        /// </summary>
+        public static string IanaToWindows(string ianaId)
+        {
+            return TZConvert.IanaToWindows(ianaId);
         }
 
         /// <summary>

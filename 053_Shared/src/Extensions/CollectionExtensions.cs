@@ -108,5 +108,25 @@ namespace Shared.Extensions
         /// </summary>
         public static IEnumerable<T> ExceptReference<T>(this IEnumerable<T> items, T item) where T : class =>
             items.Where(i => !ReferenceEquals(i, item));
+    
+        /// <summary>
+        /// Adds every pair to the dictionary; a key already present throws, as Add does.
+        /// </summary>
+        public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> pairs)
+        {
+            foreach (var pair in pairs)
+            {
+                dictionary.Add(pair.Key, pair.Value);
+            }
+        }
+
+        /// <summary>
+        /// Lets a dictionary entry be taken apart: foreach (var (key, value) in dictionary).
+        /// </summary>
+        public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
+        {
+            key = pair.Key;
+            value = pair.Value;
+        }
     }
 }

@@ -21,6 +21,11 @@ namespace Shared.Sql
             return new Identifier(name);
         }
 
+        /// <summary>
+        /// (Identifier)"name" is Identifier.Create("name").
+        /// </summary>
+        public static explicit operator Identifier(string name) => Create(name);
+
         public override string ToString() => "[" + Name.Replace("]", "]]") + "]";
 
         public bool Equals(Identifier other) => other != null && string.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase);
