@@ -16,7 +16,7 @@ public static class ItemDataExtensions
     /// </summary>
     public static Maybe<int> TryPerformRowCountOnTable(
         this EFItem item, IWrappedDBConnection wrappedConnection, TimeSpan? timeout = null) =>
-        TryPerformRowCountOnTable((Identifier) "sync", (Identifier) item.ObjectName, wrappedConnection, timeout);
+        TryPerformRowCountOnTable(Identifier.Create("sync"), Identifier.Create(item.ObjectName), wrappedConnection, timeout);
 
     /// <summary>
     /// Returns None instead of throwing when the query fails, so a failed count is logged as a

@@ -134,7 +134,7 @@ namespace Dorlavex.Sync.Server.ItemData
         return 0;
       }
 
-      var hashCode = (int)HashCode.Start.Hash(obj.OutputIdentifierRaw);
+      var hashCode = (int)Shared.Helpers.HashCode.Start.Hash(obj.OutputIdentifierRaw);
 
       return hashCode;
     }

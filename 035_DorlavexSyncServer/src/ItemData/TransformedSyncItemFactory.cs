@@ -15,7 +15,7 @@ namespace Dorlavex.Sync.Server.ItemData
     private IWorkingDaysAPI WorkingDaysAPI { get; }
 
     /// <summary>
-    /// NoSplit returns the plain budget lens, and the split lenses wrap it. A working-day split
+    /// None returns the plain budget lens, and the split lenses wrap it. A working-day split
     /// without a calendar ID throws ArgumentNullException, and any other split value throws
     /// ArgumentException.
     /// </summary>
@@ -23,7 +23,7 @@ namespace Dorlavex.Sync.Server.ItemData
     {
       var budgetLens = new BudgetLens(syncItemDbObject);
 
-      if (budgetSplitType == BudgetSplitType.NoSplit)
+      if (budgetSplitType == BudgetSplitType.None)
       {
         return budgetLens;
       }

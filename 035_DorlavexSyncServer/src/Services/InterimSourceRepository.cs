@@ -1,5 +1,4 @@
 using System.Linq;
-using Dorlavex.Master.Abstractions.Models;
 using Dorlavex.Master.Abstractions.User;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;

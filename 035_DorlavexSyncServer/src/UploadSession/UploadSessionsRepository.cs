@@ -34,7 +34,7 @@ namespace Dorlavex.Sync.Server.UploadSession
         {
             // Throws NotFoundException naming the entity type and the GUID when no session has
             // that GUID.
-            return FindByGuidOrNone(sessionGuid).GetValueOrThrow(() => new NotFoundException(typeof(EFUploadSession), sessionGuid.ToString()));
+            return FindByGuidOrNone(sessionGuid).GetValueOrThrow(new NotFoundException(typeof(EFUploadSession), sessionGuid.ToString()));
         }
 
         public Maybe<UploadSessionForNewIssues> GetUploadSessionForNewIssues(Guid sessionGuid)
@@ -65,7 +65,7 @@ namespace Dorlavex.Sync.Server.UploadSession
             foreach (var issueDetail in uploadSession.NewIssues)
             {
                 uploadSessionEntity.UploadSessionIssues.Add(
-                    new EFUploadSessionIssue { UploadSessionID = uploadSession.ID, Detail = issueDetail });
+                    new EFUploadSessionIssue { UploadSessionID = uploadSession.ID, Detail = issueDetail.Value });
             }
 
             // Termination is forced once per session, only when this batch added issues and it was

@@ -1,5 +1,6 @@
 using System;
 using System.Data.Entity;
+using System.Linq;
 using Dorlavex.Sync.Entities;
 using Shared.ContextHelpers;
 using Shared.CQS;
