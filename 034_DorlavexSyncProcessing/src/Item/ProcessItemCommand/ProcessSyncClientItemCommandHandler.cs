@@ -107,7 +107,7 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
             // depend on its load type.
             DataLoadSession dataLoadSession = DataLoadSessionFactory.StartSession(item, sessionColumnsProvider, SyncFeatureFlagRepository.Feature_IncrementalByKeyIndexing, DataCompressionType, false, maybeItemLogID);
 
-            if (dataLoadSession.LoadTypeConfig.IsIncremental())
+            if (item.IsIncremental)
             {
                 // Incremental loads validate the item's columns before any data is staged.
                 TableUtilities.ValidateIncrementalDataColumns(item);
@@ -124,8 +124,8 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
                 // moment exists, the current UTC time is used instead.
                 var requestStartMoment = maybeItemMetadata.Map(m => m.UploadEndMoment).GetValueOrDefault() ?? DateTime.UtcNow;
                 var moment = SnapshotMomentCalculator.CalculateMoment(
-                    requestStartMoment: requestStartMoment,
-                    snapshotDayEnd: ((IFlattenedLoadConfigData)item).SnapshotDayEnd);
+                    endMomentUtc: requestStartMoment,
+                    snapShotDayEnd: ((IFlattenedLoadConfigData)item).SnapshotDayEnd);
                 // The moment must be set before staging and loading so the load from staging can
                 // use it.
                 dataLoadSession.SnapshotMoment = moment;

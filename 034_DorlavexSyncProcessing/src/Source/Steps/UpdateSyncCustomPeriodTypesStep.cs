@@ -62,7 +62,7 @@ namespace Dorlavex.Sync.Processing.Source.Steps
                             // The "top 0" query fetches only the column structure, so validation
                             // runs without reading any rows.
                             dataTable = sqlConnection.DataTable(
-                                "select top 0 " + Shared.Utilities.GetPublicColumnNames(sqlConnection, syncItem.ItemObjectName) + " " +
+                                "select top 0 " + Shared.Utilities.GetPublicColumnNames(sqlConnection.GetUnderlyingConnection(), syncItem.ItemObjectName) + " " +
                                 $"from {Shared.Sql.Identifier.Create("sync")}.{Shared.Sql.Identifier.Create(syncItem.ItemObjectName)}");
 
                             var validationMessages = SyncCustomPeriodTypeAPI.GetValidationMessagesForSyncItemStructure(dataTable.Columns);
@@ -83,7 +83,7 @@ namespace Dorlavex.Sync.Processing.Source.Steps
                             // The full data is read only after the structure check passes, using
                             // the same public column list.
                             dataTable = sqlConnection.DataTable(
-                                "select " + Shared.Utilities.GetPublicColumnNames(sqlConnection, syncItem.ItemObjectName) + " " +
+                                "select " + Shared.Utilities.GetPublicColumnNames(sqlConnection.GetUnderlyingConnection(), syncItem.ItemObjectName) + " " +
                                 $"from {Shared.Sql.Identifier.Create("sync")}.{Shared.Sql.Identifier.Create(syncItem.ItemObjectName)}");
 
                         }
