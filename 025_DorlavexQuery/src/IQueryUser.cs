@@ -1,16 +1,14 @@
 using System;
+using Dorlavex.SharedModels;
+using Shared.DateTimeProvider;
 
 namespace Dorlavex.Query
 {
     /// <summary>
     /// The user a query runs as.
     /// </summary>
-    public interface IQueryUser
+    public interface IQueryUser : IAppUser, IHasTimeZoneInfo
     {
-        int ID { get; }
-
-        string Username { get; }
-
-        TimeZoneInfo TimeZoneInfo { get; }
+        new TimeZoneInfo TimeZoneInfo { get; }
     }
 }

@@ -3,7 +3,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Collections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Conditions;
-using static Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube.EntityTable;
+using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Selections;
 using Dorlavex.QueryModels;

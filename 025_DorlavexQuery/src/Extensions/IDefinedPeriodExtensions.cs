@@ -191,7 +191,7 @@ namespace Dorlavex.Query.Extensions
                                                               + ")";
         }
 
-        public static string GeneratePeriodText(Moment periodStart, Moment periodEnd, bool isPointInTime = false)
+        public static string GeneratePeriodText(this Moment periodStart, Moment periodEnd, bool isPointInTime = false)
         {
             // A point in time shows only the end moment, so periodStart is ignored and may be
             // null.
@@ -531,11 +531,11 @@ namespace Dorlavex.Query.Extensions
                 // offsetFromDate itself.
                 var momentOffsetValue = momentOffset ?? 0;
                 var offsetType = definedPeriod.GetMomentOffsetType(momentPrefix);
-                OffsetType parsedOffsetType = OffsetType.Day;
-                // An unparsable or null offset type falls back to Day rather than failing.
+                OffsetType parsedOffsetType = OffsetType.Standard;
+                // An unparsable or null offset type falls back to Standard rather than failing.
                 if (!Enum.TryParse(offsetType, out parsedOffsetType))
                 {
-                    parsedOffsetType = OffsetType.Day;
+                    parsedOffsetType = OffsetType.Standard;
                 }
 
                 return new Moment(periodType, parsedOffsetType, momentOffsetValue, periodType.ID, offsetFromDate);

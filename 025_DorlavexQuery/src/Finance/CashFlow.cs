@@ -1,5 +1,6 @@
 using Dorlavex.FS.Models;
 using Dorlavex.Query.Finance.QueryProcessing;
+using Dorlavex.Query.Finance.QueryGeneration;
 using Dorlavex.Query.Finance.Statement;
 using Dorlavex.Query.Finance.Statement.SignAdjustment;
 using Dorlavex.Query.Finance.Utilities;
@@ -58,7 +59,7 @@ namespace Dorlavex.Query.Finance
                 Type = "Calculation"
             };
 
-            StatementRows.AddCalculatedRows(includeDependencies, cashAtEndOfPeriod);
+            StatementRows.AddCalculatedRows(includeDependencies, new[] { cashAtEndOfPeriod });
         }
 
         private void AddCashAtStartOfPeriodRow(DataTable openingBalance)

@@ -49,7 +49,7 @@ internal class TrialBalance : FinanceResultsProcessor
                 levelDataTable,
                 levelDataTable,
                 (
-                    levelDataTable.levelFormats.First(),
+                    levelDataTable.Levels.First(),
                     Language.Total,
                     BaseMeasureColumns.Select(c => c.ColumnName).ToArray()
                 )
@@ -59,7 +59,7 @@ internal class TrialBalance : FinanceResultsProcessor
             // the table is left with only its Total row.
             var importFromTable = OtherQueryResults.SingleOrDefault(x =>
                 x.Query.Mode == "TRIAL_BALANCE_CURRENT_YEAR_EARNINGS"
-                && x.Query.Level == levelDataTable.levelFormats.Length);
+                && x.Query.Level == levelDataTable.Levels.Length);
             if (importFromTable == null)
             {
                 continue;
@@ -69,7 +69,7 @@ internal class TrialBalance : FinanceResultsProcessor
             {
                 // ImportRow copies values by column name, so earnings columns absent from the
                 // level table are dropped.
-                levelDataTable.levelDataTable.ImportRow(rows);
+                levelDataTable.Table.ImportRow(rows);
             }
         }
     }

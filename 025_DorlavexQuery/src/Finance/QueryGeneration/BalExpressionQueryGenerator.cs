@@ -17,6 +17,7 @@ using static Dorlavex.QueryModels.QueryXml;
 
 using Moment = Dorlavex.QueryModels.QueryXml.Moment;
 using MetadataMoment = Dorlavex.Database.Metadata.Moment;
+using Stream = Dorlavex.QueryModels.QueryXml.Stream;
 
 namespace Dorlavex.Query.Finance.QueryGeneration
 {
@@ -57,7 +58,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
         /// </summary>
         private void SetLevels(BalanceSheetEntity entity)
         {
-            Statement statement = StatementUtilities.GetStatement(OriginalQueryRequest);
+            Dorlavex.FS.Models.Statement statement = StatementUtilities.GetStatement(OriginalQueryRequest);
             string statementDimension = statement.TopLevelDimension;
             string balanceSheetDimension = OriginalQueryRequest.StatementsService.GetStatementByNameAndDatabaseID.Handle(new GetStatementByNameAndDatabaseIDQuery(entity.StatementName, OriginalQueryRequest.DatabaseID)).TopLevelDimension;
 

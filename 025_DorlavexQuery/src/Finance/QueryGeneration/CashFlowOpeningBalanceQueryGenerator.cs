@@ -8,6 +8,7 @@ using static Dorlavex.QueryModels.QueryXml;
 
 using Moment = Dorlavex.QueryModels.QueryXml.Moment;
 using MetadataMoment = Dorlavex.Database.Metadata.Moment;
+using Stream = Dorlavex.QueryModels.QueryXml.Stream;
 
 namespace Dorlavex.Query.Finance.QueryGeneration
 {

@@ -47,7 +47,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
 
             // Budget mappings are loaded once per generator and reused by columns, headers and
             // variance streams.
-            BudgetMappings = originalQueryRequest.BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery()
+            BudgetMappings = originalQueryRequest.BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new Dorlavex.FS.Handlers.GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery()
             {
                 DatabaseID = originalQueryRequest.DatabaseID
             }).ToList();
@@ -89,7 +89,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
             // The defined period is retrieved from NewQuery, after its mode has been set to
             // "Custom".
             DefinedPeriod = DefinedPeriodRetriever.Retrieve(NewQuery, OriginalQueryRequest.DatabaseID);
-            UserNow = QueryUser.TimeZoneInfo.DateTimeNowWithTimezone();
+            UserNow = Shared.Utilities.DateTimeNowWithTimezone(QueryUser.TimeZoneInfo);
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
 
             // The level is prepended only when it is not already present, so repeated calls do not
             // duplicate it.
-            NewQuery.PrependIfNotExistLevels(retainedEarningsGroup.Dimension);
+            NewQuery.PrependIfNotExistLevels(new[] { retainedEarningsGroup.Dimension });
         }
 
         /// <summary>

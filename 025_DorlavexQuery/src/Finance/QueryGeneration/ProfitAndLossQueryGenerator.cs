@@ -22,7 +22,7 @@ namespace Dorlavex.Query.Finance.QueryGeneration
             // column list.
             if (HasIncludePeriodsTotalGroup(NewQuery))
             {
-                var dataColumns = GetFsDataColumnsHandler.Handle(new QueryProcessing.Finance.Handlers.GetFsDataColumns
+                var dataColumns = GetFsDataColumnsHandler.Handle(new Dorlavex.Query.QueryProcessing.Finance.Handlers.GetFsDataColumns
                 {
                     IncludePrevious = NewQuery.View.IncludePrevious,
                     IncludePriorPrevious = NewQuery.View.IncludePriorPrevious,

@@ -33,7 +33,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
         {
             var financialCurrency = Dorlavex.Query.Finance.Utilities.MultiCurrency.GetFinancialCurrency(request);
 
-            if (!financialCurrency.HasMultiCurrencyMeasure(request.InputQueryXml))
+            if (!Dorlavex.Query.Finance.Utilities.MultiCurrency.HasMultiCurrencyMeasure(financialCurrency, request.InputQueryXml))
             {
                 // Without a multi-currency measure, results pass through unchanged, and the query
                 // keeps its helper levels and duplicate columns.
@@ -70,7 +70,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
         {
             var financialCurrency = Dorlavex.Query.Finance.Utilities.MultiCurrency.GetFinancialCurrency(request);
 
-            if (!financialCurrency.HasMultiCurrencyMeasure(request.InputQueryXml))
+            if (!Dorlavex.Query.Finance.Utilities.MultiCurrency.HasMultiCurrencyMeasure(financialCurrency, request.InputQueryXml))
             {
                 return dataTable;
             }

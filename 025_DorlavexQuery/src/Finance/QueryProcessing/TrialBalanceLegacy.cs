@@ -152,7 +152,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
 
             foreach (var rd in rowData)
             {
-                dataTable.AddDataRow(rd);
+                Utilities.AddDataRow(dataTable, rd);
             }
 
             return dataTable;

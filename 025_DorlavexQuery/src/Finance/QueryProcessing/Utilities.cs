@@ -23,7 +23,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
             // Property columns are whatever remains after removing level columns and measure
             // headers. Measures are the query's column headers, in query order.
             var columnNames = dataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName);
-            var levelColumnNames = GetLevelColumnNames(GetDimensions(query).Count);
+            var levelColumnNames = GetLevelColumnNames(query.GetDimensions().Count);
             var columnHeaders = query.Columns.Select(c => c.Header).ToArray();
             var propertyColumnNames =
                 columnNames.Except(levelColumnNames).Except(columnHeaders).ToArray();
@@ -190,7 +190,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
             // For example, with 4 dimensions and 2 levels to remove, "1" and "2" are dropped, "3"
             // is renamed "1", and "Code" is renamed "Code". Columns must be removed before they
             // are renamed, or renaming "3" to "1" would clash with the existing "1" column.
-            var sourceLevels = GetLevelColumnNames(GetDimensions(sourceQueryXml).Count);
+            var sourceLevels = GetLevelColumnNames(sourceQueryXml.GetDimensions().Count);
             var targetLevels = GetLevelColumnNames(sourceLevels.Count - prependedLevelsToRemove);
             var removeKeys = sourceLevels.Take(prependedLevelsToRemove);
             var rename = sourceLevels.Skip(prependedLevelsToRemove).Zip(targetLevels, (r, t) => (r, t));
@@ -305,7 +305,7 @@ namespace Dorlavex.Query.Finance.QueryProcessing
         }
 
         public static IList<LevelColumnName> GetLevelWithColumnNames(QueryXml queryXml) =>
-            GetLevelWithColumnNames(GetDimensions(queryXml));
+            GetLevelWithColumnNames(queryXml.GetDimensions());
 
         /// <summary>
         /// The output follows the order of levels. Levels without a matching entry are skipped.

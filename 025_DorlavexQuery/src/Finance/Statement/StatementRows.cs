@@ -56,7 +56,7 @@ namespace Dorlavex.Query.Finance.Statement
             var tables = GetStatementDataTables();
 
             var calcDetails = Statement.Details
-                .Where(def => def.Type == nameof(StatementDetailType.Calculation))
+                .Where(def => def.Type == nameof(Dorlavex.Constants.FinancialStatements.StatementDetailTypes.Calculation))
                 .ToArray();
 
             if (extraDetails != null)

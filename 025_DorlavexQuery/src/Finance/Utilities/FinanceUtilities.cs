@@ -132,7 +132,7 @@ namespace Dorlavex.Query.Finance.Utilities
             }
         }
 
-        public static void AdjustZeroEntityName(DataTable table)
+        public static void AdjustZeroEntityName(this DataTable table)
         {
             var columnsToIgnore = new List<string>();
             foreach (var column in ColumnsToIgnoreForCalculations())

@@ -25,13 +25,13 @@ namespace Dorlavex.Query.Finance.Utilities
             return measures.Any(measure => measure == financialCurrency?.ReportingMeasure);
         }
 
-        public static FinancialCurrency GetFinancialCurrency(IQueryRequest request)
+        public static FinancialCurrency GetFinancialCurrency(this IQueryRequest request)
         {
             return request.FinancialStatementService.FinancialCurrencyService.GetFinancialCurrencyByDatabaseID
                 .Handle(new GetFinancialCurrencyByDatabaseIDQuery {DatabaseID = request.DatabaseID});
         }
 
-        public static string GetTranslationReserveCode(FinancialCurrency financialCurrency)
+        public static string GetTranslationReserveCode(this FinancialCurrency financialCurrency)
         {
             // Falls back to the localised translation reserve label when the currency is null or
             // has no code set.
@@ -40,7 +40,7 @@ namespace Dorlavex.Query.Finance.Utilities
                 : financialCurrency.TranslationReserveCode;
         }
 
-        public static string GetEquityDimension(IQueryRequest request)
+        public static string GetEquityDimension(this IQueryRequest request)
         {
             // Trial balance reports have no statement of their own, so the equity dimension comes
             // from the default balance sheet.
@@ -49,7 +49,7 @@ namespace Dorlavex.Query.Finance.Utilities
                 : GetDefaultBalanceSheetStatement(request).TopLevelDimension;
         }
 
-        public static IList<string> GetEquityCodes(IQueryRequest request)
+        public static IList<string> GetEquityCodes(this IQueryRequest request)
         {
             // Trial balance reports read the ordered details of the default balance sheet instead
             // of the request's statement.
@@ -76,7 +76,7 @@ namespace Dorlavex.Query.Finance.Utilities
                 });
 
             // Throws unless exactly one statement is both default and of type "Balance Sheet".
-            return statements.Single((Statement s) => s.IsDefault && s.Type == "Balance Sheet");
+            return statements.Single((Dorlavex.FS.Models.Statement s) => s.IsDefault && s.Type == "Balance Sheet");
         }
 
         public static string GetColumnMeasure(this QueryXml.Column column)

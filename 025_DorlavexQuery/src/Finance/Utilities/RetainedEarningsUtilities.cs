@@ -97,7 +97,7 @@ public static class RetainedEarningsUtilities
     {
         // Number of leading levels taken from the input query; these are stripped from the target
         // columns and subtracted from the result query's level.
-        var levelsToGroupBy = GetPrependedLevels(inputQueryXml, query.QueryXml).Count();
+        var levelsToGroupBy = inputQueryXml.GetPrependedLevels(query.QueryXml).Count();
 
         var levelWithColumnNames = GetLevelWithColumnNames(query.QueryXml);
 

@@ -10,14 +10,14 @@ namespace Dorlavex.Query.Finance.Statement.ExpressionKeywords
         internal static IDictionary<string, double> Evaluate((IEnumerable<string> levels, DataTable result) source, IList<LevelValue> groupLevelValues, LevelValue lookup, IEnumerable<Column> measureColumns)
         {
             // Get a list of level names including column names
-            var levels = source.levels.ToArray().GetLevelWithColumnNames();
-            var columns = levels.GetColumnNames(groupLevelValues.Select(t => t.Level));
+            var levels = GetLevelWithColumnNames(source.levels.ToArray());
+            var columns = GetColumnNames(levels, groupLevelValues.Select(t => t.Level));
 
             // The column name of the level in the results table i.e. the actual datapoint column name, or the column name of an additional query
             var lookupLevelColumnName = levels.Single(levelColumnName => levelColumnName.Level == lookup.Level).ColumnName;
 
             // Function to get row keys based on the column names
-            var groupKeySelector = columns.MakeRowKeySelector();
+            var groupKeySelector = MakeRowKeySelector(columns);
             // This is lazy and re-runs for every measure column. A row must match every group
             // level value and the lookup value, all compared as strings.
             var rows = source.result.AsEnumerable()

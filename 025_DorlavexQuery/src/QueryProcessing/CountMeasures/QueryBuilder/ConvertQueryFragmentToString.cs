@@ -5,7 +5,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder
     internal static class ConvertQueryFragmentToString
     {
         public static string ForQueryFragment(
-         IQueryFragment queryFragment)
+         this IQueryFragment queryFragment)
         {
             var queryStringCollector = new QueryShardCollector();
             queryFragment.Accept(queryStringCollector);

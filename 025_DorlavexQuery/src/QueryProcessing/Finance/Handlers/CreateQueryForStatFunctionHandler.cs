@@ -8,6 +8,7 @@ using Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.QueryModels;
 using static Dorlavex.QueryModels.QueryXml;
+using Moment = Dorlavex.QueryModels.QueryXml.Moment;
 using Dorlavex.SharedModels;
 using Shared.CQS;
 using Shared.Sql.Connection;

@@ -71,7 +71,7 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
             }).ToList();
         }
 
-        private List<Column> GenerateMatrixColumns(SelectionsList criteriaList, List<Column> originalColumns)
+        private List<Column> GenerateMatrixColumns(IEnumerable<XmlCriteria> criteriaList, List<Column> originalColumns)
         {
             var output = new List<Column>();
             // Output is criteria-major: with 2 criteria and 3 columns, the result is 6 columns,

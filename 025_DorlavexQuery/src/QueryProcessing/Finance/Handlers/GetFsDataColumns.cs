@@ -9,6 +9,7 @@ using Dorlavex.Query.QueryProcessing.Finance.Handlers.ColumnGeneration;
 using Dorlavex.Query.Finance.Utilities;
 using Shared.CQS;
 using Column = Dorlavex.QueryModels.QueryXml.Column;
+using Moment = Dorlavex.Database.Metadata.Moment;
 
 namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
 {

@@ -1,5 +1,6 @@
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
+using DorlavexCube = Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Collections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Conditions;

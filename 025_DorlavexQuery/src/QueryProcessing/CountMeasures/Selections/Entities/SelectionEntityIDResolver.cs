@@ -3,6 +3,7 @@ using System.Data.Common;
 using Dorlavex.Query.Dimensions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
+using DorlavexCube = Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Conditions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.References;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
+using DorlavexCube = Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Conditions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.References;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations;

@@ -5,6 +5,7 @@ using System.Linq;
 using Dorlavex.Query.QueryProcessing.CountMeasures.Measures;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
+using DorlavexCube = Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.DorlavexCube;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Collections;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments.Expressions.Conditions;
