@@ -385,7 +385,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing
                             rowsForLevel.AsEnumerable(),
                             skip,
                             take
-                        ), rowsProcessor, skip: skip);
+                        ), rowsProcessor, alreadySkipped: skip);
                     }
 
                     // Each level gets a processor bound to the dimension of that level's column.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Dorlavex.Database.Metadata;
 using static Dorlavex.Models.TableResult;
+using Link = Dorlavex.Models.TableResult.Link;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing;
 using Dorlavex.QueryModels;
 

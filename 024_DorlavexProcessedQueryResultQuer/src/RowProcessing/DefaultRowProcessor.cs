@@ -53,11 +53,11 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing
 
                         // Dates and numbers are written in fixed forms so the same value gives the
                         // same key whatever the thread culture. For example, "1.50" becomes "1.5".
-                        if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Constants.DbDataTypeCategories.DATE_TYPES))
+                        if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Query.Constants.DbDataTypeCategories.DATE_TYPES))
                         {
                             keyBuilder.Add(((DateTime)dataRow[property]).ToDorlavexDateString());
                         }
-                        else if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Constants.DbDataTypeCategories.NUMBER_TYPES))
+                        else if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Query.Constants.DbDataTypeCategories.NUMBER_TYPES))
                         {
                             keyBuilder.Add(dataRow[property].ToString().ToDouble().ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }

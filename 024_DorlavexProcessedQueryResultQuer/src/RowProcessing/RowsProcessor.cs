@@ -22,6 +22,11 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing
     /// </summary>
     internal class RowsProcessor
     {
+        /// <summary>
+        /// The number of the top level of a nested result.
+        /// </summary>
+        public const int HierarchicalLevelOne = RowRepresentation.QueryResultConstants.FieldLevel.One;
+
         public RowsProcessor(Func<string, string> settingsReader, QueryXml queryXml, Dorlavex.Query.QueryResult queryResult, DatabaseMetadata databaseMetadata, TableResult result, ISet<TableResult.Column> codeColumns, Dimension metadataDimension, bool useCodeAsKey, IWrappedDBConnection sqlConnection,
             bool populateRawValues, ICancellationToken cancellationToken, IValueFormatter valueFormatter, IConditionalFormatter conditionalFormatter, FinancialStatementDependencies fsDependencies)
         {

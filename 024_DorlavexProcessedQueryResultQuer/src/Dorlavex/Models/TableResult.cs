@@ -70,11 +70,11 @@ namespace Dorlavex.Models
                     {
                         if (queryXml.IsNesting() && !queryXml.IsFinance())
                         {
-                            return IsCustom ? Dorlavex.Database.Metadata.Property.DataType.string_type.ToString() : metadataProperty?.Type.ToString();
+                            return IsCustom ? Dorlavex.Database.Metadata.Property.DataType.Text.ToString() : metadataProperty?.Type.ToString();
                         }
                         else if (queryXml.IsFinance() && queryXml.HasUserFinanceLevels())
                         {
-                            return IsCustom ? Dorlavex.Database.Metadata.Property.DataType.number.ToString() : metadataProperty?.Type.ToString();
+                            return IsCustom ? Dorlavex.Database.Metadata.Property.DataType.Number.ToString() : metadataProperty?.Type.ToString();
                         }
                         else
                         {
@@ -1080,7 +1080,7 @@ namespace Dorlavex.Models
                 tableResult.Columns.Add(columnToAdd);
             }
 
-            var rows = dataTable.AsEnumerable();
+            IEnumerable<DataRow> rows = dataTable.AsEnumerable();
 
             // Zero skip or take means no paging in that direction; take 0 returns every remaining
             // row.

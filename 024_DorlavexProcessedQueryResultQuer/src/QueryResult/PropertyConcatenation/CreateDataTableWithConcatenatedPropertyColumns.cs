@@ -49,7 +49,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.QueryResult.Proper
                             }
                             else
                             {
-                                concatenatedValues.Add(((DateTime)value).ToDorlavexDateString((TimeZoneInfo)null, (CultureInfo)null));
+                                concatenatedValues.Add(((DateTime)value).ToDorlavexDateString((TimeZoneInfo)null, (string)null));
                             }
                         }
                         else if (column.DataType.Name.EqualsOneOf(DbDataTypeCategories.NUMBER_TYPES))

@@ -28,7 +28,9 @@ namespace Dorlavex.Models.ProcessedQueryResult
 
         bool IsHeading { get; }
 
-        bool IsSummary { get; }
+        bool IsSummary { get; set; }
+
+        bool HasChildRows { get; set; }
 
         HeaderRowType HeaderRowType { get; }
     }
