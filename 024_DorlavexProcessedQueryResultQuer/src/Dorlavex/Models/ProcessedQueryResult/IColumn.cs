@@ -22,5 +22,11 @@ namespace Dorlavex.Models.ProcessedQueryResult
         string Format { get; }
 
         bool IsProperty { get; }
+
+        bool IsHidden { get; }
+
+        int Level { get; }
+
+        string MergedWith { get; }
     }
 }
