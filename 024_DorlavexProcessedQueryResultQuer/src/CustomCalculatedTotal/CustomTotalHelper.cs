@@ -20,6 +20,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.CustomCalculatedTo
                     return new CalculateMinTotal();
                 case ColumnTotalOption.Max:
                     return new CalculateMaxTotal();
+                case ColumnTotalOption.Average:
                 case ColumnTotalOption.Mean:
                     return new CalculateMeanTotal();
                 case ColumnTotalOption.Median:
