@@ -382,8 +382,8 @@ namespace Dorlavex.Exports.Workbooks.FinancialStatements
 
                     // With totals before the group, the parent sits at the top and the span runs
                     // down; otherwise the parent is the last row and the span runs up from it.
-                    lastRow = statementDetailIndex + ((GroupTotalPosition == GroupTotalPosition.Before) ? childTreeCount : 0);
-                    firstRow = statementDetailIndex - ((GroupTotalPosition == GroupTotalPosition.Before) ? 0 : childTreeCount);
+                    lastRow = statementDetailIndex + ((GroupTotalPosition == GroupTotalPosition.Above) ? childTreeCount : 0);
+                    firstRow = statementDetailIndex - ((GroupTotalPosition == GroupTotalPosition.Above) ? 0 : childTreeCount);
                 }
 
                 var deltaVarianceColumns = from column in Metadata.GetDeltaVarianceColumns()
