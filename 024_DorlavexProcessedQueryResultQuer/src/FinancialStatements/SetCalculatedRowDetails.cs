@@ -57,7 +57,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.FinancialStatement
                 return false;
             }
 
-            string[] levelColumnNames = Utilities.GetLevelColumnNames(command.Row.Level);
+            IList<string> levelColumnNames = Utilities.GetLevelColumnNames(command.Row.Level);
             // The level column names line up by position with the dimensions, so the same index
             // picks the column holding the statement key.
             string parentDimensionLevelColumnName = levelColumnNames[parentDimensionIndex];
