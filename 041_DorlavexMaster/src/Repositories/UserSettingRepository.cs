@@ -4,18 +4,9 @@ using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Values;
 using CSharpFunctionalExtensions;
-using Dorlavex.Master.Constants.Settings;
 using Dorlavex.Identity;
 using Shared.Exceptions;
 using Dorlavex.Master.Models.Project;
-using Dorlavex.Master.Constants.Theme;
-using Dorlavex.Master.Constants.Settings.Security;
-using Dorlavex.Master.Constants.Settings.LanguageSettings;
-using Dorlavex.Master.Constants.Settings.Authentication;
-using Dorlavex.Master.Constants.Settings.Color;
-using Dorlavex.Master.Constants.Settings.UnitDisplay;
-using Dorlavex.Master.Constants.Settings.BenchmarkItems;
-using Dorlavex.Master.Utilities;
 using System.Collections.Generic;
 
 namespace Dorlavex.Master.Repositories

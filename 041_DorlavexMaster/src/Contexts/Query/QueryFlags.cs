@@ -45,5 +45,15 @@ namespace Dorlavex.Master.Contexts.Query
         public bool IsAnalyticsMultipleTransGuardDisabled { get; }
         public bool IsNewGenChartsEnabled { get; }
         public bool ShouldAvoidSummaryViews { get; }
+
+        /// <summary>
+        /// No constructor here takes the licence or the trial balance switch, so both stay false.
+        /// </summary>
+        public bool IsFsLicense { get; }
+        public bool IsFSTrialBalance2 { get; }
+
+        bool Dorlavex.Query.IQueryFlags.IsFSApp => IsFSAppEnabled;
+        bool Dorlavex.Query.IQueryFlags.IsFSInverseVariance => IsFSInverseVarianceEnabled;
+        bool Dorlavex.Query.IQueryFlags.IsFSHybridStreams => IsHybridStreamsEnabled;
     }
 }
