@@ -2,6 +2,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Shared.Exceptions;
 using System.Linq;
+using AlertCache = Dorlavex.Master.Models.AlertCache;
 
 namespace Dorlavex.Master.Contexts
 {

@@ -5,6 +5,7 @@ using Shared.Validation;
 using System.Collections.Generic;
 using System.Linq;
 using Shared.Helpers;
+using Calendar = Dorlavex.Master.Models.Calendar;
 
 namespace Dorlavex.Master.Contexts
 {

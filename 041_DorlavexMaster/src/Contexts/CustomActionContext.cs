@@ -29,14 +29,12 @@ using Dorlavex.Master.Models;
 using Shared.Job;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.CustomAction;
-using Dorlavex.Master.Models.Validation;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Contexts.Database;
 using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Loggers.CustomActions;
 using Dorlavex.Master.Repositories;
-using Shared.Helpers.Interfaces;
 using Shared.App.Session;
 using Shared.Logging.Logger.ApplicationErrors;
 

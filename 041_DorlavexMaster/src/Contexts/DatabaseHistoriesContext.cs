@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.Contexts.Interfaces;
-using Shared.EF.Repository;
 using Models = Dorlavex.Master.Models;
 using Entities = Dorlavex.Master.Entities;
 

@@ -2,7 +2,6 @@ using CSharpFunctionalExtensions;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Entities;
-using Shared.EF.Repository;
 using System.Data.Entity;
 using System.Linq;
 using Models = Dorlavex.Master.Models;

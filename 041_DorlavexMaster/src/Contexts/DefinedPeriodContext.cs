@@ -1,7 +1,6 @@
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Entities;
-using Shared.EF.Repository;
 using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;

@@ -16,7 +16,6 @@ using CSharpFunctionalExtensions;
 using Newtonsoft.Json;
 using Dorlavex.Master.Connectors;
 using Dorlavex.Master.Connectors.Edit;
-using Dorlavex.Master.DataHandlers;
 using Shared;
 using Shared.Extensions;
 using Shared.Helpers;

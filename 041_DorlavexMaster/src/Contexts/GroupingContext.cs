@@ -6,7 +6,6 @@ using System.Linq;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
-using Dorlavex.Vogen;
 using Shared.Exceptions;
 using Shared.Validation;
 

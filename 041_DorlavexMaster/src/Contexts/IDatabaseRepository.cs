@@ -11,12 +11,11 @@ using Shared.Models;
 
 namespace Dorlavex.Master.Contexts
 {
-    using Database = Dorlavex.Master.Models.Database;
 
     /// <summary>
     /// Public interface for a database repository
     /// </summary>
-    public interface IDatabaseRepository : IEntityTypeContext<Database, EFDatabase>, IIdentifierContext<DatabaseId, DatabaseGuid>
+    public interface IDatabaseRepository : IEntityTypeContext<Models.Database, EFDatabase>, IIdentifierContext<DatabaseId, DatabaseGuid>
     {
         /// <summary>
         /// Answers whether a model exists without loading it.
@@ -25,24 +24,24 @@ namespace Dorlavex.Master.Contexts
         /// <summary>
         /// Passing checkAuth as false returns models without filtering them by the caller's rights.
         /// </summary>
-        IEnumerable<Database> GetAll( bool checkAuth = true );
+        IEnumerable<Models.Database> GetAll( bool checkAuth = true );
         /// <summary>
         /// Returns lighter DatabaseMini records where a full model is not needed.
         /// </summary>
         IEnumerable<DatabaseMini> GetAll_Mini( bool checkAuth = true );
-        IEnumerable<Database> GetAllRealTimeDatabases( );
-        Database GetByID( int id );
+        IEnumerable<Models.Database> GetAllRealTimeDatabases( );
+        Models.Database GetByID( int id );
         RestrictionXml GetDefaultRestrictionXml( int databaseID );
-        IEnumerable<Database> GetAllDatabasesUsingItems( IEnumerable<DataPoolItem> items );
-        IEnumerable<Database> GetAllByDisplayName( string displayName );
-        IEnumerable<Database> GetAllForFavourites();
-        IEnumerable<Database> GetAllForUser( UserId userID );
+        IEnumerable<Models.Database> GetAllDatabasesUsingItems( IEnumerable<DataPoolItem> items );
+        IEnumerable<Models.Database> GetAllByDisplayName( string displayName );
+        IEnumerable<Models.Database> GetAllForFavourites();
+        IEnumerable<Models.Database> GetAllForUser( UserId userID );
         /// <summary>
         /// Returns the models whose builds should run for the given time.
         /// </summary>
-        IEnumerable<Database> GetAllToBuild( System.DateTime nextRunTime );
-        IEnumerable<Database> GetAllWithBuildJobID();
-        IEnumerable<Database> GetByIDs( IEnumerable<int> databaseIDs );
+        IEnumerable<Models.Database> GetAllToBuild( System.DateTime nextRunTime );
+        IEnumerable<Models.Database> GetAllWithBuildJobID();
+        IEnumerable<Models.Database> GetByIDs( IEnumerable<int> databaseIDs );
         IEnumerable<DatabaseMini> GetAllForUser_Mini( int userID );
         /// <summary>
         /// Converts a status string stored on the entity into a DatabaseStatus; the entity id is
@@ -52,15 +51,15 @@ namespace Dorlavex.Master.Contexts
 
 
         // IModelContext implementations
-        Database CreateModelFromEntity( EFDatabase entity );
+        Models.Database CreateModelFromEntity( EFDatabase entity );
         /// <summary>
         /// Maps many entities to models in one call, instead of converting them one at a time.
         /// </summary>
-        IEnumerable<Database> CreateModelsFromEntities( IEnumerable<EFDatabase> entities );
+        IEnumerable<Models.Database> CreateModelsFromEntities( IEnumerable<EFDatabase> entities );
         /// <summary>
         /// Copies the fields of the model onto an existing entity, so the change can be saved.
         /// </summary>
-        void PublicMapModelToEntity( Database model, EFDatabase entity );
+        void PublicMapModelToEntity( Models.Database model, EFDatabase entity );
         #region Workhorses
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Dorlavex.Identity;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Models.DashboardConfiguration;
 using Shared.ContextHelpers;
 using System.Collections.Generic;
 

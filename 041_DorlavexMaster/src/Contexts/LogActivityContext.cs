@@ -9,7 +9,6 @@ using Dorlavex.Branding;
 using Dorlavex.Identity;
 using Dorlavex.InternalAnalytics.Logs;
 using Dorlavex.Master.Loggers;
-using Dorlavex.Master.SharedModels;
 using engma = Dorlavex.Master.Entities;
 using Newtonsoft.Json;
 using Dorlavex.Master.Models;

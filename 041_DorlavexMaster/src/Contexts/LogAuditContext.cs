@@ -1,4 +1,3 @@
-using Dorlavex.Master.Helpers.DatabaseChangeView;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -12,12 +11,10 @@ using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Users;
-using Dorlavex.Master.Queries;
 using Dorlavex.SharedModels;
 using Shared.DateTimeProvider;
 using Shared.Extensions;
 using Shared.Helpers;
-using Shared.Helpers.PageRequests;
 
 namespace Dorlavex.Master.Contexts
 {
@@ -105,7 +102,7 @@ namespace Dorlavex.Master.Contexts
             return uniqueUsernames.Union(uniqueAdminNames);
         }
 
-        public void AddUserDatabaseAddedLog(EFUser changedUser, Database database, IAuthorisationRequestor userMakingChange)
+        public void AddUserDatabaseAddedLog(EFUser changedUser, Models.Database database, IAuthorisationRequestor userMakingChange)
         {
             const string TYPE = "USER DATABASE";
             const string ACTION = "ADDED";

@@ -5,7 +5,6 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Models;
 using Shared.Helpers;
-using Shared.Helpers.PageRequests;
 
 namespace Dorlavex.Master.Contexts
 {

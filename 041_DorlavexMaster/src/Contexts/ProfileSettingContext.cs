@@ -5,10 +5,10 @@ namespace Dorlavex.Master.Contexts
     using Dorlavex.Master.Entities;
     using Dorlavex.Master.Helpers.ProfileSettings;
     using Dorlavex.Master.Models;
-    using Dorlavex.Master.Models.Permissions;
     using Dorlavex.SharedModels;
     using Shared.Exceptions;
     using Shared.Validation;
+    using ProfileSetting = Dorlavex.Master.Models.ProfileSetting;
 
     /// <summary>
     /// Class dealing with the profilesetting entity.<br />

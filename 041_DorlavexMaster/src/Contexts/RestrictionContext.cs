@@ -1,6 +1,6 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
+using Dorlavex.SharedModels;
 using Shared.Exceptions;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Models.Filters;
 using Dorlavex.QueryModels;
 using Shared.Extensions;
 using System;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Authorisers;
 using Dorlavex.Master.Constants;

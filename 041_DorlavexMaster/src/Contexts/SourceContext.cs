@@ -12,8 +12,6 @@ using Dorlavex.ETL.SyncSources;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Abstractions.DTO;
-using Dorlavex.Master.Abstractions.DTO.Branding;
-using Dorlavex.Master.Abstractions.DTO.Validation;
 using Dorlavex.Master.Abstractions.SyncScript;
 using Dorlavex.Master.Contexts.Database;
 using Dorlavex.Master.Contexts.Internal.Interfaces;

@@ -3,6 +3,7 @@ using System.Linq;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Shared.ContextHelpers;
+using UserFolder = Dorlavex.Master.Models.UserFolder;
 
 namespace Dorlavex.Master.Contexts
 {

@@ -7,6 +7,7 @@ using Shared.ContextHelpers;
 using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Validation;
+using Widget = Dorlavex.Master.Models.Widget;
 
 namespace Dorlavex.Master.Contexts
 {

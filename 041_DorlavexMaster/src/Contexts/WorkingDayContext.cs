@@ -7,6 +7,7 @@ using Shared.Exceptions;
 using Shared.Validation;
 using EFWorkingDay = Dorlavex.Master.Entities.WorkingDay;
 using WorkingDay = Dorlavex.Master.Models.WorkingDay;
+using CustomPeriod = Dorlavex.Master.Models.CustomPeriod;
 
 namespace Dorlavex.Master.Contexts
 {

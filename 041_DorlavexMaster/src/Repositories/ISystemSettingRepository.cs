@@ -43,7 +43,7 @@ namespace Dorlavex.Master.Repositories
         string External_Dashboard_CTA_URL { get; set; }
         bool External_Links { get; set; }
         string File_Upload_Directory { get; set; }
-        string FSAppBranchIdentifier { get; set; }
+        string FSAppBranchIdentifier { get; }
         string Geo_Cache_Limit { get; set; }
         string GlobalTranCount { get; set; }
         string GoogleMapsGeocodingAPIKey { get; set; }

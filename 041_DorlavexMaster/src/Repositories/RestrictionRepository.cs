@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers;
 using Dorlavex.Master.Models;
-using Dorlavex.QueryModels.Restrictions;
 using Dorlavex.SharedModels;
 
 using Shared;

@@ -1,4 +1,3 @@
-using Dorlavex.Database.Metadata.Interpretation;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Shared.CQS;

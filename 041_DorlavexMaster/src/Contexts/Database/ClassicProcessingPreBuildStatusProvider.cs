@@ -4,7 +4,6 @@ using System.Linq;
 using Dorlavex.Master.Abstractions.DTO;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
-using Dorlavex.Sync.Enums;
 using Shared.DateTimeProvider;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Entities;

@@ -14,8 +14,6 @@ using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Events;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Permissions;
-using Dorlavex.Master.Workers.Abstractions.CrossRuntime.ColumnHistory;
 using Dorlavex.QueryModels;
 using Dorlavex.SharedModels;
 using Shared;
@@ -28,9 +26,7 @@ using Entities = Dorlavex.Master.Entities;
 using Models = Dorlavex.Master.Models;
 using Shared.Models;
 using Dorlavex.Master.Helpers.Settings;
-using Dorlavex.Branding.Repositories;
 using Shared.Sql;
-using Dorlavex.Master.Helpers.Visibility;
 
 namespace Dorlavex.Master.Contexts.Database
 {

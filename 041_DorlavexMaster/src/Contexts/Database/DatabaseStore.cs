@@ -4,7 +4,6 @@ using System.Linq;
 using NLog;
 using Dorlavex.Branding;
 using Dorlavex.Identity;
-using Dorlavex.Master.Abstractions.CQS;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers.DatabaseBuild;
@@ -14,7 +13,6 @@ using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Contexts.Validators;
 using Shared.App.Session;
 using Shared.EF.Extensions;
-using Shared.ExceptionHandling;
 using Shared.GuidProvider;
 using Shared.Models;
 

@@ -1,6 +1,5 @@
 using Dorlavex.InternalAnalytics.Logs;
 using Dorlavex.Identity;
-using Dorlavex.Master.Contexts.ConnExportData.Exceptions;
 using Dorlavex.Sync;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Shared.CQS;

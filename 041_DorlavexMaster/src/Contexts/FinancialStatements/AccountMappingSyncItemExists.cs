@@ -1,32 +1,22 @@
 using Dorlavex.InternalAnalytics.Logs;
 using Dorlavex.Identity;
-using Dorlavex.Master.Abstractions.ModelValidation.FinancialStatements;
-using Dorlavex.Master.Contexts.ConnExportData.Exceptions;
 using Dorlavex.Master.Entities;
-using Dorlavex.Master.Helpers.DatabaseQueryCache;
-using Dorlavex.Master.Models.FinancialStatements;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
 using Shared.EF.Context;
-using Dorlavex.Sync.Models;
 using Shared.CQS;
 using Shared.Exceptions;
 using Shared.Helpers;
 using Shared.Validation;
-using Dorlavex.Master.Models.ETL;
 using Dorlavex.Master.Helpers;
 using Dorlavex.SharedModels;
-using Dorlavex.Sync.Script;
 using Dorlavex.Constants;
 using Dorlavex.Master.Constants;
-using Dorlavex.Master.Models.QueryModels;
 using Dorlavex.SharedModels.CustomActions;
 using Dorlavex.FS;
-using Dorlavex.FS.Handlers.GetAllStatementsAndTheirMappingsByDatabaseID;
 using Dorlavex.Master.Abstractions.DTO;
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.FS.Models;
-using Dorlavex.Master.Constants.FinancialStatements;
 
 namespace Dorlavex.Master.Contexts.FinancialStatements
 {

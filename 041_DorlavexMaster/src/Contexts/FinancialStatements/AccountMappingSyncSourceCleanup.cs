@@ -1,15 +1,10 @@
 using Dorlavex.Constants;
-using Dorlavex.Sync.Enums;
 using Shared.Validation;
-using Dorlavex.Master.Models.ETL;
-using Dorlavex.Master.Contexts.ConnExportData.Exceptions;
 using Dorlavex.SharedModels;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Constants;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Shared.CQS;
-using Dorlavex.Master.Contexts.ExportDatas.Exceptions;
-using Dorlavex.Sync.Script;
 
 namespace Dorlavex.Master.Contexts.FinancialStatements
 {

@@ -1,5 +1,4 @@
 using Dorlavex.Master.Entities;
-using Dorlavex.Master.Mappers;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.History;
 using Shared.ContextHelpers;

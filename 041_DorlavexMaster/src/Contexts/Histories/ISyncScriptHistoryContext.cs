@@ -1,11 +1,9 @@
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers;
-using Dorlavex.Master.Mappers;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.History;
 using Dorlavex.Sync.Entities;
-using Shared.Abstractions;
 using Shared.ContextHelpers;
 using Shared.EF;
 using Shared.Extensions;

@@ -1,6 +1,5 @@
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
-using Shared.Abstractions;
 using Shared.ContextHelpers;
 using Shared.EF;
 using Shared.Extensions;

@@ -1,7 +1,4 @@
 using FluentValidation.Results;
-using Dorlavex.Master.Abstractions.ModelValidation.Histories;
-using Dorlavex.Master.Contexts.Histories.Exceptions;
-using Dorlavex.Master.Helpers.DatabaseQueryCache;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.History;
 using Dorlavex.Sync.Entities;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Master.Mappers;
 using Dorlavex.Master.Models;
 using Shared.Helpers;
 

@@ -14,7 +14,6 @@ using System.Data;
 using System.IO;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Abstractions;
-using Dorlavex.Master.PerformanceCounters;
 using Dorlavex.Sync.Client;
 using Dorlavex.Sync.Processing.Item;
 using Dorlavex.Sync.Processing.Settings;

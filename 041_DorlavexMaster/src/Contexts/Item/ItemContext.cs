@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.Principal;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Models.RealTime;
-using Dorlavex.Master.PerformanceCounters;
 using Dorlavex.Master.RealTime;
 using Shared.CQS;
 

@@ -27,7 +27,7 @@ namespace Dorlavex.Master.Contexts.Item
 		/// The budget split and calendar only take part in equality when AsBudgetItem is true, so
 		/// two non-budget keys with the same ID are equal even if those fields differ.
 		/// </summary>
-		protected override IEnumerable<IComparable> GetEqualityComponents()
+		protected override IEnumerable<object> GetEqualityComponents()
 		{
 			yield return ID;
 			yield return AsBudgetItem;

@@ -15,7 +15,7 @@ namespace Dorlavex.Master.Contexts.Login
 		/// </summary>
 		LoginAttempt TryLoginAttempt(Username username);
 
-		(DateTimeOffset attemptDate, int attemptsLeftToSignIn) FailLoginAttempt(Username username);
+		(DateTimeOffset nextAllowedAttemptTime, int remainingLoginAttempts) FailLoginAttempt(Username username);
 
 		/// <summary>
 		/// Deletes attempts that have expired, so old failures stop counting.

@@ -1,5 +1,4 @@
 using Dorlavex.Identity;
-using Dorlavex.Master.Contexts.Authorisation;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 

@@ -23,7 +23,7 @@ namespace Dorlavex.Master.Contexts.Validators
             _masterEntities = masterEntities;
         }
 
-        public void ValidateDatabaseModel(Database model, bool validateNameUnique = false)
+        public void ValidateDatabaseModel(Models.Database model, bool validateNameUnique = false)
         {
             var errors = ValidateObject(model);
 

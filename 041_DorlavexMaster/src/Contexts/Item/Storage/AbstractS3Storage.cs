@@ -1,7 +1,6 @@
 using NLog;
 using Dorlavex.Master.AWS.S3;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
-using Shared.ResourceUtilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

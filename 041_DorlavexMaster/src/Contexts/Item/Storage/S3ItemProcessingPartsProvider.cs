@@ -8,7 +8,6 @@ using System.Linq;
 using Amazon;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Abstractions;
-using Dorlavex.Master.Serialization.Json.Item.Parts;
 
 namespace Dorlavex.Master.Contexts.Item.Storage
 {

@@ -1,3 +1,4 @@
+using System;
 using NLog;
 using Shared.Logging.Logger.ApplicationErrors;
 

@@ -1,0 +1,11 @@
+using Shared.CQS;
+
+namespace Dorlavex.Master.Contexts.SourceLog
+{
+    /// <summary>
+    /// Loads one sync-run log by ID.
+    /// </summary>
+    public interface IGetBySourceLogIDQueryHandler : IQueryHandler<GetBySourceLogIDQuery, Models.SourceLog>
+    {
+    }
+}
