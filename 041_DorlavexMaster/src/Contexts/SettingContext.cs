@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Authorisers;
