@@ -8,18 +8,10 @@ namespace Dorlavex.Rebates.Entities
     /// Rebate setup that defines how payable and receivable amounts are calculated, and which
     /// rebates share those settings.
     /// </summary>
-    public class RBTSetup
+    public partial class RBTSetup
     {
-        public RBTSetup()
-        {
-            // Collections start empty so callers can add to them on a new setup without checking
-            // for null.
-            RBTCalculations = new HashSet<RBTCalculation>();
-            RBTMasterHeaders = new HashSet<RBTMasterHeader>();
-            RBTGroups = new HashSet<RBTGroup>();
-        }
-
-        public int ID { get; set; }
+        // The constructor, ID, ScheduleID, RBTCalculations, RBTMasterHeaders, RBTGroups and
+        // RBTSchedule are declared in RBTSetup.cs.
         public bool Payable { get; set; }
         public bool Receivable { get; set; }
         /// <summary>
@@ -42,7 +34,6 @@ namespace Dorlavex.Rebates.Entities
         public DateTime? ModifiedOn { get; set; }
         public DateTime? LastCalculated { get; set; }
         public string JobID { get; set; }
-        public int? ScheduleID { get; set; }
         public bool IsActive { get; set; }
         public int? DatabaseId { get; set; }
 
@@ -54,10 +45,6 @@ namespace Dorlavex.Rebates.Entities
         public virtual RBTMapping ReceivableCalculationStream { get; set; }
         public virtual RBTSetup RBTSetup1 { get; set; }
         public virtual RBTSetup RBTSetup2 { get; set; }
-        public virtual ICollection<RBTCalculation> RBTCalculations { get; set; }
-        public virtual ICollection<RBTMasterHeader> RBTMasterHeaders { get; set; }
-        public virtual ICollection<RBTGroup> RBTGroups { get; set; }
-        public virtual RBTSchedule RBTSchedule { get; set; }
 
         /// <summary>
         /// Returns only the mappings that are set, in the order payable base, quantity and stream,

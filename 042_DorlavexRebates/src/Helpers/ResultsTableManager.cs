@@ -8,7 +8,6 @@ using Dapper;
 using NLog;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Extensions;
-using Dorlavex.Rebates.Data.Distributed.Table;
 using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Logging.Instrumentation;

@@ -60,7 +60,7 @@ namespace Dorlavex.Rebates.Models
         {
             return new CalculationTransaction
             {
-                Properties = DataRowExtensions.ToDictionary(transactionDataRow),
+                Properties = Helpers.DataRowExtensions.ToDictionary(transactionDataRow),
             };
         }
 

@@ -1,4 +1,5 @@
 using Dorlavex.Rebates.Entities;
+using Dorlavex.Rebates.Handlers.GetUnpostedTransactionsForProject;
 using Dorlavex.Rebates.Models;
 using Shared.CQS;
 using System;
