@@ -25,10 +25,9 @@ namespace Dorlavex.Rebates.Entities
         public IDbContextConnectionWrapper DbContextConnectionWrapper => new DbContextConnectionWrapper(Database);
 
         /// <summary>
-        /// The model comes from an existing database mapping, so building it code-first is refused
-        /// outright.
+        /// The model is built code-first over the RBT tables (RebatesEntitiesModel).
         /// </summary>
-        protected override void OnModelCreating(DbModelBuilder modelBuilder) => throw new UnintentionalCodeFirstException();
+        protected override void OnModelCreating(DbModelBuilder modelBuilder) => RebatesEntitiesModel.Configure(modelBuilder);
 
         public virtual DbSet<RBTBracketDetail> RBTBracketDetails { get; set; }
         public virtual DbSet<RBTBracketHeader> RBTBracketHeaders { get; set; }
