@@ -41,7 +41,21 @@ namespace Dorlavex.Database
 		{
 			Adaptive = 0,
 			Columnstore = 1,
-			None = 2
+			None = 2,
+
+			// Other names the build code uses: the spellings of Columnstore, then the view and
+			// table kinds it compares against.
+			ColStore = Columnstore,
+			ColumnStore = Columnstore,
+			Full = 3,
+			Quanta,
+			Quantum,
+			Transaction,
+			Basic,
+			Index,
+			Table,
+			NORMAL,
+			Contents
 		}
 	}
 }

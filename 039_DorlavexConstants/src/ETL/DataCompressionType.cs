@@ -10,6 +10,11 @@ namespace Dorlavex.Constants.ETL
         /// </summary>
         None = 0,
         Page = 1,
-        Row = 2
+        Row = 2,
+
+        /// <summary>
+        /// No setting given: SQL Server's own default, no compression.
+        /// </summary>
+        Default = None
     }
 }
