@@ -22,7 +22,8 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections.Entities
                 PropertyName = "Code"
             };
 
-            propertySelection.Selections.UnionWith(selection.Entities.Select(entity => EntitySelectionPopulaterHelper.EscapeSpecialCharForSql(entity.Link)));
+            // Quotes are doubled once, where MultipleValues writes the values as SQL literals.
+            propertySelection.Selections.UnionWith(selection.Entities.Select(entity => entity.Link));
             if (propertySelection.Selections.Count > 0)
             {
                 querySelections.AddPropertySelection(new DimensionSelectionIdentifier(restrictionCondition, selectionDimension),
