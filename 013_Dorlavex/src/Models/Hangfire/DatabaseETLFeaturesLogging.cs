@@ -3,7 +3,7 @@ using Autofac;
 using Hangfire;
 using NLog;
 using Dorlavex.Hangfire;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions.Connection;
 using Dorlavex.Master.Caches;

@@ -2,7 +2,7 @@ using System;
 using Autofac;
 using Hangfire;
 using Dorlavex.Hangfire;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using Dorlavex.Master.CellComments;
 using Shared.App.Session;
 using NLog;

@@ -1,5 +1,5 @@
 using System;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 
 // ReSharper disable once CheckNamespace
 

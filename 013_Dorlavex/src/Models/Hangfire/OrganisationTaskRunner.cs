@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 
 namespace Dorlavex.Models.Hangfire
 {

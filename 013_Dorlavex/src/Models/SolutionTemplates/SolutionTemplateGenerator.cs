@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Sync.CrossRuntime;
 using CustomPeriodType = Dorlavex.Master.Models.Solutions.CustomPeriodType;
+using Solution = Dorlavex.Master.Models.Solutions.Solution;
 
 namespace Dorlavex.Models.SolutionTemplates
 {

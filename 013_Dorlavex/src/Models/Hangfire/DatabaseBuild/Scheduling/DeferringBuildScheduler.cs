@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hangfire;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using Dorlavex.Identity;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Hangfire;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Models.Hangfire.Context;
 using Shared.Web.Infrastructure;
