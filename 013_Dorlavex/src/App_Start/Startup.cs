@@ -12,7 +12,6 @@ using Owin;
 using Dorlavex.Identity;
 using Dorlavex.Json;
 using Dorlavex.Security;
-using Dorlavex.Web;
 using NLog;
 using NLog.Extensions.Logging;
 using Shared.App;

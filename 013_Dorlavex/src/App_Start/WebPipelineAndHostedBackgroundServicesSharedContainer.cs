@@ -2,7 +2,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Autofac;
 using Autofac.Extensions.DependencyInjection;
 using Dorlavex.Sync.Processing.Configuration;
-using Dorlavex.Logging;
 using Dorlavex.Master;
 using Shared.App.Session;
 using System;

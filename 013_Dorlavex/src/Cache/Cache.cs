@@ -1,9 +1,6 @@
 namespace Dorlavex.Cache
 {
 	using System.Data;
-	using Dorlavex.CRM.Caches;
-	using Dorlavex.CRM.DtoGeneration;
-	using Dorlavex.CRM.Services;
 	using Dorlavex.Database.Metadata;
 	using Dorlavex.Identity;
 	using Dorlavex.Master.Abstractions.Connection;
@@ -15,7 +12,6 @@ namespace Dorlavex.Cache
 	using Dorlavex.Query.ListEntities;
 	using Dorlavex.QueryModels;
 	using Dorlavex.QueryModels.Restrictions;
-	using Dorlavex.Services.Master;
 	using Dorlavex.SharedModels;
 	using Shared.Cache;
 	using Shared.Extensions;

@@ -1,4 +1,3 @@
-using Dorlavex.QueryModels.DatabaseSize;
 using Shared.Data;
 
 namespace Dorlavex.Cache

@@ -1,10 +1,7 @@
 using System.Web;
 using System.Web.Mvc;
 using Dorlavex.FS;
-using Dorlavex.Security.Permissions;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.Database.DataQueryProcessor;
-using Dorlavex.Integration.Alerts.TypeHandlers.EmailRun;
 
 namespace Dorlavex.Controllers
 {

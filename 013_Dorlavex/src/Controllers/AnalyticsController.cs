@@ -2,14 +2,11 @@ using System.Threading.Tasks;
 using System.Web.Mvc;
 using Dorlavex.Controllers.Handlers;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.Security.Permissions;
-using Dorlavex.Security.SecurityModels;
 using Dorlavex.SharedModels;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Repositories;
 using Dorlavex.ViewModels;
-using Dorlavex.SharedModels.ApplicationFrame;
 
 namespace Dorlavex.Controllers
 {

@@ -12,7 +12,6 @@ using Dorlavex.Master.Settings.TypedValues;
 using Dorlavex.Master.Exceptions;
 using NLog;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.QueryModels.QueryXml2;
 
 namespace Dorlavex.Controllers
 {

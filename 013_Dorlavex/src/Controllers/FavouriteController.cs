@@ -8,7 +8,6 @@ using System.Web;
 using System.Web.Mvc;
 using Newtonsoft.Json;
 using Dorlavex.Content.help;
-using Dorlavex.Document.Email;
 using Dorlavex.Extensions;
 using Dorlavex.Identity;
 using Dorlavex.Json;
@@ -18,22 +17,16 @@ using Dorlavex.Security.Filters;
 using Dorlavex.SharedModels;
 using Dorlavex.ViewModels;
 using Shared.BackgroundService;
-using Dorlavex.Apm;
-using Dorlavex.DataAccess.Repositories;
 using Dorlavex.Database.Metadata;
-using Dorlavex.DataTransferObjects;
 using Dorlavex.Master;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Repositories;
 using Dorlavex.QueryModels;
 using Dorlavex.Rebates.Models;
-using Dorlavex.TableReports;
-using Dorlavex.Web.Models;
 using Language = Dorlavex.MultiLingual.LanguageResources.Language;
 using Favourite = Dorlavex.Master.Models.Favourite;
 using User = Dorlavex.Models.Master.User;
-using Dorlavex.Content.Pages;
 
 namespace Dorlavex.Controllers
 {

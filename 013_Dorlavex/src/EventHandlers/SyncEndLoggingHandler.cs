@@ -7,7 +7,6 @@ using Dorlavex.Master.Events;
 using Dorlavex.Master.Loggers;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Models.Hangfire;
-using Dorlavex.Models.Hangfire.Requests;
 using Dorlavex.Sync.Server.Events;
 using Shared.EventBus;
 

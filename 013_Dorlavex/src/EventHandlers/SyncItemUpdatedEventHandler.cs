@@ -1,5 +1,4 @@
 using System;
-using Dorlavex.Models.Businesses.ExchangeRateAndSync;
 using Shared.EventBus;
 using Dorlavex.Sync.Server.Events;
 using Shared.Web.Infrastructure;

@@ -1,5 +1,4 @@
 using Dorlavex.Master.Contexts;
-using Dorlavex.Models.CRMUpdate;
 using Dorlavex.Models.Master;
 using Autofac;
 using Hangfire;

@@ -26,8 +26,6 @@ using Dorlavex.Master.Repositories;
 using Dorlavex.Models;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.RequestModels;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
-using Dorlavex.Sync.Management;
-using Dorlavex.Sync.SourceProcessing;
 
 using QueueAttribute = Hangfire.QueueAttribute;
 

@@ -9,7 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using CsvHelper;
-using Dorlavex.FileParsing;
 using Dorlavex.Sync.Client;
 using Dorlavex.Sync.DataLoad.Item;
 using Shared.Extensions;

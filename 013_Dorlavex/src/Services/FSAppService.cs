@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Dorlavex.Controllers.ExternalFrontendAssets.Loaders;
 using Dorlavex.Controllers.Handlers;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Identity;

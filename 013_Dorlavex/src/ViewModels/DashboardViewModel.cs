@@ -3,7 +3,6 @@ using Dorlavex.Identity;
 using Dorlavex.Master.Models;
 using Dorlavex.Models;
 using Dorlavex.Models.Master;
-using Dorlavex.Shared.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;

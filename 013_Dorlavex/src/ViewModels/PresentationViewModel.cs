@@ -2,7 +2,6 @@ using Dorlavex.Controllers.ExternalFrontendAssets;
 using Dorlavex.Identity;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
-using Dorlavex.Shared.Models;
 using System;
 using System.IO;
 using Shared.Extensions;

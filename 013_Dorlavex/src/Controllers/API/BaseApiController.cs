@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Identity;
 using Dorlavex.Json;
-using Dorlavex.Web.Filters.ActionFilters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,9 +6,6 @@ using System.Net;
 using System.Web.Http;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Swagger;
-using Dorlavex.Models.ViewModels.Account;
-using Dorlavex.Models.ViewModels.Comment;
-using Dorlavex.Repositories;
 using Shared.Logging;
 using Swashbuckle.Swagger.Annotations;
 

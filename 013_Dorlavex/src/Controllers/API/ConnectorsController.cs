@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using Dorlavex.Identity;
-using Dorlavex.Identity.WebApiOwin;
 using Dorlavex.Master.Connectors;
 using Dorlavex.Master.Connectors.Edit;
 using Dorlavex.Models.Swagger;

@@ -4,7 +4,6 @@ using System.Web.Http;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
-using Dorlavex.MultiLingual.ModelValidation;
 using Shared.Extensions;
 using Shared.Helpers;
 

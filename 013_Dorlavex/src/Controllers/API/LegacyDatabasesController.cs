@@ -14,7 +14,6 @@ using Shared.Config;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Mappers;
 using Dorlavex.Models.Swagger;
-using Dorlavex.Database.Metadata.Constants;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Contexts;

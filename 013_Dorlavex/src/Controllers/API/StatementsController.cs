@@ -7,7 +7,6 @@ using Dorlavex.Master.Models;
 using Dorlavex.Models;
 using Dorlavex.Models.API;
 using Dorlavex.Models.Mappers;
-using Dorlavex.Models.Webservices.Requests;
 using Shared.Ef.Extensions;
 using Shared.Exceptions;
 using Shared.Extensions;

@@ -14,7 +14,6 @@ using Shared.Extensions;
 using Shared.Helpers;
 
 using Dorlavex.Master.Contexts;
-using Dorlavex.Models.PublicAPI;
 
 using NLog;
 

@@ -4,7 +4,6 @@ using Dorlavex.Jobs.NextGenETL;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Events;
 using Dorlavex.Master.Settings.TypedValues;
-using Dorlavex.Repositories;
 using Shared.EventBus;
 
 namespace Dorlavex.EventHandlers.DatabaseDelete

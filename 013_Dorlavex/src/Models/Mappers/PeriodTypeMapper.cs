@@ -4,7 +4,6 @@ using System.Linq;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Sync;
 using Dorlavex.Sync.Client;
-using Dorlavex.Sync.Sql;
 using Shared.Extensions;
 using Shared.Repositories;
 

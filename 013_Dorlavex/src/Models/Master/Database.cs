@@ -1,6 +1,5 @@
 using Dorlavex.Database.Constants;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.Util;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Identity.Entities.Actions;
 using Dorlavex.Master.Handlers;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master.QueryViewMetadataHandlers;

@@ -6,15 +6,12 @@ using System.Linq;
 using System.Net.Mail;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using Dorlavex.Models.Dorlavex.Enums;
 using Dorlavex.Sync.Entities;
 using Dorlavex.SharedModels;
-using Dorlavex.Database.Entity.SchemaAnalytics;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.DorlavexLogs;
 using Dorlavex.Master.Services;
-using Dorlavex.Models.ConfigFiles;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Helpers.AnalyticsSchema;
 using Dorlavex.Master.Helpers.ProfileSettings;
@@ -25,13 +22,10 @@ using Dorlavex.Master.Helpers.LicenceRequestValidation;
 using SqlCommand = System.Data.SqlClient.SqlCommand;
 using Dorlavex.Database;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.ModelRepository;
 using Dorlavex.Identity;
 using Dorlavex.QueryModels;
 using Shared;
-using Dorlavex.Models.UserMetadata;
 using Dorlavex.Models.QueryExecution.DefaultQueries;
-using Dorlavex.Database.Entity.Dorlavex;
 
 namespace Dorlavex.Models.Master
 {

@@ -6,7 +6,6 @@ using System.Web;
 using Dorlavex.Cache;
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS;
-using Dorlavex.FS.Contracts;
 using Dorlavex.FS.Handlers.GetCustomSortOrderByStatementID;
 using Dorlavex.FS.Models;
 using Dorlavex.Identity;

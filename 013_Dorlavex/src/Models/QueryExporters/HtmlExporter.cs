@@ -2,7 +2,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.QueryModels;
 using System.Data.SqlClient;
 using System.IO;
-using Dorlavex.Exports.HTML;
 using Spire.Doc;
 
 namespace Dorlavex.Models.QueryExporters

@@ -1,15 +1,12 @@
 using Dorlavex.Database.Metadata;
 using Dorlavex.Exports;
 using Dorlavex.Exports.Colours;
-using Dorlavex.Exports.Formatting;
 using Dorlavex.Exports.Information;
-using Dorlavex.Exports.MultiLingual;
 using Dorlavex.Exports.Workbooks;
 using Dorlavex.Master;
 using Dorlavex.Models.ProcessedQueryResult;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Constants;
 using Shared.Extensions;
 using Shared.Threading;
 using Spire.Xls;

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using HandlebarsDotNet;
-using Dorlavex.AIAssistant.ReportGeneration.Results;
 using Dorlavex.App;
 using Dorlavex.Branding;
 using Dorlavex.Content.email;

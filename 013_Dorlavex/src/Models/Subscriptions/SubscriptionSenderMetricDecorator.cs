@@ -4,7 +4,6 @@ using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Registration;
 using Newtonsoft.Json;
 using Dorlavex.Models.Master;
-using Dorlavex.Models.Master.ValueObjects;
 using Dorlavex.QueryModels;
 using Dorlavex.Master.Models;
 using Dorlavex.Loggers;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web.Http;
 using NLog;
 using Newtonsoft.Json;
-using Dorlavex.Areas.Administration.Models;
 using Dorlavex.Models.Master;
 
 namespace Dorlavex.Areas.Administration.Controllers

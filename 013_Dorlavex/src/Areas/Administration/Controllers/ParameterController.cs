@@ -1,9 +1,6 @@
 using System.Web;
 using System.Web.Mvc;
-using Dorlavex.Data.Models;
-using Dorlavex.Data;
 using Dorlavex.Extensions;
-using Dorlavex.Areas.Administration.Models;
 using LanguageResources = Dorlavex.MultiLingual.LanguageResources.Language;
 using Dorlavex.Models.Master;
 using Dorlavex.Cloud;

@@ -1,6 +1,5 @@
 using Dorlavex.Controllers;
 using Dorlavex.Extensions;
-using Dorlavex.Extensions.Database;
 using Dorlavex.Identity;
 using Dorlavex.Master.Extensions.Models;
 using Dorlavex.Master.Helpers.DefinedPeriod;

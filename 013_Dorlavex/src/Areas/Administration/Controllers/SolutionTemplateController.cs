@@ -1,5 +1,4 @@
 using Dorlavex.Controllers;
-using Dorlavex.Extensions.Database;
 using Dorlavex.Master.Connectors;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.DataProvenance;

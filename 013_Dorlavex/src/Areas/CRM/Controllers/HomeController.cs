@@ -5,7 +5,6 @@ namespace Dorlavex.Areas.CRM.Controllers
     using Master.Contexts;
     using Master.Models;
     using Master.Repositories;
-    using Models.CRM;
     using MultiLingual.LanguageResources;
     using Dorlavex.CRM;
     using SharedModels;

@@ -10,7 +10,6 @@ using Dorlavex.Master;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Values;
-using Dorlavex.RoleRights;
 using Dorlavex.ViewModels;
 using Dorlavex.MultiLingual;
 using Dorlavex.SharedModels;

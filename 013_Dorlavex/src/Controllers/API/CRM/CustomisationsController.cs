@@ -2,7 +2,6 @@ using Dorlavex.CRM;
 using Dorlavex.CRM.Models;
 using Dorlavex.Master;
 using Dorlavex.Master.CRM.Models;
-using Dorlavex.DorlavexServer;
 using Shared.Helpers;
 using Dorlavex.Sync.Server;
 using System.Collections.Generic;

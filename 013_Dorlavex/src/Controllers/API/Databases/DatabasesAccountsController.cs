@@ -20,7 +20,6 @@ using Dorlavex.Master.Helpers.CustomAction;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.Print.Models;
 using Dorlavex.SharedModels.CustomActions;
 using Shared.CQS;
 using Shared.Exceptions;
@@ -34,7 +33,6 @@ using System.Linq;
 using System.Net;
 using System.Web.Http;
 using System.ComponentModel;
-using Dorlavex.FS.Handlers.GetPropertyToMapForStatement;
 
 namespace Dorlavex.Controllers.API.Databases
 {

@@ -1,6 +1,5 @@
 using Dorlavex.Cache;
 using Dorlavex.Database.Metadata;
-using Dorlavex.FS.Handlers.GetPropertyToMapForStatement;
 using Dorlavex.FS.Handlers.GetStatementByID;
 using Dorlavex.FS.Handlers.GetStatementsByDatabaseID;
 using Dorlavex.FS.Handlers.UpdateMappingsFromTopLevelDimension;

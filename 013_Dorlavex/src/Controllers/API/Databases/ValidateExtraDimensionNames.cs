@@ -1,4 +1,3 @@
-using Dorlavex.Models.Extensions;
 using Shared.Exceptions;
 using System.Collections.Generic;
 using System.Data;

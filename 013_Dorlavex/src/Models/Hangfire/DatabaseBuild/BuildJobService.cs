@@ -11,7 +11,6 @@ using Dorlavex.Models;
 using Dorlavex.Models.Hangfire.Context;
 using Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling;
 using Dorlavex.Models.Notifications;
-using Dorlavex.Models.UpdateProcessing;
 using Shared.App.Session;
 using Shared.Models;
 using Shared.Transactions;

@@ -8,7 +8,6 @@ using Autofac;
 using Hangfire;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Hangfire.HealthCheckComponents.Requests;
-using Dorlavex.Logging.ModelExtensions.NLog;
 using Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.RequestModels;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;

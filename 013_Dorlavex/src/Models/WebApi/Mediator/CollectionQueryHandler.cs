@@ -1,4 +1,3 @@
-using Dorlavex.Core.Extensions;
 using Dorlavex.Database;
 using Dorlavex.Models.Mappers;
 using Dorlavex.MultiLingual.LanguageResources;

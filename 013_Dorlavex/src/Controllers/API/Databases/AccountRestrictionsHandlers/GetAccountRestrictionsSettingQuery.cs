@@ -1,7 +1,5 @@
 using Dorlavex.Master.Contexts.Master;
-using Dorlavex.DotClick;
 using Dorlavex.Master.Models.Databases.AccountRestrictions;
-using Dorlavex.FS.Data;
 using Shared.Constants;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Contexts;

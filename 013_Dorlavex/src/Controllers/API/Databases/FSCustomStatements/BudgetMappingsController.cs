@@ -11,7 +11,6 @@ using Dorlavex.FS.Handlers.CreateNewBudgetMapping;
 using Dorlavex.FS.Handlers.DeleteBudgetMapping;
 using Dorlavex.FS.Handlers.GetBudgetMappingsByDatabaseID;
 using Dorlavex.FS.Handlers.GetBudgetMappingByID;
-using Dorlavex.FS.Services;
 using Dorlavex.Identity;
 
 namespace Dorlavex.Controllers.API.Databases.FSCustomStatements

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using OpenFeature;
 using Dorlavex.Controllers.API.Databases.FSCustomStatements.BankAccountHandlers;
-using Dorlavex.FeatureFlags.FeatureFlagAttributes.AccessControlList;
-using Dorlavex.FeatureFlags.FeatureFlags;
 using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;

@@ -5,7 +5,6 @@ using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
-using Dorlavex.Sync.Entities.Database.Objects;
 using Dorlavex.Sync.Server.ItemData;
 using Shared.Email.Models;
 using Shared.Sql.Connection;

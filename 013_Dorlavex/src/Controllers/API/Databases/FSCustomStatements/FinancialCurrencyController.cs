@@ -1,5 +1,4 @@
 using Dorlavex.Controllers.API.Serialisation;
-using Dorlavex.FeatureFlags.FeatureFlags;
 using Dorlavex.FS.Models;
 
 using Dorlavex.Master.Authorisers.Databases;

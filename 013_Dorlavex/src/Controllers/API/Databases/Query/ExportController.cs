@@ -1,5 +1,4 @@
 using NLog;
-using Dorlavex.Controllers.API.Query;
 using Dorlavex.Controllers.Exceptions;
 using Dorlavex.Exports.Workbooks;
 using Dorlavex.Master.Authorisers.Databases;

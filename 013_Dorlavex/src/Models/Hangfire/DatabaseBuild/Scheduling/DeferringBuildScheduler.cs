@@ -8,7 +8,6 @@ using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Models.Hangfire.Context;
 using Dorlavex.Models.Master;
-using Dorlavex.Settings;
 using Shared.App.Session;
 using IAppContextProvider = Dorlavex.Models.Hangfire.Context.IAppContextProvider;
 

@@ -1,6 +1,5 @@
 using System;
 using Dorlavex.Cloud.Settings.Read;
-using Dorlavex.Settings;
 
 namespace Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling
 {
