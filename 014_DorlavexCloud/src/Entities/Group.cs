@@ -1,0 +1,12 @@
+namespace Dorlavex.Cloud.Entities
+{
+    /// <summary>
+    /// A named group of cloud users.
+    /// </summary>
+    public class Group
+    {
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dorlavex.Cloud.Models.Organisations
+{
+    /// <summary>
+    /// The organisation details every organisation form carries, validated by
+    /// OrganisationDetailsValidator.
+    /// </summary>
+    public interface IOrganisationDetails
+    {
+        string Name { get; set; }
+
+        string Subdomain { get; set; }
+    }
+}
