@@ -65,7 +65,7 @@ namespace Dorlavex.Rebates.Handlers
 
                 results.Add(period, new CalculationPeriodResult()
                 {
-                    BracketResults = new()
+                    BracketResults = new List<CalculationBracketResult>()
                         {
                             bracketResult
                         },

@@ -85,13 +85,13 @@ namespace Dorlavex.Rebates.Helpers
 		{
 			// The search first matches on both name and data type, and falls back to the name
 			// alone when nothing matches.
-			var tableNames = RebatesConnection.List("select TABLE_NAME from INFORMATION_SCHEMA.COLUMNS where COLUMN_NAME = @columnName and DATA_TYPE = @dataType",
+			var tableNames = RebatesConnection.List<string>("select TABLE_NAME from INFORMATION_SCHEMA.COLUMNS where COLUMN_NAME = @columnName and DATA_TYPE = @dataType",
 				new SqlParameter("@columnName", oldColumnName ?? string.Empty),
 				new SqlParameter("@dataType", dataType ?? string.Empty));
 
 			if (tableNames == null || tableNames.Count == 0)
 			{
-				tableNames = RebatesConnection.List("select TABLE_NAME from INFORMATION_SCHEMA.COLUMNS where COLUMN_NAME = @columnName",
+				tableNames = RebatesConnection.List<string>("select TABLE_NAME from INFORMATION_SCHEMA.COLUMNS where COLUMN_NAME = @columnName",
 					new SqlParameter("@columnName", oldColumnName ?? string.Empty));
 			}
 

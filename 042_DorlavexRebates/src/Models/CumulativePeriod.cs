@@ -16,7 +16,7 @@ namespace Dorlavex.Rebates.Models
         {
             var dateRange = DateRangeChecker.Check(Start, End, period.Start, period.End);
             // Any result other than NoOverlap, including a partial overlap, counts as overlapping.
-            return dateRange != DateRange.NoOverlap;
+            return dateRange != DateRangeResult.NoOverlap;
         }
     }
 }
