@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
+using System.Reflection;
 using Dorlavex.Rebates;
+using Dorlavex.Rebates.Domain.Entities;
+using Dorlavex.Rebates.Handlers;
 using Dorlavex.Rebates.Entities;
 using Dorlavex.Rebates.Models;
 using Xunit;
@@ -38,6 +42,69 @@ namespace Dorlavex.Tests.Rebates
             var bracket = Header(type).GetBracketCoveringCumulativeAmount(previousTotal, cumulative);
 
             Assert.Equal(expectedBracketId, bracket.ID);
+        }
+
+        // Transactions reach a period as the query's result table does (Date, Value, Qty columns).
+        private static Dictionary<CumulativePeriod, CumulativePeriodTransactions> OnePeriod(params (int day, decimal value)[] rows)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Date", typeof(DateTime));
+            table.Columns.Add("Value", typeof(decimal));
+            table.Columns.Add("Qty", typeof(decimal));
+            foreach (var (day, value) in rows)
+            {
+                table.Rows.Add(new DateTime(2026, 1, day), value, 1m);
+            }
+            var transactions = new CumulativePeriodTransactions();
+            typeof(CumulativePeriodTransactions).GetMethod("AddCalculatedTotalAndTransactions", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(transactions, new object[] { null, table });
+            return new Dictionary<CumulativePeriod, CumulativePeriodTransactions> { [new CumulativePeriod()] = transactions };
+        }
+
+        private static CalculationPeriodResult Calculate(bool retrospective, params (int day, decimal value)[] rows) =>
+            new GetCalculationResultsQueryHandler().Handle(new GetCalculationResultsQuery
+            {
+                Periods = OnePeriod(rows),
+                BracketBasis = "Value",
+                ValueMeasure = "Value",
+                QuantityMeasure = "Qty",
+                CalculationMethod = BracketCalculationMethod.Percentage,
+                Brackets = new[]
+                {
+                    new CalculationBracket { ID = 1, From = 0, To = 1000, Percentage = 2 },
+                    new CalculationBracket { ID = 2, From = 1000, Percentage = 5 },
+                },
+                Retrospective = retrospective,
+                RetrospectiveType = RetrospectiveType.Retrospective,
+                Scalars = new HashSet<string> { "Value", "Qty" },
+                CalculationPrecision = 2,
+            }).Single().Value;
+
+        [Fact]
+        public void A_period_is_rebated_bracket_by_bracket_splitting_the_transaction_that_crosses_a_boundary()
+        {
+            // 600 at 2%, then 400 at 2% and 200 at 5%, in date order (split amounts carry the
+            // ratio's decimal places).
+            var result = Calculate(false, (10, 600), (5, 600));
+
+            Assert.Equal(2, result.FinalBracket.ID);
+            var first = result.BracketResults.Single(r => r.Bracket.ID == 1);
+            var second = result.BracketResults.Single(r => r.Bracket.ID == 2);
+            Assert.Equal(20m, first.PercentageAmount);
+            Assert.Equal(1000m, first.TransactionAmount, 10);
+            Assert.Equal(10m, second.PercentageAmount);
+            Assert.Equal(200m, second.TransactionAmount, 10);
+            Assert.DoesNotContain(result.BracketResults, r => r.Retrospective);
+        }
+
+        [Fact]
+        public void A_retrospective_rebate_tops_up_the_lower_bracket_to_the_final_bracket_rate()
+        {
+            var result = Calculate(true, (5, 600), (10, 600));
+
+            // The 1000 rebated at 2% is topped up to 5%: 50 - 20 = 30, so the period pays 5% of 1200.
+            Assert.Equal(30m, result.BracketResults.Single(r => r.Retrospective).PercentageAmount);
+            Assert.Equal(60m, result.BracketResults.Sum(r => r.PercentageAmount));
         }
 
         [Fact]
