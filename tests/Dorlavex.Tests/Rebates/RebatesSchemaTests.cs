@@ -1,7 +1,6 @@
 using System;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Dorlavex.Rebates.Entities;
@@ -15,15 +14,8 @@ namespace Dorlavex.Tests.Rebates
     /// </summary>
     public class RebatesSchemaTests
     {
-        private static string CreateScript()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "028_DorlavexRebatesData")))
-            {
-                dir = dir.Parent;
-            }
-            return File.ReadAllText(Path.Combine(dir!.FullName, "028_DorlavexRebatesData", "src", "Sql", "DorlavexRebates.sql"));
-        }
+        // Read as the rebates database build reads it: the script embedded in 028 behind its Sql resource class.
+        private static string CreateScript() => Dorlavex.Rebates.Data.Sql.DorlavexRebates;
 
         [Fact]
         public void Every_table_and_column_of_the_model_is_created_by_the_script()
