@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dorlavex.Constants.ETL;
 using Dorlavex.Sync.Client;
+using Shared.Security;
 
 namespace Dorlavex.Master.Repositories
 {
@@ -110,6 +111,7 @@ namespace Dorlavex.Master.Repositories
         string Send_Details_Username_Email_Body { get; set; }
         string Send_Details_Password_Email_Body { get; set; }
         IList<string> EtlDorlavexConnectPrivateAllowList { get; set; }
+        LDAP GetLDAP();
         bool IsPasswordValid(string password, string username);
         bool Rebates_ChildNotBasedOnParentForProjectID(int projectID);
     }

@@ -288,7 +288,7 @@ namespace Dorlavex.Master.Repositories
         {
             get { return BaseSettingContext.GetGlobalSettingValueOrDefault("EtlSqlUserPassword"); }
             // Stored encrypted through the context.
-            set { BaseSettingContext.SetGlobalValue("EtlSqlUserPassword", value, encrypt: true); }
+            set { BaseSettingContext.SetGlobalValue("EtlSqlUserPassword", value, encrypted: true); }
         }
 
         public string EtlSqlUserUsername
@@ -408,7 +408,7 @@ namespace Dorlavex.Master.Repositories
             set {
                 SettingsAuthoriser.Authorise();
                 // The password is both authorised and stored encrypted.
-                BaseSettingContext.SetGlobalValue("LDAPPassword", value, encrypt: true);
+                BaseSettingContext.SetGlobalValue("LDAPPassword", value, encrypted: true);
             }
         }
 
@@ -639,7 +639,7 @@ namespace Dorlavex.Master.Repositories
         {
             get { return BaseSettingContext.GetGlobalSettingValueOrDefault("SMTPPassword"); }
             // Stored encrypted through the context.
-            set { BaseSettingContext.SetGlobalValue("SMTPPassword", value, encrypt: true); }
+            set { BaseSettingContext.SetGlobalValue("SMTPPassword", value, encrypted: true); }
         }
 
         public int? SMTP_Port
