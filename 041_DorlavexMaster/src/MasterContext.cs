@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using NLog;
 using Dorlavex.Branding;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Connections;

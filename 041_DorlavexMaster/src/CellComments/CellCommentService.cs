@@ -16,7 +16,7 @@ using Dorlavex.QueryModels;
 using Dorlavex.SharedModels;
 using Shared.DateTimeProvider;
 using Shared.Models;
-using Normalise = Dorlavex.Master.Helpers.Normalise;
+using Normalise = Dorlavex.Master.CellComments.Normalise;
 using Dorlavex.FS;
 using Dorlavex.SharedModels;
 using Dorlavex.Database;

@@ -13,6 +13,7 @@ using Dorlavex.Query;
 using Dorlavex.Query.Extensions;
 using Dorlavex.Database.Metadata;
 using Shared.Extensions;
+using Moment = Dorlavex.Database.Metadata.Moment;
 
 namespace Dorlavex.Master.CellComments
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Criteria = Dorlavex.QueryModels.QueryXml.Criteria;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;

@@ -12,7 +12,7 @@ namespace Dorlavex.Master.CellComments
 
         IList<string> GetDimensionEntities(string dimensionName, string mode);
 
-        (string schema, string sql) GetDimensionEntitiesPropertyValuesStrings(string dimensionName, string mode);
+        (string AllDistinct, string ExceptAllocationsDistinct) GetDimensionEntitiesPropertyValuesStrings(string dimensionName, string mode);
 
         /// <summary>
         /// Returns the metadata for the whole database.

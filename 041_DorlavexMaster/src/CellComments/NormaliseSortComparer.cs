@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Criteria = Dorlavex.QueryModels.QueryXml.Criteria;
 using System.Collections.Generic;
 
 

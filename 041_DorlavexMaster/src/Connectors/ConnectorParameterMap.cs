@@ -1,8 +1,8 @@
-global using Dorlavex.Master.Entities;
-global using System;
-global using System.Collections.Generic;
-global using System.Linq;
-global using System.Threading.Tasks;
+using Dorlavex.Master.Entities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using CSharpFunctionalExtensions;
 using Newtonsoft.Json;
 using Dorlavex.Database;

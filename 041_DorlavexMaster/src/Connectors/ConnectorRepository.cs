@@ -1,7 +1,7 @@
-global using Dorlavex.Master.Entities;
-global using System;
-global using System.Collections.Generic;
-global using System.Linq;
+using Dorlavex.Master.Entities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 using CSharpFunctionalExtensions;
 using Dorlavex.Identity;

@@ -2,7 +2,7 @@ using Dorlavex.Master.Models.Project;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Database.Metadata.Property;
+using static Dorlavex.Database.Metadata.Property;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers;
 using Shared.Extensions;

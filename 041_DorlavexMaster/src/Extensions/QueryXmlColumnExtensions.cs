@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Entities;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.Extensions;
 
 namespace Dorlavex.Master.Extensions

@@ -8,8 +8,6 @@ using Dorlavex.Branding;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Text.RegularExpressions;
-using Dorlavex.Constants.EditionFeatures;
-using Dorlavex.Constants.ManagedSettings;
 using Shared;
 
 namespace Dorlavex.Master.Models

@@ -61,7 +61,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
         RealTimeDatabaseUpdateCreator = realTimeDatabaseUpdateCreator;
     }
 
-    private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+    private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
     private IBuiltDatabaseService BuiltDatabaseService { get; }
     private ISourceContext SourceContext { get; }
     private IItemContext ItemContext { get; }
@@ -143,7 +143,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
         DateRange budgetPeriod,
         IEnumerable<DimensionFilter> dimensionFilters,
         List<BudgetRecord> records,
-        Action<Database, int, int>? postIngestionProcessingMethod = null)
+        Action<Models.Database, int, int>? postIngestionProcessingMethod = null)
     {
         // Callers may replace the default push into the budget's own database with their own
         // handling of the stored rows.
@@ -383,7 +383,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
         }
     }
 
-    private void PostBFPIngestionRTDatabaseUpdate(Database database, int budgetItemID, int latestSequenceForAcceptedData)
+    private void PostBFPIngestionRTDatabaseUpdate(Models.Database database, int budgetItemID, int latestSequenceForAcceptedData)
     {
         using (var builtDatabase = BuiltDatabaseService.GetBuiltDatabase(database.Name))
         {

@@ -17,14 +17,14 @@ namespace Dorlavex.Master.BFP.BudgetRetrieval
     {
         #region Constructors
         public GetBudgetsHandler(
-            [NotNull] IEntityTypeContext<Database, EFDatabase> databaseRepository)
+            [NotNull] IEntityTypeContext<Models.Database, EFDatabase> databaseRepository)
         {
             DatabaseRepository = databaseRepository;
         }
         #endregion
 
         #region Properties
-        private IEntityTypeContext<Database, EFDatabase> DatabaseRepository { get; }
+        private IEntityTypeContext<Models.Database, EFDatabase> DatabaseRepository { get; }
         #endregion
 
         #region Public Methods

@@ -44,7 +44,7 @@ public class DatabaseBuildingForSyncSourceDetector : IDatabaseBuildingForEntityD
     /// Lazy: every enumeration walks the dependency graph again and loads each database by ID, so
     /// callers that enumerate twice repeat that work.
     /// </summary>
-    private IEnumerable<Database> GetDatabases(EFSource entity)
+    private IEnumerable<Models.Database> GetDatabases(EFSource entity)
     {
         return ProvenanceHelper
             .WhereUsed(DependencyRequestType.SyncSource, entity.ID, new DependencyGraphOptions())

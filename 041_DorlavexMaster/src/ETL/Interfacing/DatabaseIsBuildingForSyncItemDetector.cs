@@ -36,7 +36,7 @@ public class DatabaseIsBuildingForSyncItemDetector : IDatabaseBuildingForEntityD
             .Select(db => new DatabaseInfo(db.ID, db.Name));
     }
 
-    private IEnumerable<Database> GetDatabases(EFItem entity)
+    private IEnumerable<Models.Database> GetDatabases(EFItem entity)
     {
         // Type is compared exactly, so any other casing of "View" is treated as a table.
         return ProvenanceHelper

@@ -6,6 +6,8 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Dorlavex.QueryModels;
 using Shared.CQS;
+using Favourite = Dorlavex.Master.Entities.Favourite;
+using Widget = Dorlavex.Master.Entities.Widget;
 
 namespace Dorlavex.Master.Handlers.RenameStatement
 {

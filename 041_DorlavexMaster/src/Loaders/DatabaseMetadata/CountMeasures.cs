@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Database.Metadata.Derived;
 using Dorlavex.Database.Metadata.OrganisationSpecific;

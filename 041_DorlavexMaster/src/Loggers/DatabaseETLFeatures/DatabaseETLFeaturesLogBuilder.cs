@@ -227,7 +227,7 @@ namespace Dorlavex.Master.Loggers.DatabaseETLFeatures
         /// <summary>
         /// The database title is logged as DisplayName. ID and Type come straight from the model.
         /// </summary>
-        public DatabaseETLFeaturesLogBuilder WithModel(Database database)
+        public DatabaseETLFeaturesLogBuilder WithModel(Models.Database database)
         {
             _displayName = database.Title;
             _id = database.ID;

@@ -52,7 +52,7 @@ namespace Dorlavex.Master.Loggers.DatabaseETLFeatures
         private IEnumerable<SyncScript> SyncScripts { get; }
         private IIsolatedReadCommittedSyncSqlConnectionFactory SyncSqlConnectionFactory { get; }
 
-        public void Log(Database database, Project project)
+        public void Log(Models.Database database, Project project)
         {
             // A new connection for every Log call. It is disposed only after serialization,
             // because the sync figures are read through it while the log is built.
@@ -78,7 +78,7 @@ namespace Dorlavex.Master.Loggers.DatabaseETLFeatures
         /// throw from the A/B swap or rebates lookups, or from the design or custom action
         /// generators, ends the whole log.
         /// </summary>
-        internal DatabaseETLFeaturesLog CreateLog(Database database, IDesignMetricsGenerator designMetricsGenerator,
+        internal DatabaseETLFeaturesLog CreateLog(Models.Database database, IDesignMetricsGenerator designMetricsGenerator,
             IDesignSyncMetricsGenerator designSyncMetricsGenerator,
             ICustomActionsMetricsGenerator customActionsMetricsGenerator)
         {

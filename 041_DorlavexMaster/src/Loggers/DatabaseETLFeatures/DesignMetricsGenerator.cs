@@ -1,4 +1,4 @@
-using Dorlavex.Database.Metadata.Property;
+using static Dorlavex.Database.Metadata.Property;
 using Dorlavex.Master.Models.Project;
 using Shared.Extensions;
 using System;

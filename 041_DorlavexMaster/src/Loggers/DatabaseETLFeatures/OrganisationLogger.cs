@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions.Connection;
 using Dorlavex.Master.Helpers;

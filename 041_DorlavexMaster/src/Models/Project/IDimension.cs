@@ -1,4 +1,4 @@
-using Dorlavex.Database.Metadata.Property;
+using static Dorlavex.Database.Metadata.Property;
 using System.Collections.Generic;
 
 namespace Dorlavex.Master.Models.Project

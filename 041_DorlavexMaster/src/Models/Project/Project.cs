@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using Dorlavex.Database;
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.DorlavexProject;
 using Shared.Extensions;
 using System;

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using NLog;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Contexts;
@@ -5,6 +8,8 @@ using Dorlavex.Master.Contexts.CustomPeriodTypes;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Models;
 using Shared.CQS;
+using CustomPeriod = Dorlavex.Master.Models.CustomPeriod;
+using DefinedPeriod = Dorlavex.Master.Models.DefinedPeriod;
 
 namespace Dorlavex.Models.DefinedPeriods;
 
