@@ -15,6 +15,8 @@ using Dorlavex.SharedModels;
 using Shared.DateTimeProvider;
 using Shared.Extensions;
 using Shared.Helpers;
+using Dashboard = Dorlavex.Master.Entities.Dashboard;
+using Favourite = Dorlavex.Master.Entities.Favourite;
 
 namespace Dorlavex.Master.Contexts
 {
