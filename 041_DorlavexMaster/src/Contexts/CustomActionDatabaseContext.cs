@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;

@@ -181,7 +181,7 @@ namespace Dorlavex.Master.Contexts
         private IRetainedEarningsMappingService RetainedEarningsMappingService { get; }
 
         internal static readonly string VERIFICATION = "Verification";
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         public void AddUserAccess(int databaseID, int userID)
         {

@@ -1035,7 +1035,7 @@ namespace Dorlavex.Master.Contexts
             return Master.GetWrappedSyncConnection().SingleStringValue($"select Status from [sync].[SourceLog] where ID = {sourceLogID}") == "Syncing";
         }
 
-        private readonly static Logger Logger = LogManager.GetCurrentClassLogger();
+        private readonly static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         private readonly IBrandProvider _brandProvider;
     }

@@ -5,6 +5,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Shared.ContextHelpers;
 using Shared.Extensions;
+using UserDashboard = Dorlavex.Master.Models.UserDashboard;
 
 namespace Dorlavex.Master.Contexts
 {

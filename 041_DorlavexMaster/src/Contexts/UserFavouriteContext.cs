@@ -6,6 +6,7 @@ using Dorlavex.Master.Models;
 using Shared.ContextHelpers;
 using Shared.Extensions;
 using Shared.Validation;
+using UserFavourite = Dorlavex.Master.Models.UserFavourite;
 
 namespace Dorlavex.Master.Contexts
 {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Dorlavex.Sync.Client;
 using Dorlavex.Sync.Client.ParametersProvider;
