@@ -58,7 +58,6 @@ using Shared.Logging.Logger.ApplicationErrors;
 using Shared.Models;
 using Shared.Sql.Connection;
 using Shared.Time;
-using Shared.Utilities;
 using Subdomain = Dorlavex.Identity.Subdomain;
 using Stream = Dorlavex.Database.Metadata.Stream;
 using Dimension = Dorlavex.Master.Models.Project.Dimension;

@@ -111,7 +111,7 @@ namespace Dorlavex.Tests.Master
         public string Send_Details_Username_Email_Body { get; set; }
         public string Send_Details_Password_Email_Body { get; set; }
         public IList<string> EtlDorlavexConnectPrivateAllowList { get; set; }
-        public Shared.Security.LDAP GetLDAP() => throw new NotSupportedException();
+        public global::Shared.Security.LDAP GetLDAP() => throw new NotSupportedException();
         public bool IsPasswordValid(string password, string username) => throw new NotSupportedException();
         public bool Rebates_ChildNotBasedOnParentForProjectID(int projectID) => throw new NotSupportedException();
     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Shared.CQS;
-using Dorlavex.Constants.FinancialStatements;
+using static Dorlavex.Constants.FinancialStatements;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.FS.Models;
 using Dorlavex.FS.Handlers.CreateNewBudgetMapping;
