@@ -1,5 +1,6 @@
 using Dorlavex.SharedModels;
 using Dorlavex.Master.Repositories;
+using Dorlavex.Master.Values;
 
 namespace Dorlavex.Master.Connectors.Permissions
 {

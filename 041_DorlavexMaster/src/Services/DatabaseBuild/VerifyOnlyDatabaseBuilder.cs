@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
+using Shared.Sql;
 using Shared.Sql.Connection;
 using Shared.Time;
 
@@ -65,7 +66,7 @@ namespace Dorlavex.Master.Services.DatabaseBuild
             {
                 sqlConnection.ExecuteSqlCommand("delete from [Log]");
             }
-            catch (SqlException exception)
+            catch (SqlExecutionException exception)
             {
                 Logger.Warn(exception, "Could not clear logs inside database " + BuildRequest.Database.Title);
                 return false;
