@@ -3,6 +3,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Stream = Dorlavex.Master.Models.Project.Stream;
+using DatabaseHistory = Dorlavex.Master.Entities.DatabaseHistory;
 
 namespace Dorlavex.Master.Helpers;
 

@@ -17,7 +17,7 @@ namespace Dorlavex.Master.Helpers
     /// </summary>
     public class DefinedPeriodRetriever : IDefinedPeriodRetriever
     {
-        public DefinedPeriodRetriever(DbSet<EFUserDatabase> userDatabases, DbSet<DefinedPeriod> definedPeriods, IIdentifiable currentUser, DatabaseMetadata databaseMetadata, IDefinedPeriodContext definedPeriodContext)
+        public DefinedPeriodRetriever(DbSet<EFUserDatabase> userDatabases, DbSet<Entities.DefinedPeriod> definedPeriods, IIdentifiable currentUser, DatabaseMetadata databaseMetadata, IDefinedPeriodContext definedPeriodContext)
         {
             DatabaseMetadata = databaseMetadata;
             CurrentUser = currentUser;
@@ -30,7 +30,7 @@ namespace Dorlavex.Master.Helpers
 
         private DatabaseMetadata DatabaseMetadata { get; }
 
-        private DbSet<DefinedPeriod> DefinedPeriods { get; }
+        private DbSet<Entities.DefinedPeriod> DefinedPeriods { get; }
 
         private IDefinedPeriodContext DefinedPeriodContext { get; }
 

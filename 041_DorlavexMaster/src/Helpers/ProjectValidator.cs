@@ -16,6 +16,7 @@ using Shared.Extensions;
 using Shared.FunctionalExtensions;
 using SyncItem = Dorlavex.Master.Helpers.DatabaseBuild.SyncModels.SyncItem;
 using Dorlavex.ETL.SyncSources;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.Helpers
 {

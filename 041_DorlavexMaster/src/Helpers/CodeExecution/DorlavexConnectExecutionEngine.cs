@@ -14,6 +14,7 @@ using Shared.DateTimeProvider;
 using Shared.Models;
 using Shared.Sql.Connection;
 using Shared.Time;
+using Dorlavex.Master.Abstractions.Connector;
 
 namespace Dorlavex.Master.Helpers.CodeExecution
 {

@@ -3,6 +3,7 @@ using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Models;
 using Dorlavex.SharedModels.CustomActions;
 using System;
+using Logger = NLog.Logger;
 
 namespace Dorlavex.Master.Helpers.CustomAction
 {

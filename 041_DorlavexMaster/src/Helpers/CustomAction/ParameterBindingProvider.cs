@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using Dorlavex.Master.Models;
 using Shared.Extensions;
-using IProcessQueryDependentProviders = Dorlavex.Master.Contexts.IProcessQueryDependentProviders;
 
 namespace Dorlavex.Master.Helpers.CustomAction
 {

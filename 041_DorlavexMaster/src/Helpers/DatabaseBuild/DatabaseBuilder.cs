@@ -28,6 +28,8 @@ using System.Threading;
 using NLog;
 using Dorlavex.FS.Models;
 using Dorlavex.Master.Abstractions.Connection;
+using Dorlavex.Master.Services.DatabaseBuild;
+using Dorlavex.Sync.Server.ItemData.Statistics;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild;
 

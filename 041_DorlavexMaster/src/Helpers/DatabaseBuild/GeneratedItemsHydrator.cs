@@ -16,6 +16,8 @@ using Shared.Extensions;
 using Shared.Sql;
 using Shared.Sql.Connection;
 using ISyncAPI = Dorlavex.SharedModels.CustomActions.ISyncAPI;
+using DataCompressionType = Dorlavex.Constants.ETL.DataCompressionType;
+using Dorlavex.Master.Abstractions.AppGeneratedItems;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild
 {

@@ -1,4 +1,5 @@
 using Dorlavex.Master.Models.Project;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild
 {

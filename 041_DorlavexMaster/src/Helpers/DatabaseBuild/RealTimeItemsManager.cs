@@ -5,6 +5,7 @@ using Dorlavex.Master.Models.Project;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Server.Item;
 using Shared.Sql.Connection;
+using Dorlavex.Sync.Server.ItemData.Statistics;
 
 namespace Dorlavex.Master.Helpers.DatabaseBuild
 {

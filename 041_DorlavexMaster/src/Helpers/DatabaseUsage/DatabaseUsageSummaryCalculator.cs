@@ -3,6 +3,7 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using System;
 using System.Collections.Generic;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.Helpers.DatabaseUsage
 {

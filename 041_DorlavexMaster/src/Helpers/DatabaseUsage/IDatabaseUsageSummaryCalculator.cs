@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Dorlavex.Master.Helpers.DatabaseBuild;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.Helpers.DatabaseUsage
 {

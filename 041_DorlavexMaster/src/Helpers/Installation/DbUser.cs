@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Dorlavex.Master.Helpers.Installation
 {
-    public interface IMultiDbUser : IDbServerLogin
+    public partial interface IMultiDbUser : IDbServerLogin
     {
         IEnumerable<string> PermittedDatabases { get; }
     }

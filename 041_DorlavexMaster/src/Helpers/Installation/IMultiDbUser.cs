@@ -5,10 +5,9 @@ namespace Dorlavex.Master.Helpers.Installation
     /// <summary>
     /// A login granted access to several databases, optionally read-only.
     /// </summary>
-    public interface IMultiDbUser
+    public partial interface IMultiDbUser
     {
         string LoginName { get; }
-        IEnumerable<string> PermittedDatabases { get; }
         bool IsReadOnly { get; }
     }
 }

@@ -2,6 +2,8 @@ using Dorlavex.Master.Models.Solutions;
 using Dorlavex.QueryModels;
 using System.Collections.Generic;
 using System.Linq;
+using Favourite = Dorlavex.Master.Models.Solutions.Favourite;
+using Dashboard = Dorlavex.Master.Models.Solutions.Dashboard;
 
 namespace Dorlavex.Master.Helpers.Solution
 {

@@ -1,6 +1,7 @@
 using Shared.Time;
 using System;
 using System.Text;
+using Dorlavex.Master.Abstractions.Connector;
 
 namespace Dorlavex.Master.Helpers.CodeExecution.Output
 {

@@ -28,5 +28,10 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Repositories
             _from = from;
             _where = @where;
         }
+
+        /// <summary>
+        /// Creates the temp table from the selected items of the source, aliased as [item].
+        /// </summary>
+        public string SQL => $"Select {string.Join(", ", _selectItems)} Into {SyncSchemaRepository.ForceQuoted(TargetTable)} From {SyncSchemaRepository.GetQualifiedName(_from)} As [item] {_where.Map(w => $"Where {w}").GetValueOrDefault("")}";
     }
 }
