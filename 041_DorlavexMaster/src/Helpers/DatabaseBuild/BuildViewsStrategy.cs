@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using System.Collections.Immutable;
+using Dorlavex.Master.Models;
 namespace Dorlavex.Master.Helpers.DatabaseBuild
 {
     public abstract class BuildViewsStrategy : ValueObject

@@ -100,7 +100,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
                         case SqlDataType.Date:
                             conversion = new Conversion(new DateTargetSpecs(columnName, property.DateFormatCode), Conversion.ConversionType.Property, ReplaceDatabaseNames, true);
                             break;
-                        case SqlDataType.Flag:
+                        case SqlDataType.Boolean:
                             conversion = new Conversion(new BooleanTargetSpecs(columnName), Conversion.ConversionType.Property, ReplaceDatabaseNames, true);
                             break;
                     }
@@ -164,7 +164,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
                         case SqlDataType.Date:
                             conversion = new Conversion(new DateTargetSpecs(transColumn, property.DateFormatCode), Conversion.ConversionType.Property, ReplaceDatabaseNames, true);
                             break;
-                        case SqlDataType.Flag:
+                        case SqlDataType.Boolean:
                             conversion = new Conversion(new BooleanTargetSpecs(transColumn), Conversion.ConversionType.Property, ReplaceDatabaseNames, true);
                             break;
                         case SqlDataType.Text:

@@ -22,7 +22,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
 
             // Months are counted from Constants.MinTransactionDate, so indexes are stable across
             // builds and line up with stored period indexes.
-            ThisMonthIndex = (cutOffDateTime.DateTime).NumberOfMonthsBetweenTwoDates(Constants.MinTransactionDate);
+            ThisMonthIndex = (cutOffDateTime.DateTime).NumberOfMonthsBetweenTwoDates(Shared.Constants.MinTransactionDate);
             LastMonthIndex = ThisMonthIndex - 1;
             // Twelve months back from this month's index; no lower bound is applied, so this can
             // go negative near the minimum date.

@@ -46,7 +46,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
                 #endregion
                 #region Flag
                 case "bit":
-                    normalisedType = SqlDataType.Flag;
+                    normalisedType = SqlDataType.Boolean;
                     break;
                 #endregion
                 default:

@@ -52,12 +52,12 @@ namespace Dorlavex.Master.Helpers.ProfileSettings
 
             // Organisation-wide licences are read lazily, so the setting context is only queried
             // when a true value reaches these checks.
-            if (!FinancialStatementsLicence.Value && name.StartsWith(nameof(ProfileSettings.FinancialStatements), StringComparison.Ordinal))
+            if (!FinancialStatementsLicence.Value && name.StartsWith(nameof(Licencing.Modules.FinancialStatements), StringComparison.Ordinal))
             {
                 return false;
             }
 
-            if (!BudgetingAndForecastingLicence.Value && name.StartsWith(nameof(ProfileSettings.BudgetingAndForecasting), StringComparison.Ordinal))
+            if (!BudgetingAndForecastingLicence.Value && name.StartsWith(nameof(Licencing.Modules.BudgetingAndForecasting), StringComparison.Ordinal))
             {
                 return false;
             }

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Text.RegularExpressions;
 using NLog;
+using Logger = NLog.Logger;
 using Shared.Extensions;
 using Shared.Sql.Connection;
 

@@ -38,7 +38,7 @@ namespace Dorlavex.Master.Helpers.Installation.DbUsers
                 .GetDbUserBuilderFromOrgOrCreateNew(
                     "EtlSqlUserUsername",
                     "EtlSqlUserPassword",
-                    defaultUsername: "etluser")
+                    loginNameSuffix: "etluser")
                 // Specify database level roles
                 .ForDatabases(new List<string>() { this.Organisation.SyncDatabase })
                 // Assign role to build

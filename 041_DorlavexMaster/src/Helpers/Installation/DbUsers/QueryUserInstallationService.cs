@@ -48,7 +48,7 @@ namespace Dorlavex.Master.Helpers.Installation.DbUsers
                 .GetDbUserBuilderFromOrgOrCreateNew(
                     "QuerySqlUserUsername",
                     "QuerySqlUserPassword",
-                    defaultUsername: "queryuser")
+                    loginNameSuffix: "queryuser")
                 // Specify database level roles
                 .ForDatabases(this.GetCoreDatabaseNames(this.Organisation))
                 .ForDatabases(this.GetAvailableCubeNames())

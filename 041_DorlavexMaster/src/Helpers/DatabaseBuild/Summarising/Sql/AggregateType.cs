@@ -8,6 +8,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Sql
 	{
 		Sum,
         Count,
-        Count_Big
+        Count_Big,
+        None
     }
 }
