@@ -58,7 +58,6 @@ using Shared.Logging.Logger.ApplicationErrors;
 using Shared.Models;
 using Shared.Sql.Connection;
 using Shared.Time;
-using Shared.Utilities;
 using Subdomain = Dorlavex.Identity.Subdomain;
 using Stream = Dorlavex.Database.Metadata.Stream;
 using Dimension = Dorlavex.Master.Models.Project.Dimension;
@@ -181,7 +180,7 @@ namespace Dorlavex.Master.Contexts
         private IRetainedEarningsMappingService RetainedEarningsMappingService { get; }
 
         internal static readonly string VERIFICATION = "Verification";
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         public void AddUserAccess(int databaseID, int userID)
         {
