@@ -6,6 +6,16 @@ namespace Shared.Extensions
 {
     public static class DateExtensions
     {
+        /// <summary>
+        /// The instant as an offset of zero. A value of unspecified kind (as read from the database) is
+        /// taken to be UTC already; a local one is converted.
+        /// </summary>
+        public static DateTimeOffset ToDateTimeOffsetUtc(this DateTime value)
+        {
+            var utc = value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : DateTime.SpecifyKind(value, DateTimeKind.Utc);
+            return new DateTimeOffset(utc, TimeSpan.Zero);
+        }
+
         public const string DorlavexDateFormat = "yyyy-MM-dd";
         public const string DorlavexDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
 
