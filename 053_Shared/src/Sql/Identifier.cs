@@ -22,9 +22,9 @@ namespace Shared.Sql
         }
 
         /// <summary>
-        /// (Identifier)"name" is Identifier.Create("name").
+        /// A plain string stands for Identifier.Create(string), where an Identifier is expected or cast.
         /// </summary>
-        public static explicit operator Identifier(string name) => Create(name);
+        public static implicit operator Identifier(string name) => Create(name);
 
         public override string ToString() => "[" + Name.Replace("]", "]]") + "]";
 
