@@ -15,6 +15,14 @@ namespace Shared.App.Session
         }
 
         /// <summary>
+        /// A session with a new session ID (the constructor the container uses).
+        /// </summary>
+        public CurrentSession(ISubdomainProvider subdomainProvider, IUsernameProvider usernameProvider)
+            : this(subdomainProvider, usernameProvider, Guid.NewGuid())
+        {
+        }
+
+        /// <summary>
         /// A session for background work, acting as the given user in the given subdomain, with a new session ID.
         /// </summary>
         public static CurrentSession CreateExplicit(string username, string subdomain, IIsCloudy isCloudy)
