@@ -16,12 +16,9 @@ using CSharpFunctionalExtensions;
 using Newtonsoft.Json;
 using NLog;
 using Dorlavex.Branding;
-using Dorlavex.Database.Exceptions;
 using Dorlavex.Database.Metadata;
 using Dorlavex.FS;
-using Dorlavex.FS.Exceptions;
 using Dorlavex.FS.Handlers.CreateDefaultStatementAndDetailsIfNoneExist;
-using Dorlavex.FS.Mappings;
 using Dorlavex.FS.Models;
 using Dorlavex.FS.StatementStructure;
 using Dorlavex.Identity;
@@ -49,9 +46,7 @@ using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Master.Tasks;
 using Shared;
-using Shared.Async;
 using Shared.ContextHelpers;
 using Shared.CQS;
 using Shared.EF.Transactions;
@@ -63,7 +58,6 @@ using Shared.Logging.Logger.ApplicationErrors;
 using Shared.Models;
 using Shared.Sql.Connection;
 using Shared.Time;
-using Shared.Utilities;
 using Subdomain = Dorlavex.Identity.Subdomain;
 using Stream = Dorlavex.Database.Metadata.Stream;
 using Dimension = Dorlavex.Master.Models.Project.Dimension;
@@ -186,7 +180,7 @@ namespace Dorlavex.Master.Contexts
         private IRetainedEarningsMappingService RetainedEarningsMappingService { get; }
 
         internal static readonly string VERIFICATION = "Verification";
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         public void AddUserAccess(int databaseID, int userID)
         {

@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Authorisers;
 using Dorlavex.Master.Constants;

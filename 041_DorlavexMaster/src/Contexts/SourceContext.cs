@@ -12,8 +12,6 @@ using Dorlavex.ETL.SyncSources;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Abstractions.DTO;
-using Dorlavex.Master.Abstractions.DTO.Branding;
-using Dorlavex.Master.Abstractions.DTO.Validation;
 using Dorlavex.Master.Abstractions.SyncScript;
 using Dorlavex.Master.Contexts.Database;
 using Dorlavex.Master.Contexts.Internal.Interfaces;
@@ -1037,7 +1035,7 @@ namespace Dorlavex.Master.Contexts
             return Master.GetWrappedSyncConnection().SingleStringValue($"select Status from [sync].[SourceLog] where ID = {sourceLogID}") == "Syncing";
         }
 
-        private readonly static Logger Logger = LogManager.GetCurrentClassLogger();
+        private readonly static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         private readonly IBrandProvider _brandProvider;
     }

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hangfire;
-using Dorlavex.Hangfire.JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using Dorlavex.Identity;
 using Dorlavex.Master.Constants;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Models.Hangfire.Context;
 using Dorlavex.Models.Master;
-using Dorlavex.Settings;
 using Shared.App.Session;
 using IAppContextProvider = Dorlavex.Models.Hangfire.Context.IAppContextProvider;
 
