@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Dorlavex.Cloud.Entities;
 using Dorlavex.Cloud.Models;
 using Shared.Exceptions;
 using Shared.Extensions;

@@ -3,7 +3,6 @@ using Dorlavex.Cloud.Models;
 using Dorlavex.Cloud.Settings.Read;
 using Shared.ContextHelpers;
 using Shared.Helpers;
-using Shared.EF.Exceptions;
 
 namespace Dorlavex.Cloud.Contexts
 {

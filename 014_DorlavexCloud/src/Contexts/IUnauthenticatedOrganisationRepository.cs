@@ -1,6 +1,5 @@
 using System;
 using Dorlavex.Cloud.Entities;
-using Shared.EF.Exceptions;
 
 namespace Dorlavex.Cloud.Contexts
 {

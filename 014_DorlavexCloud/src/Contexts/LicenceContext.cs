@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Cloud.Entities;
 using Dorlavex.Cloud.Models;
 using Shared.Exceptions;
 using Shared.Helpers;

@@ -13,6 +13,8 @@ using Shared.Sql.Connection;
 
 namespace Dorlavex.Cloud.Contexts
 {
+    using Log = Dorlavex.Cloud.Models.Log;
+
     /// <summary>
     /// Stores system and audit logs. Writing logs needs no permission; reading, updating and
     /// deleting need "Administration_Logs".

@@ -1,4 +1,3 @@
-using Dorlavex.Cloud.Entities;
 using Dorlavex.Cloud.Models;
 using Shared.Exceptions;
 using Shared.Extensions;
