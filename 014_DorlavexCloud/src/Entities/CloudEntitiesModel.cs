@@ -16,8 +16,10 @@ namespace Dorlavex.Cloud.Entities
 
             modelBuilder.Entity<User>()
                 .HasMany(u => u.Groups)
-                .WithMany()
+                .WithMany(g => g.Users)
                 .Map(m => m.ToTable("UserGroup").MapLeftKey("UserID").MapRightKey("GroupID"));
+
+            modelBuilder.Entity<EFSolution>().ToTable("Solution");
         }
     }
 }

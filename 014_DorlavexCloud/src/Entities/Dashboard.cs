@@ -5,6 +5,11 @@ namespace Dorlavex.Cloud.Entities
 {
     public class Dashboard
     {
+        public Dashboard()
+        {
+            DashboardUsages = new HashSet<DashboardUsage>();
+        }
+
         public int ID { get; set; }
         public int AccountID { get; set; }
         public int PerAccountID { get; set; }
@@ -13,5 +18,6 @@ namespace Dorlavex.Cloud.Entities
         public int? OwnerContactID { get; set; }
 
         public virtual Account Account { get; set; }
+        public virtual ICollection<DashboardUsage> DashboardUsages { get; set; }
     }
 }

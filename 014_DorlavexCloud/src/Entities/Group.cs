@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Dorlavex.Cloud.Entities
 {
     /// <summary>
@@ -8,5 +10,7 @@ namespace Dorlavex.Cloud.Entities
         public int ID { get; set; }
 
         public string Name { get; set; }
+
+        public virtual ICollection<User> Users { get; set; } = new HashSet<User>();
     }
 }

@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using Shared.Models;
 
 namespace Dorlavex.Cloud.Entities
 {
     public class Organisation : IIdentifiable
     {
-        public Organisation()
-        {
-            Users = new HashSet<User>();
-            Settings = new HashSet<Setting>();
-        }
-
         public int ID { get; set; }
         public Guid OrganisationUUID { get; set; }
         public Guid? CustomerUUID { get; set; }
@@ -57,7 +52,25 @@ namespace Dorlavex.Cloud.Entities
 
         public virtual Region Region { get; set; }
         public virtual SqlServer SqlServer { get; set; }
-        public virtual ICollection<User> Users { get; set; }
-        public virtual ICollection<Setting> Settings { get; set; }
+
+        // The organisation's own databases on its SQL server, signed in with its own SQL login.
+        public string MasterConnectionString => ConnectionString(MasterDatabase);
+        public string CRMConnectionString => ConnectionString(CRMDatabase);
+        public string SyncConnectionString => ConnectionString(SyncDatabase);
+        public string RebatesConnectionString => ConnectionString(RebatesDatabase);
+
+        private string ConnectionString(string database)
+        {
+            if (SqlServer == null || string.IsNullOrEmpty(database))
+                return null;
+
+            return new SqlConnectionStringBuilder
+            {
+                DataSource = SqlServer.Server,
+                InitialCatalog = database,
+                UserID = UserName,
+                Password = Password
+            }.ConnectionString;
+        }
     }
 }

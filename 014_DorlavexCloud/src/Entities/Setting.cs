@@ -10,8 +10,5 @@ namespace Dorlavex.Cloud.Entities
         public int? OrganisationID { get; set; }
         public int? UserID { get; set; }
         public string Value { get; set; }
-
-        public virtual Organisation Organisation { get; set; }
-        public virtual User User { get; set; }
     }
 }

@@ -6,6 +6,11 @@ namespace Dorlavex.Cloud.Entities
 {
     public class SqlServer
     {
+        public SqlServer()
+        {
+            Organisations = new HashSet<Organisation>();
+        }
+
         public int ID { get; set; }
         public string Name { get; set; }
         public int? RegionID { get; set; }
@@ -14,6 +19,7 @@ namespace Dorlavex.Cloud.Entities
         public string Password { get; set; }
 
         public virtual Region Region { get; set; }
+        public virtual ICollection<Organisation> Organisations { get; set; }
 
         /// <summary>
         /// A connection string to the named database on this server, signed in with the server's

@@ -8,7 +8,6 @@ namespace Dorlavex.Cloud.Entities
         public User()
         {
             Groups = new HashSet<Group>();
-            Settings = new HashSet<Setting>();
         }
 
         public int ID { get; set; }
@@ -27,6 +26,5 @@ namespace Dorlavex.Cloud.Entities
 
         public virtual Profile Profile { get; set; }
         public virtual ICollection<Group> Groups { get; set; }
-        public virtual ICollection<Setting> Settings { get; set; }
     }
 }
