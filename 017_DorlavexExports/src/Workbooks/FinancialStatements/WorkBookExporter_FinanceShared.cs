@@ -382,8 +382,8 @@ namespace Dorlavex.Exports.Workbooks.FinancialStatements
 
                     // With totals before the group, the parent sits at the top and the span runs
                     // down; otherwise the parent is the last row and the span runs up from it.
-                    lastRow = statementDetailIndex + ((GroupTotalPosition == GroupTotalPosition.Above) ? childTreeCount : 0);
-                    firstRow = statementDetailIndex - ((GroupTotalPosition == GroupTotalPosition.Above) ? 0 : childTreeCount);
+                    lastRow = statementDetailIndex + ((GroupTotalPosition == ExportOptions.GroupTotalPosition.Above) ? childTreeCount : 0);
+                    firstRow = statementDetailIndex - ((GroupTotalPosition == ExportOptions.GroupTotalPosition.Above) ? 0 : childTreeCount);
                 }
 
                 var deltaVarianceColumns = from column in Metadata.GetDeltaVarianceColumns()
