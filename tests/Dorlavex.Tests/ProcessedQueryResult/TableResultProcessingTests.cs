@@ -8,6 +8,7 @@ using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow.AvgHeader;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow.SumHeader;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ConditionalFormatting;
+using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ValueFormatting;
 using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.QueryModels;
 using Shared.Exceptions;
@@ -150,6 +151,25 @@ namespace Dorlavex.Tests.ProcessedQueryResult
             Assert.Equal(HeaderRowType.CUSTOM, row.HeaderRowType);
             Assert.Equal("Total", row.Values["Name"]);
             Assert.Equal(expected, row.Values["Sales"]);
+        }
+
+        [Theory]
+        [InlineData("Number", "0.0", 1234.56, "1234.6")]
+        [InlineData("Number", null, 1234.56, null)]
+        [InlineData("Date", "yyyy MM", "2024-03-05", "2024 03")]
+        [InlineData("Date", null, "2024-03-05 10:30", "2024-03-05")]
+        [InlineData("DateTime", null, "2024-03-05 10:30", "2024-03-05 10:30:00")]
+        public void Cell_values_are_formatted_by_their_columns_type_and_format(string dataType, string format, object value, string expected)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Value", typeof(object));
+            var column = new TableResult.Column(table.Columns[0]) { DataType = dataType, Format = format };
+            var row = new TableResult.Row();
+            var cellValue = value is string text ? DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture) : value;
+
+            new ColumnFormatBasedFormatter().Handle(new ValueFormatterCommand { Column = column, Row = row, CellValue = cellValue });
+
+            Assert.Equal(expected, row.FormattedValues.TryGetValue("Value", out var formatted) ? formatted.Replace(',', '.') : null);
         }
     }
 }
