@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace TelsaTra.Controller
+{
+    /// <summary>
+    /// Reads and writes the web.config of an application folder.
+    /// </summary>
+    public static class WebConfigUtilities
+    {
+        public const string WebConfigFileName = "web.config";
+
+        public const string DorlavexMasterConnectionName = "DorlavexMaster";
+        public const string DorlavexSyncConnectionName = "DorlavexSync";
+        public const string DorlavexCRMConnectionName = "DorlavexCRM";
+        public const string DorlavexRebatesConnectionName = "DorlavexRebates";
+
+        /// <summary>
+        /// Writes the connection strings and carried-over entries into the folder's web.config,
+        /// keeping the rest of a file the package already holds, or starting a new one.
+        /// </summary>
+        public static void CreateWebConfig(DirectoryInfo directory, WebConfigDetails details)
+        {
+            var path = Path.Combine(directory.FullName, WebConfigFileName);
+            var document = File.Exists(path) ? XDocument.Load(path) : new XDocument(new XElement("configuration"));
+            var configuration = document.Root;
+
+            var connectionStrings = GetOrAddElement(configuration, "connectionStrings");
+            SetConnectionString(connectionStrings, DorlavexMasterConnectionName, details, details.DorlavexMasterName);
+            SetConnectionString(connectionStrings, DorlavexSyncConnectionName, details, details.DorlavexSyncName);
+            SetConnectionString(connectionStrings, DorlavexCRMConnectionName, details, details.CRMDatabaseName);
+            SetConnectionString(connectionStrings, DorlavexRebatesConnectionName, details, details.DorlavexRebatesName);
+
+            var systemWeb = GetOrAddElement(configuration, "system.web");
+            SetEntry(systemWeb, "machineKey", details.MachineKeyEntry);
+            SetEntry(systemWeb, "sessionState", details.SessionStateEntry);
+
+            document.Save(path);
+        }
+
+        /// <summary>
+        /// Reads the web.config in the folder at path, or gives null when there is none.
+        /// </summary>
+        public static WebConfigDetails LoadWebConfigDetails(string path)
+        {
+            if (string.IsNullOrWhiteSpace(path))
+                return null;
+
+            var filePath = Path.Combine(System.Environment.ExpandEnvironmentVariables(path), WebConfigFileName);
+            if (!File.Exists(filePath))
+                return null;
+
+            var configuration = XDocument.Load(filePath).Root;
+            var details = new WebConfigDetails { ConnectionStrings = new Dictionary<string, string>() };
+
+            var connectionStrings = configuration.Element("connectionStrings");
+            if (connectionStrings != null)
+            {
+                foreach (var add in connectionStrings.Elements("add"))
+                {
+                    var name = (string)add.Attribute("name");
+                    if (name != null)
+                        details.ConnectionStrings[name] = (string)add.Attribute("connectionString");
+                }
+            }
+
+            string master;
+            if (details.ConnectionStrings.TryGetValue(DorlavexMasterConnectionName, out master))
+            {
+                var builder = new SqlConnectionStringBuilder(master);
+                details.DBServerName = builder.DataSource;
+                details.DBIsUsingIntegratedSecurity = builder.IntegratedSecurity;
+                details.DBUsername = builder.UserID;
+                details.DBPassword = builder.Password;
+                details.DorlavexMasterName = builder.InitialCatalog;
+            }
+            details.DorlavexSyncName = GetDatabaseName(details, DorlavexSyncConnectionName);
+            details.CRMDatabaseName = GetDatabaseName(details, DorlavexCRMConnectionName);
+            details.DorlavexRebatesName = GetDatabaseName(details, DorlavexRebatesConnectionName);
+
+            var systemWeb = configuration.Element("system.web");
+            details.MachineKeyEntry = systemWeb?.Element("machineKey")?.ToString();
+            details.SessionStateEntry = systemWeb?.Element("sessionState")?.ToString();
+
+            var appSettings = configuration.Element("appSettings");
+            details.LDAPConnectionString = GetAppSetting(appSettings, "LDAPConnectionString");
+            details.LDAPUsername = GetAppSetting(appSettings, "LDAPUsername");
+            details.LDAPPassword = GetAppSetting(appSettings, "LDAPPassword");
+
+            return details;
+        }
+
+        private static string GetAppSetting(XElement appSettings, string key)
+        {
+            return (string)appSettings?.Elements("add").FirstOrDefault(a => (string)a.Attribute("key") == key)?.Attribute("value");
+        }
+
+        private static string GetDatabaseName(WebConfigDetails details, string connectionName)
+        {
+            string connectionString;
+            if (!details.ConnectionStrings.TryGetValue(connectionName, out connectionString))
+                return null;
+            return new SqlConnectionStringBuilder(connectionString).InitialCatalog;
+        }
+
+        private static XElement GetOrAddElement(XElement parent, string name)
+        {
+            var element = parent.Element(name);
+            if (element == null)
+            {
+                element = new XElement(name);
+                parent.Add(element);
+            }
+            return element;
+        }
+
+        private static void SetConnectionString(XElement connectionStrings, string name, WebConfigDetails details, string databaseName)
+        {
+            connectionStrings.Elements("add").Where(a => (string)a.Attribute("name") == name).Remove();
+            if (string.IsNullOrWhiteSpace(databaseName))
+                return;
+
+            var builder = new SqlConnectionStringBuilder
+                          {
+                              DataSource = details.DBServerName ?? "",
+                              InitialCatalog = databaseName,
+                              IntegratedSecurity = details.DBIsUsingIntegratedSecurity
+                          };
+            if (!details.DBIsUsingIntegratedSecurity)
+            {
+                builder.UserID = details.DBUsername ?? "";
+                builder.Password = details.DBPassword ?? "";
+            }
+
+            connectionStrings.Add(new XElement("add",
+                new XAttribute("name", name),
+                new XAttribute("connectionString", builder.ConnectionString),
+                new XAttribute("providerName", "System.Data.SqlClient")));
+        }
+
+        private static void SetEntry(XElement systemWeb, string name, string entry)
+        {
+            if (string.IsNullOrWhiteSpace(entry))
+                return;
+            systemWeb.Elements(name).Remove();
+            systemWeb.Add(XElement.Parse(entry));
+        }
+    }
+}
