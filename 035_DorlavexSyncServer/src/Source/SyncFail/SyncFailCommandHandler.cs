@@ -54,13 +54,15 @@ namespace Dorlavex.Sync.Server.Source.SyncFail
                 throw new Exceptions.OpenSessionNotFoundException(sourceLogResult.Error);
             }
 
+            // The log goes first: it picks the item logs to cancel by their items' statuses,
+            // which UpdateSource then changes.
+            this.UpdateSourceLog(sourceLogResult.Value, command.Message, timestamp);
+
             // In other modes the source status and its items are left untouched.
             if (command.Mode == TerminationMode.RetainPendingTasks)
             {
                 this.UpdateSource(source);
             }
-
-            this.UpdateSourceLog(sourceLogResult.Value, command.Message, timestamp);
         }
 
         private void UpdateSourceLog(EFSourceLog sourceLog, string message, DateTime terminationTime)
