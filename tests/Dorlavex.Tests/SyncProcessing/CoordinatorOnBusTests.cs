@@ -74,7 +74,7 @@ namespace Dorlavex.Tests.SyncProcessing
                 var done = await Task.WhenAny(FirstDeliveryToCoordinator.Redelivered.Task, Task.Delay(TimeSpan.FromSeconds(20)));
 
                 Assert.Same(FirstDeliveryToCoordinator.Redelivered.Task, done);
-                var message = FirstDeliveryToCoordinator.Redelivered.Task.Result;
+                var message = await FirstDeliveryToCoordinator.Redelivered.Task;
                 Assert.Equal((5, 42L, "acme"), (message.EntityID, message.TaskID, message.Subdomain));
                 Assert.True(FirstDeliveryToCoordinator.SinceFirst.Elapsed >= TimeSpan.FromMilliseconds(250), FirstDeliveryToCoordinator.SinceFirst.Elapsed.ToString());
             }

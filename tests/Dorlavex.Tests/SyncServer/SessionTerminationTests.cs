@@ -13,6 +13,7 @@ using Dorlavex.Sync.Server.Source.SyncFail;
 using Shared.CQS;
 using Shared.DateTimeProvider;
 using Shared.Logging.Logger.ApplicationErrors;
+using Shared.Sql.Connection;
 using Xunit;
 
 namespace Dorlavex.Tests.SyncServer
@@ -117,6 +118,31 @@ namespace Dorlavex.Tests.SyncServer
             decorator.Handle(TerminationCommandFactory.CreateItemSyncEndCommandForDeferredProcessing(7, 70, null, false));
 
             Assert.Equal(deletes ? new long?[] { logVersion } : new long?[0], storage.Deleted);
+        }
+
+        private class NoSyncDatabase : ISyncSqlConnectionCache
+        {
+            public IWrappedSqlConnection WrappedSqlConnection => null;
+            public void Dispose() { }
+        }
+
+        [Theory]
+        [InlineData(false, "Available")]
+        [InlineData(true, "Syncing")]
+        public void Item_sync_end_finishes_the_log_even_without_a_row_count_and_frees_the_item_unless_processing_is_in_flight(bool hasMoreProcessingInFlight, string itemStatus)
+        {
+            var item = new EFItem { ID = 7, Name = "Orders", Status = "Syncing", Source = new EFSource { ID = 5, Name = "Sales" } };
+            item.Columns.Add(new Column { ID = 1, Name = "OrderID" });
+            item.Columns.Add(new Column { ID = 2, Name = "Amount" });
+            var log = new EFItemLog { ID = 70, ItemID = 7, Status = "Syncing", RowCount = 12 };
+            var handler = new ItemSyncEndCommandHandler(new InMemoryDbSet<EFItem>(item),
+                new ItemLogReadonlyRepository(new ItemLogCache(new InMemoryDbSet<EFItemLog>(log))), new NoSyncDatabase(), new StandardDateTimeProvider());
+
+            handler.Handle(TerminationCommandFactory.CreateItemSyncEndCommandForDeferredProcessing(7, 70, 3, hasMoreProcessingInFlight));
+
+            Assert.Equal(itemStatus, item.Status);
+            Assert.Equal(("Finished", 3, 2, 12), (log.Status, log.WarningCount, log.ColumnCount, log.RowCount));
+            Assert.NotNull(log.EndDate);
         }
 
         private class FailingLogSyncAPI : ILogSyncAPI
