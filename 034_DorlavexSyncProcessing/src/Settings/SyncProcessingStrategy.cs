@@ -11,6 +11,12 @@ namespace Dorlavex.Sync.Processing.Settings
         Classic,
         Deferred_BlockOnItem,
         Deferred_BlockOnSource,
-        Deferred_NoBlocking
+        Deferred_NoBlocking,
+        Comparative,
+        Default = Classic,
+        None = Classic,
+        Standard = Classic,
+        Coordinated = Classic,
+        FIFO = Classic
     }
 }
