@@ -1,0 +1,170 @@
+// Stand-in for Microsoft.Owin.Host.SystemWeb's OwinHttpModule: runs the OWIN start-up class once, then runs the
+// middleware chain for every request from System.Web's AuthenticateRequest stage with the request's OWIN environment
+// dictionary. A request the chain answers itself (a middleware that does not call on) ends there.
+// The start-up class comes from the appSetting owin:appStartup ("Namespace.Type, Assembly"), else an assembly's
+// [OwinStartup], else a class named Startup in a namespace named after its assembly; owin:AutomaticAppStartup=false
+// turns the host off.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.Compilation;
+using Microsoft.Owin.Builder;
+using Owin;
+
+[assembly: PreApplicationStartMethod(typeof(Microsoft.Owin.Host.SystemWeb.PreApplicationStart), "Initialize")]
+
+namespace Microsoft.Owin.Host.SystemWeb
+{
+    using AppFunc = Func<IDictionary<string, object>, Task>;
+
+    public static class PreApplicationStart
+    {
+        public static void Initialize()
+        {
+            if (!string.Equals(ConfigurationManager.AppSettings["owin:AutomaticAppStartup"], "false", StringComparison.OrdinalIgnoreCase))
+            {
+                HttpApplication.RegisterModule(typeof(OwinHttpModule));
+            }
+        }
+    }
+
+    public sealed class OwinHttpModule : IHttpModule
+    {
+        internal const string EnvironmentKey = "owin.Environment";
+
+        private static readonly object StartLock = new object();
+        private static readonly CancellationTokenSource AppDisposing = new CancellationTokenSource();
+        private static AppFunc _app;
+        private static bool _started;
+
+        public void Init(HttpApplication context)
+        {
+            EnsureStarted();
+            if (_app == null)
+            {
+                return;
+            }
+            var helper = new EventHandlerTaskAsyncHelper((sender, e) => RunPipeline(((HttpApplication)sender)));
+            context.AddOnAuthenticateRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private static void EnsureStarted()
+        {
+            lock (StartLock)
+            {
+                if (_started)
+                {
+                    return;
+                }
+                _started = true;
+                var startup = FindStartup();
+                if (startup == null)
+                {
+                    return;
+                }
+                var builder = new AppBuilder();
+                builder.Properties["host.OnAppDisposing"] = AppDisposing.Token;
+                builder.Properties["host.AppName"] = HttpRuntime.AppDomainAppId;
+                builder.Properties["owin.Version"] = "1.0";
+                startup(builder);
+                builder.Use(new Func<AppFunc, AppFunc>(next => ReachEnd));
+                _app = (AppFunc)builder.Build(typeof(AppFunc));
+                AppDomain.CurrentDomain.DomainUnload += (sender, e) => AppDisposing.Cancel();
+            }
+        }
+
+        private static Action<IAppBuilder> FindStartup()
+        {
+            var typeName = ConfigurationManager.AppSettings["owin:appStartup"];
+            Type startupType = null;
+            if (!string.IsNullOrWhiteSpace(typeName))
+            {
+                startupType = Type.GetType(typeName, true) ;
+            }
+            else
+            {
+                var assemblies = BuildManager.GetReferencedAssemblies().Cast<Assembly>().ToList();
+                startupType = assemblies.SelectMany(a => a.GetCustomAttributes(typeof(OwinStartupAttribute), false).Cast<OwinStartupAttribute>())
+                    .Select(a => a.StartupType).FirstOrDefault()
+                    ?? assemblies.Select(a => a.GetType(a.GetName().Name + ".Startup", false)).FirstOrDefault(t => t != null);
+            }
+            if (startupType == null)
+            {
+                return null;
+            }
+            var configuration = startupType.GetMethod("Configuration", new[] { typeof(IAppBuilder) })
+                ?? throw new MissingMethodException(startupType.FullName, "Configuration");
+            var instance = configuration.IsStatic ? null : Activator.CreateInstance(startupType);
+            return app => configuration.Invoke(instance, new object[] { app });
+        }
+
+        private static async Task RunPipeline(HttpApplication application)
+        {
+            var httpContext = application.Context;
+            var environment = GetOrCreateEnvironment(httpContext);
+            var reachedEnd = false;
+            environment[EndMarkerKey] = new Action(() => reachedEnd = true);
+            await _app(environment);
+            if (environment.TryGetValue("owin.ResponseStatusCode", out var code) && code is int statusCode)
+            {
+                httpContext.Response.StatusCode = statusCode;
+            }
+            if (!reachedEnd)
+            {
+                application.CompleteRequest();
+            }
+        }
+
+        private const string EndMarkerKey = "Microsoft.Owin.Host.SystemWeb.ReachedEnd";
+
+        internal static IDictionary<string, object> GetOrCreateEnvironment(HttpContext httpContext)
+        {
+            if (httpContext.Items[EnvironmentKey] is IDictionary<string, object> existing)
+            {
+                return existing;
+            }
+            var request = httpContext.Request;
+            var response = httpContext.Response;
+            var pathBase = request.ApplicationPath == "/" ? string.Empty : request.ApplicationPath;
+            var path = request.AppRelativeCurrentExecutionFilePath.Substring(1) + request.PathInfo;
+            var environment = new Dictionary<string, object>(StringComparer.Ordinal)
+            {
+                ["owin.Version"] = "1.0",
+                ["owin.RequestMethod"] = request.HttpMethod,
+                ["owin.RequestScheme"] = request.Url.Scheme,
+                ["owin.RequestPathBase"] = pathBase,
+                ["owin.RequestPath"] = path,
+                ["owin.RequestQueryString"] = request.Url.Query.TrimStart('?'),
+                ["owin.RequestProtocol"] = request.ServerVariables["SERVER_PROTOCOL"],
+                ["owin.RequestHeaders"] = new NameValueHeaders(request.Headers),
+                ["owin.RequestBody"] = request.InputStream,
+                ["owin.ResponseHeaders"] = new NameValueHeaders(response.Headers, response),
+                ["owin.ResponseBody"] = response.OutputStream,
+                ["owin.CallCancelled"] = response.ClientDisconnectedToken,
+                ["server.User"] = httpContext.User,
+                ["System.Web.HttpContextBase"] = new HttpContextWrapper(httpContext),
+            };
+            httpContext.Items[EnvironmentKey] = environment;
+            return environment;
+        }
+
+        // The end of the chain tells the module the request goes on into System.Web.
+        internal static Task ReachEnd(IDictionary<string, object> environment)
+        {
+            if (environment.TryGetValue(EndMarkerKey, out var marker) && marker is Action action)
+            {
+                action();
+            }
+            return Task.FromResult<object>(null);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for Microsoft.Owin.IOwinContext/OwinContext: a typed view of the OWIN environment dictionary.
+using System;
+using System.Collections.Generic;
+using Microsoft.Owin.Security;
+
+namespace Microsoft.Owin
+{
+    public interface IOwinContext
+    {
+        IOwinRequest Request { get; }
+
+        IOwinResponse Response { get; }
+
+        IAuthenticationManager Authentication { get; }
+
+        IDictionary<string, object> Environment { get; }
+
+        T Get<T>(string key);
+
+        IOwinContext Set<T>(string key, T value);
+    }
+
+    public class OwinContext : IOwinContext
+    {
+        public OwinContext()
+            : this(new Dictionary<string, object>(StringComparer.Ordinal))
+        {
+        }
+
+        public OwinContext(IDictionary<string, object> environment)
+        {
+            Environment = environment ?? throw new ArgumentNullException(nameof(environment));
+            Request = new OwinRequest(environment);
+            Response = new OwinResponse(environment);
+            Authentication = new AuthenticationManager(this);
+        }
+
+        public IOwinRequest Request { get; }
+
+        public IOwinResponse Response { get; }
+
+        public IAuthenticationManager Authentication { get; }
+
+        public IDictionary<string, object> Environment { get; }
+
+        public T Get<T>(string key)
+        {
+            return Environment.TryGetValue(key, out var value) && value is T typed ? typed : default(T);
+        }
+
+        public IOwinContext Set<T>(string key, T value)
+        {
+            Environment[key] = value;
+            return this;
+        }
+    }
+}
