@@ -28,6 +28,9 @@ using System.Web;
 
 namespace Dorlavex.Cloud
 {
+    using Log = Dorlavex.Cloud.Models.Log;
+    using Organisation = Dorlavex.Cloud.Entities.Organisation;
+
     public class CloudContext : IDisposable
     {
         private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();

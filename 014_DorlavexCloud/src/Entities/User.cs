@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Shared.Security;
 
 namespace Dorlavex.Cloud.Entities
 {
-    public class User : ICloudUserMembership
+    public class User : ICloudUserMembership, IPasswordDetails
     {
         public User()
         {
