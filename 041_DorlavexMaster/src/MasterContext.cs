@@ -20,7 +20,6 @@ using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Settings.TypedValues;
-using Dorlavex.QueryModels.Restrictions;
 using Dorlavex.SharedModels;
 using Dorlavex.SharedModels.CustomActions;
 using Dorlavex.Sync.CrossRuntime.ColumnContract.Mapping;

@@ -1,7 +1,6 @@
 using Dorlavex.Identity;
 using Dorlavex.SharedModels;
 using Shared.ContextHelpers;
-using Shared.Attributes;
 using Dorlavex.Master.Attributes;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Security;

@@ -16,7 +16,7 @@ namespace Dorlavex.Master.Contexts
     /// "Administration_Logs" right; Create, the distinct-value lists and the log file key update do
     /// not check it.
     /// </summary>
-    internal class LogSyncContext : EntityContext<LogSync, EFLogSync>, ILogSyncContext
+    internal class LogSyncContext : EntityContext<LogSync, EFLogSync>, ILogSyncContext, ILogSyncAPI
     {
         public LogSyncContext(IMasterEntities masterEntities, IUserIdentifierProvider userIdentifierProvider, IAuthorisationRequestor authorisationRequestor)
             : base(masterEntities)

@@ -12,7 +12,6 @@ using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Helpers;
 using Shared.Validation;
-using DbContext = Shared.EF.Context.DbContext;
 
 namespace Dorlavex.Master.Contexts
 {

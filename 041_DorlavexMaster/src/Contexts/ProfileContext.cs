@@ -4,7 +4,6 @@ namespace Dorlavex.Master.Contexts
     using System.Collections.Generic;
     using System.Linq;
     using Dorlavex.Master.Models;
-    using Dorlavex.SharedModels.Validation;
     using Shared.Exceptions;
     using Shared.Helpers;
     using Shared.Logging.Logger.ApplicationErrors;

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Dorlavex.Branding;
 using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers;

@@ -16,6 +16,7 @@ using Dorlavex.Master.Helpers.LicenceRequestValidation;
 using Dorlavex.Master.Loggers;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Users;
+using Dorlavex.Master.Models.Permissions;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Values;
 using Dorlavex.MultiLingual.LanguageResources;
@@ -43,6 +44,7 @@ using Dorlavex.Master.Connections;
 using Shared.App.Session;
 using Shared.Models;
 using Vogen;
+using Profile = Dorlavex.Master.Entities.Profile;
 
 namespace Dorlavex.Master.Contexts
 {

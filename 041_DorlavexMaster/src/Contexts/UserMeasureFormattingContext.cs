@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
+using UserMeasureFormatting = Dorlavex.Master.Models.UserMeasureFormatting;
 using Dorlavex.Query;
 using Shared.ContextHelpers;
 using Shared.Validation;

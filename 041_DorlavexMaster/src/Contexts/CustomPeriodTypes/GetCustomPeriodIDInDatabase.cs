@@ -1,6 +1,7 @@
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Shared.CQS;
+using Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange;
 using System.Linq;
 
 namespace Dorlavex.Master.Contexts.CustomPeriodTypes
