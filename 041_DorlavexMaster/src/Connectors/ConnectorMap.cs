@@ -26,7 +26,7 @@ namespace Dorlavex.Master.Connectors
 			List<Result> updateParameterResults = new List<Result>();
 			for (int i = 0; i < connector.Parameters.Count; i++)
 			{
-				ConnectorParameter parameter = connector.Parameters[i];
+				ConnectorParameter parameter = connector.Parameters.ElementAt(i);
 				// Sequence is one-based and follows list order, so reordering the list renumbers
 				// every parameter.
 				int sequence = i + 1;
@@ -78,7 +78,7 @@ namespace Dorlavex.Master.Connectors
 			return Result.Success();
 		}
 
-		public static ConnectorForEditingDTO ContextToApi(ConnectorForEditing connectorForEditing, IGlobalIdentifierLookup globalIdentifierLookup) => new ConnectorForEditingDTO
+		public static ConnectorForEditingDTO ContextToApi(this ConnectorForEditing connectorForEditing, IGlobalIdentifierLookup globalIdentifierLookup) => new ConnectorForEditingDTO
 		{
 			ID = connectorForEditing.ID,
 			Parameters = connectorForEditing.Parameters,

@@ -22,7 +22,7 @@ namespace Dorlavex.Master.Connectors
 
 			// Type text must name a ConnectorParameterType value; anything else becomes
 			// INVALID_VALUE on Type.
-			Result<ConnectorParameterType, MessageCollection> typeRes = Result.Try(() => Type.GetEnumValue<ConnectorParameterType>().GetValueOrThrow())
+			Result<ConnectorParameterType, MessageCollection> typeRes = Result.Try(() => Type.GetEnumValue<ConnectorParameterType>().Value)
 				.MapError(_ => new MessageCollection(new Message(nameof(Type), "INVALID_VALUE")));
 
 			if (idRes.IsSuccess && nameRes.IsSuccess && typeRes.IsSuccess)

@@ -149,6 +149,67 @@ namespace Dorlavex.Master.Connectors
                     });
         }
 
+        public Result<ConnectorForConfiguration> GetForConfiguration(ConnectorId id)
+        {
+            var entity = Get(id.Value);
+            if (entity == null)
+            {
+                return Result.Failure<ConnectorForConfiguration>(
+                    $"The Connector with ID {id} could not be found.");
+            }
+
+            var latestVersion = GetLatestVersion(entity.ID);
+            if (latestVersion == null)
+            {
+                return Result.Failure<ConnectorForConfiguration>(
+                    $"The Connector with ID {id} has no versions.");
+            }
+
+            var connector = new Dorlavex.Master.Models.DorlavexConnect
+            {
+                ID = entity.ID,
+                Name = entity.Name,
+                Description = entity.Description,
+                SolutionID = entity.SolutionID,
+                SolutionItemIdentifier = entity.SolutionItemIdentifier,
+                Schedule = entity.Schedule,
+                NextRun = entity.NextRun,
+            };
+            var version = new Dorlavex.Master.Models.DorlavexConnectVersion
+            {
+                ID = latestVersion.ID,
+                DorlavexConnectID = latestVersion.DorlavexConnectID,
+                Version = latestVersion.Version,
+                PreviousVersionID = latestVersion.PreviousVersionID,
+                Comment = latestVersion.Comment,
+                ModifiedAt = latestVersion.ModifiedAt,
+                ModifiedBy = latestVersion.ModifiedBy,
+                Channel = latestVersion.Channel,
+                Branch = latestVersion.Branch,
+                Bundle = latestVersion.Bundle,
+                Configuration = latestVersion.Configuration,
+                Parameters = latestVersion.Parameters,
+            };
+
+            return ConnectorForConfigurationMap.Create(connector, version);
+        }
+
+        /// <summary>
+        /// One row per connector with the finish time of its latest finished run (null when none has finished).
+        /// </summary>
+        private IQueryable<ConnectorRun> GetLastSuccessfulConnectorRuns(IQueryable<EFDorlavexConnect> connectors)
+        {
+            var finished = (int)Dorlavex.Master.Models.DorlavexConnectRunStatus.Finished;
+
+            return connectors.Select(connector => new ConnectorRun
+            {
+                ConnectorId = connector.ID,
+                JobFinished = _connectorRuns
+                    .Where(run => run.DorlavexConnectVersion.DorlavexConnectID == connector.ID && run.JobStatus == finished)
+                    .Max(run => run.JobFinished)
+            });
+        }
+
         private class ConnectorRun
         {
             public int ConnectorId { get; set; }
@@ -211,7 +272,7 @@ namespace Dorlavex.Master.Connectors
                 configuration == latestVersion.Configuration)
             {
                 // no configuration changes, keep current version
-                connector.UpdateVersionID(ETL.Connectors.ConnectorVersionId.From(latestVersion.ID));
+                connector.UpdateVersionID(Dorlavex.ETL.Connectors.ConnectorVersionId.From(latestVersion.ID));
                 // The existing version ID has already been passed back to the connector above this
                 // line.
                 return Result.Success();
@@ -246,7 +307,7 @@ namespace Dorlavex.Master.Connectors
             }
 
             // version.ID is only filled in after SaveChanges assigns it.
-            connector.UpdateVersionID(ETL.Connectors.ConnectorVersionId.From(version.ID));
+            connector.UpdateVersionID(Dorlavex.ETL.Connectors.ConnectorVersionId.From(version.ID));
 
             return Result.Success();
         }
