@@ -1,5 +1,3 @@
-using Shared.Data;
-
 namespace Dorlavex.Cache
 {
     /// <summary>

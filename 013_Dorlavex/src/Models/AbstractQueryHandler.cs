@@ -12,6 +12,7 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
+using User = Dorlavex.Models.Master.User;
 using Dorlavex.Models.ProcessedQueryResult;
 using Dorlavex.Models.QueryExecution;
 using Dorlavex.MultiLingual.LanguageResources;

@@ -5,6 +5,8 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Master.QueryUpdating;
+using AlertCache = Dorlavex.Master.Models.AlertCache;
+using Favourite = Dorlavex.Models.Master.Favourite;
 using Dorlavex.Models.ProcessedQueryResult;
 using Dorlavex.QueryModels;
 using Dorlavex.Query.ExecutionHelper;

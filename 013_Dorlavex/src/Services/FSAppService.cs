@@ -14,7 +14,7 @@ using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Settings.TypedValues;
 using Dorlavex.Master.Values;
 using Dorlavex.Models.FS;
-using Dorlavex.Models.QueryViewModel;
+using static Dorlavex.Models.QueryViewModel;
 using Dorlavex.QueryModels;
 using Dorlavex.ViewModels;
 using Shared.CQS;

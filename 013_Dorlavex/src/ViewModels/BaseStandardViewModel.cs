@@ -1,7 +1,7 @@
 using Dorlavex.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Models.Permissions;
-using Dorlavex.Master.Models.Profile;
+using static Dorlavex.Master.Models.Profile;
 using Dorlavex.Models;
 using Shared.Enums;
 using Shared.Extensions;

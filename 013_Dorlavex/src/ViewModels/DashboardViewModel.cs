@@ -3,6 +3,8 @@ using Dorlavex.Identity;
 using Dorlavex.Master.Models;
 using Dorlavex.Models;
 using Dorlavex.Models.Master;
+using Dashboard = Dorlavex.Models.Master.Dashboard;
+using Profile = Dorlavex.Models.Master.Profile;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,6 @@
 using Dorlavex.Identity;
 using Dorlavex.Master.Models;
-using Dorlavex.Models.QueryViewModel;
+using static Dorlavex.Models.QueryViewModel;
 using System.Collections.Generic;
 
 namespace Dorlavex.ViewModels

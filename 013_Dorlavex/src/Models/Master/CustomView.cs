@@ -1,4 +1,4 @@
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using System;
 using System.Collections.Generic;
 using System.IO;

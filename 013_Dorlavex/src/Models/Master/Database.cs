@@ -1,11 +1,11 @@
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;
 using Dorlavex.Query;
 using Dorlavex.Query.Extensions;
-using Dorlavex.QueryModels.QueryXml;
+using static Dorlavex.QueryModels.QueryXml;
 using Shared.Extensions;
 using Shared.Sql.Connection;
 using System;

@@ -4,6 +4,7 @@ using Dorlavex.Controllers.API.Databases.Query;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
+using Widget = Dorlavex.Master.Models.Widget;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.QueryModels;

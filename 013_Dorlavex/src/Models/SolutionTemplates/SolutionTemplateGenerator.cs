@@ -1,4 +1,4 @@
-using Dorlavex.Database.Constants;
+using static Dorlavex.Database.Constants;
 using Dorlavex.Master.Connectors;
 using Dorlavex.Cache;
 using Dorlavex.CRM.Constants;

@@ -3,6 +3,9 @@ using Newtonsoft.Json;
 using Dorlavex.Identity;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
+using Dashboard = Dorlavex.Models.Master.Dashboard;
+using Favourite = Dorlavex.Models.Master.Favourite;
+using User = Dorlavex.Models.Master.User;
 
 namespace Dorlavex.Models.Subscriptions
 {
