@@ -47,7 +47,7 @@ namespace Dorlavex.Models.Mappers
             // a null result.
             if (property == null)
             {
-                throw new ArgumentException(LanguageResources.Language.PropertyDoesNotExist);
+                throw new ArgumentException(Language.PropertyDoesNotExist);
             }
 
             return property.Name;
