@@ -11,8 +11,6 @@ using Dorlavex.Models.ProcessedQueryResult;
 using Shared.Extensions;
 using Spire.Doc;
 using Spire.Doc.Fields;
-using Dorlavex.Models.Query;
-using Dorlavex.Models.QueryExport;
 using Shared.Threading;
 
 namespace Dorlavex.Models.QueryExporters

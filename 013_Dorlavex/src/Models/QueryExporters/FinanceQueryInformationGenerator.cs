@@ -3,8 +3,6 @@ using Dorlavex.Exports.Information;
 using Dorlavex.Master;
 using Dorlavex.Master.Models;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.Models.Query;
-using Dorlavex.Models.QueryExport;
 using Dorlavex.QueryModels;
 using System.Collections.Generic;
 using System.Linq;

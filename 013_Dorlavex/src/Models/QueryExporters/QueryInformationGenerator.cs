@@ -5,8 +5,6 @@ using Dorlavex.Master;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Models;
 using Dorlavex.MultiLingual.LanguageResources;
-using Dorlavex.Models.Query;
-using Dorlavex.Models.QueryExport;
 using Dorlavex.Models.Utilities;
 using Dorlavex.QueryModels;
 using Shared.Extensions;
