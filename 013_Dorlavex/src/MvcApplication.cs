@@ -68,11 +68,8 @@ namespace Dorlavex
                         }
                     };
                 })
-                .AddSqlClientInstrumentation(options => 
-                {
-                    // Records SQL text on spans, so query contents reach the collector.
-                    options.SetDbStatementForText = true;
-                })
+                // Records SQL text on spans, so query contents reach the collector (1.15.2 does so itself).
+                .AddSqlClientInstrumentation()
                 .AddOtlpExporter(x => x.Endpoint = new Uri("http://localhost:8200")).Build();
             
             // Bucket edges are in milliseconds. For example, 120 ms falls in the 100–200 bucket,

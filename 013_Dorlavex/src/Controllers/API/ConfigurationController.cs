@@ -12,6 +12,7 @@ using Shared.App.Session;
 using Shared.Exceptions;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Rebates.API;
+using Dorlavex.SyncApi.Shared;
 using System.Diagnostics;
 using Shared.Extensions;
 

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Converters;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Helpers.DatabaseUsage;
+using Dorlavex.Master.Services.DatabaseBuild;
 using Dorlavex.Master.Models;
 using Dorlavex.SharedModels;
 using Shared.Exceptions;

@@ -363,7 +363,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
 
             var owners = this.AppContext.Master.Users
                 .GetAllDashboardOwners()
-                .Select(u => new { id = this.GlobalIdentifierLookup.ToGlobalId(u.ID), name = u.Name });
+                .Select(u => new { id = this.GlobalIdentifierLookup.ToGlobalId<Identity.UserId>(u.ID), name = u.Name });
             viewModel.KeyValues.Add("owners", owners);
             viewModel.BodyClasses.Add("loading-overlay");
             viewModel.BodyClasses.Add("flex-fill-with-controls");
@@ -443,7 +443,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
             viewModel.KeyValues.Add("folders", folders);
 
             var owners = this.AppContext.Master.Users.GetAllFavouriteOwners()
-                .Select(u => new { id = this.GlobalIdentifierLookup.ToGlobalId(u.ID), name = u.Name });
+                .Select(u => new { id = this.GlobalIdentifierLookup.ToGlobalId<Identity.UserId>(u.ID), name = u.Name });
             viewModel.KeyValues.Add("owners", owners);
 
             viewModel.ScriptBundleNames.Add("views-administration-home-favourites");

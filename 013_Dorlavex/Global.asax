@@ -1,0 +1,1 @@
+<%@ Application Inherits="Dorlavex.MvcApplication" Language="C#" %>
