@@ -17,7 +17,7 @@ using Dorlavex.Models.Master;
 using Dorlavex.Rebates;
 using Shared.App;
 using Shared.App.Session;
-using Shared.Cache.CacheCore;
+using static Shared.Cache.CacheCore;
 using Shared.Email.Newtonsoft;
 using Shared.Exceptions;
 using Shared.Extensions;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
+using System.Web.Http.Controllers;
 using System.Web.Http.Description;
 using Dorlavex.Models.Swagger;
 using Swashbuckle.Application;

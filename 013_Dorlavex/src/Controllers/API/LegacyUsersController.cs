@@ -16,7 +16,7 @@ using Dorlavex.Master.Events;
 using Dorlavex.Master.Helpers.LicenceRequestValidation;
 using Dorlavex.Master.Json;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Models.BulkRestrictionSummary;
+using static Dorlavex.Master.Models.BulkRestrictionSummary;
 using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.Models.Users.Restrictions;
 using Dorlavex.Master.Queryables;
@@ -52,6 +52,8 @@ using System.Web.Http.Results;
 using Version = Dorlavex.Models.Master.Version;
 using UserDatabase = Dorlavex.Models.Master.UserDatabase;
 using DefinedPeriod = Dorlavex.Models.WebApi.DefinedPeriod;
+using UserDashboard = Dorlavex.Models.WebApi.UserDashboard;
+using UserFavourite = Dorlavex.Models.WebApi.UserFavourite;
 
 namespace Dorlavex.Controllers.API
 {

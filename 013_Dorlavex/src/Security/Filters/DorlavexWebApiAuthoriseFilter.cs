@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Filters;
 using System.Web.Mvc;
-using Shared.Utilities;
+using static Shared.Utilities;
 using Dorlavex.Security;
 using System.Security.Principal;
 using System.Security.Claims;

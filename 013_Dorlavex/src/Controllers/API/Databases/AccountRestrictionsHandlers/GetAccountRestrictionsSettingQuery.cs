@@ -1,6 +1,6 @@
 using Dorlavex.Master.Contexts.Master;
 using Dorlavex.Master.Models.Databases.AccountRestrictions;
-using Shared.Constants;
+using static Shared.Constants;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Contexts;
 
