@@ -5,7 +5,7 @@ using System.Configuration;
 using System.Threading.Tasks;
 using System.Web.Hosting;
 using Amazon.Util;
-using Autofac;
+using global::Autofac;
 using NLog;
 using OpenFeature;
 using OpenFeature.Constant;
