@@ -3,6 +3,8 @@ using System.Data;
 using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.Database.Metadata;
+using Dorlavex.Master.Abstractions.AppGeneratedItems;
+using AppGeneratedData = Dorlavex.Master.Abstractions.AppGeneratedItems.AppGeneratedData;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 
@@ -99,9 +101,9 @@ namespace Dorlavex.Master.Groupings
             return Maybe<IDataReader>.None;
         }
 
-        private static bool IsNumericType(DataType parentDimensionType)
+        private static bool IsNumericType(Property.DataType parentDimensionType)
         {
-            return parentDimensionType == DataType.Number;
+            return parentDimensionType == Property.DataType.Number;
         }
     }
 }
