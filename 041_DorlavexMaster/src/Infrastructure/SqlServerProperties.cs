@@ -2,7 +2,6 @@ using System;
 using Dorlavex.Master.Connections;
 using NLog;
 using Shared.Sql.Connection;
-using Shared.Sql.Entities;
 
 namespace Dorlavex.Master.Infrastructure;
 
