@@ -20,6 +20,23 @@ namespace Shared.Extensions
         }
 
         /// <summary>
+        /// The enum value whose name, or whose [Description] text, equals the string (ignoring
+        /// case); null when none does.
+        /// </summary>
+        public static T? GetEnumValue<T>(this string text) where T : struct, Enum
+        {
+            foreach (T value in Enum.GetValues(typeof(T)))
+            {
+                if (string.Equals(value.ToString(), text, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(((Enum)(object)value).GetDescription(), text, StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// An enum's names with their numeric values.
         /// </summary>
         public static Dictionary<string, int> AsEnumNamesDictionary(this Type enumType)
