@@ -8,14 +8,14 @@ namespace Dorlavex.Master.BuiltDatabase
     /// </summary>
     public class RestrictedDatabaseFactory : IRestrictedDatabaseFactory
     {
-        public RestrictedDatabaseFactory(IDatabaseMetadataProvider metadataProvider, QueryModels.Restrictions.IRestrictionsProvider restrictionsProvider)
+        public RestrictedDatabaseFactory(IDatabaseMetadataProvider metadataProvider, SharedModels.IRestrictionsProvider restrictionsProvider)
         {
             DatabaseMetadataProvider = metadataProvider;
             RestrictionsProvider = restrictionsProvider;
         }
 
         private IDatabaseMetadataProvider DatabaseMetadataProvider { get; }
-        private QueryModels.Restrictions.IRestrictionsProvider RestrictionsProvider { get; }
+        private SharedModels.IRestrictionsProvider RestrictionsProvider { get; }
 
         public IRestrictedDatabase CreateFromDatabaseID(int databaseID)
         {

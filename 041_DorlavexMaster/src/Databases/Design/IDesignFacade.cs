@@ -5,7 +5,6 @@ using Dorlavex.ETL;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.Master.Groupings;
 using Dorlavex.Master.Models.Project;
-using RelationalAssociation = Dorlavex.Master.Databases.Design.Commands.RelationalAssociation;
 
 namespace Dorlavex.Master.Databases.Design
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.Master.Databases.Design;

@@ -1,6 +1,7 @@
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Contexts;
 using Shared.Models;
+using Dorlavex.ETL.DatabaseDesigns;
 
 namespace Dorlavex.Master.Databases.Edit;
 

@@ -39,7 +39,7 @@ namespace Dorlavex.Master.Models.Project
         [JsonIgnore]
         public IDataItemFilters Filters => new OptimisedDataItemFilters(this);
 
-        public Constants.BudgetSplitType budgetSplitType { get; set; }
+        public Dorlavex.Constants.BudgetSplitType budgetSplitType { get; set; }
         public int? workingDayCalendarID { get; set; }
         public string workingDayCalendarName { get; set; }
 
@@ -277,7 +277,7 @@ namespace Dorlavex.Master.Models.Project
             // A working-days split needs both the calendar id and name. Any other split must have
             // neither.
             var errors = 
-                budgetSplitType == Constants.BudgetSplitType.WorkingDays
+                budgetSplitType == Dorlavex.Constants.BudgetSplitType.WorkingDays
                 ? ValidateWorkingDaysBudgetItem()
                 : ValidateNonWorkingDaysBudgetItem();
 
@@ -310,7 +310,7 @@ namespace Dorlavex.Master.Models.Project
         /// </summary>
         private IEnumerable<string> ValidateNonBudgetItem()
         {
-            if (budgetSplitType != Constants.BudgetSplitType.None)
+            if (budgetSplitType != Dorlavex.Constants.BudgetSplitType.None)
                 yield return $"{GetDataItemDetails()} is not a budget but has a budget split type of '{budgetSplitType}'.";
 
             if (workingDayCalendarID.HasValue)

@@ -13,16 +13,12 @@ using Newtonsoft.Json;
 
 using Dorlavex.Constants.ETL;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.Shared.Extensions;
 using Dorlavex.FluentSql;
 using Dorlavex.FluentSql.Expression;
 using Dorlavex.FluentSql.Query;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers.DatabaseBuild;
-using Dorlavex.Master.Helpers.DatabaseBuild.DataItems;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
-using Dorlavex.Master.Models.Project.DataSource;
-using Dorlavex.Shared.Results;
 
 using Shared.Extensions;
 using Shared.Sql.Connection;
@@ -36,7 +32,7 @@ namespace Dorlavex.Master.Models.Project {
         public int BuildID { get; set; }
 
         [JsonProperty("format")]
-        public Property.DataType Format { get; set; } = Property.DataType.String;
+        public Dorlavex.Database.Metadata.Property.DataType Format { get; set; } = Dorlavex.Database.Metadata.Property.DataType.String;
 
         [JsonIgnore]
         public Identifier FactObjectColumnName => $"Branch_{BuildID}";
@@ -205,7 +201,7 @@ namespace Dorlavex.Master.Models.Project {
                     columns.AddUniqueBy(column => column.QuotedName, new ColumnDefinition {
                         DataType = dimensionPropery.PropType,
                         QuotedName = columnName.SQL,
-                        CastString = dimensionPropery.PropType == Property.DataType.String ? $"cast(a.{columnName.SQL} as nvarchar({255}))" : $"a.{columnName.SQL}"
+                        CastString = dimensionPropery.PropType == Dorlavex.Database.Metadata.Property.DataType.String ? $"cast(a.{columnName.SQL} as nvarchar({255}))" : $"a.{columnName.SQL}"
                     });
                     var currCol = dimensionPropery.QuotedCategoryColumnName;
                     var currVal = $"ss.{columnName.SQL}";
@@ -224,7 +220,7 @@ namespace Dorlavex.Master.Models.Project {
                     // already claimed this column its type and cast win over the trimmed string
                     // cast defined here.
                     columns.AddUniqueBy(column => column.QuotedName, new ColumnDefinition {
-                        DataType = Property.DataType.String,
+                        DataType = Dorlavex.Database.Metadata.Property.DataType.String,
                         QuotedName = columnName.SQL,
                         CastString = $"cast(ltrim(rtrim(a.{columnName.SQL})) as nvarchar({255}))",
                     });
@@ -234,7 +230,7 @@ namespace Dorlavex.Master.Models.Project {
                     // shared column was first added by a property with a non-string type; a column
                     // added here as String was already trimmed and cast on the way into the temp
                     // table.
-                    var currVal = castString.DataType == Property.DataType.String ? $"ss.{columnName.SQL}" : $"cast(ltrim(rtrim(ss.{columnName.SQL})) as nvarchar({255}))";
+                    var currVal = castString.DataType == Dorlavex.Database.Metadata.Property.DataType.String ? $"ss.{columnName.SQL}" : $"cast(ltrim(rtrim(ss.{columnName.SQL})) as nvarchar({255}))";
                     var currCol = $"[Grp_{currDimension.BuildID}]";
                     // A group link resolves to the ID of the first matching row in the other
                     // dimension's entity table, or 0 when no row matches, so that dimension's
@@ -446,7 +442,7 @@ namespace Dorlavex.Master.Models.Project {
         }
 
         private struct ColumnDefinition {
-            public Property.DataType DataType { get; set; }
+            public Dorlavex.Database.Metadata.Property.DataType DataType { get; set; }
             public string QuotedName { get; set; }
             public string CastString { get; set; }
         }

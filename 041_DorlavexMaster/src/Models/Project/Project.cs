@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Dorlavex.Database;
 using static Dorlavex.Database.Constants;
-using Dorlavex.DorlavexProject;
 using Shared.Extensions;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Serialization;
-using static Dorlavex.Database.Constants.DateTimeStyle;
+using static Dorlavex.Master.Models.Project.DateTimeStyle;
 
 namespace Dorlavex.Master.Models.Project
 {

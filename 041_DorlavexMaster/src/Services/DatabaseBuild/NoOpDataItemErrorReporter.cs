@@ -1,4 +1,5 @@
 using Dorlavex.Master.Models.Project;
+using Dorlavex.Master.Helpers.DatabaseBuild;
 
 namespace Dorlavex.Master.Services.DatabaseBuild
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Dorlavex.Master.Constants;
+using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Shared.Sql;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Constants;
+using Dorlavex.Master.Models;
+using Dorlavex.Master.Helpers.DatabaseBuild;
 using Shared.Time;
 
 namespace Dorlavex.Master.Services.DatabaseBuild

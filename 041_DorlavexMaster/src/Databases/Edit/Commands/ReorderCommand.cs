@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Databases.Edit.Commands.Visitors;
+using Dorlavex.Master.Databases.Edit.Values;
 
 namespace Dorlavex.Master.Databases.Edit.Commands
 {

@@ -5,6 +5,7 @@ using Dorlavex.Master.Databases.Edit.Commands;
 using Dorlavex.Master.Databases.Edit.Dto;
 
 using static CSharpFunctionalExtensions.Result;
+using Dorlavex.Master.Databases.Edit.Values;
 
 namespace Dorlavex.Master.Databases.Edit.Mappers
 {

@@ -1,7 +1,6 @@
 #nullable enable
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Helpers.DatabaseBuild;
-using Dorlavex.Master.Models.Filters;
 using Shared.Sql.Connection;
 using System.Collections.Generic;
 

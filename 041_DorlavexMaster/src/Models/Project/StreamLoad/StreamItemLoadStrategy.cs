@@ -1,7 +1,6 @@
 #nullable enable
 using System.Collections.Generic;
 using Dorlavex.Master.Helpers.DatabaseBuild;
-using Dorlavex.Master.Models.Filters;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.Models.Project.StreamLoad;

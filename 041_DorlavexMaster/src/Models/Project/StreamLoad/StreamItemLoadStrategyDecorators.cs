@@ -1,7 +1,6 @@
 #nullable enable
 using Dorlavex.Database.Options;
 using Dorlavex.Master.Helpers.DatabaseBuild;
-using Dorlavex.Master.Models.Filters;
 using Dorlavex.Master.RealTime;
 using Shared.Sql.Connection;
 using System;

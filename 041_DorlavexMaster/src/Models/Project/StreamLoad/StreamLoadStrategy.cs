@@ -1,8 +1,6 @@
 #nullable enable
-using Dorlavex.Database.Extensions;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Helpers.DatabaseBuild.Steps.FinancialStatements.RetainedEarnings;
-using Dorlavex.Master.Models.Project.StreamLoad.StreamItem.Decorators;
 using Dorlavex.Master.RealTime;
 using Shared.Extensions;
 using System.Linq;

@@ -1,6 +1,7 @@
 using CSharpFunctionalExtensions;
 using System;
 using System.Collections.Generic;
+using Dorlavex.Master.Databases.Edit.Values;
 
 namespace Dorlavex.Master.Databases.Edit.Commands.Visitors
 {

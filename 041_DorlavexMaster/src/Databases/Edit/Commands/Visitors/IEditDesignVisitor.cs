@@ -1,0 +1,9 @@
+namespace Dorlavex.Master.Databases.Edit.Commands.Visitors
+{
+    /// <summary>
+    /// Visits edit commands with an <see cref="EditDesignVisitorContext"/>.
+    /// </summary>
+    public interface IEditDesignVisitor : IEditCommandVisitor<EditDesignVisitorContext>
+    {
+    }
+}
