@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using NLog;
 using Dorlavex.Identity;
 using Dorlavex.ProcessedQueryResult.ResultModels;
+using StandardResult = Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.QueryModels;
 using Shared;
 using System;

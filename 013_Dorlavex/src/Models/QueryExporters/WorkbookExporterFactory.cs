@@ -18,7 +18,6 @@ using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.QueryModels;
 using Dorlavex.Query.Finance.QueryParsing;
 
-using Shared.Diagnostics;
 using Shared.Threading;
 
 namespace Dorlavex.Models.QueryExporters
