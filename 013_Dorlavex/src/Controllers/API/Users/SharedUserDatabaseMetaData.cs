@@ -51,7 +51,7 @@ namespace Dorlavex.Controllers.API.Users
                 Measures = databaseMetadata.Measures,
                 MinDate = databaseMetadata.MinDate,
                 Streams = databaseMetadata.Streams,
-                Type = IsDatabaseFinance(database) ? ApiUserDatabaseType.Finance : ApiUserDatabaseType.Normal,
+                Type = IsDatabaseFinance(database) ? ApiUserDatabaseType.Finance : ApiUserDatabaseType.Default,
                 IsAvailable = databaseMetadata.IsAvailable,
                 IsSuspended = database.IsSuspended,
                 LastVerified = database.LastVerified?.UtcDateTime,
