@@ -26,6 +26,9 @@ namespace Shared
 
         public static IDisposable AsCulture(CultureInfo culture) => new CultureContext(culture);
 
+        /// <summary>The same, for a culture given by name, e.g. "en-GB".</summary>
+        public static IDisposable AsCulture(string cultureName) => AsCulture(CultureInfo.GetCultureInfo(cultureName));
+
         public static IDisposable AsDorlavexStandardCulture() => new CultureContext(DorlavexStandardCulture);
 
         public void Dispose()

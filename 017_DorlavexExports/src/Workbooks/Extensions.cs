@@ -16,6 +16,8 @@ namespace Dorlavex.Exports.Workbooks
 					return ".xlsx";
 				case WorkbookExportFileType.PDF:
 					return ".pdf";
+				case WorkbookExportFileType.Excel97:
+					return ".xls";
 				default:
 					throw new Exception($"No file extension mapped for export file type: '{fileType}'");
 			}
@@ -29,6 +31,8 @@ namespace Dorlavex.Exports.Workbooks
 					return "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
 				case WorkbookExportFileType.PDF:
 					return "application/pdf";
+				case WorkbookExportFileType.Excel97:
+					return "application/vnd.ms-excel";
 				default:
 					throw new Exception($"No media type mapped for export file type: '{fileType}'");
 			}
@@ -42,6 +46,7 @@ namespace Dorlavex.Exports.Workbooks
 			switch (fileType)
 			{
 				case WorkbookExportFileType.XLSX:
+				case WorkbookExportFileType.Excel97:
 					return "Export_XLSX";
 				case WorkbookExportFileType.PDF:
 					return "Export_PDF";

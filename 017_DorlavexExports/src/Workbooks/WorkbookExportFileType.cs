@@ -6,6 +6,8 @@ namespace Dorlavex.Exports.Workbooks
     public enum WorkbookExportFileType
     {
         XLSX,
-        PDF
+        PDF,
+        /// <summary>The legacy Excel 97-2003 workbook (.xls).</summary>
+        Excel97
     }
 }

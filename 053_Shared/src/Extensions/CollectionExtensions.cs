@@ -128,5 +128,21 @@ namespace Shared.Extensions
             key = pair.Key;
             value = pair.Value;
         }
+
+        /// <summary>
+        /// The value under <paramref name="key"/>; when there is none, the factory's value is added under it first.
+        /// </summary>
+        public static TValue GetOrAdd<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, Func<TKey, TValue> valueFactory)
+        {
+            if (!dictionary.TryGetValue(key, out var value))
+            {
+                value = valueFactory(key);
+                dictionary.Add(key, value);
+            }
+            return value;
+        }
+
+        /// <summary>The page of <paramref name="take"/> items after the first <paramref name="skip"/>.</summary>
+        public static IQueryable<T> SkipAndTake<T>(this IQueryable<T> items, int skip, int take) => items.Skip(skip).Take(take);
     }
 }

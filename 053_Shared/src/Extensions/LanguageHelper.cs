@@ -27,7 +27,7 @@ namespace Shared.Extensions
         /// else the first supported culture of the same language ("en" or "en-AU" give en-GB), else the
         /// default. Null, empty or unknown codes give the default.
         /// </summary>
-        public static string GetImplementedCulture(string cultureName)
+        public static string GetImplementedCulture(this string cultureName)
         {
             if (string.IsNullOrWhiteSpace(cultureName))
                 return DefaultCultureName;

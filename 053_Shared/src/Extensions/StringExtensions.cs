@@ -81,5 +81,21 @@ namespace Shared.Extensions
         public static string HtmlDecode(this string text) => WebUtility.HtmlDecode(text);
 
         public static string FormatInvariantCulture(this string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+
+        /// <summary>
+        /// The text with its leading run of upper-case letters lowered: "ID" gives "id",
+        /// "CreatedByID" gives "createdByID".
+        /// </summary>
+        public static string LeadingUpperCharactersToLower(this string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return text;
+
+            var count = 0;
+            while (count < text.Length && char.IsUpper(text[count]))
+                count++;
+
+            return text.Substring(0, count).ToLowerInvariant() + text.Substring(count);
+        }
     }
 }

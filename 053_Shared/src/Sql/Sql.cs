@@ -1,3 +1,5 @@
+using System.Data.SqlClient;
+
 namespace Shared.Sql
 {
     public static class Sql
@@ -6,5 +8,12 @@ namespace Shared.Sql
         /// Quotes a name for use as an identifier: [name], with any ] doubled.
         /// </summary>
         public static string Escape(string name) => Identifier.Create(name).ToString();
+
+        /// <summary>
+        /// The connection string as the program's Entity Framework contexts use it: with multiple
+        /// active result sets on, since they read related rows while a reader is open.
+        /// </summary>
+        public static string AlterConnectionString(string connectionString) =>
+            new SqlConnectionStringBuilder(connectionString) { MultipleActiveResultSets = true }.ConnectionString;
     }
 }

@@ -51,7 +51,7 @@ namespace Dorlavex.Master.Contexts.Logging
         {
             // The exception text, with stack and inner exceptions, comes first, followed by the
             // caller's message on a new line.
-            var logMessage = $"{exception.GetMessage(includeStack: true, includeInnerException: true)}\n{message}";
+            var logMessage = $"{exception.GetMessage(includeInnerExceptions: true, includeStackTrace: true)}\n{message}";
             Context.Create(CreateModel("ERROR", logMessage));
         }
 

@@ -1,8 +1,8 @@
 using System.IO;
 
-namespace Dorlavex.Sync.Client
+namespace Shared.Extensions
 {
-    internal static class DirectoryInfoExtensions
+    public static class FileSystemExtensions
     {
         /// <summary>
         /// Deletes every file and subdirectory in the directory, leaving it empty.
@@ -17,6 +17,18 @@ namespace Dorlavex.Sync.Client
             {
                 subdirectory.Delete(true);
             }
+        }
+
+        /// <summary>
+        /// Moves the file to <paramref name="destinationPath"/>, replacing a file already there.
+        /// </summary>
+        public static void MoveOrReplace(this FileInfo file, string destinationPath)
+        {
+            if (File.Exists(destinationPath))
+            {
+                File.Delete(destinationPath);
+            }
+            file.MoveTo(destinationPath);
         }
     }
 }
