@@ -1,4 +1,5 @@
 using System;
+using Dorlavex.Identity;
 using System.Linq;
 using System.Collections.Generic;
 using Dorlavex.FS.Models;
@@ -31,6 +32,12 @@ namespace Dorlavex.FS
     public interface IStatementsService : System.IDisposable
     {
         ICommandHandler<CloneStatementCommand> CloneStatement { get; }
+
+        ICommandHandler<int> CleanupDeletedStatements { get; }
+
+        ICommandHandler<CreateDefaultStatementAndDetailsIfNoneExistCommand> CreateDefaultStatementAndDetailsIfNoneExist { get; }
+
+        void SetTopLevelDimensionGlobalIdForStatement(StatementId statementId, Guid tldGlobalId);
 
         ICommandHandler<CloneStatementsCommand> CloneStatementsForDatabase { get; }
 

@@ -6,7 +6,7 @@ namespace Dorlavex.Sync.Entities
     /// Exposes the same sets as SyncEntities so code can depend on this interface and tests can
     /// supply a substitute.
     /// </summary>
-    public interface ISyncEntities : ISyncDbContext
+    public interface ISyncEntities : ISyncDbContext, System.IDisposable
     {
         DbSet<EFItem> EFItems { get; set; }
         DbSet<EFSource> EFSources { get; set; }

@@ -142,6 +142,14 @@ namespace Dorlavex.Database.Metadata
 			Boolean,
 			DateTime,
 			Paragraph,
+			// The names the database designs (projects) give their columns' formats.
+			String,
+			Int,
+			Integer,
+			Decimal,
+			Bool,
+			Text255,
+			Description,
 		}
 	}
 }

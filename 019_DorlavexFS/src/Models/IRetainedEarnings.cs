@@ -16,6 +16,8 @@ namespace Dorlavex.FS.Models
 
         IList<string> MappedAccountCodes { get; }
 
+        IList<string> MappedEntities { get; }
+
         IList<string> AccountCodes { get; }
 
         RetainedEarningsMapping DefaultMapping();

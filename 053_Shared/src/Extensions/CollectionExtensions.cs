@@ -144,5 +144,21 @@ namespace Shared.Extensions
 
         /// <summary>The page of <paramref name="take"/> items after the first <paramref name="skip"/>.</summary>
         public static IQueryable<T> SkipAndTake<T>(this IQueryable<T> items, int skip, int take) => items.Skip(skip).Take(take);
+
+        /// <summary>
+        /// Puts the item in the place of the first item that matches, or appends it when none does.
+        /// </summary>
+        public static void AddOrReplace<T>(this IList<T> items, T item, Func<T, bool> match)
+        {
+            for (var index = 0; index < items.Count; index++)
+            {
+                if (match(items[index]))
+                {
+                    items[index] = item;
+                    return;
+                }
+            }
+            items.Add(item);
+        }
     }
 }

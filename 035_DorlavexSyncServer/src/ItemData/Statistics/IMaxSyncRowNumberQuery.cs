@@ -7,6 +7,6 @@ namespace Dorlavex.Sync.Server.ItemData.Statistics
     /// </summary>
     public interface IMaxSyncRowNumberQuery
     {
-        int? GetValue(TimeSpan timeout);
+        int? GetValue(TimeSpan? timeout);
     }
 }

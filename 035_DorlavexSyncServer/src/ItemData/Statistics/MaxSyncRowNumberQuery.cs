@@ -24,7 +24,7 @@ namespace Dorlavex.Sync.Server.ItemData.Statistics
         public static IMaxSyncRowNumberQuery FactoryCreate(string objectName, IWrappedSqlConnection connection) =>
             new MaxSyncRowNumberQuery(objectName, connection);
 
-        public int? GetValue(TimeSpan timeout) => ToNullableInt(Connection.ExecuteScalar(Sql, timeout));
+        public int? GetValue(TimeSpan? timeout) => ToNullableInt(Connection.ExecuteScalar(Sql, timeout));
 
         /// <summary>
         /// 0 when the table has no rows or can't be read yet (an item's first load creates it).

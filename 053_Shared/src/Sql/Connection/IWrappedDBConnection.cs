@@ -38,6 +38,7 @@ namespace Shared.Sql.Connection
         int Integer(string sql, params DbParameter[] parameters);
         int Integer(string sql, TimeSpan? timeout, params DbParameter[] parameters);
         int? IntegerOrDefault(string sql, params DbParameter[] parameters);
+        int? IntegerOrDefault(string sql, TimeSpan? timeout, params DbParameter[] parameters);
         int IntegerOrZero(string sql, params DbParameter[] parameters);
         int IntegerReturnZero(string sql, params DbParameter[] parameters);
 

@@ -313,9 +313,11 @@ namespace Shared.Sql.Connection
             return Convert.ToInt32(value);
         }
 
-        public int? IntegerOrDefault(string sql, params DbParameter[] parameters)
+        public int? IntegerOrDefault(string sql, params DbParameter[] parameters) => IntegerOrDefault(sql, null, parameters);
+
+        public int? IntegerOrDefault(string sql, TimeSpan? timeout, params DbParameter[] parameters)
         {
-            var value = ExecuteScalar(sql, null, parameters);
+            var value = ExecuteScalar(sql, timeout, parameters);
             return IsNull(value) ? (int?)null : Convert.ToInt32(value);
         }
 
