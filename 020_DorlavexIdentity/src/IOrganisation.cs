@@ -10,6 +10,8 @@ namespace Dorlavex.Identity
     {
         OrganisationID ID { get; }
         Maybe<Subdomain> Subdomain { get; }
+        /// <summary>The subdomain's text; null on premise.</summary>
+        string Subdomain_ { get; }
         bool IsCloud { get; }
         string DatabaseHost { get; }
     }

@@ -6,6 +6,7 @@ namespace Dorlavex.Sync.Processing.Logging
     public enum SyncScriptTrigger
     {
         Manual,
-        SourceProcessing
+        SourceProcessing,
+        PreviewManual
     }
 }

@@ -25,6 +25,12 @@ namespace Shared.Exceptions
             ID = id;
         }
 
+        public NotFoundException(Type type, Exception innerException)
+            : base(HttpStatusCode.NotFound, $"{type?.Name} not found.", innerException)
+        {
+            Type = type;
+        }
+
         public Type Type { get; }
         public string ID { get; }
 

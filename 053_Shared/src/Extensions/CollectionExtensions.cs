@@ -160,5 +160,12 @@ namespace Shared.Extensions
             }
             items.Add(item);
         }
+
+        /// <summary>Empties the collection, then adds the items.</summary>
+        public static void ClearAndAddMany<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            collection.Clear();
+            collection.AddMany(items);
+        }
     }
 }

@@ -97,5 +97,17 @@ namespace Shared.Extensions
 
             return text.Substring(0, count).ToLowerInvariant() + text.Substring(count);
         }
+
+        /// <summary>
+        /// Every way to cut the text in two at one separator, left to right: "a_b_c" gives ("a", "b_c")
+        /// then ("a_b", "c"). Text without the separator gives nothing.
+        /// </summary>
+        public static IEnumerable<(string, string)> PermuteSplits(this string text, char separator)
+        {
+            for (var index = text.IndexOf(separator); index >= 0; index = text.IndexOf(separator, index + 1))
+            {
+                yield return (text.Substring(0, index), text.Substring(index + 1));
+            }
+        }
     }
 }

@@ -19,6 +19,8 @@ namespace Shared.Models
 
         public OrganisationID ID { get; }
         public Maybe<Subdomain> Subdomain { get; }
+
+        public string Subdomain_ => Subdomain.HasValue ? Subdomain.Value.Value : null;
         public bool IsCloud => false;
         public string DatabaseHost => OrganisationDatabaseNames.HostOf(MasterConnectionString);
 

@@ -90,5 +90,13 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
 
         [JsonIgnore]
         public bool IsRealTime => IncrementalProcessType == "RealTime";
+
+        /// <summary>A null Type is taken as Standard.</summary>
+        [JsonIgnore]
+        public bool IsStandard => Type == null || Type == "Standard";
+
+        /// <summary>A locked item's column mappings stay as they are.</summary>
+        [JsonIgnore]
+        public bool CanUpdateColumnMappings => !IsLocked;
     }
 }

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using System;
 
 namespace Dorlavex.Sync.CrossRuntime.WebApi
@@ -31,5 +32,9 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
         public bool IsLocked { get; set; }
 
         public bool IsSuspended { get; set; }
+
+        /// <summary>A locked source's column mappings stay as they are.</summary>
+        [JsonIgnore]
+        public bool CanUpdateColumnMappings => !IsLocked;
     }
 }
