@@ -167,5 +167,19 @@ namespace Shared.Extensions
             collection.Clear();
             collection.AddMany(items);
         }
+
+        /// <summary>Adds the item unless one with the same key is there already (the first one stays).</summary>
+        public static void AddUniqueBy<T, TKey>(this List<T> items, Func<T, TKey> key, T item)
+        {
+            var itemKey = key(item);
+            if (!items.Any(existing => EqualityComparer<TKey>.Default.Equals(key(existing), itemKey)))
+            {
+                items.Add(item);
+            }
+        }
+
+        /// <summary>The value under the key, when there is one.</summary>
+        public static CSharpFunctionalExtensions.Maybe<TValue> MaybeGet<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key) =>
+            dictionary.TryGetValue(key, out var value) ? CSharpFunctionalExtensions.Maybe<TValue>.From(value) : CSharpFunctionalExtensions.Maybe<TValue>.None;
     }
 }

@@ -109,5 +109,11 @@ namespace Shared.Extensions
                 yield return (text.Substring(0, index), text.Substring(index + 1));
             }
         }
+
+        public static bool IsNullOrWhiteSpace(this string text) => string.IsNullOrWhiteSpace(text);
+
+        /// <summary>The text as an int, when it is one.</summary>
+        public static CSharpFunctionalExtensions.Maybe<int> MaybeParseInt(this string text) =>
+            int.TryParse(text, out var value) ? value : CSharpFunctionalExtensions.Maybe<int>.None;
     }
 }

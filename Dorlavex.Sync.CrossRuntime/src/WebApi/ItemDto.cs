@@ -16,6 +16,10 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
 
         public int SourceID { get; set; }
 
+        /// <summary>The item's source, when the server has it at hand; not sent.</summary>
+        [JsonIgnore]
+        public SourceDto Source { get; set; }
+
         public string Name { get; set; }
 
         /// <summary>

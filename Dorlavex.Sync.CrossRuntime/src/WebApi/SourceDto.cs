@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 
 namespace Dorlavex.Sync.CrossRuntime.WebApi
 {
@@ -33,8 +34,26 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
 
         public bool IsSuspended { get; set; }
 
+        /// <summary>The source's owners, as links to their users.</summary>
+        public List<SourceOwnerLinkDto> OwnerLinks { get; set; }
+
         /// <summary>A locked source's column mappings stay as they are.</summary>
         [JsonIgnore]
         public bool CanUpdateColumnMappings => !IsLocked;
+    }
+
+    /// <summary>One owner of a source: the owning user's ID.</summary>
+    public class SourceOwnerLinkDto
+    {
+        public int OwnerID { get; set; }
+    }
+
+    public static class SourceDtoExtensions
+    {
+        /// <summary>
+        /// A personal source is one whose name starts with "User_" (case-sensitive), as on the sync entities.
+        /// </summary>
+        public static bool IsAPersonalSource(this SourceDto source) =>
+            !string.IsNullOrEmpty(source.Name) && source.Name.StartsWith("User_");
     }
 }
