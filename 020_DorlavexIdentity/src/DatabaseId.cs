@@ -3,7 +3,7 @@ using NLog;
 
 namespace Dorlavex.Identity
 {
-    [Vogen.ValueObject(underlyingType: typeof(int), conversions: Vogen.Conversions.NewtonsoftJson | Vogen.Conversions.TypeConverter)]
+    [Vogen.ValueObject(underlyingType: typeof(int), conversions: Vogen.Conversions.NewtonsoftJson)]
     [Vogen.Instance("None", 0)]
     public partial struct DatabaseId :
         IOrdinalIdentifier<DatabaseId, DatabaseGuid>

@@ -17,6 +17,15 @@ namespace Shared.Extensions
         /// </summary>
         public static string Join(this IEnumerable<string> values, string separator) => string.Join(separator, values);
 
+        /// <summary>The values one after another, with nothing between.</summary>
+        public static string Join(this IEnumerable<string> values) => string.Concat(values);
+
+        /// <summary>
+        /// The pieces between each occurrence of <paramref name="separator"/>, empty pieces kept:
+        /// "a+X+b".Split("X") gives "a+" and "+b".
+        /// </summary>
+        public static string[] Split(this string text, string separator) => text.Split(new[] { separator }, StringSplitOptions.None);
+
         /// <summary>
         /// Cuts the text to at most <paramref name="maxLength"/> characters; with
         /// <paramref name="addEllipsis"/> a cut text ends in "..." (within the limit).
