@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Shared.Helpers;
 
 namespace Dorlavex.Master
 {
@@ -31,6 +33,8 @@ namespace Dorlavex.Master
 
         public int IndexOf(T item) => item == null ? -1 : _items.IndexOf(item);
 
+        public T this[int index] => _items[index];
+
         public void Add(T item)
         {
             if (!ItemCanBeAddedToCollection(item))
@@ -52,6 +56,26 @@ namespace Dorlavex.Master
         }
 
         public void RemoveAt(int index) => _items.RemoveAt(index);
+
+        /// <summary>
+        /// Throws when the item is not in the collection.
+        /// </summary>
+        public void Remove(T item)
+        {
+            if (!_items.Remove(item))
+            {
+                throw new InvalidOperationException("The item to remove is not in the collection.");
+            }
+        }
+
+        /// <summary>
+        /// The items of one page, in collection order; a Take of zero means the rest of the items.
+        /// </summary>
+        public IEnumerable<T> Paginate(PageRequest pageRequest)
+        {
+            var page = _items.Skip(pageRequest.Skip);
+            return pageRequest.Take > 0 ? page.Take(pageRequest.Take).ToList() : page.ToList();
+        }
 
         /// <summary>
         /// A new item, or one whose ID is not in the collection, is added. Otherwise the item with

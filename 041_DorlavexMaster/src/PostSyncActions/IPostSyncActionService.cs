@@ -5,6 +5,7 @@ using Dorlavex.ETL.PostSyncActions.Jobs;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
+using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.Revert;
 using Shared.Helpers;
 

@@ -1,3 +1,4 @@
+using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Sync.Entities;
 using Shared.ContextHelpers;

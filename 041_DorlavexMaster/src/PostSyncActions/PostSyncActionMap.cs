@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Master.PostSyncActions.Jobs;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
+using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.StagingItemTemplates;
 using Shared.Extensions;
 
@@ -37,9 +38,9 @@ namespace Dorlavex.Master.PostSyncActions
                 Id = (int)action.ID,
                 IsEnabled = action.IsEnabled,
                 ModifiedOn = action.ModifiedOn,
-                Name = action.Name,
+                Name = (string)action.Name,
                 SourceId = (int)syncSourceId,
-                Sql = action.Sql,
+                Sql = (string)action.Sql,
                 JobId = action.ExecutionJob.HasNoValue ? null : (string)action.ExecutionJob.Value.ID,
                 JobStatus = action.ExecutionJob.HasNoValue ? null : (string)action.ExecutionJob.Value.Status,
                 JobStart = action.ExecutionJob.HasNoValue ? (DateTime?)null : action.ExecutionJob.Value.Started.HasNoValue ? (DateTime?)null : action.ExecutionJob.Value.Started.Value,
@@ -50,28 +51,28 @@ namespace Dorlavex.Master.PostSyncActions
             // staging step.
             if (action.StagingItemTemplate.HasNoValue)
             {
-                dto.Type = PostSyncActionType.Script;
+                dto.Type = (string)PostSyncActionType.Script;
             }
             else
             {
-                dto.Type = PostSyncActionType.Staging;
-                dto.TargetItemName = action.StagingItemTemplate.Value.TargetItemName;
-                dto.TargetSourceName = action.StagingItemTemplate.Value.TargetSourceName;
+                dto.Type = (string)PostSyncActionType.Staging;
+                dto.TargetItemName = (string)action.StagingItemTemplate.Value.TargetItemName;
+                dto.TargetSourceName = (string)action.StagingItemTemplate.Value.TargetSourceName;
                 if (action.StagingItemTemplate.Value is SnapshotStagingItemTemplate snapshotTemplate)
                 {
-                    dto.SnapshotPeriod = snapshotTemplate.SnapshotPeriod;
+                    dto.SnapshotPeriod = (string)snapshotTemplate.SnapshotPeriod;
                     dto.SnapshotTimezone = snapshotTemplate.SnapshotTimezone.Id;
                     dto.SnapshotDayEnd = snapshotTemplate.SnapshotDayEnd.HasNoValue ? (TimeSpan?)null : (TimeSpan)snapshotTemplate.SnapshotDayEnd.Value;
                     dto.SnapshotRetentionDays = snapshotTemplate.SnapshotRetentionDays.HasNoValue ? (int?)null : (int)snapshotTemplate.SnapshotRetentionDays.Value;
                 }
                 else if (action.StagingItemTemplate.Value is IncrementalByKeyStagingItemTemplate incrementalKeyTemplate)
                 {
-                    dto.IncrementalProcessType = IncrementalProcessType.ByKey;
+                    dto.IncrementalProcessType = (string)IncrementalProcessType.ByKey;
                     dto.IncrementalDataColumnNames = incrementalKeyTemplate.IncrementalKeyColumns.Select(column => (string)column);
                 }
                 else if (action.StagingItemTemplate.Value is IncrementalByDateStagingItemTemplate incrementalDateTemplate)
                 {
-                    dto.IncrementalProcessType = IncrementalProcessType.ByDate;
+                    dto.IncrementalProcessType = (string)IncrementalProcessType.ByDate;
                     dto.IncrementalDataColumnNames = new string[] { (string)incrementalDateTemplate.IncrementalKeyColumn };
                 }
                 else if (action.StagingItemTemplate.Value is FullStagingItemTemplate _)
@@ -101,7 +102,7 @@ namespace Dorlavex.Master.PostSyncActions
                 ModifiedOn = dto.ModifiedOn,
                 Name = dto.Name,
                 SourceId = dto.SourceId,
-                SourceName = syncSourceName,
+                SourceName = (string)syncSourceName,
                 Sql = dto.Sql,
                 TargetItemName = dto.TargetItemName,
                 TargetSourceName = dto.TargetSourceName,

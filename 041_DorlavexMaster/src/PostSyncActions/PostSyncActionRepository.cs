@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
@@ -10,6 +11,7 @@ using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
 using Dorlavex.Master.SyncSources;
 using Dorlavex.Query;
 using Dorlavex.Sync.Entities;
+using Shared.Helpers;
 using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.PostSyncActions
@@ -19,6 +21,7 @@ namespace Dorlavex.Master.PostSyncActions
     /// </summary>
     public class PostSyncActionRepository : IPostSyncActionRepository
     {
+        private readonly Sync.Entities.ISyncEntities _syncEntities;
         private readonly DbSet<EFSource> _sourceEntities;
         private readonly DbSet<EFSyncScript> _syncScriptEntities;
         private readonly DbSet<EFSyncScriptHistory> _syncScriptHistoryEntities;
@@ -33,6 +36,7 @@ namespace Dorlavex.Master.PostSyncActions
             ISyncSqlConnectionCache syncSqlConnectionCache,
             IPostSyncActionEntityQueryFactoryProvider postSyncActionEntityQueryFactoryProvider)
         {
+            _syncEntities = syncEntities;
             _sourceEntities = syncEntities.EFSources;
             _syncScriptEntities = syncEntities.EFSyncScripts;
             _syncScriptHistoryEntities = syncEntities.EFSyncScriptHistories;
@@ -101,6 +105,119 @@ namespace Dorlavex.Master.PostSyncActions
             }
 
             return all;
+        }
+
+        public Result<PostSyncAction> Get(SyncSourceId sourceId, PostSyncActionId actionId)
+        {
+            return GetCollection(sourceId)
+                .Bind(actions => Maybe.From(actions[actionId])
+                    .ToResult($"The Action with ID {actionId} from Source ID {sourceId} could not be found."));
+        }
+
+        /// <summary>
+        /// Reads the table that the action's last script preview wrote its rows to.
+        /// </summary>
+        public Result<DataTable> GetResults(SyncSourceId sourceId, PostSyncActionId actionId)
+        {
+            return GetScript(sourceId, actionId)
+                .Bind(script => Result.Try(
+                    () => _syncSqlConnectionCache.WrappedSqlConnection.DataTable(
+                        $"select * from [{script.ResultSchemaName}].{script.EscapedResultTableName}", TimeSpan.FromHours(1)),
+                    ex => $"Reading the preview results of Post Sync Action {actionId} failed with exception: {ex.Message}"));
+        }
+
+        public Result<PostSyncActionHistory> GetPostSyncActionHistory(PostSyncActionHistoryId id, PostSyncActionId actionId)
+        {
+            var historyId = (int)id;
+            var scriptId = (int)actionId;
+            var history = _syncScriptHistoryEntities.SingleOrDefault(h => h.ID == historyId && h.ScriptID == scriptId);
+
+            return Maybe.From(history)
+                .ToResult($"The History with ID {id} of Post Sync Action {actionId} could not be found.")
+                .Map(entity => entity.ToModel());
+        }
+
+        /// <summary>
+        /// Finds the staging action that loads into the given item of the given source.
+        /// </summary>
+        public Result<PostSyncActionWithSourceId> GetPostSyncActionFromStagingItem(SyncSourceName targetSourceName, SyncItemName targetItemName)
+        {
+            var sourceName = (string)targetSourceName;
+            var itemName = (string)targetItemName;
+            var template = _stagingItemTemplates
+                .Include(t => t.SyncScript)
+                .FirstOrDefault(t => t.TargetSourceName == sourceName && t.TargetItemName == itemName);
+
+            if (template == null)
+            {
+                return Result.Failure<PostSyncActionWithSourceId>(
+                    $"No Post Sync Action loads into the Item '{itemName}' of the Source '{sourceName}'.");
+            }
+
+            return Result.Try(() => template.SyncScript.ToModel())
+                .Map(action => PostSyncActionToPostSyncActionWithSourceId(action, (SyncSourceId)template.SyncScript.SourceID));
+        }
+
+        public Result<PostSyncActionLogPageResult> GetLogPage(SyncSourceId sourceId, PostSyncActionId postSyncActionId, PageRequest pageRequest)
+        {
+            return GetScript(sourceId, postSyncActionId).Bind(script => Result.Try(() =>
+            {
+                var scriptId = script.ID;
+                // Newest runs first unless the request sorts otherwise; paging needs an ordered query.
+                var logs = _syncScriptLogEntities.Where(log => log.SyncScriptID == scriptId).OrderByDescending(log => log.Start);
+                var (page, totalCount) = _postSyncActionEntityQueryFactoryProvider.ForEntity<SyncScriptLog>()
+                    .GetEntityPageQueryWithTotalCount(logs, pageRequest);
+
+                return new PostSyncActionLogPageResult(page.ToList().ToModel().ToList(), totalCount);
+            }, ex => ex.Message));
+        }
+
+        public Result DeleteLogs(SyncSourceId sourceId, PostSyncActionId postSyncActionId)
+        {
+            return GetScript(sourceId, postSyncActionId).Bind(script => Result.Try(() =>
+            {
+                var scriptId = script.ID;
+                _syncScriptLogEntities.RemoveRange(_syncScriptLogEntities.Where(log => log.SyncScriptID == scriptId));
+                _syncEntities.SaveChanges();
+            }, ex => ex.Message));
+        }
+
+        /// <summary>
+        /// The latest version is the most recently modified history of the action.
+        /// </summary>
+        public Result<PostSyncActionHistoryPageResult> GetHistoryPage(SyncSourceId sourceId, PostSyncActionId postSyncActionId, PageRequest pageRequest)
+        {
+            return GetScript(sourceId, postSyncActionId).Bind(script => Result.Try(() =>
+            {
+                var scriptId = script.ID;
+                var histories = _syncScriptHistoryEntities.Where(history => history.ScriptID == scriptId);
+                var latestId = histories.OrderByDescending(history => history.ModifiedOn).ThenByDescending(history => history.ID)
+                    .Select(history => (int?)history.ID).FirstOrDefault();
+                var (page, totalCount) = _postSyncActionEntityQueryFactoryProvider.ForEntity<EFSyncScriptHistory>()
+                    .GetEntityPageQueryWithTotalCount(histories.OrderByDescending(history => history.ModifiedOn), pageRequest);
+
+                var pageWithIsLatest = page.ToList().Select(history => new PostSyncActionHistoryWithIsLatest
+                {
+                    PostSyncActionHistory = history.ToModel(),
+                    IsLatest = history.ID == latestId
+                }).ToList();
+
+                return new PostSyncActionHistoryPageResult(pageWithIsLatest, totalCount);
+            }, ex => ex.Message));
+        }
+
+        private Result<EFSyncScript> GetScript(SyncSourceId sourceId, PostSyncActionId actionId)
+        {
+            var sourceIdValue = (int)sourceId;
+            var scriptId = (int)actionId;
+
+            if (GetSource(sourceIdValue) == null)
+            {
+                return Result.Failure<EFSyncScript>($"The Source with ID {sourceId} could not be found.");
+            }
+
+            return Maybe.From(GetSourceCollection(sourceIdValue).SingleOrDefault(script => script.ID == scriptId))
+                .ToResult($"The Action with ID {actionId} from Source ID {sourceId} could not be found.");
         }
     }
 }

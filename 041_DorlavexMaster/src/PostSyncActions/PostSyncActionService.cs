@@ -7,6 +7,7 @@ using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.App;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.PostSyncActions.PostSyncActionHistories;
+using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
 using Dorlavex.Master.PostSyncActions.Revert;
 using Dorlavex.Master.SyncSources;

@@ -69,7 +69,7 @@ namespace Dorlavex.Master.SyncSources
             var existingActionWithName = Actions[action.Name];
             if (existingActionWithName != null && existingActionWithName.ID != action.ID)
             {
-                validationMsgs.Add(new Message(nameof(action.Name), Shared.Resources_Messages.NOT_UNIQUE));
+                validationMsgs.Add(new Message(nameof(action.Name), Dorlavex.Constants.Messages.NOT_UNIQUE));
             }
 
             // Actions without a staging template skip the template check entirely.
@@ -88,7 +88,7 @@ namespace Dorlavex.Master.SyncSources
         {
             // Any exception from removal comes back as a failure carrying the exception's text,
             // not as a throw.
-            return Result.Try(() =>
+            return Result.Try<SyncSource, MessageCollection>(() =>
             {
                 Actions.Remove(action);
                 return this;
@@ -102,8 +102,8 @@ namespace Dorlavex.Master.SyncSources
         /// </summary>
         private static readonly IEnumerable<Message> s_templateNotUniqueMessageCollection = new[]
         {
-                new Message(nameof(PostSyncAction.TargetSourceName), Messages_PostSyncActions.PostSyncActionStagingItemTemplateIsNotUniqueOnTargetSource),
-                new Message(nameof(PostSyncAction.TargetItemName), Shared.Resources_Messages.NOT_UNIQUE)
+                new Message(nameof(PostSyncActions.StagingItemTemplates.StagingItemTemplate.TargetSourceName), Messages_PostSyncActions.PostSyncActionStagingItemTemplateIsNotUniqueOnTargetSource),
+                new Message(nameof(PostSyncActions.StagingItemTemplates.StagingItemTemplate.TargetItemName), Dorlavex.Constants.Messages.NOT_UNIQUE)
             };
     }
 }

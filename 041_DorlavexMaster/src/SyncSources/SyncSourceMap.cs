@@ -70,7 +70,7 @@ public static class SyncSourceMap
             var sequence = i + 1;
             EFStagingItemTemplate? deletedTemplate = null;
 
-            if (action.ID == ETL.PostSyncActions.PostSyncActionId.None) //Create new Post Sync Action
+            if (action.ID == Dorlavex.ETL.PostSyncActions.PostSyncActionId.None) //Create new Post Sync Action
             {
                 var ssEntity = new EFSyncScript();
                 sourceDto.SyncScripts.Add(ssEntity);
@@ -134,13 +134,13 @@ public static class SyncSourceMap
 
         // New actions are matched to their saved records by Name. Single fails if two stored
         // scripts share that name or none is found.
-        foreach (var actionModel in sourceModel.Actions.Where(a => a.ID == ETL.PostSyncActions.PostSyncActionId.None))
+        foreach (var actionModel in sourceModel.Actions.Where(a => a.ID == Dorlavex.ETL.PostSyncActions.PostSyncActionId.None))
         {
             results.Add(Result.Try(
                 () =>
                 {
                     var actionEntity = sourceEntity.SyncScripts.Single(ss => ss.Name == actionModel.Name);
-                    actionModel.ID = (ETL.PostSyncActions.PostSyncActionId)actionEntity.ID;
+                    actionModel.ID = (Dorlavex.ETL.PostSyncActions.PostSyncActionId)actionEntity.ID;
                 },
                 ex => $"Failed to update Post Sync Action model ID from Entity ID with exception: {ex.Message}."));
         }

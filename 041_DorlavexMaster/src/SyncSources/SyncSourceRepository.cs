@@ -50,7 +50,7 @@ namespace Dorlavex.Master.SyncSources
         public Maybe<SyncSourceForItemManagement> GetSourceByNameForItemManagement(SyncSourceName sourceName)
         {
             // converting sourceName value object into a string so that MSSQL query planner accepts this query
-            string sourceNameString = sourceName;
+            string sourceNameString = (string)sourceName;
 
             return GetSourceByNameWithHydratedItems(sourceNameString).AsMaybe().Map(sourceEntity => sourceEntity.ToSyncSourceForItemManagement());
         }
@@ -115,7 +115,7 @@ namespace Dorlavex.Master.SyncSources
                     .Tap(() => _stagingItemTemplates.RemoveRange(deletedTemplates))
                     .Tap(() => _dbContext.SaveChanges())
                     .Bind(() => SyncSourceMap.CatchupModel(parentSource, parentSourceDto))
-                    .Bind(() => GenerateViews(updatedSqlActions).TapError(_ => viewGenerationFailed = true));
+                    .Bind(() => GenerateViews(updatedSqlActions.ToList()).TapError(_ => viewGenerationFailed = true));
 
                 var messages = new List<Message>();
                 if (parentSourceSaved.IsSuccess)

@@ -146,12 +146,12 @@ namespace Dorlavex.Master.PostSyncActions.CreateOrUpdate
 
 			if (isSnapshotProcess)
 			{
-				results.AddMany(ValidateSnapshotPeriod(customPeriodTypeProvider), ValidateSnapshotTimezone(), ValidateSnapshotDayEnd(), ValidateSnapshotRetentionDays());
+				results.AddMany(new[] { ValidateSnapshotPeriod(customPeriodTypeProvider), ValidateSnapshotTimezone(), ValidateSnapshotDayEnd(), ValidateSnapshotRetentionDays() });
 			}
 
 			if (isIncrementalProcess)
 			{
-				results.AddMany(ValidateIncrementalProcessType(), ValidateIncrementalColumns(viewColumnResolver));
+				results.AddMany(new[] { ValidateIncrementalProcessType(), ValidateIncrementalColumns(viewColumnResolver) });
 			}
 
 			if (results.All(result => result.IsSuccess))

@@ -42,8 +42,8 @@ namespace Dorlavex.Master.PostSyncActions.StagingItemTemplates
 			// row with neither is treated as a full reload.
 			if (!string.IsNullOrEmpty(dto.SnapshotPeriod))
 			{
-				return new SnapshotStagingItemTemplate(dto.TargetSourceName!, dto.TargetItemName!,
-					dto.SnapshotPeriod!, IanaTimeZoneInfo.From(dto.SnapshotTimezone!),
+				return new SnapshotStagingItemTemplate((SyncSourceName)dto.TargetSourceName!, (SyncItemName)dto.TargetItemName!,
+					(SnapshotPeriod)dto.SnapshotPeriod!, IanaTimeZoneInfo.From(dto.SnapshotTimezone!),
 					SnapshotDayEnd.FromOptional(dto.SnapshotDayEnd),
 					dto.SnapshotRetentionDays.HasValue
 						? SnapshotRetentionDays.From(dto.SnapshotRetentionDays.Value)
@@ -58,14 +58,14 @@ namespace Dorlavex.Master.PostSyncActions.StagingItemTemplates
 					// The column list is stored as a JSON array of strings, the same shape
 					// UpdateDTO writes.
 					var columns = JsonConvert.DeserializeObject<List<string>>(dto.IncrementalDataColumnNamesJSON!);
-					return new IncrementalByKeyStagingItemTemplate(dto.TargetSourceName!, dto.TargetItemName!,
+					return new IncrementalByKeyStagingItemTemplate((SyncSourceName)dto.TargetSourceName!, (SyncItemName)dto.TargetItemName!,
 						columns!.Select(columnName => (SqlColumnName)columnName).ToList());
 				}
 
 				if (incrementalType == IncrementalProcessType.ByDate)
 				{
 					var columns = JsonConvert.DeserializeObject<List<string>>(dto.IncrementalDataColumnNamesJSON!);
-					return new IncrementalByDateStagingItemTemplate(dto.TargetSourceName!, dto.TargetItemName!,
+					return new IncrementalByDateStagingItemTemplate((SyncSourceName)dto.TargetSourceName!, (SyncItemName)dto.TargetItemName!,
 						(SqlColumnName)columns!.Single());
 				}
 
@@ -75,7 +75,7 @@ namespace Dorlavex.Master.PostSyncActions.StagingItemTemplates
 					$"Incremental process type {dto.IncrementalProcessType} not supported for staging items");
 			}
 
-			return new FullStagingItemTemplate(dto.TargetSourceName!, dto.TargetItemName!);
+			return new FullStagingItemTemplate((SyncSourceName)dto.TargetSourceName!, (SyncItemName)dto.TargetItemName!);
 		}
 
 		public static void UpdateDTO(this StagingItemTemplate template, EFStagingItemTemplate dto)
@@ -94,16 +94,16 @@ namespace Dorlavex.Master.PostSyncActions.StagingItemTemplates
 					throw new NotSupportedException($"Cannot map staging template of type {template.GetType()}");
 			}
 
-			dto.TargetSourceName = template.TargetSourceName;
-			dto.TargetItemName = template.TargetItemName;
+			dto.TargetSourceName = (string)template.TargetSourceName;
+			dto.TargetItemName = (string)template.TargetItemName;
 
 			if (template is SnapshotStagingItemTemplate snapshot)
 			{
-				dto.SnapshotPeriod = snapshot.SnapshotPeriod;
+				dto.SnapshotPeriod = (string)snapshot.SnapshotPeriod;
 				dto.SnapshotTimezone = snapshot.SnapshotTimezone.Id;
-				dto.SnapshotDayEnd = snapshot.SnapshotDayEnd.HasValue ? snapshot.SnapshotDayEnd.Value : (TimeSpan?)null;
+				dto.SnapshotDayEnd = snapshot.SnapshotDayEnd.HasValue ? (TimeSpan)snapshot.SnapshotDayEnd.Value : (TimeSpan?)null;
 				dto.SnapshotRetentionDays =
-					snapshot.SnapshotRetentionDays.HasValue ? snapshot.SnapshotRetentionDays.Value : (int?)null;
+					snapshot.SnapshotRetentionDays.HasValue ? (int)snapshot.SnapshotRetentionDays.Value : (int?)null;
 			}
 			else
 			{
@@ -117,12 +117,12 @@ namespace Dorlavex.Master.PostSyncActions.StagingItemTemplates
 
 			if (template is IncrementalByKeyStagingItemTemplate incrementalByKey)
 			{
-				dto.IncrementalProcessType = IncrementalProcessType.ByKey;
+				dto.IncrementalProcessType = (string)IncrementalProcessType.ByKey;
 				dto.IncrementalDataColumnNamesJSON = JsonConvert.SerializeObject(incrementalByKey.IncrementalKeyColumns);
 			}
 			else if (template is IncrementalByDateStagingItemTemplate incrementalByDate)
 			{
-				dto.IncrementalProcessType = IncrementalProcessType.ByDate;
+				dto.IncrementalProcessType = (string)IncrementalProcessType.ByDate;
 				// Wrapped in a one-element array so that reading back through Single gets the same
 				// column.
 				dto.IncrementalDataColumnNamesJSON = JsonConvert.SerializeObject(new[] {incrementalByDate.IncrementalKeyColumn});
