@@ -69,7 +69,7 @@ namespace Dorlavex.Sync.DataLoad.AppGeneratedItem
         private static void SetColumns(EFItem item, ColumnDefinitionCollection columnDefinitions)
         {
             item.Columns = columnDefinitions
-                .Select(definition => new Column { Name = definition.Name.Value, Type = definition.Type.Value, Item = item })
+                .Select(definition => new Dorlavex.Sync.Entities.Column { Name = definition.Name.Value, Type = definition.Type.Value, Item = item })
                 .ToList();
         }
 
