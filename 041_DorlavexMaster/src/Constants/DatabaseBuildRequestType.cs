@@ -18,5 +18,11 @@ namespace Dorlavex.Master.Constants
 
         [Description("Scheduled by sync")]
         SCHEDULED_BY_SYNC,
+
+        [Description("Manual")]
+        Manual,
+
+        [Description("Statements only")]
+        StatementsOnly,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.FS;
 using Dorlavex.Master.Constants;
@@ -134,6 +135,30 @@ namespace Dorlavex.Master.Contexts.Database
             }
 
             return triggers;
+        }
+
+        public PreBuildStatus GetPreBuildStatus(
+            EFDatabase database,
+            Dorlavex.Master.Models.Project.Project project,
+            BuildRequestMetadata buildRequestMetadata)
+        {
+            // A build that another process has already started must finish first.
+            if (database.Status == DatabaseStatuses.Building)
+            {
+                return PreBuildStatus.AlreadyBuilding;
+            }
+
+            // Items the data pool no longer knows (deleted since the design was saved) cannot be
+            // syncing, so they are left out.
+            var projectItems = project.SyncItemIDsInUse()
+                .Select(itemID => DataPool.LookUp(itemID))
+                .Where(item => item.HasValue)
+                .Select(item => item.GetValueOrThrow())
+                .ToList();
+
+            return PreBuildStatusProviderFactory
+                .CreatePreBuildStatusProvider(EtlSyncProcessingStrategySetting.TypedValue)
+                .GetPreBuildStatus(database, projectItems, buildRequestMetadata);
         }
     }
 }

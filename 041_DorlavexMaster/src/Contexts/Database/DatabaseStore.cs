@@ -141,7 +141,7 @@ namespace Dorlavex.Master.Contexts.Database
             return new Models.Database
             {
                 Title = databaseTitle,
-                Type = isFinanceDatabase ? DatabaseType.Finance : DatabaseType.Designer,
+                Type = isFinanceDatabase ? DatabaseType.Finance : DatabaseType.Default,
                 BuildViewsStrategy = _organisationProvider.Organisation.IsCloud ? BuildViewsStrategy.ALLOW_MATERIALISATION.Name : BuildViewsStrategy.NO_ACTION.Name
             };
         }
