@@ -16,7 +16,7 @@ namespace Dorlavex.Master.Contexts.DatabaseAction
                 // A cancelled build discards its own target database rather than the live one.
                 DropDatabaseIfItExists(sqlConnection, postBuildResult.BuildDatabaseName);
             }
-            else if (buildStatus == Models.BuildStatus.Successful)
+            else if (buildStatus == Models.BuildStatus.Success)
             {
                 DropOldDatabase(sqlConnection, postBuildResult.UseAbSwap, postBuildResult.LiveDatabaseName);
             }
