@@ -34,7 +34,7 @@ namespace Dorlavex.Master.Databases.Design
 
         public DimensionName Name
         {
-            get => Dimension.Title;
+            get => (DimensionName)Dimension.Title;
             set => Dimension.Title = value.Value;
         }
 

@@ -3,6 +3,7 @@ using CSharpFunctionalExtensions;
 using Dorlavex.ETL;
 using Dorlavex.ETL.DatabaseDesigns;
 using Dorlavex.Master.Abstractions.DTO;
+using Dorlavex.Master.Constants;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Sync.Server;
 using Shared.FunctionalExtensions;
@@ -29,7 +30,7 @@ class GroupingService : IGroupingService
     public Result<GroupingResponse> CreateGrouping(DatabaseId databaseId, Guid parentDimensionGlobalId, GroupingRequest request) =>
         from design in GetDesign(databaseId)
             .Bind(design => MapChildDimensions(design, parentDimensionGlobalId, request, Guid.NewGuid()))
-            .Bind(design => SaveDesign(databaseId, design, nameof(DesignChangeReason.CL_ChildDimensionsCreatedAndMappedByInternalApi)))
+            .Bind(design => SaveDesign(databaseId, design, MasterConstants.Designer.ChangeLog.ChangeLogChildDimensionsCreatedAndMappedByInternalApi))
             .Bind(design => GetParentDimension(parentDimensionGlobalId, GetDesignFacade(design)))
         from dataItem in GetDataItem(design, request.MappingItemId)
         select GetCorrelatedChildDimensions(design, dataItem);
@@ -39,7 +40,7 @@ class GroupingService : IGroupingService
         from design in GetDesign(databaseId)
             .Bind(design => DeleteMappedChildDimensions(design, parentDimensionGlobalId, correlationId))
             .Bind(design => MapChildDimensions(design, parentDimensionGlobalId, request, correlationId)
-                .Bind(design => SaveDesign(databaseId, design, nameof(DesignChangeReason.CL_ChildDimensionsAndMappingsUpdatedByInternalApi))))
+                .Bind(design => SaveDesign(databaseId, design, MasterConstants.Designer.ChangeLog.ChangeLogChildDimensionsAndMappingsUpdatedByInternalApi)))
             .Bind(design => GetParentDimension(parentDimensionGlobalId, GetDesignFacade(design)))
         from dataItem in GetDataItem(design, request.MappingItemId)
         select GetCorrelatedChildDimensions(design, dataItem);
@@ -53,7 +54,7 @@ class GroupingService : IGroupingService
     public Result DeleteGrouping(DatabaseId databaseId, Guid parentDimensionGlobalId, Guid correlationId) =>
         from design in _designRepository.GetLatestDesign(databaseId)
             .Bind(design => DeleteMappedChildDimensions(design, parentDimensionGlobalId, correlationId))
-            .Bind(design => SaveDesign(databaseId, design, nameof(DesignChangeReason.CL_ChildDimensionsUnmappedAndDeletedByInternalApi))) 
+            .Bind(design => SaveDesign(databaseId, design, MasterConstants.Designer.ChangeLog.ChangeLogChildDimensionsUnmappedAndDeletedByInternalApi)) 
         select design;
 
     private Result<Models.Project.Project> DeleteMappedChildDimensions(Models.Project.Project design, Guid parentDimensionGlobalId, Guid correlationId)
@@ -225,16 +226,16 @@ public class MeasureWrapper
 
     public MeasureName Name 
     { 
-        get => Measure.Title;
+        get => (MeasureName)Measure.Title;
         set => Measure.Title = value.Value;
     }
         
     public Maybe<MeasureCalculation> Calculation 
     { 
         // A non-scalar measure reports no calculation even when one is stored.
-        get => !Measure.IsScalar ? Maybe.None : Measure.Calculation;
+        get => !Measure.IsScalar ? Maybe.None : (MeasureCalculation)Measure.Calculation;
         // Clearing the calculation stores an empty string, not null.
-        set => Measure.Calculation = value.HasValue ? value.Value : string.Empty;
+        set => Measure.Calculation = value.HasValue ? value.Value.Value : string.Empty;
     }
         
     public int Position
