@@ -61,7 +61,7 @@ namespace Dorlavex.Master.Databases.Design
                         LinkID = toDimension.Id,
                         Name = fromColumnName.Value,
                         GlobalId = toDimension.GlobalId,
-                        SourceDataType = (int)Property.TypeFromSqlColumnType(sqlColumn.Type),
+                        SourceDataType = (int)Dorlavex.Database.Metadata.Property.TypeFromSqlColumnType(sqlColumn.Type),
                         Type = "Dimension",
                         IsLocked = true
                     };
@@ -88,7 +88,7 @@ namespace Dorlavex.Master.Databases.Design
                         LinkID = toChildDimension.Id,
                         Name = fromColumnName.Value,
                         GlobalId = toChildDimension.GlobalId,
-                        SourceDataType = (int)Property.TypeFromSqlColumnType(sqlColumn.Type),
+                        SourceDataType = (int)Dorlavex.Database.Metadata.Property.TypeFromSqlColumnType(sqlColumn.Type),
                         Type = "Dimension",
                         IsLocked = true
                     };
@@ -114,7 +114,7 @@ namespace Dorlavex.Master.Databases.Design
         private bool IsColumnMapped(SqlColumnName columnName)
         {
             // A column can have only one mapping, whatever dimension it targets.
-            return DataItem.mappings.Any(m => _columnNameComparer.Equals(columnName, m.Name));
+            return DataItem.mappings.Any(m => _columnNameComparer.Equals(columnName, (SqlColumnName)m.Name));
         }
 
         private Result ValidateMapping(SqlColumnName fromColumnName, IEnumerable<Column> columns)

@@ -63,7 +63,7 @@ namespace Dorlavex.Master.Databases.Design
             // Saving runs only when validation passes; a save exception becomes a failed Result
             // carrying its message, and no task sources are attached.
             return Result.SuccessIf(validateResponse.IsValidDesign, validateResponse.InvalidDesignErrorMessage)
-                .Bind(() => Result.Try(() => { _projectService.SaveSystemVersion(databaseId.Value, project, changeReason, new List<TaskSource>(), user.ID, user.Username); }));
+                .Bind(() => Result.Try(() => { _projectService.SaveSystemVersion(databaseId.Value, project, changeReason, new List<object>(), user.ID, user.Username); }));
         }
     }
 }

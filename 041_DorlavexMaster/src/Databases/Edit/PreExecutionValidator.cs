@@ -1,3 +1,4 @@
+using System.Linq;
 using CSharpFunctionalExtensions;
 using Dorlavex.Master.Contexts;
 using Shared.Models;
