@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.AspNet.SignalR's GlobalHost and DefaultDependencyResolver: services by type, each from the
-// last factory registered for it.
+// last factory registered for it; the hubs' connection manager (Hubs.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,11 +11,16 @@ namespace Microsoft.AspNet.SignalR
         private static readonly Lazy<IDependencyResolver> DefaultResolver = new Lazy<IDependencyResolver>(() => new DefaultDependencyResolver());
         private static IDependencyResolver _resolver;
 
+        private static readonly Lazy<Infrastructure.IConnectionManager> DefaultConnectionManager =
+            new Lazy<Infrastructure.IConnectionManager>(() => new Infrastructure.ConnectionManager(DependencyResolver));
+
         public static IDependencyResolver DependencyResolver
         {
             get => _resolver ?? DefaultResolver.Value;
             set => _resolver = value;
         }
+
+        public static Infrastructure.IConnectionManager ConnectionManager => DefaultConnectionManager.Value;
     }
 
     public interface IDependencyResolver : IDisposable

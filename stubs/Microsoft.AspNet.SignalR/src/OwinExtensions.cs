@@ -1,5 +1,5 @@
-// Stand-in for Microsoft.AspNet.SignalR's MapSignalR and HubConfiguration. Dorlavex defines no hubs, so requests under
-// the mapped path are answered 404; other requests pass on.
+// Stand-in for Microsoft.AspNet.SignalR's MapSignalR and HubConfiguration. The stand-in has no transport, so requests
+// under the mapped path are answered 404; other requests pass on.
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR;

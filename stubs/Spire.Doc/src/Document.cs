@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using DocumentFormat.OpenXml.Packaging;
 using W = DocumentFormat.OpenXml.Wordprocessing;
+using Paragraphs = Spire.Doc.Documents;
 
 namespace Spire.Doc
 {
@@ -70,6 +71,13 @@ namespace Spire.Doc
         }
 
         public Document Document { get; }
+
+        public Paragraphs.Paragraph AddParagraph()
+        {
+            var paragraph = new Paragraphs.Paragraph();
+            Document.Body.AppendChild(paragraph.XL);
+            return paragraph;
+        }
 
         public Table AddTable(bool showBorder)
         {
