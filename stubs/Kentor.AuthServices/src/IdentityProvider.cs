@@ -1,4 +1,6 @@
 // Stand-in for Kentor.AuthServices.IdentityProvider: a SAML identity provider's entity id, sign-on address and keys.
+// The entity id is held in an object field: Mono's System.IdentityModel has no Metadata.EntityId, and a field of that
+// type would stop the class loading at all (Web API's controller scan loads every type in bin).
 using System;
 using System.Collections.Generic;
 using System.IdentityModel.Metadata;
@@ -10,13 +12,15 @@ namespace Kentor.AuthServices
 {
     public class IdentityProvider
     {
+        private readonly object _entityId;
+
         public IdentityProvider(EntityId entityId, SPOptions spOptions)
         {
-            EntityId = entityId;
+            _entityId = entityId;
             SpOptions = spOptions;
         }
 
-        public EntityId EntityId { get; }
+        public EntityId EntityId => (EntityId)_entityId;
 
         public SPOptions SpOptions { get; }
 

@@ -24,7 +24,7 @@ namespace Dorlavex.Controllers.API.Databases.BFP
             const string monthlyPeriodFormat = "yyyy-MM";
             const string yearlyPeriodFormat = "yyyy";
 
-            if (periodType == BudgetPeriodType.Daily)
+            if (periodType == BudgetPeriodType.Day)
             {
                 var periodStart = GetPeriodStartDate(period, dailyPeriodFormat);
                 var periodEnd = periodStart.AddDays(1);
@@ -32,7 +32,7 @@ namespace Dorlavex.Controllers.API.Databases.BFP
                 return new DateRange(periodStart, periodEnd);
             }
 
-            if (periodType == BudgetPeriodType.Monthly)
+            if (periodType == BudgetPeriodType.Month)
             {
                 var periodStart = GetPeriodStartDate(period, monthlyPeriodFormat);
                 var periodEnd = periodStart.AddMonths(1);
@@ -40,7 +40,7 @@ namespace Dorlavex.Controllers.API.Databases.BFP
                 return new DateRange(periodStart, periodEnd);
             }
 
-            if (periodType == BudgetPeriodType.Yearly)
+            if (periodType == BudgetPeriodType.Year)
             {
                 var periodStart = GetPeriodStartDate(period, yearlyPeriodFormat);
                 var periodEnd = periodStart.AddYears(1);
