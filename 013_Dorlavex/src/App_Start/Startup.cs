@@ -22,6 +22,8 @@ using Kentor.AuthServices.Configuration;
 using Microsoft.Owin.Security.Cookies;
 using Microsoft.Owin.Host.SystemWeb;
 using Hangfire;
+using GlobalConfiguration = Hangfire.GlobalConfiguration;
+using Microsoft.AspNet.Identity;
 using Dorlavex.Models.Hangfire;
 using Autofac;
 using Dorlavex.Models.Master;
