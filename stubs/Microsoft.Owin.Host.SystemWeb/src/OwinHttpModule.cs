@@ -149,7 +149,8 @@ namespace Microsoft.Owin.Host.SystemWeb
                 ["owin.RequestBody"] = request.InputStream,
                 ["owin.ResponseHeaders"] = new NameValueHeaders(response.Headers, response),
                 ["owin.ResponseBody"] = response.OutputStream,
-                ["owin.CallCancelled"] = response.ClientDisconnectedToken,
+                // Mono's System.Web has no HttpResponse.ClientDisconnectedToken: the call is never cancelled.
+                ["owin.CallCancelled"] = CancellationToken.None,
                 ["server.User"] = httpContext.User,
                 ["System.Web.HttpContextBase"] = new HttpContextWrapper(httpContext),
             };
