@@ -56,7 +56,7 @@ public class ExchangeRateAndSyncService : IExchangeRateAndSyncService
     /// </summary>
     public void HandleSyncItemUpdateEvent(ISyncSourceSyncEndedEvent onUpdateEvent)
     {
-        var setting = Settings.GetGlobal(new() { "ExchangeRatesSyncConfig" }).FirstOrDefault();
+        var setting = Settings.GetGlobal(new[] { "ExchangeRatesSyncConfig" }).FirstOrDefault();
         if (setting == null)
             return;
 

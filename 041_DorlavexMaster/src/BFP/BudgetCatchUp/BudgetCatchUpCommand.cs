@@ -65,7 +65,7 @@ namespace Dorlavex.Master.BFP.BudgetCatchUp
                 {
                     // Reuses the stream ID from the latest project so that later runs match this
                     // stream by ID and do not create it again.
-                    var newStream = project.Streams.AddAndGetNewStream(stream.Name, stream.IsBalance, stream.IsStatistical, mask: false, stream, stream.ID);
+                    var newStream = project.Streams.AddAndGetNewStream(stream.Name, stream.IsBalance, stream.IsStatistical, isLocked: false, stream, stream.ID);
                     // Single throws unless the new stream has exactly one data item.
                     var itemID = newStream.DataItems.Single().id;
 

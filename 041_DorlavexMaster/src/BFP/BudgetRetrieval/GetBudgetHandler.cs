@@ -13,14 +13,14 @@ namespace Dorlavex.Master.BFP.BudgetRetrieval
         GetBudgetHandler : IQueryHandler<GetBudgetQuery, Dorlavex.Master.BFP.Models.Budget>
     {
         #region Constructors
-        public GetBudgetHandler(IEntityTypeContext<Models.Database, EFDatabase> databaseRepository)
+        public GetBudgetHandler(IEntityTypeContext<Dorlavex.Master.Models.Database, EFDatabase> databaseRepository)
         {
             DatabaseRepository = databaseRepository;
         }
         #endregion
 
         #region Properties
-        private IEntityTypeContext<Models.Database, EFDatabase> DatabaseRepository { get; }
+        private IEntityTypeContext<Dorlavex.Master.Models.Database, EFDatabase> DatabaseRepository { get; }
         #endregion
 
         #region Public method(s)

@@ -17,14 +17,14 @@ namespace Dorlavex.Master.BFP.BudgetRetrieval
     {
         #region Constructors
         public GetBudgetsHandler(
-            [NotNull] IEntityTypeContext<Models.Database, EFDatabase> databaseRepository)
+            [NotNull] IEntityTypeContext<Dorlavex.Master.Models.Database, EFDatabase> databaseRepository)
         {
             DatabaseRepository = databaseRepository;
         }
         #endregion
 
         #region Properties
-        private IEntityTypeContext<Models.Database, EFDatabase> DatabaseRepository { get; }
+        private IEntityTypeContext<Dorlavex.Master.Models.Database, EFDatabase> DatabaseRepository { get; }
         #endregion
 
         #region Public Methods

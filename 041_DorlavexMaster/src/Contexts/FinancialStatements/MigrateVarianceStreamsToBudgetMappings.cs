@@ -4,6 +4,7 @@ using Shared.CQS;
 using static Dorlavex.Constants.FinancialStatements;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.FS.Models;
+using BudgetMapping = Dorlavex.FS.Models.BudgetMapping;
 using Dorlavex.FS.Handlers.CreateNewBudgetMapping;
 using Dorlavex.FS.Handlers.GetBudgetMappingsByDatabaseID;
 using System;
