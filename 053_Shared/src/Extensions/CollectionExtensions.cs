@@ -144,5 +144,42 @@ namespace Shared.Extensions
 
         /// <summary>The page of <paramref name="take"/> items after the first <paramref name="skip"/>.</summary>
         public static IQueryable<T> SkipAndTake<T>(this IQueryable<T> items, int skip, int take) => items.Skip(skip).Take(take);
+
+        /// <summary>
+        /// Puts the item in the place of the first item that matches, or appends it when none does.
+        /// </summary>
+        public static void AddOrReplace<T>(this IList<T> items, T item, Func<T, bool> match)
+        {
+            for (var index = 0; index < items.Count; index++)
+            {
+                if (match(items[index]))
+                {
+                    items[index] = item;
+                    return;
+                }
+            }
+            items.Add(item);
+        }
+
+        /// <summary>Empties the collection, then adds the items.</summary>
+        public static void ClearAndAddMany<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            collection.Clear();
+            collection.AddMany(items);
+        }
+
+        /// <summary>Adds the item unless one with the same key is there already (the first one stays).</summary>
+        public static void AddUniqueBy<T, TKey>(this List<T> items, Func<T, TKey> key, T item)
+        {
+            var itemKey = key(item);
+            if (!items.Any(existing => EqualityComparer<TKey>.Default.Equals(key(existing), itemKey)))
+            {
+                items.Add(item);
+            }
+        }
+
+        /// <summary>The value under the key, when there is one.</summary>
+        public static CSharpFunctionalExtensions.Maybe<TValue> MaybeGet<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key) =>
+            dictionary.TryGetValue(key, out var value) ? CSharpFunctionalExtensions.Maybe<TValue>.From(value) : CSharpFunctionalExtensions.Maybe<TValue>.None;
     }
 }

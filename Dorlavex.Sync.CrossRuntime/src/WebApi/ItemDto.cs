@@ -16,6 +16,10 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
 
         public int SourceID { get; set; }
 
+        /// <summary>The item's source, when the server has it at hand; not sent.</summary>
+        [JsonIgnore]
+        public SourceDto Source { get; set; }
+
         public string Name { get; set; }
 
         /// <summary>
@@ -90,5 +94,13 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
 
         [JsonIgnore]
         public bool IsRealTime => IncrementalProcessType == "RealTime";
+
+        /// <summary>A null Type is taken as Standard.</summary>
+        [JsonIgnore]
+        public bool IsStandard => Type == null || Type == "Standard";
+
+        /// <summary>A locked item's column mappings stay as they are.</summary>
+        [JsonIgnore]
+        public bool CanUpdateColumnMappings => !IsLocked;
     }
 }
