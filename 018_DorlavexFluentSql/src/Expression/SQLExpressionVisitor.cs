@@ -409,13 +409,24 @@ namespace Dorlavex.FluentSql.Expression
 
         static DatePart DatePartArg(IList<Dom.ScalarExpression> arguments, int index)
         {
-            var name = arguments.Count > index && arguments[index] is Dom.ColumnReferenceExpression column && column.MultiPartIdentifier?.Count == 1
-                ? column.MultiPartIdentifier.Identifiers[0].Value
-                : null;
+            // ScriptDom reads a date part as a column name or as an identifier literal.
+            string name = null;
+            if (arguments.Count > index)
+            {
+                switch (arguments[index])
+                {
+                    case Dom.ColumnReferenceExpression column when column.MultiPartIdentifier?.Count == 1:
+                        name = column.MultiPartIdentifier.Identifiers[0].Value;
+                        break;
+                    case Dom.IdentifierLiteral identifier:
+                        name = identifier.Value;
+                        break;
+                }
+            }
 
             return name != null && DateParts.TryGetValue(name, out var datePart)
                 ? datePart
-                : throw new NotSupportedException($"Argument {index + 1} must be a date part such as year, month or day.");
+                : throw new NotSupportedException($"Argument {index + 1} must be a date part such as year, month or day, not {(arguments.Count > index ? DescribeNode(arguments[index]) : "nothing")}.");
         }
 
         static SQLExpression NoArguments(IList<Dom.ScalarExpression> arguments, SQLExpression function) =>
