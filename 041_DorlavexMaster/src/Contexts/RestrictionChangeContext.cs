@@ -209,7 +209,7 @@ namespace Dorlavex.Master.Contexts
 
                 void UpdateUserDatabaseRestrictionXmlColumn(RestrictionXml restrictionXml)
                 {
-                    AuditLog.Update(() => row.UserDatabase.RestrictionXml, restrictionXml?.ToString(), row.DatabaseDisplayName, row.UserName, API.Context.Unspecified);
+                    AuditLog.Update(() => row.UserDatabase.RestrictionXml, restrictionXml?.ToString(), row.DatabaseDisplayName, row.UserName, null);
                 }
 
                 void UpdateDashboardsAndFavourites()
@@ -228,7 +228,7 @@ namespace Dorlavex.Master.Contexts
                             // The sub-database is written only for an "all" selection.
                             sub.Selection.Match(all =>
                             {
-                                AuditLog.Update(() => userDatabase.SubDatabaseName, sub.SubDatabaseName.Value, row.DatabaseDisplayName, row.UserName, API.Context.Unspecified);
+                                AuditLog.Update(() => userDatabase.SubDatabaseName, sub.SubDatabaseName.Value, row.DatabaseDisplayName, row.UserName, null);
                             });
                         }
 

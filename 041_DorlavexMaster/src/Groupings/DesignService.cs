@@ -15,7 +15,7 @@ using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.DataLoad.AppGeneratedItem;
 using Dorlavex.Sync.Entities;
-using SourceType = Dorlavex.ETL.SyncSources.SourceType;
+using SourceType = Dorlavex.ETL.SyncSources.SyncSourceType;
 using Design = Dorlavex.Master.Databases.Design;
 using Shared.DateTimeProvider;
 
@@ -155,7 +155,7 @@ namespace Dorlavex.Master.Groupings
                 {
                     Name = name,
                     Type = nameof(SourceType.InternalManaged),
-                    Status = nameof(SourceStatus.Available)
+                    Status = Dorlavex.Constants.Sync.Constants.SourceStatuses.AVAILABLE
                 };
                 _sourceContext.Create(sourceEntity);
             }

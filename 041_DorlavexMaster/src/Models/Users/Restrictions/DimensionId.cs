@@ -1,0 +1,11 @@
+using Vogen;
+
+namespace Dorlavex.Master.Models.Users.Restrictions;
+
+/// <summary>
+/// A dimension's id in the database metadata.
+/// </summary>
+[ValueObject(typeof(int), conversions: Conversions.NewtonsoftJson)]
+public readonly partial struct DimensionId
+{
+}
