@@ -128,14 +128,14 @@ namespace Dorlavex.Master.CellComments
 
             QueryXmlUtils.NormaliseQueryXml(
                 LicenceSettingContext.Licence_Financial_Statements,
-                BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery { DatabaseID = databaseID.Value }),
+                BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new Dorlavex.FS.Handlers.GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery { DatabaseID = databaseID.Value }),
                 queryXml);
 
             var databaseUtility = new DatabaseUtility(databaseMetadata, AnyDbConnectionFactory);
             var definedPeriodRetriever = new DefinedPeriodRetriever(MasterEntities.EFUserDatabases, MasterEntities.DefinedPeriods, new IdContainer { ID = AuthorisationRequestor.ID }, databaseMetadata, definedPeriodContext);
             var definedPeriod = definedPeriodRetriever.Retrieve(queryXml, databaseID.Value);
             var dateTime = DateTimeProvider.GetDateTimeNowAtTimezone(user.TimeZoneInfo);
-            var budgetMappings = BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery { DatabaseID = databaseID.Value });
+            var budgetMappings = BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new Dorlavex.FS.Handlers.GetBudgetMappingsByDatabaseID.GetBudgetMappingsByDatabaseIDQuery { DatabaseID = databaseID.Value });
             var restriction = GetRestrictionXml(user, databaseID);
             var queryHash = Querying.GetQueryHashes(databaseUtility, definedPeriod, dateTime, budgetMappings, queryXml, restriction, statement);
 

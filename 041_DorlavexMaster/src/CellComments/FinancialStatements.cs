@@ -122,7 +122,7 @@ namespace Dorlavex.Master.CellComments
 				? GetProfitAndLossMoments(queryXml, definedPeriod.PriorPreviousMoments(metadata, userNow))
 				: Array.Empty<Moment>();
 			var budgetMoments = view.IncludeStream && view.BudgetMappings.Any()
-				? GetProfitAndLossMoments(queryXml, view.FinancialStatement.BudgetPeriod.BudgetMoments(databaseUtility.GetMetadata(), definedPeriod, userNow))
+				? GetProfitAndLossMoments(queryXml, FinanceUtilities.BudgetMoments(view.FinancialStatement.BudgetPeriod, databaseUtility.GetMetadata(), definedPeriod, userNow))
 				: Array.Empty<Moment>();
 
 			// One group per current moment; a prior-period or budget column exists only where that

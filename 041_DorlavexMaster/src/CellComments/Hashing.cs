@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Criteria = Dorlavex.QueryModels.QueryXml.Criteria;
+using static Dorlavex.QueryModels.QueryXml;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;

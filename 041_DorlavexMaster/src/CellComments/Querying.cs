@@ -8,6 +8,7 @@ using Dorlavex.QueryModels;
 using Dorlavex.SharedModels;
 
 using Selection = Dorlavex.Master.Models.CellComments.Selection;
+using Criteria = Dorlavex.QueryModels.QueryXml.Criteria;
 
 namespace Dorlavex.Master.CellComments
 {

@@ -17,7 +17,7 @@ namespace Dorlavex.Master.Extensions
         public static IEnumerable<Measure> GetScalars(this Project project) => project.Measures.Where(m => !m.IsScalar);
 
         /// <summary>
-        /// Text maps to nvarchar(255) and Text255 to nvarchar(max); any type not listed falls back
+        /// Text maps to nvarchar(255) and Paragraph to nvarchar(max); any type not listed falls back
         /// to nvarchar(4000).
         /// </summary>
         public static string SqlType(this DataType dataType)
@@ -26,13 +26,13 @@ namespace Dorlavex.Master.Extensions
             {
                 case DataType.Text:
                     return "nvarchar(255)";
-                case DataType.Decimal:
+                case DataType.Number:
                     return "float";
                 case DataType.Date:
                     return "date";
                 case DataType.Boolean:
                     return "bit";
-                case DataType.Text255:
+                case DataType.Paragraph:
                     return "nvarchar(max)";
                 default:
                     return "nvarchar(4000)";

@@ -186,14 +186,14 @@ namespace Dorlavex.Master.Groupings
         /// </summary>
         private static IEnumerable<ColumnDefinition> GetGroupingColumns(Dimension parentDimension, IEnumerable<GroupingDimension> groupingDimensions)
         {
-            return new[] { GetCodeColumn(parentDimension) }.Concat(groupingDimensions.Select(d => new ColumnDefinition(d.Name, s_columnTextType)));
+            return new[] { GetCodeColumn(parentDimension) }.Concat(groupingDimensions.Select(d => new ColumnDefinition(SqlColumnName.From(d.Name), SyncDataType.From(s_columnTextType))));
         }
 
         /// <summary>
         /// Decimal parent dimensions keep a numeric code column so codes still join to the parent;
         /// every other type is stored as text.
         /// </summary>
-        private static ColumnDefinition GetCodeColumn(Dimension dimension) => new("ParentDimensionEntityCode", dimension.Type == Dorlavex.Database.Metadata.Property.DataType.Decimal ? "N" : s_columnTextType);
+        private static ColumnDefinition GetCodeColumn(Dimension dimension) => new(SqlColumnName.From("ParentDimensionEntityCode"), SyncDataType.From(dimension.Type == Dorlavex.Database.Metadata.Property.DataType.Number ? "N" : s_columnTextType));
 
         /// <summary>
         /// Single throws when the parent dimension is absent from the database metadata.

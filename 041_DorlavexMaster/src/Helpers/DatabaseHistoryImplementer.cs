@@ -23,7 +23,7 @@ namespace Dorlavex.Master.Helpers
         /// necessary in the future.
         /// This is loosely validated as it pulls out essential information from the objects using reflection.
         /// </summary>
-        public static void Implement(object objectToCheck, string propertyName, string type, IEnumerable<DatabaseHistory> historySnapshot)
+        public static void Implement(this object objectToCheck, string propertyName, string type, IEnumerable<DatabaseHistory> historySnapshot)
         {
             if (objectToCheck == null)
             {

@@ -112,7 +112,7 @@ namespace Dorlavex.Master.Contexts.Users
 
             // A missing profile or a missing "Administration" setting counts as not an
             // administrator.
-            ProfileSetting administratorProfileSetting = entity.Profile?.ProfileSettings
+            Entities.ProfileSetting administratorProfileSetting = entity.Profile?.ProfileSettings
                 ?.SingleOrDefault(ps => ps.Name == "Administration");
 
             model.IsAdministrator = administratorProfileSetting?.Value ?? false;
