@@ -38,6 +38,7 @@ public static class DomainTypeJsonConverter
         // example: JobParametersExtractJsonConverter.
         return YieldEnumConverters()
             .Concat(YieldUnionConverters())
+            .Append(new ValueObjectKeyedDictionaryConverter())
             .ToList();
     }
 
