@@ -97,5 +97,23 @@ namespace Shared.Extensions
 
             return text.Substring(0, count).ToLowerInvariant() + text.Substring(count);
         }
+
+        /// <summary>
+        /// Every way to cut the text in two at one separator, left to right: "a_b_c" gives ("a", "b_c")
+        /// then ("a_b", "c"). Text without the separator gives nothing.
+        /// </summary>
+        public static IEnumerable<(string, string)> PermuteSplits(this string text, char separator)
+        {
+            for (var index = text.IndexOf(separator); index >= 0; index = text.IndexOf(separator, index + 1))
+            {
+                yield return (text.Substring(0, index), text.Substring(index + 1));
+            }
+        }
+
+        public static bool IsNullOrWhiteSpace(this string text) => string.IsNullOrWhiteSpace(text);
+
+        /// <summary>The text as an int, when it is one.</summary>
+        public static CSharpFunctionalExtensions.Maybe<int> MaybeParseInt(this string text) =>
+            int.TryParse(text, out var value) ? value : CSharpFunctionalExtensions.Maybe<int>.None;
     }
 }
