@@ -15,8 +15,9 @@ using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.DataLoad.AppGeneratedItem;
 using Dorlavex.Sync.Entities;
-using SourceType = Dorlavex.ETL.SyncSources.SyncSourceType;
+using SourceType = Dorlavex.ETL.SyncSources.SourceType;
 using Design = Dorlavex.Master.Databases.Design;
+using AppGeneratedDataId = Dorlavex.Master.Abstractions.AppGeneratedItems.AppGeneratedDataId;
 using Shared.DateTimeProvider;
 
 namespace Dorlavex.Master.Groupings
@@ -79,7 +80,7 @@ namespace Dorlavex.Master.Groupings
             var data = new AppGeneratedData { Type = AppGeneratedDataType.Grouping };
             _appGeneratedDataContext.Create(data);
             var columns = GetGroupingColumns(parentDimension, new GroupingDimension[] { groupingDimension }).ToArray();
-            var item = _appGeneratedItemService.CreateAppGeneratedItem(source.ID, new CreateAppGeneratedItemRequest(data.ID, GetItemName(parentDimensionGlobalId), new ColumnDefinitionCollection(columns)));
+            var item = _appGeneratedItemService.CreateAppGeneratedItem(SyncSourceId.From(source.ID), new CreateAppGeneratedItemRequest(AppGeneratedDataId.From(data.ID), SyncItemName.From(GetItemName(parentDimensionGlobalId)), new ColumnDefinitionCollection(columns)));
             // Reads result.Value without checking success, so a failed design creation throws here
             // after the data, source and item are already saved.
             var result = _designService.CreateGrouping(DatabaseId.From(databaseId), parentDimensionGlobalId, new Design.GroupingRequest(item.Id.Value, SqlColumnName.From("ParentDimensionEntityCode"), new[] { GetChildDimensionRequest(groupingDimension) }));
@@ -111,7 +112,7 @@ namespace Dorlavex.Master.Groupings
             // every rebuild.
             var dimensions = GetOrderedDimensions(_groupingDimensionContext.GetByGroupingID(grouping.ID)).ToArray();
             var columns = new ColumnDefinitionCollection(GetGroupingColumns(GetDimension(grouping.DatabaseID, grouping.DimensionGlobalID), dimensions));
-            _appGeneratedItemService.UpdateAppGeneratedItem(grouping.SourceID, grouping.ItemID, new UpdateAppGeneratedItemRequest(grouping.AppGeneratedDataID, columns));
+            _appGeneratedItemService.UpdateAppGeneratedItem(SyncSourceId.From(grouping.SourceID), SyncItemId.From(grouping.ItemID), new UpdateAppGeneratedItemRequest(AppGeneratedDataId.From(grouping.AppGeneratedDataID), columns));
             UpdateDesign(grouping, dimensions);
         }
         
