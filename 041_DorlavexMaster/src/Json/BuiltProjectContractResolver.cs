@@ -12,7 +12,7 @@ public class BuiltProjectContractResolver : DefaultContractResolver
         MemberSerialization memberSerialization)
     {
         var property = base.CreateProperty(member, memberSerialization);
-        if (string.Equals(property.PropertyName, nameof(Master.Models.Project.Project.BuildID), StringComparison.OrdinalIgnoreCase))
+        if (string.Equals(property.PropertyName, nameof(Master.Models.Project.Dimension.BuildID), StringComparison.OrdinalIgnoreCase))
         {
             property.Ignored = false;
         }
