@@ -17,6 +17,7 @@ using Dorlavex.Sync.DataLoad.AppGeneratedItem;
 using Dorlavex.Sync.Entities;
 using SourceType = Dorlavex.ETL.SyncSources.SourceType;
 using Design = Dorlavex.Master.Databases.Design;
+using AppGeneratedDataId = Dorlavex.Master.Abstractions.AppGeneratedItems.AppGeneratedDataId;
 using Shared.DateTimeProvider;
 
 namespace Dorlavex.Master.Groupings
@@ -79,7 +80,7 @@ namespace Dorlavex.Master.Groupings
             var data = new AppGeneratedData { Type = AppGeneratedDataType.Grouping };
             _appGeneratedDataContext.Create(data);
             var columns = GetGroupingColumns(parentDimension, new GroupingDimension[] { groupingDimension }).ToArray();
-            var item = _appGeneratedItemService.CreateAppGeneratedItem(source.ID, new CreateAppGeneratedItemRequest(data.ID, GetItemName(parentDimensionGlobalId), new ColumnDefinitionCollection(columns)));
+            var item = _appGeneratedItemService.CreateAppGeneratedItem(SyncSourceId.From(source.ID), new CreateAppGeneratedItemRequest(AppGeneratedDataId.From(data.ID), SyncItemName.From(GetItemName(parentDimensionGlobalId)), new ColumnDefinitionCollection(columns)));
             // Reads result.Value without checking success, so a failed design creation throws here
             // after the data, source and item are already saved.
             var result = _designService.CreateGrouping(DatabaseId.From(databaseId), parentDimensionGlobalId, new Design.GroupingRequest(item.Id.Value, SqlColumnName.From("ParentDimensionEntityCode"), new[] { GetChildDimensionRequest(groupingDimension) }));
@@ -111,7 +112,7 @@ namespace Dorlavex.Master.Groupings
             // every rebuild.
             var dimensions = GetOrderedDimensions(_groupingDimensionContext.GetByGroupingID(grouping.ID)).ToArray();
             var columns = new ColumnDefinitionCollection(GetGroupingColumns(GetDimension(grouping.DatabaseID, grouping.DimensionGlobalID), dimensions));
-            _appGeneratedItemService.UpdateAppGeneratedItem(grouping.SourceID, grouping.ItemID, new UpdateAppGeneratedItemRequest(grouping.AppGeneratedDataID, columns));
+            _appGeneratedItemService.UpdateAppGeneratedItem(SyncSourceId.From(grouping.SourceID), SyncItemId.From(grouping.ItemID), new UpdateAppGeneratedItemRequest(AppGeneratedDataId.From(grouping.AppGeneratedDataID), columns));
             UpdateDesign(grouping, dimensions);
         }
         
@@ -155,7 +156,7 @@ namespace Dorlavex.Master.Groupings
                 {
                     Name = name,
                     Type = nameof(SourceType.InternalManaged),
-                    Status = nameof(SourceStatus.Available)
+                    Status = Dorlavex.Constants.Sync.Constants.SourceStatuses.AVAILABLE
                 };
                 _sourceContext.Create(sourceEntity);
             }
@@ -186,14 +187,14 @@ namespace Dorlavex.Master.Groupings
         /// </summary>
         private static IEnumerable<ColumnDefinition> GetGroupingColumns(Dimension parentDimension, IEnumerable<GroupingDimension> groupingDimensions)
         {
-            return new[] { GetCodeColumn(parentDimension) }.Concat(groupingDimensions.Select(d => new ColumnDefinition(d.Name, s_columnTextType)));
+            return new[] { GetCodeColumn(parentDimension) }.Concat(groupingDimensions.Select(d => new ColumnDefinition(SqlColumnName.From(d.Name), SyncDataType.From(s_columnTextType))));
         }
 
         /// <summary>
         /// Decimal parent dimensions keep a numeric code column so codes still join to the parent;
         /// every other type is stored as text.
         /// </summary>
-        private static ColumnDefinition GetCodeColumn(Dimension dimension) => new("ParentDimensionEntityCode", dimension.Type == Dorlavex.Database.Metadata.Property.DataType.Decimal ? "N" : s_columnTextType);
+        private static ColumnDefinition GetCodeColumn(Dimension dimension) => new(SqlColumnName.From("ParentDimensionEntityCode"), SyncDataType.From(dimension.Type == Dorlavex.Database.Metadata.Property.DataType.Number ? "N" : s_columnTextType));
 
         /// <summary>
         /// Single throws when the parent dimension is absent from the database metadata.
