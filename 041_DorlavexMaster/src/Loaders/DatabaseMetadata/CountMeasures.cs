@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static Dorlavex.Database.Constants;
 using Dorlavex.Database.Metadata;
-using Dorlavex.Database.Metadata.Derived;
-using Dorlavex.Database.Metadata.OrganisationSpecific;
-using Dorlavex.Master.Loaders.DatabaseMetadata.TableBuilders;
 using Dorlavex.QueryModels;
 
 namespace Dorlavex.Master.Loaders.DatabaseMetadata;
