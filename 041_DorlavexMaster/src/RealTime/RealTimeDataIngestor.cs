@@ -230,7 +230,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
                 // If no records were given, max returns NULL, which Convert turns into 0, and the
                 // post-ingestion step then gets row number 0.
                 latestItemRowNumber = Convert.ToInt32(syncDbConnection.ExecuteScalar(
-                    $"SELECT max(SyncRowNumber) from {syncTableName} WHERE [CorrelationID] = @correlationId", Constants.GetSyncSqlTimeout(),
+                    $"SELECT max(SyncRowNumber) from {syncTableName} WHERE [CorrelationID] = @correlationId", Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout(),
                     parameters: new SqlParameter("correlationID", correlationID)));
 
                 syncDbConnection.CommitTransaction(true);
@@ -361,7 +361,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
             return Convert.ToInt32(
                 syncDbConnection.ExecuteScalar(
                     $@"INSERT INTO {QuotedTableNameWithSyncSchema(itemTableName)} WITH (TABLOCK) ({columnNames}) VALUES ({paramNames}); SELECT SCOPE_IDENTITY();",
-                    Constants.GetSyncSqlTimeout(),
+                    Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout(),
                     parameters: parameters));
         }
         catch (Exception e)

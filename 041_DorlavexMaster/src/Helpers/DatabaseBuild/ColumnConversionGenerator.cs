@@ -116,7 +116,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
                 else if (mapping.Type == "DateField")
                 {
                     // When the mapping gives no date format code, 103 is used.
-                    TargetSpecs specs = new DateTargetSpecs(columnName, mapping.DateFormatCode ?? 103);
+                    Specs specs = new DateTargetSpecs(columnName, mapping.DateFormatCode ?? 103);
                     conversion = new Conversion(specs, Conversion.ConversionType.Date, ReplaceDatabaseNames, columnType != SqlDataType.Date);
                 }
             }

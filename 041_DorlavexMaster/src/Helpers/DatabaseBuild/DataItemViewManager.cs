@@ -13,7 +13,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
     /// </summary>
     internal class DataItemViewManager : IDataItemViewManager
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
         private Dictionary<SyncItemUsage, DataItemViewStrategy> ViewStrategies { get; } = new Dictionary<SyncItemUsage, DataItemViewStrategy>();
 
         public DataItemViewManager(

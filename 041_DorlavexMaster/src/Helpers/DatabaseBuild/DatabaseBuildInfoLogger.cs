@@ -22,7 +22,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
 {
 	internal class DatabaseBuildInfoLogger
 	{
-		private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+		private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
 		public static void LogDatabaseBuildResult(DatabaseBuildInfoLoggerData data, IAnyDbConnectionFactory anyDbConnectionFactory)
 		{

@@ -444,7 +444,7 @@ internal class DatabaseBuilder : DatabaseBuilderBase, IDatabaseBuilder
                 }
                 else
                 {
-                    log.Log(new LogEntry("ERROR", "Failed", null, error: FailedBuildException), true);
+                    log.Log(new LogEntry("ERROR", "Failed", null, exception: FailedBuildException), true);
                 }
 
                 // Runs in the innermost finally, so connections are closed even if statistics,
@@ -556,7 +556,7 @@ internal class DatabaseBuilder : DatabaseBuilderBase, IDatabaseBuilder
     {
         if (BuildStatus == BuildStatus.Success)
         {
-            var finalLogEntry = new LogEntry("BUILD", "Complete", "{0} taken to complete the Build.", timeTaken: Timings.TotalBuildTime.GetValueOrDefault(TimeSpan.Zero));
+            var finalLogEntry = new LogEntry("BUILD", "Complete", "{0} taken to complete the Build.", duration: Timings.TotalBuildTime.GetValueOrDefault(TimeSpan.Zero));
             buildLogs.Log(finalLogEntry, true);
         }
         else if (BuildStatus == BuildStatus.Cancelled)

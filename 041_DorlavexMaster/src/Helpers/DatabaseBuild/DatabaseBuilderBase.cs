@@ -55,7 +55,7 @@ internal abstract class DatabaseBuilderBase : IDatabaseBuilderBase
 
     public int VersionID => BuildRequest.VersionID;
 
-    protected DatabaseBuildStatistics CalculateBuildStatistics(IWrappedDBConnection dbConnection)
+    protected DatabaseBuildStatistics CalculateBuildStatistics(IWrappedSqlConnection dbConnection)
     {
         var stats = new DatabaseBuildStatistics();
         try

@@ -1,3 +1,4 @@
+using CSharpFunctionalExtensions;
 using System.Linq;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Helpers.DatabaseBuild.Logging;
@@ -60,7 +61,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.DataItem
                 var elapsed = stopwatch.Elapsed;
                 _buildTimings.AddMaterialisationDuration(elapsed);
                 _buildLogger.Log(new LogEntry("INFO", "Materialisation", elapsed.ToHHMMSS() +
-                    " taken to materialise '" + dataItem.sourceName + " / " + dataItem.name + "'"), saveToTable: true);
+                    " taken to materialise '" + dataItem.sourceName + " / " + dataItem.name + "'"), doMirror: true);
 
                 stopwatch.Restart();
             }

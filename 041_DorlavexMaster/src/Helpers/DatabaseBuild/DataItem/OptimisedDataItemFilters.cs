@@ -44,7 +44,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.DataItem
             return Maybe.None;
         }
 
-        public DbParameter[] GetParameters() => GetFilterClauses().Map(clauses => clauses.GetSqlParameters().ToArray()).GetValueOrDefault(System.Array.Empty<DbParameter>());
+        public DbParameter[] GetParameters() => GetFilterClauses().Map(clauses => clauses.GetSqlParameters().ToArray<DbParameter>()).GetValueOrDefault(System.Array.Empty<DbParameter>());
 
         public Maybe<string> GetFilterClausesSql() => GetFilterClauses()
                                                       .Map(value => value.GetClause());

@@ -25,9 +25,9 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.DataItem
                 var columns = projectDataItem.ConversionModels.Select(x => x.Select);
                 var viewStatement = new CreateViewStatement(
                     viewName: viewName,
-                    columns: columns,
-                    fromTableName: quallifiedSyncName,
-                    optionalWhereClause: projectDataItem.OutOfRangeDateFieldFilter.Map(filter => filter.Predicate)
+                    select: columns,
+                    from: quallifiedSyncName,
+                    where: projectDataItem.OutOfRangeDateFieldFilter.Map(filter => filter.Predicate)
                 );
 
                 _syncSchemaRepository.CreateView(viewStatement);

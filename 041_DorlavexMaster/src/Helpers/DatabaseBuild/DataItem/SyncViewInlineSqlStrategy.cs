@@ -39,11 +39,11 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.DataItem
             // kept.
             _buildSchemaRepository.CreateTempHashTable(selectIntoStatement);
 
-            // The item must be rebuilt from the temp table, and no vertical columns are used.
+            // The item is read from the temp table, and its filters are not yet applied.
             return new MaterialisationResult(
-                itemRequiresRebuild: true,
-                tempTableName: tempTableName,
-                verticalColumnsUsed: false);
+                WasSuccessful: true,
+                TableName: tempTableName,
+                IncludedFilters: false);
         }
     }
 }

@@ -23,5 +23,12 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Repositories
             _from        = from;
             _where       = where;
         }
+
+        /// <summary>
+        /// A derived table, in brackets, that callers alias themselves (FROM {SQL} AS [item]).
+        /// </summary>
+        public string SQL => $"(SELECT {string.Join(", ", _selectItems)} FROM {_from} AS [item] {_where
+            .Map(value => $"WHERE {value}")
+            .GetValueOrDefault(string.Empty)})";
     }
 }

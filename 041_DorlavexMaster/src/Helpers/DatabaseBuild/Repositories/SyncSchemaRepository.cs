@@ -14,7 +14,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Repositories
     /// </summary>
     public class SyncSchemaRepository : ISyncSchemaRepository
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
         public SyncSchemaRepository(
             IWrappedDBConnection syncDbConnection,

@@ -54,7 +54,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Steps
                 // build.
                 if (DatabaseBuildTimings.MaterialisationDuration.HasValue)
                 {
-                    BuildLogger.Log(new LogEntry("BUILD", "Materialisation", $@"{DatabaseBuildTimings.MaterialisationDuration.GetValueOrThrow(null).ToHHMMSS()} taken to perform materialisation."));
+                    BuildLogger.Log(new LogEntry("BUILD", "Materialisation", $@"{DatabaseBuildTimings.MaterialisationDuration.GetValueOrThrow().ToHHMMSS()} taken to perform materialisation."));
                 }
             }
             catch (Exception ex)

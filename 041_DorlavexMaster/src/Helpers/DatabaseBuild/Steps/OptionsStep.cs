@@ -98,7 +98,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Steps
             }
             catch (Exception ex)
             {
-                StepSummaryLog = new LogEntry("ERROR", "Options", "Error populating options.", e: ex);
+                StepSummaryLog = new LogEntry("ERROR", "Options", "Error populating options.", exception: ex);
                 throw;
             }
         }

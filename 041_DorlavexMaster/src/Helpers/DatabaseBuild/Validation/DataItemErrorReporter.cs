@@ -53,7 +53,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
         {
             string sourceFullyQualified = ViewManager.GetFullyQualifiedFromSource(dataItem);
 
-            Logger.Log(new LogEntry(LogEntry.LogType.Info, DataItemConstants.Stages.DataItem.ToLogContext(), $"'{dataItem.name}' data item is being converted."));
+            Logger.Log(new LogEntry(BuildLogTypes.INFO, DataItemConstants.Stages.DataItem.ToLogContext(), $"'{dataItem.name}' data item is being converted."));
 
             var stopWatch = Stopwatch.StartNew();
             bool hasWarnings = false;
@@ -78,7 +78,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
                 // Fetching exactly WarningRowThreshold rows lets the caller tell "at the threshold
                 // or more" apart from a complete result; a null filter interpolates as nothing, so
                 // the query has no Where clause.
-                string sql = $"select top {Constants.WarningRowThreshold} {conversionColumns} from {sourceFullyQualified} as a {(model.Filter != null ? $"Where {model.Filter}" : null)} ";
+                string sql = $"select top {DataItemConstants.WarningRowThreshold} {conversionColumns} from {sourceFullyQualified} as a {(model.Filter != null ? $"Where {model.Filter}" : null)} ";
                 DataTable testResults = SyncSqlConnection.DataTable(sql, Timeout);
 
                 warnings.AddRange(ProcessResults(dataItem, logger, model, testResults, "Warning"));
@@ -95,7 +95,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
                 string filter = dataItem.OutOfRangeDateFieldFilter.Map(dateFilter => $"Where {dateFilter.ReportPredicate}").GetValueOrDefault(string.Empty);
                 // Uses the source query target with alias [item], so the date predicate must be
                 // written against that alias.
-                string rejectedSql = $"select top {Constants.WarningRowThreshold} {filteringColumns} from {source.QueryTarget} as [item] {filter} ";
+                string rejectedSql = $"select top {DataItemConstants.WarningRowThreshold} {filteringColumns} from {source.QueryTarget} as [item] {filter} ";
 
                 //A table of whether the data is actually rejected.
                 DataTable rejectedResults = SyncSqlConnection.DataTable(rejectedSql, Timeout);
@@ -107,14 +107,14 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
             if (warnings.Count > 0)
             {
                 string warningLog = string.Join(Environment.NewLine, warnings);
-                Logger.Log(new LogEntry(LogEntry.LogType.Warning, DataItemConstants.Stages.DataItem.ToLogContext(), $"{stopWatch.Elapsed.ToHHMMSS()} taken to convert data item '{dataItem.name}' with warnings.{Environment.NewLine}{warningLog}"));
+                Logger.Log(new LogEntry(BuildLogTypes.WARNING, DataItemConstants.Stages.DataItem.ToLogContext(), $"{stopWatch.Elapsed.ToHHMMSS()} taken to convert data item '{dataItem.name}' with warnings.{Environment.NewLine}{warningLog}"));
                 // The return value only reflects whether any title or row text was produced, not
                 // whether rows were logged to the exclusion table.
                 hasWarnings = true;
             }
             else
             {
-                Logger.Log(new LogEntry(LogEntry.LogType.Info, DataItemConstants.Stages.DataItem.ToLogContext(), $"{stopWatch.Elapsed.ToHHMMSS()} taken to convert data item '{dataItem.name}'."));
+                Logger.Log(new LogEntry(BuildLogTypes.INFO, DataItemConstants.Stages.DataItem.ToLogContext(), $"{stopWatch.Elapsed.ToHHMMSS()} taken to convert data item '{dataItem.name}'."));
             }
 
             return hasWarnings;
@@ -155,7 +155,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
 
             // Reaching the threshold means there may be more rows, so a summary line replaces the
             // column headers and individual rows.
-            if (results.Rows.Count >= WarningRowThreshold) //Add message top 100.
+            if (results.Rows.Count >= DataItemConstants.WarningRowThreshold) //Add message top 100.
             {
                 warnings.Add($"There are more than 100 invalid values for this column.");
             }
@@ -186,7 +186,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Validation
                 logger.Log(dataItem.name, model.Specs.TargetAlias.SQL, string.Join(",", rows), logAction, model.Specs.TargetDataType, rowNumber);
 
                 //Only add rows that aren't the hundredth row, because the hundredth row is the max count we return but not the actual max count. we use the hundreth row in the sql to determine if more data remains.
-                if (results.Rows.Count < Constants.WarningRowThreshold)
+                if (results.Rows.Count < DataItemConstants.WarningRowThreshold)
                 {
                     warnings.Add($"Row {rowNumber}: {string.Join(", ", rows)}");
                 }

@@ -8,7 +8,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource
     /// Base fact source; by default it contributes exactly one query built by the factory from this
     /// source.
     /// </summary>
-    internal abstract class FactSource : IFactSourceQueryComponent
+    internal abstract class FactSource : IFactSource, IFactSourceQueryComponent
     {
         public abstract SummarisationLevel SummarisationLevel { get; }
         public abstract bool HasRecordCount { get; }

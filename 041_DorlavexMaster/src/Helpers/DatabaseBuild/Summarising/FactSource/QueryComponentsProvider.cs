@@ -55,7 +55,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.FactSource
                 var quantaPeriodTable = new QuantaPeriodTable(periodType);
 
                 //Check Indexed view exists and we have received a summaryDimensions with a max of 3 unique parents            
-                if (summaryDimensions.HasMaxNumberOfUniqueParents && !SqlConnection.DoesViewExist(periodTransactionView.Name.Raw, "dbo"))
+                if (summaryDimensions.HasMaxNumberOfUniqueParents && !SqlConnection.DoesViewExist(periodTransactionView.Name.Name, "dbo"))
                 {
                     viewContents.Add(quantaPeriodTable);
                 }
