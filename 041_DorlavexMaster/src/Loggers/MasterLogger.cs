@@ -154,13 +154,13 @@ public static class MasterLogger
         {
             // The catch calls GetOrganisationGUID again; if that call itself throws, the exception
             // leaves this method.
-            LogError(SyncAttempt.LogType, e.ToString(), JsonConvert.SerializeObject(new[] { new { sourceContext?.GetOrganisationGUID(), properties?.TotalSizeOfSourceFiles_MB, properties?.TotalTime_ms, properties?.UserId, } }));
+            LogError(SyncAttempt.LogType, e.ToString(), JsonConvert.SerializeObject(new[] { new { OrganisationGUID = sourceContext?.GetOrganisationGUID(), properties?.TotalSizeOfSourceFiles_MB, properties?.TotalTime_ms, properties?.UserId, } }));
         }
     }
 
     public static void LogError(TypeEnum type, string e, string metadata)
     {
-        MetricsLogger.LogError(type.ToString(), AppNameEnum.Dorlavex, e, metadata);
+        MetricsLogger.LogError(type.ToString(), AppNameEnum.CORE_DORLAVEX, e, metadata);
     }
 
     /// <summary>
@@ -219,7 +219,7 @@ public static class MasterLogger
         catch (Exception e)
         {
             // Failures here are tagged with the DatabaseBuildInfo log type, not SyncAttempt.
-            LogError(DatabaseBuildInfo.LogType, e.ToString(), JsonConvert.SerializeObject(new[] { new { sourceContext?.GetOrganisationGUID(), sourceContext?.GetUserID() } }));
+            LogError(DatabaseBuildInfo.LogType, e.ToString(), JsonConvert.SerializeObject(new[] { new { OrganisationGUID = sourceContext?.GetOrganisationGUID(), UserID = sourceContext?.GetUserID() } }));
             return null;
         }
     }

@@ -18,6 +18,7 @@ using Dorlavex.Sync.DataLoad.Tables;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Processing.Settings;
 using Dorlavex.Sync.Server.Item;
+using Dorlavex.Sync.Server.ItemData.Statistics;
 using Shared.App.Session;
 using Shared.Email;
 using Shared.Exceptions;
@@ -86,7 +87,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
             throw new BadRequestException("Item not configured for real time updates");
         }
 
-        var itemTable = new PersistedTable(item, true);
+        var itemTable = new PersistedTable(item, true, SystemSettingsRepository.DataCompressionType_SyncDBItemTables);
         string itemTableName = itemTable.TableName;
         var itemTableColumns = itemTable.DataColumns;
         var itemTableKeyColumns = item.GetIncrementalDataColumnNamesAsEnumerable();
@@ -147,7 +148,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
     {
         // Callers may replace the default push into the budget's own database with their own
         // handling of the stored rows.
-        Action<Database, int, int> postIngestionProcessingMethodToBeInvoked = postIngestionProcessingMethod ?? PostBFPIngestionRTDatabaseUpdate;
+        Action<Models.Database, int, int> postIngestionProcessingMethodToBeInvoked = postIngestionProcessingMethod ?? PostBFPIngestionRTDatabaseUpdate;
 
 
         string syncTableName = QuotedTableNameWithSyncSchema(ItemUtilities.GetItemTableName(budget.SourceName, budget.ItemName));

@@ -7,6 +7,7 @@ using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Helpers.DatabaseBuild.DataItem;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
+using Dorlavex.Master.Services.DatabaseBuild;
 
 namespace Dorlavex.Master.RealTime
 {

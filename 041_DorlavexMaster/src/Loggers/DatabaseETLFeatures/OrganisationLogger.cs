@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CSharpFunctionalExtensions;
 using static Dorlavex.Database.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions.Connection;

@@ -25,7 +25,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
         /// The middle part of the name comes from casting the MTD ID to PeriodType, not from the
         /// period's own name.
         /// </summary>
-        public string Name => $"Summary_{(PeriodType)MtdPeriodID}_{Dimensions.ToConcatenatedIDs()}_MTD";
+        public string Name => $"Summary_{(Dorlavex.Query.Constants.PeriodType)MtdPeriodID}_{Dimensions.ToConcatenatedIDs()}_MTD";
 
         private SummaryDimensions Dimensions { get; }
         private IQueryComponentsProvider QueryComponentsProvider { get; }

@@ -143,7 +143,7 @@ WHERE ltrim(rtrim([LinkField])) = @defaultAccountCode",
         {
             var branchDimensionID = buildDbConnection.IntegerOrDefault(@"SELECT [ID]
   FROM dbo.Branch AS b
-  WHERE b.Name LIKE @dimension;", null, new SqlParameter("@dimension", dimension));
+  WHERE b.Name LIKE @dimension;", (TimeSpan?)null, new SqlParameter("@dimension", dimension));
             if (!branchDimensionID.HasValue)
             {
                 return Maybe<int>.None;
