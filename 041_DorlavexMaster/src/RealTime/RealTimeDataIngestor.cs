@@ -18,6 +18,7 @@ using Dorlavex.Sync.DataLoad.Tables;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Processing.Settings;
 using Dorlavex.Sync.Server.Item;
+using Dorlavex.Sync.Server.ItemData.Statistics;
 using Shared.App.Session;
 using Shared.Email;
 using Shared.Exceptions;
@@ -86,7 +87,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
             throw new BadRequestException("Item not configured for real time updates");
         }
 
-        var itemTable = new PersistedTable(item, true);
+        var itemTable = new PersistedTable(item, true, SystemSettingsRepository.DataCompressionType_SyncDBItemTables);
         string itemTableName = itemTable.TableName;
         var itemTableColumns = itemTable.DataColumns;
         var itemTableKeyColumns = item.GetIncrementalDataColumnNamesAsEnumerable();
@@ -147,7 +148,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
     {
         // Callers may replace the default push into the budget's own database with their own
         // handling of the stored rows.
-        Action<Database, int, int> postIngestionProcessingMethodToBeInvoked = postIngestionProcessingMethod ?? PostBFPIngestionRTDatabaseUpdate;
+        Action<Models.Database, int, int> postIngestionProcessingMethodToBeInvoked = postIngestionProcessingMethod ?? PostBFPIngestionRTDatabaseUpdate;
 
 
         string syncTableName = QuotedTableNameWithSyncSchema(ItemUtilities.GetItemTableName(budget.SourceName, budget.ItemName));
@@ -230,7 +231,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
                 // If no records were given, max returns NULL, which Convert turns into 0, and the
                 // post-ingestion step then gets row number 0.
                 latestItemRowNumber = Convert.ToInt32(syncDbConnection.ExecuteScalar(
-                    $"SELECT max(SyncRowNumber) from {syncTableName} WHERE [CorrelationID] = @correlationId", Constants.GetSyncSqlTimeout(),
+                    $"SELECT max(SyncRowNumber) from {syncTableName} WHERE [CorrelationID] = @correlationId", Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout(),
                     parameters: new SqlParameter("correlationID", correlationID)));
 
                 syncDbConnection.CommitTransaction(true);
@@ -361,7 +362,7 @@ class RealTimeDataIngestor : IRealTimeDataIngestor
             return Convert.ToInt32(
                 syncDbConnection.ExecuteScalar(
                     $@"INSERT INTO {QuotedTableNameWithSyncSchema(itemTableName)} WITH (TABLOCK) ({columnNames}) VALUES ({paramNames}); SELECT SCOPE_IDENTITY();",
-                    Constants.GetSyncSqlTimeout(),
+                    Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout(),
                     parameters: parameters));
         }
         catch (Exception e)
