@@ -32,7 +32,6 @@ using Dorlavex.Master.Helpers.ProfileSettings;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.RealTime;
-using Dorlavex.QueryModels.Restrictions;
 using Dorlavex.Sync.CrossRuntime.Normalizers;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.DataLoad.AppGeneratedItem;
@@ -46,7 +45,6 @@ using Dorlavex.Sync.Processing.Source;
 using Dorlavex.Sync.Processing.Source.Steps;
 using Dorlavex.Sync.Server.Item;
 using Dorlavex.Sync.Server.ItemData;
-using Dorlavex.Vogen;
 using Shared.CQS;
 
 namespace Dorlavex.Master

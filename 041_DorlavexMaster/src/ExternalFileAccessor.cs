@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Dorlavex.Master.AWS.S3;
+using Dorlavex.Master.Connectors;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Repositories;
 

@@ -46,6 +46,7 @@ using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
+using Dorlavex.Sync.Entities;
 using Shared;
 using Shared.ContextHelpers;
 using Shared.CQS;
@@ -1200,7 +1201,7 @@ namespace Dorlavex.Master.Contexts
             AddUserAccess(databaseEntity, userEntity, databaseEntity.DefinedPeriods.FirstOrDefault(), asOfTimestamp);
         }
 
-        internal void AddUserAccess(EFDatabase databaseEntity, EFUser userEntity, DefinedPeriod definedPeriodEntity, DateTime? asOfTimestamp = null)
+        internal void AddUserAccess(EFDatabase databaseEntity, EFUser userEntity, Entities.DefinedPeriod definedPeriodEntity, DateTime? asOfTimestamp = null)
         {
             // A user who already has access, or a period that does not belong to the database,
             // leaves things unchanged, so this call can safely be repeated.

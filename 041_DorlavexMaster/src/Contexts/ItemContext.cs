@@ -74,6 +74,7 @@ using Shared.Helpers;
 using Shared.Sql;
 using Shared.Sql.Connection;
 using Shared.Validation;
+using Stream = System.IO.Stream;
 
 namespace Dorlavex.Master.Contexts
 {

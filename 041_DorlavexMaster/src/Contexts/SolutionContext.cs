@@ -12,8 +12,6 @@ using Shared.Exceptions;
 using Shared.Helpers;
 using System.Collections.Generic;
 using System.Linq;
-using IntegrationModelType = Dorlavex.Master.Models.IntegrationModelType;
-using Source = Dorlavex.Master.Models.Source;
 using Dorlavex.Master.PostSyncActions;
 
 namespace Dorlavex.Master.Contexts

@@ -46,6 +46,7 @@ using Shared.Exceptions;
 using Shared.Helpers;
 using Shared.Sql.Connection;
 using Shared.Validation;
+using Stream = System.IO.Stream;
 using static Dorlavex.Constants.Sync.Constants;
 
 namespace Dorlavex.Master.Contexts

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CSharpFunctionalExtensions;
 using Newtonsoft.Json;
 using Dorlavex.Database;
-using Dorlavex.Database.Metadata.Property;
+using static Dorlavex.Database.Metadata.Property;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Models;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using System.IO;
 using Dorlavex.Sync.Client;
 using Dorlavex.Sync.Client.ParametersProvider;

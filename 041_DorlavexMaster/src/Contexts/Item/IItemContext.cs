@@ -19,6 +19,8 @@ using Dorlavex.Sync.Processing.Item;
 using Dorlavex.Sync.Processing.Settings;
 using Shared.Helpers;
 using Shared.Sql.Connection;
+using Dorlavex.Sync.Processing.Item.ProcessItemCommand;
+using Stream = System.IO.Stream;
 
 namespace Dorlavex.Master.Contexts.Item;
 
@@ -27,7 +29,7 @@ namespace Dorlavex.Master.Contexts.Item;
 /// </summary>
 public interface IItemContext
 {
-    ICommandHandler<ProcessItemCommand.ProcessSyncClientItemCommand> ProcessSyncClientItem { get; }
+    ICommandHandler<ProcessSyncClientItemCommand> ProcessSyncClientItem { get; }
     void Clone(int itemID, string sourceName, string itemName);
     void Create(ItemDto model);
     /// <summary>

@@ -8,7 +8,6 @@ using Shared.CQS;
 
 namespace Dorlavex.Master.Contexts.Item;
 
-using Entities.Audit;
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Server.Item;

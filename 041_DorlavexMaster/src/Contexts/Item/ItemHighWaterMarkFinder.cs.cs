@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Dorlavex.Master.CrossRuntime.Item;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
 using Shared.Exceptions;

@@ -7,6 +7,7 @@ using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.App;
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
+using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.Entities;
 

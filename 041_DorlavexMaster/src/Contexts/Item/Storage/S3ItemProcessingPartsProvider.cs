@@ -1,6 +1,7 @@
 using Dorlavex.Master.AWS.S3;
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
+using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
 using System.Collections.Generic;
 using System.IO;
