@@ -32,6 +32,7 @@ using Dorlavex.Master.Helpers.ProfileSettings;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.RealTime;
+using Dorlavex.SharedModels;
 using Dorlavex.Sync.CrossRuntime.Normalizers;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.DataLoad.AppGeneratedItem;
@@ -43,6 +44,7 @@ using Dorlavex.Sync.Processing.Item.ProcessItemCommand;
 using Dorlavex.Sync.Processing.PreProcess;
 using Dorlavex.Sync.Processing.Source;
 using Dorlavex.Sync.Processing.Source.Steps;
+using Dorlavex.Sync.Processing.Util;
 using Dorlavex.Sync.Server.Item;
 using Dorlavex.Sync.Server.ItemData;
 using Shared.CQS;
@@ -304,7 +306,7 @@ namespace Dorlavex.Master
         .RegisterType<AppGeneratedItemService>()
         .As<IAppGeneratedItemService>()
         .WithParameter(
-          ( pi, _ ) => pi.ParameterType == typeof(Constants.ETL.DataCompressionType) && pi.Name == "dataCompressionType",
+          ( pi, _ ) => pi.ParameterType == typeof(Dorlavex.Constants.ETL.DataCompressionType) && pi.Name == "dataCompressionType",
           ( _, context ) => context.Resolve<ISystemSettingRepository>()
             .DataCompressionType_SyncDBItemTables )
         .InstancePerLifetimeScope();
@@ -574,7 +576,7 @@ namespace Dorlavex.Master
       // for it.
       builder.RegisterType<ProcessSyncClientItemCommandHandler>().As<ICommandHandler<ProcessSyncClientItemCommand>>()
         .WithParameter(
-          ( pi, _ ) => pi.ParameterType == typeof(Constants.ETL.DataCompressionType) && pi.Name == "dataCompressionType",
+          ( pi, _ ) => pi.ParameterType == typeof(Dorlavex.Constants.ETL.DataCompressionType) && pi.Name == "dataCompressionType",
           ( _, context ) => context.Resolve<ISystemSettingRepository>()
             .DataCompressionType_SyncDBItemTables )
         .WithParameter( ( pi, _ ) =>

@@ -191,7 +191,7 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
         LazyDatabaseSuspensionHelper = new Lazy<IDatabaseSuspensionHelper>(() => new Contexts.Database.DatabaseSuspensionHelper(SystemSettingsRepository, new Shared.Time.SystemClock()));
         LazyDesignerChangeLogsContext = new Lazy<IDesignerChangeLogsContext>(() => new DesignerChangeLogsContext(Version, new Contexts.Histories.SyncViewHistoryContext(SyncEntities, AuthorisationRequestor, StandardDateTimeProvider.INSTANCE), Sources, ProvenanceHelper, Items, DatabaseRepository, MasterEntities.EFLogBuilds, Users));
         LazyIntervalUsageStatistics = new Lazy<IIntervalUsageStatistics>(() => new IntervalUsageStatistics(MasterEntities));
-        LazyDatabaseStore = new Lazy<IDatabaseStore>(() => new Contexts.Database.DatabaseStore(MasterEntities, LazyDatabaseSettings.Value, new Contexts.Validators.DatabaseValidator(MasterEntities), new ExplicitOrganisationProvider(Organisation), SystemSettingsRepository, BrandProvider));
+        LazyDatabaseStore = new Lazy<IDatabaseStore>(() => new Contexts.Database.DatabaseStore(MasterEntities, LazyDatabaseSettings.Value, new Contexts.Validators.DatabaseValidator(MasterEntities), new ExplicitOrganisationProvider(Organisation), SystemSettingsRepository, BrandProvider, new GuidProvider()));
         LazyDatabaseRepository = new Lazy<IDatabaseRepository>(() => new Contexts.Database.DatabaseRepository(MasterEntities, SyncEntities, MasterConnectionCache, DatabaseAuthoriser, DatabaseModelEnricher, Version, DatabaseSettings, AuthorisationRequestor, BookmarkContext, LogErrorLogger, AuditLogger, new Lazy<ISourceContext>(() => Sources), EventBus));
 
         var dbConnectionFactory = new AnyDbConnectionFactory(new ExplicitOrganisationProvider(Organisation), new WrappedSqlConnectionFactory());
@@ -267,9 +267,9 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
                         SystemSettingsRepository.DataCompressionType_SyncDBItemTables,
                         new SyncDataTypedColumnsProvider(),
                         new Sync.DataLoad.DataLoadSessionFactory(SyncEntities, SyncEntities.Columns, systemClock)
-                    ),
-                    new FS.RetainedEarningsMappingService(FSEntities)
-                )
+                    )
+                ),
+                new FS.RetainedEarningsMappingService(FSEntities)
             )
         );
         LazyDatabaseLastUpdateChecker = new Lazy<Helpers.DatabaseBuild.IDatabaseLastUpdateChecker>(() => new Helpers.DatabaseBuild.DatabaseLastUpdateChecker(
@@ -350,7 +350,7 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
             ),
             new Helpers.IdentifierLookup<StatementId, StatementGuid>(
                 new ExplicitOrganisationProvider(Organisation),
-                new Lazy<IIdentifierContext<StatementId, StatementGuid>>(() => StatementsService)
+                new Lazy<IIdentifierContext<StatementId, StatementGuid>>(() => (IIdentifierContext<StatementId, StatementGuid>)StatementsService)
             )
         ));
         LazyItemLogs = new Lazy<ItemLogContext>(() =>
@@ -429,7 +429,7 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
                 LicenceSettings,
                 SolutionsRepository,
                 new Dorlavex.Sync.DataLoad.DataLoadSessionFactory(SyncEntities, SyncEntities.Columns, new SystemClock()),
-                coreDatabasePlaceholderResolver,
+                CoreDatabaseNames,
                 InterimItemRepository
                 
             );
@@ -458,7 +458,7 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
         LazyFSEntities = new Lazy<FS.Entities.IFSEntities>(() => new FS.Entities.FSEntities(MasterConnectionString));
         LazyGetStatementAccountMappingHandler = new Lazy<FS.Handlers.IGetStatementAccountMappingHandler>(() => new ETL.Interfacing.FS.GetStatementAccountMapping(SyncReadCommittedConnectionFactory));
         LazyStatementsService = new Lazy<FS.IStatementsService>(() => FS.StatementsService.CreateWithMasterConnectionString(MasterConnectionString, LazyAuthorisationRequestor, LazyRestrictions));
-        LazyStatementAccountService = new Lazy<FS.IStatementAccountService>(() => new FS.StatementAccountService(LazyGetStatementAccountMappingHandler, MasterConnectionCache));
+        LazyStatementAccountService = new Lazy<FS.IStatementAccountService>(() => new FS.StatementAccountService(LazyGetStatementAccountMappingHandler.Value, MasterConnectionCache));
         LazyFinancialCurrencyService = new Lazy<FS.IFinancialCurrencyService>(() => new FS.FinancialCurrencyService(FSEntities, AuthorisationRequestor));
         LazyFinancialYearBandService = new Lazy<FS.IFinancialYearBandService>(() => new FS.FinancialYearBandService(FSEntities, AuthorisationRequestor));
         LazyExchangeRateService = new Lazy<FS.IExchangeRateService>(() => new FS.ExchangeRateService(FSEntities, AuthorisationRequestor));
@@ -486,7 +486,7 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
             var clock = new SystemClock();
             return new PostSyncActions.StagingActionRunner(
                 syncReadCommittedConnectionFactory,
-                new Helpers.CustomAction.SyncAPI(this, fetchSourceStatus: false, useObsoleteIHasEFSyncEntityMethods: false),
+                new Helpers.CustomAction.SyncAPI(this),
                 new PostSyncActions.PostSyncActionService(
                     new PostSyncActions.PostSyncActionRepository(
                         SyncEntities,
@@ -577,8 +577,8 @@ public class MasterContext : IMasterContext, IDisposable, ILicencedEnvironment
                             SyncItemDatabaseObjectRepository,
                             EventBus,
                             new ETL.Interfacing.SqlEnrichment.CoreDatabasePlaceholderResolver(CoreDatabaseNames),
-                            LazyStagingActionRunner)),
-                    new SourceLogShortCircuitEvaluator(isolatedReadCommittedSqlConnectionFactory));
+                            LazyStagingActionRunner),
+                        new SourceLogShortCircuitEvaluator(isolatedReadCommittedSqlConnectionFactory)));
 
             var sourceLogCache = new SourceLogCache(SyncEntities.EFSourceLogs);
             var sourceLogReadOnlyRepository = new SourceLogReadOnlyRepository(sourceLogCache);
@@ -673,7 +673,7 @@ new Contexts.SourceLog.Storage.S3SyncLogStorageFactory(Organisation, SystemSetti
         LazyRunPermission = new Lazy<Connectors.Permissions.IRunPermission>(() => new Connectors.Permissions.RunPermission(AuthorisationRequestor, AdministerPermission, ConnectorRepository));
         LazyDorlavexConnectVersionContext = new Lazy<IDorlavexConnectVersionContext>(() => new DorlavexConnectVersionContext(MasterEntities, AuthorisationRequestor, StandardDateTimeProvider.INSTANCE, DorlavexConnectMetadataContext, ConnectorRepository, UnauthenticatedUsers));
         LazyDorlavexConnectRunContext = new Lazy<IDorlavexConnectRunContext>(() => new DorlavexConnectRunContext(MasterEntities, StandardDateTimeProvider.INSTANCE, DorlavexConnectVersionContext));
-        LazyDorlavexConnectMetadataContext = new Lazy<IDorlavexConnectMetadataContext>(() => new Contexts.DorlavexConnectMetadataContext(new Connectors.ExternalFileAccessor(S3ClientFactory, new Repositories.DorlavexConnectSettingsRepository()), SystemSettingsRepository));
+        LazyDorlavexConnectMetadataContext = new Lazy<IDorlavexConnectMetadataContext>(() => new Contexts.DorlavexConnectMetadataContext(new ExternalFileAccessor(S3ClientFactory, new Repositories.DorlavexConnectSettingsRepository()), SystemSettingsRepository));
         LazySqlServerProperties = new Lazy<Infrastructure.SqlServerProperties>(() => new Infrastructure.SqlServerProperties(MasterConnectionFactory));
         LazyS3ClientFactory = new Lazy<AWS.S3.IS3ClientFactory>(() => new AWS.S3.S3ClientFactory());
         LazyDataPool = new Lazy<IDataPool>(() => new Sync.Server.DataPool(SyncEntities.EFItems));

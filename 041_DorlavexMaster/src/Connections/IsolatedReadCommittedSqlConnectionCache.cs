@@ -1,4 +1,5 @@
 using Dorlavex.Master.Abstractions.Connection;
+using Shared.Sql.Connection;
 
 namespace Dorlavex.Master.Connections;
 
@@ -7,4 +8,4 @@ namespace Dorlavex.Master.Connections;
 /// </summary>
 public class IsolatedReadCommittedSqlConnectionCache(
     string connectionString,
-    IIsolatedReadCommittedSqlConnectionFactory wrappedSqlConnectionFactory) : SqlConnectionCache(connectionString, wrappedSqlConnectionFactory);
+    IIsolatedReadCommittedSqlConnectionFactory wrappedSqlConnectionFactory) : SqlConnectionCache(connectionString, wrappedSqlConnectionFactory), ISyncSqlConnectionCache;

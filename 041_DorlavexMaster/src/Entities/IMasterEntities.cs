@@ -10,7 +10,7 @@ namespace Dorlavex.Master.Entities
     /// carry an EF prefix and others do not, so search by entity type rather than by naming
     /// pattern.
     /// </summary>
-    public interface IMasterEntities : IDbContext
+    public interface IMasterEntities : IDbContext, System.IDisposable
     {
         DbSet<AlertCache> AlertCaches { get; }
         DbSet<Calendar> Calendars { get; }

@@ -16,7 +16,7 @@ namespace Dorlavex.Master.Models
 	/// An application user. Language and timezone can be taken from another user set as the
 	/// localisation user. Queries can likewise run as another user.
 	/// </summary>
-	public class User : IUserModel, IUserCommunication, IUserIdentifier, IIdentifiable, ILicencedUser, IUserManagedSettings, IAppUser, IHasLanguage
+	public class User : IUserModel, IUserCommunication, IUserIdentifier, IIdentifiable, ILicencedUser, IUserManagedSettings, IAppUser, IHasLanguage, Shared.DateTimeProvider.IHasTimeZoneInfo
 	{
 		private string _language;
 		private User _localisationUser;
