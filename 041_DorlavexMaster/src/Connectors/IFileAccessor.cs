@@ -8,12 +8,12 @@ namespace Dorlavex.Master.Connectors
         /// <summary>
         /// The flag decides whether private bundles are included.
         /// </summary>
-        IEnumerable<DorlavexConnectBundle> GetBundles(bool returnPrivate);
+        IEnumerable<DorlavexConnectBundle> GetBundles(bool returnPrivate = false);
         /// <summary>
         /// Searches private actions too when the flag is set.
         /// </summary>
-        DorlavexAction GetAction(string channel, string branch, bool searchPrivate);
-        IEnumerable<string> GetBranchNames(string channelName, bool returnPrivate);
-        IEnumerable<string> GetChannelNames(bool returnPrivate);
+        DorlavexAction GetAction(string channel, string branch, bool searchPrivate = false);
+        IEnumerable<string> GetBranchNames(string channelName, bool returnPrivate = false);
+        IEnumerable<string> GetChannelNames(bool returnPrivate = false);
     }
 }

@@ -524,7 +524,7 @@ namespace Dorlavex.Master.Contexts
                 var newParameter = new EFParameter();
                 newParameter.CopyProperties(
                     parameter,
-                    ignores: new List<string>(new[] { "ID", "CustomActionID", nameof(EFParameter.CustomAction) })
+                    readOnlyProperties: new List<string>(new[] { "ID", "CustomActionID", nameof(EFParameter.CustomAction) })
                 );
                 // The new action has no generated ID before SaveChanges, so this assignment stays
                 // 0. Keeping the parameters linked to the new action depends on the context
@@ -540,7 +540,7 @@ namespace Dorlavex.Master.Contexts
                     var newCustomActionDatabase = new EFCustomActionDatabase();
                     newCustomActionDatabase.CopyProperties(
                         database,
-                        ignores: new List<string>(
+                        readOnlyProperties: new List<string>(
                             new[] { "ID", "CustomActionID", nameof(EFCustomActionDatabase.CustomAction), nameof(EFCustomActionDatabase.Database) })
                     );
                     newCustomActionDatabase.CustomActionID = newCustomAction.ID;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;

@@ -75,7 +75,7 @@ public class CustomPeriodTypeContext : EntityContext<CustomPeriodType, Entities.
     public PageResponse<CustomPeriodType> GetAll(PageRequest request)
     {
         // Passing null for queryIn has the base class query the whole entity set.
-        var query = Query(out var totalItems, queryIn: null, request.SortColumn, request.SortDescending, request.Skip, request.Take);
+        var query = Query(out var totalItems, query: null, request.SortColumn, request.SortDescending, request.Skip, request.Take);
 
         return new PageResponse<CustomPeriodType>(CreateModelsFromEntities(query), totalItems);
     }

@@ -428,7 +428,7 @@ namespace Dorlavex.Master.Contexts
 
             var response = databaseBuilder.Execute();
 
-            if (response.Status == BuildStatus.Completed)
+            if (response.Status == BuildStatus.Success)
             {
                 MasterEntities.WrappedEntry(database).Reload();
 
@@ -463,7 +463,7 @@ namespace Dorlavex.Master.Contexts
 
             response.DatabaseName = database.Name;
 
-            if (response.Status == BuildStatus.Completed || response.Status == BuildStatus.Verified)
+            if (response.Status == BuildStatus.Success || response.Status == BuildStatus.Verified)
             {
                 database.LastVerified = DateTimeOffset.UtcNow;
 
@@ -474,7 +474,7 @@ namespace Dorlavex.Master.Contexts
 
                 if (database.IsFinance)
                 {
-                    if (response.Status == BuildStatus.Completed)
+                    if (response.Status == BuildStatus.Success)
                     {
                         // First throws if the project has no dimension named "Category" or
                         // "Classification", and .Value throws if that dimension has no GlobalID.
@@ -493,7 +493,7 @@ namespace Dorlavex.Master.Contexts
                         MigrateVarianceStreamsToBudgetMappings(database.ID, project.Streams);
                 }
 
-                if (response.Status == BuildStatus.Completed && response.HasRealTimeSyncItems)
+                if (response.Status == BuildStatus.Success && response.HasRealTimeSyncItems)
                 {
                     // The builder is cast with "as", so a VerifyOnlyDatabaseBuilder would arrive
                     // here as null. This is only reached on Completed, which comes from the full
@@ -561,7 +561,7 @@ namespace Dorlavex.Master.Contexts
 
             DatabaseBuildInfoLogger.LogDatabaseBuildResult(masterDatabaseBuildInfoLoggerData, AnyDbConnectionFactory);
 
-            if (response.Status == BuildStatus.Completed)
+            if (response.Status == BuildStatus.Success)
             {
                 // Usage counters are reset only after a full completed build. Verified and failed
                 // builds keep adding to them.

@@ -7,6 +7,7 @@ using Dorlavex.Master.Connections;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers.DorlavexConnect;
 using Dorlavex.Master.Models;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.MultiLingual.LanguageResources;
 using Shared.EF.Entities.DbContextWrappers;
 using Shared.Exceptions;
@@ -98,7 +99,7 @@ namespace Dorlavex.Master.Contexts
                 // Parameters are reloaded from the source entity and cloned so the copy does not
                 // share an instance with the original.
                 var parameters = GetEntityByID(id).ConnectorParameters.ToModel().Value.Clone();
-                var connectorForEditing = ConnectorRepository.GetForEditing(cloneModel.ID);
+                var connectorForEditing = ConnectorRepository.GetForEditing((ConnectorId)cloneModel.ID);
                 connectorForEditing.Value.UpdateParameters(parameters);
                 ConnectorRepository.Save(connectorForEditing.Value);
                 transaction.Commit();

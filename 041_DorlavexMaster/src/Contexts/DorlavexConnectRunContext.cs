@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using CSharpFunctionalExtensions;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
@@ -183,7 +184,7 @@ internal class DorlavexConnectRunContext : EntityContext<DorlavexConnectRun, EFD
         // value when none exists. Throws first if the connector does not exist.
         return EntityDBSet
             .Where(r => r.DorlavexConnectVersion.DorlavexConnectID == dorlavexConnectID)
-            .Where(r => r.JobStatus != (int)DorlavexConnectRunStatus.Succeeded
+            .Where(r => r.JobStatus != (int)DorlavexConnectRunStatus.Finished
                 && r.JobStatus != (int)DorlavexConnectRunStatus.Failed
                 && r.JobStatus != (int)DorlavexConnectRunStatus.Cancelled)
             .OrderByDescending(r => r.JobSubmitted)

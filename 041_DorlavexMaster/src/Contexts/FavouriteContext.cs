@@ -90,7 +90,7 @@ namespace Dorlavex.Master.Contexts
 		{
 			FavouriteAuthoriser.AuthoriseCreate();
 			FavouriteAuthoriser.AuthoriseSetOwner(model);
-			FavouriteAuthoriser.AuthoriseSetExternalID(model);
+			FavouriteAuthoriser.AuthoriseSetExternalID(model, null);
 
 			// Authorisation runs before the transaction opens, so a refused request never starts
 			// one. The favourite is saved first to obtain its ID, which the folder and user shares
@@ -612,6 +612,27 @@ namespace Dorlavex.Master.Contexts
 			CleanUpSubscriptions(favouriteID);
 
 			MasterEntities.SaveChanges();
+		}
+
+		/// <summary>
+		/// External users (ID 0) have no account yet, so nothing is stored for them here; the share
+		/// is made when they have an account and the favourite is shared again. Naming them needs the
+		/// same rights as for dashboards: an administrator of favourites may, and for a user with
+		/// external links and sharing rights it is not yet available.
+		/// </summary>
+		private void SetSharedExternalUsers(int favouriteID, IEnumerable<User> externalUsers)
+		{
+			if (ApplicationUser.IsAuthorised("ExternalLinks") && ApplicationUser.IsAuthorised("ShareWithUsers"))
+			{
+				throw new NotImplementedException("Sharing with external users is not yet available");
+			}
+
+			if (ApplicationUser.IsAuthorised("Administration_Favourites"))
+			{
+				return;
+			}
+
+			throw new NotAuthorisedException();
 		}
 
 		public void SetSharedUsers(int favouriteID, IEnumerable<User> sharedUsers)

@@ -158,7 +158,7 @@ namespace Dorlavex.Master.Contexts
         {
             foreach(var userFolder in Users.GetEntityById(fromUserID).UserFolders)
             {
-                var newUserFolder = new UserFolder { UserID = toUserID.Value, FolderID = userFolder.FolderID, Sequence = userFolder.Sequence };
+                var newUserFolder = new Entities.UserFolder { UserID = toUserID.Value, FolderID = userFolder.FolderID, Sequence = userFolder.Sequence };
                 MasterEntities.UserFolders.Add(newUserFolder);
             }
         }

@@ -32,9 +32,10 @@ namespace Dorlavex.Master.Contexts
         /// </summary>
         private void Authorise(int groupingDimensionId)
         {
-            var groupingDatabaseId = _masterEntities.EFGroupingDimensions
+            var groupingId = _masterEntities.EFGroupingDimensions
                 .Single(e => e.ID == groupingDimensionId)
-                .Grouping.DatabaseID;
+                .GroupingID;
+            var groupingDatabaseId = _masterEntities.EFGroupings.Single(g => g.ID == groupingId).DatabaseID;
 
             _authoriser.AuthoriseManageFinanceCustomStatementsByID(groupingDatabaseId);
         }

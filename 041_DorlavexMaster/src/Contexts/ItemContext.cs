@@ -20,6 +20,7 @@ using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Abstractions.Connection;
 using Dorlavex.Master.Abstractions.DTO;
 using Dorlavex.Master.BuiltDatabase;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Contexts.Database;
@@ -900,7 +901,7 @@ namespace Dorlavex.Master.Contexts
             // A split view is stored as a SQL view and needs DROP VIEW; anything else is dropped
             // as a table. The drop runs only if object_id finds the object.
             var objType = IsSyncSplitView(entity) ? "view" : "table";
-            var objName = Sql.Escape(entity.ObjectName);
+            var objName = entity.ObjectName.QuoteIdentifier();
 
             return $@"
                     if object_id('[sync].{objName.DoubleSingleQuotes()}') is not null
@@ -1828,7 +1829,7 @@ namespace Dorlavex.Master.Contexts
                 new ProcessSyncClientItemCommand(
                     itemID,
                     itemLog?.PartsVersion,
-                    itemLog == null ? Maybe.None : itemLog.ID.AsMaybe()
+                    itemLog == null ? Maybe.None : Maybe.From(itemLog.ID)
                 )
             );
 

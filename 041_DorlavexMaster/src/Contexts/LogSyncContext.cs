@@ -79,7 +79,7 @@ namespace Dorlavex.Master.Contexts
             AuthoriseUser();
 
             // Newest runs come first. Every filter below keeps this ordering.
-            var entities = EntityDBSet.OrderByDescending(l => l.Moment);
+            IQueryable<EFLogSync> entities = EntityDBSet.OrderByDescending(l => l.Moment);
             
             if(!string.IsNullOrWhiteSpace(search))
             {

@@ -209,7 +209,7 @@ namespace Dorlavex.Master.Contexts
 
                 void UpdateUserDatabaseRestrictionXmlColumn(RestrictionXml restrictionXml)
                 {
-                    AuditLog.Update(() => row.UserDatabase.RestrictionXml, restrictionXml?.ToString(), row.DatabaseDisplayName, row.UserName, API.Context.Unspecified);
+                    AuditLog.Update(() => row.UserDatabase.RestrictionXml, restrictionXml?.ToString(), row.DatabaseDisplayName, row.UserName, null);
                 }
 
                 void UpdateDashboardsAndFavourites()

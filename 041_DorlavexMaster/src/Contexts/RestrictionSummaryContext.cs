@@ -158,7 +158,7 @@ namespace Dorlavex.Master.Contexts
 
         public BulkRestrictionSummary GetRestrictionSummaryForUsersAndDatabase(List<int> userIDs, int databaseID, IEnumerable<string> subDatabaseNames, bool treatNoAccessAsDefaultAccess)
         {
-            Database database = DatabaseRepository.GetByID(databaseID);
+            Models.Database database = DatabaseRepository.GetByID(databaseID);
             // Callers get null rather than an exception for an unknown database ID.
             if (database == null)
             {
@@ -392,7 +392,7 @@ namespace Dorlavex.Master.Contexts
                         condRes.Property = ec.Property;
                         // NotFilter is compared case-insensitively against "true", and any other
                         // value means EqualTo.
-                        condRes.Type = ec.NotFilter.ToLower() == "true" ? BulkRestrictionSummary.ComparisonOperator.NotEqualTo : BulkRestrictionSummary.ComparisonOperator.EqualTo;
+                        condRes.Type = ec.NotFilter.ToLower() == "true" ? BulkRestrictionSummary.ComparisonOperator.NotEqual : BulkRestrictionSummary.ComparisonOperator.Equal;
                         // Values are separated by ';'. For example, "North;South" gives [North,
                         // South]. A null Filter gives a single empty-string value.
                         condRes.Values = (ec.Filter ?? "").Split(';').ToList();

@@ -500,7 +500,7 @@ public class SettingContext : EntityContext<Setting, EFSetting>, IInternalSettin
         if (settingToSave.Name == "ETL_Sync_Processing_Strategy")
         {
             ETLSyncProcessingStrategySetting.ValidateValue(settingToSave.Value)
-                .OnFailure(error => validationMessages.Add(new Message(nameof(settingToSave.Value), error)));
+                .TapError(error => validationMessages.Add(new Message(nameof(settingToSave.Value), error)));
         }
     }
 

@@ -27,7 +27,7 @@ using Dorlavex.Master.Loggers;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
-using Dorlavex.MultiLingual;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.SharedModels;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
@@ -250,7 +250,7 @@ namespace Dorlavex.Master.Contexts
 
             // A source linked to any solution is refused. The message carries the source name so
             // the caller can name the blocking item.
-            if (SolutionsRepository.HasLinkedSolutions(new SyncSourceId(id)))
+            if (SolutionsRepository.HasLinkedSolutions(SyncSourceId.From(id)))
             {
                 var message = new List<Message>
                         {new Message($"CANNOT_DELETE_SOLUTION_ITEM:{"Source"}:{entity.Name}")};
@@ -338,7 +338,7 @@ namespace Dorlavex.Master.Contexts
         {
             // Get the database values and sort
             var query = this.EntityQueryFactory.GetEntityPageQueryWithTotalCount(null, sortColumn, sortDescending, skip, take);
-            var db = query.interimQuery;
+            var db = query.q;
             totalCount = query.totalCount;
             var queryResults = db.ToList();
 
@@ -349,7 +349,7 @@ namespace Dorlavex.Master.Contexts
         public PageResponse<SourceDto> GetAll(PageRequest request)
         {
             var query = this.EntityQueryFactory.GetEntityPageQueryWithTotalCount(null, request);
-            var db = query.interimQuery;
+            var db = query.q;
             var totalCount = query.totalCount;
             var queryResults = db.ToList();
 
@@ -372,7 +372,7 @@ namespace Dorlavex.Master.Contexts
             }
 
             var query = this.EntityQueryFactory.GetEntityPageQueryWithTotalCount(entitySet, request);
-            var db = query.interimQuery;
+            var db = query.q;
             var totalCount = query.totalCount;
 
             return new PageResponse<SourceDto>(CreateModelsFromEntities(db), totalCount);
@@ -763,8 +763,8 @@ namespace Dorlavex.Master.Contexts
                             source.Name,
                             "Canceled",
                             sourceLogID: sourceLog.ID,
-                            endDate: null,
-                            isAdhoc: false));
+                            moment: null,
+                            isAdHoc: false));
             }
 
             // The sync log record is created after the save, from the log's final message.

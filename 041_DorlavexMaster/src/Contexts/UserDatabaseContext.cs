@@ -210,7 +210,7 @@ namespace Dorlavex.Master.Contexts
         {
             if (!DatabaseRepository.DoesDatabaseExistByID(databaseID))
             {
-                throw new NotFoundException(typeof(Database));
+                throw new NotFoundException(typeof(Models.Database));
             }
         }
 
@@ -289,7 +289,7 @@ namespace Dorlavex.Master.Contexts
 
         internal virtual void MapModelToEntity(IUserDatabaseModel model, EFUserDatabase entity)
         {
-            entity.CopyProperties(model, mapper: ModelToEntityPropertiesMap);
+            entity.CopyProperties(model, modelToEntityPropertiesMap: ModelToEntityPropertiesMap);
         }
 
         private static string GetNameForReport(UserDatabase model, IGlobalIdentifierLookup globalIdentifierLookup)

@@ -5,6 +5,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Shared.ContextHelpers;
 using Shared.Extensions;
+using Shared.Exceptions;
 using Shared.Validation;
 using UserFavourite = Dorlavex.Master.Models.UserFavourite;
 

@@ -6,6 +6,7 @@ using Dorlavex.Master.Models;
 using UserMeasureFormatting = Dorlavex.Master.Models.UserMeasureFormatting;
 using Dorlavex.Query;
 using Shared.ContextHelpers;
+using Shared.Exceptions;
 using Shared.Validation;
 
 namespace Dorlavex.Master.Contexts

@@ -13,6 +13,7 @@ namespace Dorlavex.Master.DataProvenance
 		MissingDependency,
 		Error,
 		PostSyncActionView,
+		Undefined,
 	}
 
 	/// <summary>

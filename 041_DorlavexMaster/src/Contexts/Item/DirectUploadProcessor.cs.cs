@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Threading;
 using System.IO;
 using Dorlavex.Sync.Client;

@@ -63,7 +63,7 @@ public static class ItemUtilities
     }
 
     [Obsolete("Consider using ITableDefinition class abstraction.")]
-    internal static string GetItemTableName(IItemEntity item)
+    internal static string GetItemTableName(this IItemEntity item)
     {
         return GetItemTableName(item.Source.Name, item.Name);
     }

@@ -40,7 +40,7 @@ public class DatabaseIsBuildingForSyncItemDetector : IDatabaseBuildingForEntityD
     {
         // Type is compared exactly, so any other casing of "View" is treated as a table.
         return ProvenanceHelper
-            .WhereUsed(entity.Type == "View" ? DependencyRequestType.SyncView : DependencyRequestType.SyncTable, entity.ID, new DependencyGraphOptions())
+            .WhereUsed(entity.Type == "View" ? DependencyRequestType.SyncView : DependencyRequestType.SyncItem, entity.ID, new DependencyGraphOptions())
             .Nodes.Where(dependency => dependency.Value.NodeType == DependencyNodeType.Database)
             .Select(databaseDependency => DatabaseRepository.GetByID(databaseDependency.Value.ID));
     }

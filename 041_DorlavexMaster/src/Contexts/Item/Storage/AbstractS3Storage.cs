@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Dorlavex.Master.Abstractions;
+using CSharpFunctionalExtensions;
+using Dorlavex.Sync.CrossRuntime.WebApi;
 
 namespace Dorlavex.Master.Contexts.Item.Storage
 {
@@ -74,6 +76,25 @@ namespace Dorlavex.Master.Contexts.Item.Storage
 			}
 
 			return EmptyS3ItemPartsMetadata();
+		}
+
+		/// <summary>
+		/// The column definitions stored under key (written by StoreSessionColumns); none when no
+		/// such object exists, as the file-system storage does when its definitions file is absent.
+		/// </summary>
+		protected Maybe<IReadOnlyList<IColumnContract>> GetColumnDefinitions(string key)
+		{
+			try
+			{
+				using var stream = S3.GetObjectStream(BucketName, key);
+				using var reader = new StreamReader(stream, Encoding.UTF8);
+
+				return Maybe<IReadOnlyList<IColumnContract>>.From(Newtonsoft.Json.JsonConvert.DeserializeObject<List<ColumnDto>>(reader.ReadToEnd()));
+			}
+			catch (S3AccessException ex) when (ex is ObjectNotFoundException)
+			{
+				return Maybe.None;
+			}
 		}
 
 		/// <summary>
