@@ -5,7 +5,7 @@ namespace Dorlavex.Master.Connections
     /// <summary>
     /// Opens wrapped connections to the master database.
     /// </summary>
-    public interface IMasterSqlConnectionFactory
+    public interface IMasterSqlConnectionFactory : IBoundSqlConnectionFactory
     {
         IWrappedSqlConnection CreateSqlConnection();
     }

@@ -115,6 +115,18 @@ public static class MasterConstants
         public const string PRIVATE = "Private";
     }
 
+    /// <summary>
+    /// Job statuses of a custom action run; the same strings the code execution engines write
+    /// (Dorlavex.Constants.CodeExecution.JobStatuses).
+    /// </summary>
+    public static class CustomActionJobStatuses
+    {
+        public const string Canceled = Dorlavex.Constants.CodeExecution.JobStatuses.CANCELED;
+        public const string Complete = Dorlavex.Constants.CodeExecution.JobStatuses.COMPLETE;
+        public const string Failed = Dorlavex.Constants.CodeExecution.JobStatuses.FAILED;
+        public const string Queued = Dorlavex.Constants.CodeExecution.JobStatuses.QUEUED;
+    }
+
     public static class CustomActionLanguageTypes
     {
         public const string CSharp = "C#";

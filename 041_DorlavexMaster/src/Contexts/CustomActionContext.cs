@@ -835,7 +835,7 @@ namespace Dorlavex.Master.Contexts
             // The result table query gets a one-hour timeout, 3600 seconds.
             var dataTable = Master.MasterSqlConnection.DataTable(
                 $"select * from {customAction.EscapedResultTableName}",
-                60 * 60
+                TimeSpan.FromSeconds(60 * 60)
             );
 
             return GridResponse.FromDataTable(dataTable, request);
@@ -882,7 +882,7 @@ namespace Dorlavex.Master.Contexts
                 AuthoriseRunCustomAction(customAction);
                 var parameterBindingProvider = CreateParameterBindingProvider(id, null, null);
                 // Job runs bind parameters without secrets, unlike the interactive Run path.
-                var customActionProcess = CreateRunnableFromEntity(customAction, parameterBindingProvider.Bind(addSecrets: false));
+                var customActionProcess = CreateRunnableFromEntity(customAction, parameterBindingProvider.Bind(includeSecrets: false));
                 InvokeTimedAction(
                     customAction,
                     () => Execute(customActionProcess, customAction, isRunAsJob: true, cancellationToken)
@@ -928,7 +928,7 @@ namespace Dorlavex.Master.Contexts
                         {
                             try
                             {
-                                var parameters = parameterBindingProvider.Bind(dataRow: row);
+                                var parameters = parameterBindingProvider.Bind(bindToDataRow: row);
                                 var customActionProcess = CreateRunnableFromEntity(customActionEntity, parameters);
 
                                 Execute(customActionProcess, customActionEntity, isRunAsJob: false, CancellationToken.None);
@@ -971,7 +971,7 @@ namespace Dorlavex.Master.Contexts
 
             var customActionEntity = GetEntityByID(id);
             var parameterBindingProvider = CreateParameterBindingProvider(id, null, null);
-            var customActionProcess = CreateRunnableFromEntity(customActionEntity, parameterBindingProvider.Bind(addSecrets: false));
+            var customActionProcess = CreateRunnableFromEntity(customActionEntity, parameterBindingProvider.Bind(includeSecrets: false));
             InvokeTimedAction(
                 customActionEntity,
                 () => Execute(customActionProcess, customActionEntity, isRunAsJob: true, cancellationToken, isAdHoc: true)

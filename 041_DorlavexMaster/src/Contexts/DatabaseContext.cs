@@ -46,6 +46,7 @@ using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
+using Dorlavex.Master.Services.DatabaseBuild;
 using Dorlavex.Sync.Entities;
 using Shared;
 using Shared.ContextHelpers;

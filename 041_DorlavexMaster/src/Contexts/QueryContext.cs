@@ -10,6 +10,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Models;
+using Dorlavex.Master.Models.Geocode;
 using Dorlavex.Master.Repositories;
 using Dorlavex.QueryModels;
 using Dorlavex.Query;

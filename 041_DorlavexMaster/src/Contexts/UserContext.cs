@@ -45,6 +45,9 @@ using Shared.App.Session;
 using Shared.Models;
 using Vogen;
 using Profile = Dorlavex.Master.Entities.Profile;
+using TranslationKey = Dorlavex.Constants.Messages;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
+using Shared.Images;
 
 namespace Dorlavex.Master.Contexts
 {
@@ -156,7 +159,7 @@ namespace Dorlavex.Master.Contexts
         {
             var user = GetEntityByID(userID);
             var folder = Folders.GetEntityByID(folderID);
-            MasterEntities.UserFolders.Add(new UserFolder
+            MasterEntities.UserFolders.Add(new Entities.UserFolder
             {
                 User = user,
                 Folder = folder
@@ -204,7 +207,7 @@ namespace Dorlavex.Master.Contexts
         {
             Master.AuthoriseSuperuser();
 
-            var password = PasswordGenerator.Generate();
+            var password = PasswordGenerator.Build().Generate();
 
             partnerUser.Username = GeneratePartnerUsername.Generate(OrganisationProvider.Organisation.Subdomain_, this);
 
@@ -546,7 +549,7 @@ namespace Dorlavex.Master.Contexts
             if (!IsAuthorisedForBf())
                 throw new NotAuthorisedException("User must have Budgeting and Forecasting Profile Setting enabled");
 
-            IQueryable<EFUser> entities = Query(out var total, queryable: null, request.SortColumn, request.SortDescending, request.Skip, request.Take);
+            IQueryable<EFUser> entities = Query(out var total, query: null, request.SortColumn, request.SortDescending, request.Skip, request.Take);
 
             // Only users whose profile enables Budgeting and Forecasting are returned. The total
             // is taken before this filter is applied.
@@ -1523,7 +1526,7 @@ namespace Dorlavex.Master.Contexts
         
         internal void MapModelToEntity(IUserModel model, EFUser entity)
         {
-            entity.CopyProperties(model, ModelToEntityPropertiesMap);
+            entity.CopyProperties(model, modelToEntityPropertiesMap: ModelToEntityPropertiesMap);
 
             if (model is User user)
             {

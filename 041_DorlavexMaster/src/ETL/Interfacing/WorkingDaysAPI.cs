@@ -20,10 +20,10 @@ namespace Dorlavex.Master.ETL.Interfacing
 			.Where(workingDay => workingDay.CalendarID == calendarID)
 			.GroupBy(
 				workingDay => new { Month = workingDay.Day.Month, Year = workingDay.Day.Year },
-				(grouping) => new WorkingDaysByMonth
+				(key, grouping) => new WorkingDaysByMonth
 				{
-					Month = grouping.Key.Month,
-					Year = grouping.Key.Year,
+					Month = key.Month,
+					Year = key.Year,
 					WorkingDays = grouping.Select(workingDay => new WorkingDayValue
 					{
 						Day = workingDay.Day,
