@@ -17,6 +17,15 @@ namespace Shared.Extensions
         /// </summary>
         public static string Join(this IEnumerable<string> values, string separator) => string.Join(separator, values);
 
+        /// <summary>The values one after another, with nothing between.</summary>
+        public static string Join(this IEnumerable<string> values) => string.Concat(values);
+
+        /// <summary>
+        /// The pieces between each occurrence of <paramref name="separator"/>, empty pieces kept:
+        /// "a+X+b".Split("X") gives "a+" and "+b".
+        /// </summary>
+        public static string[] Split(this string text, string separator) => text.Split(new[] { separator }, StringSplitOptions.None);
+
         /// <summary>
         /// Cuts the text to at most <paramref name="maxLength"/> characters; with
         /// <paramref name="addEllipsis"/> a cut text ends in "..." (within the limit).
@@ -97,5 +106,23 @@ namespace Shared.Extensions
 
             return text.Substring(0, count).ToLowerInvariant() + text.Substring(count);
         }
+
+        /// <summary>
+        /// Every way to cut the text in two at one separator, left to right: "a_b_c" gives ("a", "b_c")
+        /// then ("a_b", "c"). Text without the separator gives nothing.
+        /// </summary>
+        public static IEnumerable<(string, string)> PermuteSplits(this string text, char separator)
+        {
+            for (var index = text.IndexOf(separator); index >= 0; index = text.IndexOf(separator, index + 1))
+            {
+                yield return (text.Substring(0, index), text.Substring(index + 1));
+            }
+        }
+
+        public static bool IsNullOrWhiteSpace(this string text) => string.IsNullOrWhiteSpace(text);
+
+        /// <summary>The text as an int, when it is one.</summary>
+        public static CSharpFunctionalExtensions.Maybe<int> MaybeParseInt(this string text) =>
+            int.TryParse(text, out var value) ? value : CSharpFunctionalExtensions.Maybe<int>.None;
     }
 }
