@@ -46,6 +46,8 @@ using Dorlavex.Master.Helpers.Settings;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
+using Dorlavex.Master.Services.DatabaseBuild;
+using Dorlavex.Sync.Entities;
 using Shared;
 using Shared.ContextHelpers;
 using Shared.CQS;
@@ -427,7 +429,7 @@ namespace Dorlavex.Master.Contexts
 
             var response = databaseBuilder.Execute();
 
-            if (response.Status == BuildStatus.Completed)
+            if (response.Status == BuildStatus.Success)
             {
                 MasterEntities.WrappedEntry(database).Reload();
 
@@ -462,7 +464,7 @@ namespace Dorlavex.Master.Contexts
 
             response.DatabaseName = database.Name;
 
-            if (response.Status == BuildStatus.Completed || response.Status == BuildStatus.Verified)
+            if (response.Status == BuildStatus.Success || response.Status == BuildStatus.Verified)
             {
                 database.LastVerified = DateTimeOffset.UtcNow;
 
@@ -473,7 +475,7 @@ namespace Dorlavex.Master.Contexts
 
                 if (database.IsFinance)
                 {
-                    if (response.Status == BuildStatus.Completed)
+                    if (response.Status == BuildStatus.Success)
                     {
                         // First throws if the project has no dimension named "Category" or
                         // "Classification", and .Value throws if that dimension has no GlobalID.
@@ -492,7 +494,7 @@ namespace Dorlavex.Master.Contexts
                         MigrateVarianceStreamsToBudgetMappings(database.ID, project.Streams);
                 }
 
-                if (response.Status == BuildStatus.Completed && response.HasRealTimeSyncItems)
+                if (response.Status == BuildStatus.Success && response.HasRealTimeSyncItems)
                 {
                     // The builder is cast with "as", so a VerifyOnlyDatabaseBuilder would arrive
                     // here as null. This is only reached on Completed, which comes from the full
@@ -560,7 +562,7 @@ namespace Dorlavex.Master.Contexts
 
             DatabaseBuildInfoLogger.LogDatabaseBuildResult(masterDatabaseBuildInfoLoggerData, AnyDbConnectionFactory);
 
-            if (response.Status == BuildStatus.Completed)
+            if (response.Status == BuildStatus.Success)
             {
                 // Usage counters are reset only after a full completed build. Verified and failed
                 // builds keep adding to them.
@@ -1200,7 +1202,7 @@ namespace Dorlavex.Master.Contexts
             AddUserAccess(databaseEntity, userEntity, databaseEntity.DefinedPeriods.FirstOrDefault(), asOfTimestamp);
         }
 
-        internal void AddUserAccess(EFDatabase databaseEntity, EFUser userEntity, DefinedPeriod definedPeriodEntity, DateTime? asOfTimestamp = null)
+        internal void AddUserAccess(EFDatabase databaseEntity, EFUser userEntity, Entities.DefinedPeriod definedPeriodEntity, DateTime? asOfTimestamp = null)
         {
             // A user who already has access, or a period that does not belong to the database,
             // leaves things unchanged, so this call can safely be repeated.

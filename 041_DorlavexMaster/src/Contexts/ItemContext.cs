@@ -20,6 +20,7 @@ using Dorlavex.Master.Abstractions;
 using Dorlavex.Master.Abstractions.Connection;
 using Dorlavex.Master.Abstractions.DTO;
 using Dorlavex.Master.BuiltDatabase;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Contexts.Database;
@@ -58,6 +59,7 @@ using Dorlavex.Sync.Server.Item;
 using Dorlavex.Sync.Server.Item.SyncEnd;
 using Dorlavex.Sync.Server.Item.SyncFail;
 using Dorlavex.Sync.Server.ItemData;
+using Dorlavex.Sync.Server.ItemData.Statistics;
 using Dorlavex.Sync.Server.Services;
 using Dorlavex.Sync.Server.Services.UpdateItem;
 using Dorlavex.Sync.Server.Services.Validation;
@@ -69,11 +71,13 @@ using Shared.EF.Context;
 using Shared.EventBus;
 using Shared.Exceptions;
 using Shared.Extensions;
+using Shared.FilePatching;
 using Shared.Hashing;
 using Shared.Helpers;
 using Shared.Sql;
 using Shared.Sql.Connection;
 using Shared.Validation;
+using Stream = System.IO.Stream;
 
 namespace Dorlavex.Master.Contexts
 {
@@ -899,7 +903,7 @@ namespace Dorlavex.Master.Contexts
             // A split view is stored as a SQL view and needs DROP VIEW; anything else is dropped
             // as a table. The drop runs only if object_id finds the object.
             var objType = IsSyncSplitView(entity) ? "view" : "table";
-            var objName = Sql.Escape(entity.ObjectName);
+            var objName = entity.ObjectName.QuoteIdentifier();
 
             return $@"
                     if object_id('[sync].{objName.DoubleSingleQuotes()}') is not null
@@ -1827,7 +1831,7 @@ namespace Dorlavex.Master.Contexts
                 new ProcessSyncClientItemCommand(
                     itemID,
                     itemLog?.PartsVersion,
-                    itemLog == null ? Maybe.None : itemLog.ID.AsMaybe()
+                    itemLog == null ? Maybe.None : Maybe.From(itemLog.ID)
                 )
             );
 

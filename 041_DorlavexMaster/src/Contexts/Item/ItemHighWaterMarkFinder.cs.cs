@@ -1,7 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
-using Dorlavex.Master.CrossRuntime.Item;
 using Dorlavex.Sync.CrossRuntime.WebApi;
 using Dorlavex.Sync.Entities;
 using Shared.Exceptions;
