@@ -4,7 +4,6 @@ namespace Dorlavex.Master.Helpers
     using System.Collections.Generic;
     using System.Linq;
     using Dorlavex.Master.Entities;
-    using Dorlavex.Master.Validation;
     using Shared;
     using Shared.Exceptions;
     using Shared.Validation;
@@ -115,7 +114,7 @@ namespace Dorlavex.Master.Helpers
             // the overlap check applies.
             if (existingCustomPeriods.Any(cp => cp.Name == customPeriod.Name && (customPeriod.ID == 0 || cp.ID != customPeriod.ID)))
             {
-                return new Message(nameof(PeriodValidations.Name), $"Name '{customPeriod.Name}' is not unique.");
+                return new Message(nameof(CustomPeriod.Name), $"Name '{customPeriod.Name}' is not unique.");
             }
 
             return default(Message);

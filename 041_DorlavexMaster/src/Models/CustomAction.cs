@@ -2,8 +2,6 @@ using FluentValidation;
 using JsonSubTypes;
 using Newtonsoft.Json;
 using Dorlavex.Master.Constants;
-using Dorlavex.Master.Endpoints.CustomActionEndpoint;
-using Dorlavex.Master.Models.CustomScript.UseSolution;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -7,6 +7,7 @@ namespace Dorlavex.Master.Models
         Started,
         Finished,
         Cancelled,
-        Failed
+        Failed,
+        None
     }
 }

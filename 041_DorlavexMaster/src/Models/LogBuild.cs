@@ -1,6 +1,4 @@
-using Dorlavex.Date;
 using Dorlavex.Identity;
-using Dorlavex.ServerHost;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,5 @@
+using Dorlavex.Master.Helpers.DatabaseBuild;
+
 namespace Dorlavex.Master.Models;
 
 /// <summary>

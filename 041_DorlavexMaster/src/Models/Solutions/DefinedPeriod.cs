@@ -115,25 +115,25 @@ namespace Dorlavex.Master.Models.Solutions
         {
             if(definedPeriodEntity.CurrentEndIsOffset && string.IsNullOrWhiteSpace(definedPeriodEntity.CurrentEndOffsetType))
             {
-                definedPeriodEntity.CurrentEndOffsetType = Dorlavex.Database.Constants.OffsetType.IsIndex.ToString();
+                definedPeriodEntity.CurrentEndOffsetType = Dorlavex.Database.Constants.OffsetType.Standard.ToString();
                 definedPeriodEntity.CurrentEndOffsetPeriodTypeID = definedPeriodEntity.PeriodTypeID;
             }
 
             if(definedPeriodEntity.CurrentStartIsOffset && string.IsNullOrWhiteSpace(definedPeriodEntity.CurrentStartOffsetType))
             {
-                definedPeriodEntity.CurrentStartOffsetType = Dorlavex.Database.Constants.OffsetType.IsIndex.ToString();
+                definedPeriodEntity.CurrentStartOffsetType = Dorlavex.Database.Constants.OffsetType.Standard.ToString();
                 definedPeriodEntity.CurrentStartOffsetPeriodTypeID = definedPeriodEntity.PeriodTypeID;
             }
 
             if(definedPeriodEntity.PreviousEndIsOffset && string.IsNullOrWhiteSpace(definedPeriodEntity.PreviousEndOffsetType))
             {
-                definedPeriodEntity.PreviousEndOffsetType = Dorlavex.Database.Constants.OffsetType.IsIndex.ToString();
+                definedPeriodEntity.PreviousEndOffsetType = Dorlavex.Database.Constants.OffsetType.Standard.ToString();
                 definedPeriodEntity.PreviousEndOffsetPeriodTypeID = definedPeriodEntity.PeriodTypeID;
             }
 
             if(definedPeriodEntity.PreviousStartIsOffset && string.IsNullOrWhiteSpace(definedPeriodEntity.PreviousStartOffsetType))
             {
-                definedPeriodEntity.PreviousStartOffsetType = Dorlavex.Database.Constants.OffsetType.IsIndex.ToString();
+                definedPeriodEntity.PreviousStartOffsetType = Dorlavex.Database.Constants.OffsetType.Standard.ToString();
                 definedPeriodEntity.PreviousStartOffsetPeriodTypeID = definedPeriodEntity.PeriodTypeID;
             }
         }

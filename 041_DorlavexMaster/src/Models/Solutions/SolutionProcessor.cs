@@ -7,7 +7,6 @@ using CSharpFunctionalExtensions;
 using Shared.EF.Context;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Constants;
-using Dorlavex.Master.Models.Connectors;
 using Dorlavex.Master.PostSyncActions;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
 using Dorlavex.Sync.Entities;
