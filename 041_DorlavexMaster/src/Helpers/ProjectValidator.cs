@@ -240,8 +240,8 @@ namespace Dorlavex.Master.Helpers
         {
             switch (dataItem.budgetSplitType)
             {
-                case BudgetSplitType.Standard:
-                case BudgetSplitType.Custom:
+                case BudgetSplitType.None:
+                case BudgetSplitType.CalendarDays:
                     return RepairNonWorkingDayBudget(dataItem);
 
                 case BudgetSplitType.WorkingDays:
@@ -272,7 +272,7 @@ namespace Dorlavex.Master.Helpers
             if (dataItem.workingDayCalendarName == null)
             {
                 dataItem.workingDayCalendarID = null;
-                dataItem.budgetSplitType = BudgetSplitType.Standard;
+                dataItem.budgetSplitType = BudgetSplitType.None;
                 return true;
             }
             // The name is treated as the stable key; the id is refreshed from it because calendar
@@ -291,7 +291,7 @@ namespace Dorlavex.Master.Helpers
             {
                 // The named calendar no longer exists, so the item falls back to a standard split
                 // with no calendar.
-                dataItem.budgetSplitType = BudgetSplitType.Standard;
+                dataItem.budgetSplitType = BudgetSplitType.None;
                 dataItem.workingDayCalendarID = null;
                 dataItem.workingDayCalendarName = null;
                 return true;
@@ -301,9 +301,9 @@ namespace Dorlavex.Master.Helpers
 
         private bool RepairNonBudgetItem(DataItems dataItem)
         {
-            if (dataItem.budgetSplitType != BudgetSplitType.Standard || dataItem.workingDayCalendarID != null || dataItem.workingDayCalendarName != null)
+            if (dataItem.budgetSplitType != BudgetSplitType.None || dataItem.workingDayCalendarID != null || dataItem.workingDayCalendarName != null)
             {
-                dataItem.budgetSplitType = BudgetSplitType.Standard;
+                dataItem.budgetSplitType = BudgetSplitType.None;
                 dataItem.workingDayCalendarID = null;
                 dataItem.workingDayCalendarName = null;
                 return true;
@@ -458,7 +458,7 @@ namespace Dorlavex.Master.Helpers
         private bool RemoveRollingHistoryFromFinanceDatabase(Project project, bool isFinance)
         {
             // A finance database has rolling history reset to a fresh configuration.
-            if (isFinance && project.RollingHistoryConfiguration != null && project.RollingHistoryConfiguration.Type != RollingHistoryType.Disabled)
+            if (isFinance && project.RollingHistoryConfiguration != null && project.RollingHistoryConfiguration.Type != RollingHistoryTypes.None)
             {
                 project.RollingHistoryConfiguration = new RollingHistoryConfiguration();
 

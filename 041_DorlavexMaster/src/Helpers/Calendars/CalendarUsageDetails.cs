@@ -53,7 +53,7 @@ namespace Dorlavex.Master.Helpers.Calendars
 
 				foreach (var stream in project.Streams)
 				{
-                    foreach (var projectDataItem in stream.DataItems.Where(dataItem => dataItem.asBudgetItem == true && dataItem.budgetSplitType == BudgetSplitType.CALENDAR))
+                    foreach (var projectDataItem in stream.DataItems.Where(dataItem => dataItem.asBudgetItem == true && dataItem.budgetSplitType == BudgetSplitType.WorkingDays))
 					{
 						// Duplicate IDs in the input give duplicate rows for the same item.
 						foreach (var calendarId in calendarIDs)

@@ -75,7 +75,7 @@ namespace Dorlavex.Master.Helpers.CodeExecution
 		{
 			var dorlavexConnectRun = DorlavexConnectRunContext.GetByIDOrThrow(runId);
 			var dorlavexConnectVersion = DorlavexConnectVersionContext.GetByIDOrThrow(dorlavexConnectRun.DorlavexConnectVersionID);
-			var connectorId = (ConnectorId)dorlavexConnectVersion.DorlavexConnectID;
+			var connectorId = ConnectorId.From(dorlavexConnectVersion.DorlavexConnectID);
 
 			var customActionManager = new CustomActionApiFactory(MasterContext, GetFilesRelativePath(MasterContext.User.ID, connectorId), false);
 			var executionEngine = new CSharpExecutionEngine<ICSharpCodePackage>(
@@ -141,7 +141,7 @@ namespace Dorlavex.Master.Helpers.CodeExecution
 			}
 			catch (OperationCanceledException)
 			{
-				outputMessage = LanguageResources.Language.DorlavexConnectWasCancelled;
+				outputMessage = MultiLingual.LanguageResources.Language.DorlavexConnectWasCancelled;
 				dorlavexConnectRun.JobStatus = DorlavexConnectRunStatus.Cancelled;
 			}
 			catch (Exception ex)

@@ -55,8 +55,7 @@ namespace Dorlavex.Master.Helpers.CustomAction
 		/// <param name="filePath">the path to which the CSV should be saved</param>
 		public void FavouriteToCsvFile(int favouriteID, string filePath)
 		{
-			// Always runs the latest version of the favourite, migrated to the current format.
-			var favouriteQuery = FavouriteContext.GetByID(favouriteID, onlyLatestVersion: true, migrate: true);
+			var favouriteQuery = FavouriteContext.GetByID(favouriteID);
 
 			var query = QueryXml.FromXml(favouriteQuery.Xml);
 
@@ -87,7 +86,7 @@ namespace Dorlavex.Master.Helpers.CustomAction
 		/// <param name="favouriteID">the ID of the favourite whose query will be processed</param>
 		public DataTable FavouriteToDataTable(int favouriteID)
 		{
-			var favouriteQuery = FavouriteContext.GetByID(favouriteID, onlyLatestVersion: true, migrate: true);
+			var favouriteQuery = FavouriteContext.GetByID(favouriteID);
 			var query = QueryXml.FromXml(favouriteQuery.Xml);
 			var result = ProcessQuery(favouriteQuery.DatabaseID, query);
 			return result.Main;

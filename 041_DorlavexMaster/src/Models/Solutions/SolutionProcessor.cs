@@ -220,7 +220,7 @@ namespace Dorlavex.Master.Models.Solutions
             var connectorRepository = new ConnectorRepository(MasterContext.MasterEntities);
             // Parameters are updated through the edit repository after the connector exists, since
             // that repository loads it by ID.
-            var toUpdate = connectorRepository.GetForEditing((ConnectorId)connectorModel.ID);
+            var toUpdate = connectorRepository.GetForEditing(ConnectorId.From(connectorModel.ID));
             toUpdate.Value.UpdateParameters(solutionConnectorTemplate.Parameters);
             connectorRepository.Save(toUpdate.Value);
         }

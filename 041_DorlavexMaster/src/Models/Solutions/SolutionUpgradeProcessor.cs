@@ -341,7 +341,7 @@ namespace Dorlavex.Master.Models.Solutions
 
                     // Parameters are synced even when the version was unchanged, because they are
                     // stored apart from the version.
-                    UpdateConnectorParameters(connectorRepository, (ConnectorId)connectorEntity.ID, templateConnector.Parameters);
+                    UpdateConnectorParameters(connectorRepository, ConnectorId.From(connectorEntity.ID), templateConnector.Parameters);
                 }
             }
 
