@@ -31,6 +31,12 @@ namespace Dorlavex.Master.Models
         DesignVersionMismatch = 0x8000,
         PostSyncScriptHasRun = 0x10000,
         SnapshotUpdated = 0x20000,
-        DataItemModified = 0x40000
+        DataItemModified = 0x40000,
+        /// <summary>
+        /// Set automatically during processing when items may have changed; masked out before
+        /// flags are compared.
+        /// </summary>
+        ItemsMightBeUpdated_IfAllUnchangedThenSuggestLowerPriority = 0x80000,
+        ItemsMightBeUpdated_SuggestLowerPriority = 0x100000
     }
 }

@@ -477,8 +477,8 @@ namespace Dorlavex.Master.Helpers.CustomAction
         public void Start(string sourceName, string itemName)
         {
             var item = InterimItemRepository.GetBySourceNameAndItemName(sourceName, itemName);
-            // The client ID marks sessions opened through this API.
-            Sync.MasterContext.Items.Sync_Start(item.ID, clientID: "ProgrammaticAPI");
+            // The initiator marks sessions opened through this API.
+            Sync.MasterContext.Items.Sync_Start(item.ID, initiatedBy: "ProgrammaticAPI");
             Sync.Sources.Log(sourceName, Sync.LogSeverities.INFO, $"Starting sync session for item '{itemName}'.");
         }
 

@@ -32,7 +32,7 @@ namespace Dorlavex.Master.Models.Project {
         public int BuildID { get; set; }
 
         [JsonProperty("format")]
-        public Dorlavex.Database.Metadata.Property.DataType Format { get; set; } = Dorlavex.Database.Metadata.Property.DataType.String;
+        public Dorlavex.Database.Metadata.Property.DataType Format { get; set; } = Dorlavex.Database.Metadata.Property.DataType.Text;
 
         [JsonIgnore]
         public Identifier FactObjectColumnName => $"Branch_{BuildID}";
@@ -201,7 +201,7 @@ namespace Dorlavex.Master.Models.Project {
                     columns.AddUniqueBy(column => column.QuotedName, new ColumnDefinition {
                         DataType = dimensionPropery.PropType,
                         QuotedName = columnName.SQL,
-                        CastString = dimensionPropery.PropType == Dorlavex.Database.Metadata.Property.DataType.String ? $"cast(a.{columnName.SQL} as nvarchar({255}))" : $"a.{columnName.SQL}"
+                        CastString = dimensionPropery.PropType == Dorlavex.Database.Metadata.Property.DataType.Text ? $"cast(a.{columnName.SQL} as nvarchar({255}))" : $"a.{columnName.SQL}"
                     });
                     var currCol = dimensionPropery.QuotedCategoryColumnName;
                     var currVal = $"ss.{columnName.SQL}";
@@ -220,7 +220,7 @@ namespace Dorlavex.Master.Models.Project {
                     // already claimed this column its type and cast win over the trimmed string
                     // cast defined here.
                     columns.AddUniqueBy(column => column.QuotedName, new ColumnDefinition {
-                        DataType = Dorlavex.Database.Metadata.Property.DataType.String,
+                        DataType = Dorlavex.Database.Metadata.Property.DataType.Text,
                         QuotedName = columnName.SQL,
                         CastString = $"cast(ltrim(rtrim(a.{columnName.SQL})) as nvarchar({255}))",
                     });
@@ -230,7 +230,7 @@ namespace Dorlavex.Master.Models.Project {
                     // shared column was first added by a property with a non-string type; a column
                     // added here as String was already trimmed and cast on the way into the temp
                     // table.
-                    var currVal = castString.DataType == Dorlavex.Database.Metadata.Property.DataType.String ? $"ss.{columnName.SQL}" : $"cast(ltrim(rtrim(ss.{columnName.SQL})) as nvarchar({255}))";
+                    var currVal = castString.DataType == Dorlavex.Database.Metadata.Property.DataType.Text ? $"ss.{columnName.SQL}" : $"cast(ltrim(rtrim(ss.{columnName.SQL})) as nvarchar({255}))";
                     var currCol = $"[Grp_{currDimension.BuildID}]";
                     // A group link resolves to the ID of the first matching row in the other
                     // dimension's entity table, or 0 when no row matches, so that dimension's
@@ -257,7 +257,7 @@ namespace Dorlavex.Master.Models.Project {
                 // updates that follow.
                 databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                     databaseBuilder.GetCancellationToken(),
-                    commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
+                    timeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
 
                 string a = linkField.SQL + String.Join("",
                     columns.Select(col => ",\r\n " + col.QuotedName));
@@ -288,7 +288,7 @@ namespace Dorlavex.Master.Models.Project {
 
                 databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                     databaseBuilder.GetCancellationToken(),
-                    commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
+                    timeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
                     parameters: sqlParams);
 
                 // Each update's key is the entity column and its value the expression read from
@@ -312,7 +312,7 @@ namespace Dorlavex.Master.Models.Project {
 
                     databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                         databaseBuilder.GetCancellationToken(),
-                        commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
+                        timeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
                 }
 
                 sql = $@"INSERT INTO {destinationTable} ({allColumns})
@@ -325,7 +325,7 @@ namespace Dorlavex.Master.Models.Project {
 
                 databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                     databaseBuilder.GetCancellationToken(),
-                    commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
+                    timeout: databaseBuilder.SqlCommandTimeoutTimeSpan);
 
                 //Clean up.
 
@@ -379,7 +379,7 @@ namespace Dorlavex.Master.Models.Project {
 
                     databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                         databaseBuilder.GetCancellationToken(),
-                        commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
+                        timeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
                         parameters: dataItem.Filters.GetParameters());
 
                     // The index is created after every insert, but the IF NOT EXISTS guard means
@@ -419,7 +419,7 @@ namespace Dorlavex.Master.Models.Project {
 
                     databaseBuilder.BuildDbConnection.ExecuteSqlCommand(sql,
                         databaseBuilder.GetCancellationToken(),
-                        commandTimeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
+                        timeout: databaseBuilder.SqlCommandTimeoutTimeSpan,
                         parameters: dataItem.Filters.GetParameters());
 
                     CreateLinkFieldIndex(databaseBuilder, databaseBuilder.SqlCommandTimeoutTimeSpan);
@@ -438,7 +438,7 @@ namespace Dorlavex.Master.Models.Project {
 
             databaseBuilder.BuildDbConnection.ExecuteSqlCommand(indexSql,
                 databaseBuilder.GetCancellationToken(),
-                commandTimeout: timeout);
+                timeout: timeout);
         }
 
         private struct ColumnDefinition {

@@ -51,7 +51,7 @@ namespace Dorlavex.Master.Models.Project
         /// while BuildID is unchanged.
         /// </summary>
         [JsonIgnore]
-        public string QuotedCategoryColumnName => QuoteIdentifier(string.Format("Cat_{0}", this.BuildID));
+        public string QuotedCategoryColumnName => string.Format("Cat_{0}", this.BuildID).QuoteIdentifier();
         
         [JsonProperty("dateFormatCode")]
         public int DateFormatCode { get; set; }

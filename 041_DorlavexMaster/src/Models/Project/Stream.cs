@@ -313,7 +313,7 @@ namespace Dorlavex.Master.Models.Project
                     var property = project.Properties.Where(x => x.ID == propertyMap.LinkID).FirstOrDefault();
 
                     insertColumns.Add($"[TranCat_{property.BuildID}]");
-                    if (property.PropType == DataType.String)
+                    if (property.PropType == Dorlavex.Database.Metadata.Property.DataType.Text)
                     {
                         // String properties are cut to nvarchar(255). Other types insert the
                         // mapped SQL as written, without the item prefix.
@@ -495,7 +495,7 @@ namespace Dorlavex.Master.Models.Project
 
             // A record with no BranchId gives "[Branch_0]", and every branch then keeps its
             // fallback value.
-            var mappedBranch = $"[Branch_{exampleRecord.BranchId ?? 0}]";
+            var mappedBranch = $"[Branch_{exampleRecord.BranchId.GetValueOrDefault(0)}]";
 
             var commaSeparatedBranchValuesForRetainedEarnings = string.Join(", ", branchRelationships.Select(kv =>
             {

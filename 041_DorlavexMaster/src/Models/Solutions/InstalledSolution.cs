@@ -100,7 +100,7 @@ namespace Dorlavex.Master.Models.Solutions
                 throw new InvalidOperationException();
             }
 
-            var installProcessor = new Installation.SolutionInstallProcessor(this.Template, this.MasterContext, this.DatabaseBuildFlagManager, this.SyncItemDatabaseObjectRepository, this.SyncEntities, this.MasterEntities, this.PostSyncActionSolutionService, mapping);
+            var installProcessor = new SolutionInstallProcessor(this.Template, this.MasterContext, this.DatabaseBuildFlagManager, this.SyncItemDatabaseObjectRepository, this.SyncEntities, this.MasterEntities, this.PostSyncActionSolutionService, mapping);
             installProcessor.Process();
             this.SolutionEntity = installProcessor.ResultantSolutionEntity;
         }
@@ -267,7 +267,7 @@ namespace Dorlavex.Master.Models.Solutions
                 return;
             }
 
-            var upgradeProcessor = new Installation.SolutionUpgradeProcessor(this.SolutionEntity, differentVersionTemplate, this.MasterContext, this.CustomPeriodTypeContext, this.MasterEntities, this.PostSyncActionSolutionService, this.SyncEntities, this.SolutionContext, this.DatabaseBuildFlagManager, this.SyncItemDatabaseObjectRepository, this.Favourites, mapping);
+            var upgradeProcessor = new SolutionUpgradeProcessor(this.SolutionEntity, differentVersionTemplate, this.MasterContext, this.CustomPeriodTypeContext, this.MasterEntities, this.PostSyncActionSolutionService, this.SyncEntities, this.SolutionContext, this.DatabaseBuildFlagManager, this.SyncItemDatabaseObjectRepository, this.Favourites, mapping);
             upgradeProcessor.Process();
         }
 

@@ -10,6 +10,10 @@ using Shared.Extensions;
 
 namespace Dorlavex.Master.Models.Solutions
 {
+    // Dorlavex.Master.Models holds model types of these names; this file works on the entities.
+    using Folder = Dorlavex.Master.Entities.Folder;
+    using UserFolder = Dorlavex.Master.Entities.UserFolder;
+
     /// <summary>
     /// Represents any Dorlavex Solution item.
     /// </summary>

@@ -20,6 +20,9 @@ using System.Web;
 
 namespace Dorlavex.Master.Models.Solutions
 {
+    // Dorlavex.Master.Models holds model types of these names; this file works on the entities.
+    using ProfileSetting = Dorlavex.Master.Entities.ProfileSetting;
+
     // ReSharper disable once ClassNeverInstantiated.Global
     internal abstract class SolutionProcessor
     {

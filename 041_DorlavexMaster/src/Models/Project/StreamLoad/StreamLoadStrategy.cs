@@ -29,8 +29,7 @@ internal class BatchStreamLoadStrategyFinanceBuilderDecorator : IStreamLoadStrat
         var dbConnection = databaseBuilder.BuildDbConnection;
         int equityId = Stream.GetEquityID(dbConnection);
         Logger logger = new(
-             new Stream.DoNothingLogDestination(),
-             prefix: null);
+             new Stream.DoNothingLogDestination());
 
         bool isRetainedEarningsMappingEnabled = databaseBuilder.DatabaseFeatures.FsRetainedEarningsMappingIsEnabled;
         var retainedEarningsBranchEntityRecords = RetainedEarningsStep.InsertRetainedEarningsEntities(
@@ -94,8 +93,7 @@ internal class BatchStreamLoadStrategyOptimizedFinanceBuilderDecorator : IStream
         // Sheet and Profit and Loss staging tables, so both must still exist.
         if (stream.Name == "Balance Sheet") {
             Logger logger = new(
-                new Stream.DoNothingLogDestination(),
-                prefix: null);
+                new Stream.DoNothingLogDestination());
 
             var dbConnection = databaseBuilder.BuildDbConnection;
             int equityId = Stream.GetEquityID(dbConnection);

@@ -8,6 +8,9 @@ using DatabaseMapping = Dorlavex.QueryModels.Mapping.DatabaseMapping;
 
 namespace Dorlavex.Master.Models.Solutions.Installation
 {
+    // Dorlavex.Master.Models holds model types of these names; this file works on the entities.
+    using Widget = Dorlavex.Master.Entities.Widget;
+
     /// <summary>
     /// This class transforms the widget such that it points to the saved object in the database, instead of the
     /// object in the solution file.
