@@ -4,7 +4,13 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Dorlavex.Master.Contexts;
+using Dorlavex.Master.Contexts.CustomActionsParameters;
+using Dorlavex.Master.Entities;
 using Dorlavex.Master.Helpers.CodeExecution;
+using Dorlavex.Master.Models;
+using Dorlavex.Tests.SyncServer;
+using Shared.CQS;
 using Dorlavex.SharedModels.CustomActions;
 using Shared.Sql.Connection;
 using Xunit;
@@ -60,7 +66,19 @@ namespace Dorlavex.Tests.MasterProject
             public void Set(string parameterName, object parameterValue) => Values[parameterName] = parameterValue?.ToString();
         }
 
+        private class ParameterContext : IParameterContext, ICommandHandler<IParameterUpdateCommand>
+        {
+            public List<Parameter> Created { get; } = new List<Parameter>();
+            public List<IParameterUpdateCommand> Updated { get; } = new List<IParameterUpdateCommand>();
+            public ICommandHandler<IParameterUpdateCommand> UpdateParameter => this;
+            public void Create(Parameter model, bool bypassSolutionLock = false) => Created.Add(model);
+            public void Handle(IParameterUpdateCommand command) => Updated.Add(command);
+        }
+
         private static string Run(string code, Parameters parameters = null, CancellationToken cancellationToken = default)
+            => Run(new DorlavexConnectCustomAction(parameters ?? new Parameters(), code), cancellationToken);
+
+        private static string Run(ICSharpCodePackage package, CancellationToken cancellationToken = default)
         {
             var engineType = typeof(ICSharpCodePackage).Assembly
                 .GetType("Dorlavex.Master.Helpers.CodeExecution.CSharpExecutionEngine`1", true)
@@ -68,7 +86,6 @@ namespace Dorlavex.Tests.MasterProject
             var engine = Activator.CreateInstance(engineType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
                 new object[] { null, null, new ApiFactory(), false }, null);
             var output = new List<string>();
-            var package = new DorlavexConnectCustomAction(parameters ?? new Parameters(), code);
             try
             {
                 engineType.GetMethod("Run").Invoke(engine, new object[] { package, cancellationToken, (OutputDelegate)(o => output.Add(o)) });
@@ -94,6 +111,31 @@ namespace Dorlavex.Tests.MasterProject
 
             Assert.Equal("123 North", output);
             Assert.Equal("True", parameters.Values["Done"]);
+        }
+
+        [Fact]
+        public void A_custom_action_reads_and_writes_its_stored_parameters()
+        {
+            var context = new ParameterContext();
+            var stored = new InMemoryDbSet<EFParameter>(
+                new EFParameter { ID = 1, CustomActionID = 7, Name = "Region", Type = "Text", Value = "North" },
+                new EFParameter { ID = 2, CustomActionID = 7, Name = "When", Type = "Date Time", Value = null },
+                new EFParameter { ID = 3, CustomActionID = 8, Name = "Region", Type = "Text", Value = "West" });
+            var when = new DateTime(2024, 3, 1, 13, 30, 0);
+            var action = GeneralCSharpCustomAction.FromCustomAction(7, stored, context, new Dictionary<string, object>(),
+                "Output(Parameter.Get(\"Region\"));\n" +
+                "Parameter.Set(\"Region\", \"South\");\n" +
+                "Parameter.Set(\"When\", new DateTime(2024, 3, 1, 13, 30, 0));\n" +
+                "Parameter.Set(\"Count\", 5);");
+
+            Assert.Equal("North", Run(action));
+
+            Assert.Equal(new[] { "Region", "When" }, context.Updated.Select(c => c.InboundModel.Name));
+            Assert.Equal("South", context.Updated[0].InboundModel.Value);
+            Assert.Equal(when, DateTime.Parse(context.Updated[1].InboundModel.Value));
+            Assert.All(context.Updated, c => Assert.Equal(7, c.InboundModel.CustomActionID));
+            var created = Assert.Single(context.Created);
+            Assert.Equal(("Count", "Text", "5", 7), (created.Name, created.Type, created.Value, created.CustomActionID));
         }
 
         [Fact]
