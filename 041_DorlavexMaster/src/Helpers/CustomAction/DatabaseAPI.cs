@@ -44,7 +44,7 @@ namespace Dorlavex.Master.Helpers.CustomAction
 
 			var buildRequest = new DatabaseBuild.BuildRequest(databaseID, Constants.DatabaseBuildRequestType.ON_DEMAND);
 			// Nothing is queued unless the lookup above succeeded.
-			MasterContext.HangfireQueueBuild(MasterContext.Organisation.Subdomain_, buildRequest, Models.BuildRequestOptions.Default, false);
+			MasterContext.HangfireQueueBuild(MasterContext.Organisation.Subdomain.GetValueOrDefault(), buildRequest, Models.BuildRequestOptions.Default, false);
 		}
 	}
 }

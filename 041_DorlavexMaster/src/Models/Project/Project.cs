@@ -449,7 +449,7 @@ namespace Dorlavex.Master.Models.Project
             // is cast to SummaryType, even one with no named value.
             return Options.MaybeGet(DesignOptions.IndexingTypeOption)
                 .Bind(s => s.MaybeParseInt())
-                .Bind(i => (SummaryType)i)
+                .Map(i => (SummaryType)i)
                 .GetValueOrDefault(defaultIndexType);
         }
 
