@@ -7,7 +7,6 @@ using CSharpFunctionalExtensions;
 using Shared.EF.Context;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Constants;
-using Dorlavex.Master.Models.Connectors;
 using Dorlavex.Master.PostSyncActions;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
 using Dorlavex.Sync.Entities;
@@ -21,6 +20,9 @@ using System.Web;
 
 namespace Dorlavex.Master.Models.Solutions
 {
+    // Dorlavex.Master.Models holds model types of these names; this file works on the entities.
+    using ProfileSetting = Dorlavex.Master.Entities.ProfileSetting;
+
     // ReSharper disable once ClassNeverInstantiated.Global
     internal abstract class SolutionProcessor
     {
@@ -221,7 +223,7 @@ namespace Dorlavex.Master.Models.Solutions
             var connectorRepository = new ConnectorRepository(MasterContext.MasterEntities);
             // Parameters are updated through the edit repository after the connector exists, since
             // that repository loads it by ID.
-            var toUpdate = connectorRepository.GetForEditing((ConnectorId)connectorModel.ID);
+            var toUpdate = connectorRepository.GetForEditing(ConnectorId.From(connectorModel.ID));
             toUpdate.Value.UpdateParameters(solutionConnectorTemplate.Parameters);
             connectorRepository.Save(toUpdate.Value);
         }
