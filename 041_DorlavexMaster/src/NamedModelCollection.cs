@@ -15,6 +15,8 @@ namespace Dorlavex.Master
     {
         protected List<T> _items = new List<T>();
 
+        public void Clear() => _items.Clear();
+
         protected abstract int IndexById(T item);
 
         protected abstract int IndexByName(T item);

@@ -1,4 +1,5 @@
 using System;
+using CSharpFunctionalExtensions;
 
 namespace Dorlavex.ETL.SyncSources
 {
@@ -20,6 +21,9 @@ namespace Dorlavex.ETL.SyncSources
         public SyncItemName Name { get; private set; }
 
         public SyncItemType Type { get; }
+
+        /// <summary>Where the item came from (a view, the sync client, an API...), when that is known.</summary>
+        public Maybe<SyncItemOrigin> Origin { get; protected set; } = Maybe<SyncItemOrigin>.None;
 
         /// <summary>
         /// True once UpdateByExample has changed the item, so that saving writes it back.

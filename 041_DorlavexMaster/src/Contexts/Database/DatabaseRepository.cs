@@ -21,6 +21,7 @@ using Shared.ContextHelpers;
 using Shared.EventBus;
 using Shared.Exceptions;
 using Shared.Logging.Logger.ApplicationErrors;
+using Shared.FunctionalExtensions;
 using Shared.Sql.Connection;
 using Entities = Dorlavex.Master.Entities;
 using Models = Dorlavex.Master.Models;

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Dorlavex.Database;
 using static Dorlavex.Database.Constants;
+using CSharpFunctionalExtensions;
 using Shared.Extensions;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models.Solutions.Installation;
 using Dorlavex.Master.PostSyncActions;
 using Dorlavex.QueryModels;
+using SourceType = Dorlavex.ETL.SyncSources.SourceType;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Server.ItemData;
 using Shared.EF.Context;
