@@ -24,7 +24,7 @@ namespace TelsaTra.Pages
             // Without elevation, the same executable is relaunched with the "runas" verb. The verb
             // only takes effect with UseShellExecute set. Answering "No" continues to the next
             // page without elevation.
-            if (!InstallerLib.Utilities.IsAdmin())
+            if (!global::InstallerLib.Utilities.IsAdmin())
             {
                 MessageBoxButton btn = MessageBoxButton.YesNo;
                 var result = ModernDialog.ShowMessage("This installer requires administrator permissions. Would you like to restart with these permissions?", "Restart Installer?", btn);
@@ -64,7 +64,7 @@ namespace TelsaTra.Pages
             window.RemoveFollowingLinks();
 
             TextBlock_Welcome.Text = "Welcome to the EDA Install Wizard";
-            TextBlock_Description.Text = "This wizard will guide you through the installation of EDA 24.4.9.2.\n\nIt is recommended that you close all other applications before starting the installation procedure.\n\n" + string.Format("{0} {1} requires .NET Framework v4.6.2 or higher, IIS {2} or higher and certain IIS components. During installation, this wizard will check for these software components.", "EDA", "24.4.9.2", InstallerLib.Utilities.Constants.VERSIONS.MINIMUM_IIS_VERSION) + "\n\nClick Next to continue.";
+            TextBlock_Description.Text = "This wizard will guide you through the installation of EDA 24.4.9.2.\n\nIt is recommended that you close all other applications before starting the installation procedure.\n\n" + string.Format("{0} {1} requires .NET Framework v4.6.2 or higher, IIS {2} or higher and certain IIS components. During installation, this wizard will check for these software components.", "EDA", "24.4.9.2", global::InstallerLib.Utilities.Constants.VERSIONS.MINIMUM_IIS_VERSION) + "\n\nClick Next to continue.";
         }
         #endregion "Events"
     }
