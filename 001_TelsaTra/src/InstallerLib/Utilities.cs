@@ -23,7 +23,7 @@ namespace InstallerLib
             public static class VERSIONS
             {
                 public static readonly Version MINIMUM_IIS_VERSION = new Version(8, 0);
-                public static readonly Version MINIMUM_SQL_SERVER_VERSION = new Version(11, 0);
+                public static readonly Version MINIMUM_SQL_SERVER_VERSION = new Version(12, 0);
             }
 
             public static class PREREQUISITES
