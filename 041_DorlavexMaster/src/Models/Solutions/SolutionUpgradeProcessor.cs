@@ -7,11 +7,9 @@ using Dorlavex.Master.Contexts.Internal.Interfaces;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models.Solutions.Installation;
 using Dorlavex.Master.PostSyncActions;
-using Dorlavex.Master.SolutionModels;
 using Dorlavex.QueryModels;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Server.ItemData;
-using Dorlavex.Master.SolutionModels.Enums;
 using Shared.EF.Context;
 using Shared.Exceptions;
 using Shared.Extensions;
@@ -343,7 +341,7 @@ namespace Dorlavex.Master.Models.Solutions
 
                     // Parameters are synced even when the version was unchanged, because they are
                     // stored apart from the version.
-                    UpdateConnectorParameters(connectorRepository, (ConnectorId)connectorEntity.ID, templateConnector.Parameters);
+                    UpdateConnectorParameters(connectorRepository, ConnectorId.From(connectorEntity.ID), templateConnector.Parameters);
                 }
             }
 
