@@ -4,8 +4,13 @@ namespace TelsaTra.Controller
     /// The licence and user counts of a master database: read from the existing one, and the values entered for the
     /// new one. The licence values stay as the text entered; the user counts are the users the database holds now.
     /// </summary>
-    public class DorlavexMasterDetails
+    public class DorlavexMasterDetails : DorlavexAppDbDetails
     {
+        public DorlavexMasterDetails()
+        {
+            Type = AppDatabaseType.Master;
+        }
+
         public string LicenceCompanyName { get; set; }
         public string LicenceUserCount { get; set; }
         public string LicenceViewerCount { get; set; }

@@ -20,7 +20,7 @@ namespace InstallerLib
         }
 
         /// <summary>The installed IIS version, or null when IIS isn't installed.</summary>
-        public static Version GetIISVersion()
+        private static Version GetIISVersion()
         {
             using (var key = Registry.LocalMachine.OpenSubKey(InetStpKey))
             {

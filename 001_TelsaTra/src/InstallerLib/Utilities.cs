@@ -26,6 +26,18 @@ namespace InstallerLib
                 public static readonly Version MINIMUM_SQL_SERVER_VERSION = new Version(12, 0);
             }
 
+            public static class VALIDATION
+            {
+                /// <summary>The texts of the licence validation codes (041 LicenceHelper); {0}... take the parts after the code.</summary>
+                public static readonly Dictionary<string, string> Messages = new Dictionary<string, string>
+                {
+                    { "REQUIRED_IF_SETTING_LICENCE", "Required when setting a licence." },
+                    { "MUST_BE_NUMERIC", "Must be a number." },
+                    { "MUST_NOT_BE_NEGATIVE", "Must not be negative." },
+                    { "INSUFFICIENT_LICENCE_COUNT", "Must be at least {0}, the number of users already set up." }
+                };
+            }
+
             public static class PREREQUISITES
             {
                 public static readonly Dictionary<string, string> Titles = new Dictionary<string, string>

@@ -1,6 +1,6 @@
 using FirstFloor.ModernUI.Windows.Controls;
 using InstallerLib;
-using InstallerLib.Utilities;
+using static InstallerLib.Utilities;
 using TelsaTra.Controller;
 using System;
 using System.Collections;

@@ -26,7 +26,7 @@ namespace TelsaTra.Pages
     private static string CreateUserFriendlyValidationMessage(string message) {
       var messageSplit = message.Split(':');
       string messageTemplate;
-      if (!InstallerLib.Utilities.Constants.VALIDATION.Messages.TryGetValue(messageSplit[0], out messageTemplate))
+      if (!global::InstallerLib.Utilities.Constants.VALIDATION.Messages.TryGetValue(messageSplit[0], out messageTemplate))
       {
         messageTemplate = messageSplit[0];
       }
