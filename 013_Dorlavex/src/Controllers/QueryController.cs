@@ -690,7 +690,7 @@ namespace Dorlavex.Controllers
 
                     case "PDF":
 
-                        var workbook = CreateWorkbookExporter(queryResult, queryXml, databaseID, database, cachedDatabaseMetadata, timeoutChecker, WorkbookExportFileType.Pdf, truncateParagraphPropertyValues: true).Run().GetOutput();
+                        var workbook = CreateWorkbookExporter(queryResult, queryXml, databaseID, database, cachedDatabaseMetadata, timeoutChecker, WorkbookExportFileType.PDF, truncateParagraphPropertyValues: true).Run().GetOutput();
                         var pdfResult = File(workbook, "application/pdf", fileName + ".pdf");
 
                         metric
@@ -721,7 +721,7 @@ namespace Dorlavex.Controllers
                             throw new Exception(Language.YouCannotExportToXLSXWithMoreThan16384Columns);
                         }
                         // Create the Excel spreadsheet content
-                        var excelResult = CreateWorkbookExporter(queryResult, queryXml, databaseID, database, cachedDatabaseMetadata, timeoutChecker, WorkbookExportFileType.Xlsx).Run().GetOutput();
+                        var excelResult = CreateWorkbookExporter(queryResult, queryXml, databaseID, database, cachedDatabaseMetadata, timeoutChecker, WorkbookExportFileType.XLSX).Run().GetOutput();
                         var result2 = File(excelResult, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName + ".xlsx");
 
                         metric

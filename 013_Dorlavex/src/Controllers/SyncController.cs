@@ -415,8 +415,8 @@ namespace Dorlavex.Controllers
                 {
                     var buildSchedulerFactory = container.Resolve<IBuildSchedulerFactory>();
                     var databasesToBeBuilt = appContext.Master.Databases.GetAllReadyToBuildAfterSyncOfSource(sourceID);
-                    var scheduler = buildSchedulerFactory.Create(DatabaseBuildRequestType.BuildingAfterSync);
-                    var requests = databasesToBeBuilt.Select(database => new BuildRequest(database.ID, DatabaseBuildRequestType.BuildingAfterSync, new BuildRequestMetadata { BuildTriggerSourceID = sourceID }));
+                    var scheduler = buildSchedulerFactory.Create(DatabaseBuildRequestType.SCHEDULED_BY_SYNC);
+                    var requests = databasesToBeBuilt.Select(database => new BuildRequest(database.ID, DatabaseBuildRequestType.SCHEDULED_BY_SYNC, new BuildRequestMetadata { BuildTriggerSourceID = sourceID }));
                     scheduler.Schedule(requests, appContext);
                 }
             }

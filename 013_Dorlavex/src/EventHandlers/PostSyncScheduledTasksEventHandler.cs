@@ -110,12 +110,12 @@ namespace Dorlavex.EventHandlers
             try
             {
                 var databases = taskContext.Master.Databases.GetAllReadyToBuildAfterSyncOfSource(syncEndEvent.SourceID);
-                var buildScheduler = BuildSchedulerFactory.Create(DatabaseBuildRequestType.AfterSourceSync);
+                var buildScheduler = BuildSchedulerFactory.Create(DatabaseBuildRequestType.SCHEDULED_BY_SYNC);
                 // Select is lazy, so BuildRequest objects are only created when the scheduler
                 // enumerates them. Every request carries the triggering source ID.
                 var buildRequests = databases.Select(database => new BuildRequest(
                     database.ID, 
-                    DatabaseBuildRequestType.AfterSourceSync, 
+                    DatabaseBuildRequestType.SCHEDULED_BY_SYNC, 
                     new BuildRequestMetadata{BuildTriggerSourceID = syncEndEvent.SourceID}
                     ));
 

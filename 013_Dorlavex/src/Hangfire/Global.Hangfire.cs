@@ -332,7 +332,7 @@ namespace Dorlavex.Hangfire
                     // Send a signal to indicate the build is done and whether it has succeeded or not.
                     HubNotification<DatabaseBuildHub>.Send(new DatabaseBuildNotification(databaseId, buildResult, estimatedEndTime), groupName);
 
-                    if (buildResult.Status == BuildStatus.Successful)
+                    if (buildResult.Status == BuildStatus.Success)
                     {
                         // Dependants are refreshed only when the build added new history. A
                         // successful build without new history leaves views, favourites and

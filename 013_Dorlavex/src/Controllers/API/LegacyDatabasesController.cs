@@ -91,7 +91,7 @@ public class LegacyDatabasesController : BaseApiController
 
         var createdVersion = VersionCreationContext.CreateIfUnique(incomingVersion, false);
 
-        var buildRequest = new BuildRequest(databaseID, DatabaseBuildRequestType.MetadataAndData);
+        var buildRequest = new BuildRequest(databaseID, DatabaseBuildRequestType.ON_DEMAND);
         var options = new BuildRequestOptions(logDataConversionWarnings);
 
         
@@ -112,7 +112,7 @@ public class LegacyDatabasesController : BaseApiController
         var options = new BuildRequestOptions(logDataConversionWarnings);
         foreach (var databaseID in databaseIDs)
         {
-            var buildRequest = new BuildRequest(databaseID, DatabaseBuildRequestType.MetadataAndData);
+            var buildRequest = new BuildRequest(databaseID, DatabaseBuildRequestType.ON_DEMAND);
             BuildJobService.QueueBuildSynchronously(SubdomainProvider.Subdomain, buildRequest, options, true);
         }
     }

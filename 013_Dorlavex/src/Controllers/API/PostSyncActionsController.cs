@@ -2,7 +2,6 @@ using Dorlavex.Master;
 using Dorlavex.Master.Helpers.QueryPlan;
 using Dorlavex.Master.PostSyncActions;
 using Dorlavex.Master.PostSyncActions.CreateOrUpdate;
-using Dorlavex.Master.PostSyncActions.Execution;
 using Dorlavex.Master.PostSyncActions.Logs;
 using Dorlavex.Master.PostSyncActions.Read;
 using Dorlavex.Master.PostSyncActions.Revert;

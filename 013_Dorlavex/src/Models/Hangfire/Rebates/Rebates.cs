@@ -239,8 +239,8 @@ namespace Dorlavex.Models.Hangfire.Rebates
 		private void ScheduleDatabaseBuilds(Dorlavex.AppContext appContext, int sourceDatabaseId, List<int> scheduledDatabaseIds)
 		{
 			var databasesScheduledFor = GetDatabasesToBuild(scheduledDatabaseIds, appContext, sourceDatabaseId);
-			var scheduler = BuildSchedulerFactory.Create(Dorlavex.Master.Constants.DatabaseBuildRequestType.Rebates);
-			var buildRequests = databasesScheduledFor.Select(database => new Dorlavex.Master.Helpers.DatabaseBuild.BuildRequest(database.ID, Dorlavex.Master.Constants.DatabaseBuildRequestType.Rebates));
+			var scheduler = BuildSchedulerFactory.Create(Dorlavex.Master.Constants.DatabaseBuildRequestType.SCHEDULED_BY_REBATES);
+			var buildRequests = databasesScheduledFor.Select(database => new Dorlavex.Master.Helpers.DatabaseBuild.BuildRequest(database.ID, Dorlavex.Master.Constants.DatabaseBuildRequestType.SCHEDULED_BY_REBATES));
 
 			scheduler.Schedule(buildRequests, appContext);
 		}

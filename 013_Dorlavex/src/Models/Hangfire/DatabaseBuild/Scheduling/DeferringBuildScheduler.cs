@@ -74,7 +74,7 @@ namespace Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling
             // servers were grouped.
             foreach (var deferral in buildDeferrals.OrderBy(deferral => deferral.DatabaseId))
             {
-                var buildRequest = new BuildRequest(deferral.DatabaseId, DatabaseBuildRequestType.ScheduledDatabaseBuild);
+                var buildRequest = new BuildRequest(deferral.DatabaseId, DatabaseBuildRequestType.SCHEDULED_BY_TIME);
                 _enqueueStrategy.Apply(Subdomain.Create(deferral.Subdomain), buildRequest, deferral.EnqueueAt);
             }
         }
