@@ -3,12 +3,14 @@
 // dictionary. A request the chain answers itself (a middleware that does not call on) ends there.
 // The start-up class comes from the appSetting owin:appStartup ("Namespace.Type, Assembly"), else an assembly's
 // [OwinStartup], else a class named Startup in a namespace named after its assembly; owin:AutomaticAppStartup=false
-// turns the host off.
+// turns the host off. The user the chain sets (server.User) becomes HttpContext.User; what middlewares hand to
+// server.OnSendingHeaders runs at EndRequest, after the handler, while the response is still buffered.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
+using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
@@ -51,6 +53,7 @@ namespace Microsoft.Owin.Host.SystemWeb
             }
             var helper = new EventHandlerTaskAsyncHelper((sender, e) => RunPipeline(((HttpApplication)sender)));
             context.AddOnAuthenticateRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
+            context.EndRequest += (sender, e) => RunSendingHeaders(((HttpApplication)sender).Context);
         }
 
         public void Dispose()
@@ -114,6 +117,11 @@ namespace Microsoft.Owin.Host.SystemWeb
             var reachedEnd = false;
             environment[EndMarkerKey] = new Action(() => reachedEnd = true);
             await _app(environment);
+            if (environment.TryGetValue("server.User", out var user) && user is IPrincipal principal && principal != httpContext.User)
+            {
+                httpContext.User = principal;
+                Thread.CurrentPrincipal = principal;
+            }
             if (environment.TryGetValue("owin.ResponseStatusCode", out var code) && code is int statusCode)
             {
                 httpContext.Response.StatusCode = statusCode;
@@ -152,10 +160,39 @@ namespace Microsoft.Owin.Host.SystemWeb
                 // Mono's System.Web has no HttpResponse.ClientDisconnectedToken: the call is never cancelled.
                 ["owin.CallCancelled"] = CancellationToken.None,
                 ["server.User"] = httpContext.User,
+                ["server.OnSendingHeaders"] = new Action<Action<object>, object>((callback, state) => SendingHeaders(httpContext).Add(() => callback(state))),
                 ["System.Web.HttpContextBase"] = new HttpContextWrapper(httpContext),
             };
             httpContext.Items[EnvironmentKey] = environment;
             return environment;
+        }
+
+        private const string SendingHeadersKey = "Microsoft.Owin.Host.SystemWeb.OnSendingHeaders";
+
+        private static List<Action> SendingHeaders(HttpContext httpContext)
+        {
+            if (!(httpContext.Items[SendingHeadersKey] is List<Action> callbacks))
+            {
+                callbacks = new List<Action>();
+                httpContext.Items[SendingHeadersKey] = callbacks;
+            }
+            return callbacks;
+        }
+
+        // Runs the callbacks last registered first (as Katana does), with the handler's status code in the environment.
+        private static void RunSendingHeaders(HttpContext httpContext)
+        {
+            if (!(httpContext.Items[SendingHeadersKey] is List<Action> callbacks) || !(httpContext.Items[EnvironmentKey] is IDictionary<string, object> environment))
+            {
+                return;
+            }
+            httpContext.Items.Remove(SendingHeadersKey);
+            environment["owin.ResponseStatusCode"] = httpContext.Response.StatusCode;
+            for (var i = callbacks.Count - 1; i >= 0; i--)
+            {
+                callbacks[i]();
+            }
+            httpContext.Response.StatusCode = (int)environment["owin.ResponseStatusCode"];
         }
 
         // The end of the chain tells the module the request goes on into System.Web.

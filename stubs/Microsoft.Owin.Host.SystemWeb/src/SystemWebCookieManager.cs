@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Owin.Host.SystemWeb.SystemWebCookieManager: reads and deletes cookies through System.Web.
+// Stand-in for Microsoft.Owin.Host.SystemWeb.SystemWebCookieManager: reads, writes and deletes cookies through System.Web.
 using System.Web;
 using Microsoft.Owin.Infrastructure;
 
@@ -10,6 +10,23 @@ namespace Microsoft.Owin.Host.SystemWeb
         {
             var httpContext = context.Get<HttpContextBase>("System.Web.HttpContextBase");
             return httpContext?.Request.Cookies[key]?.Value;
+        }
+
+        public void AppendResponseCookie(IOwinContext context, string key, string value, CookieOptions options)
+        {
+            var httpContext = context.Get<HttpContextBase>("System.Web.HttpContextBase");
+            var cookie = new HttpCookie(key, value)
+            {
+                Path = options?.Path ?? "/",
+                Domain = options?.Domain,
+                Secure = options?.Secure ?? false,
+                HttpOnly = options?.HttpOnly ?? false
+            };
+            if (options?.Expires != null)
+            {
+                cookie.Expires = options.Expires.Value;
+            }
+            httpContext?.Response.Cookies.Add(cookie);
         }
 
         public void DeleteCookie(IOwinContext context, string key, CookieOptions options)

@@ -9,7 +9,6 @@ namespace Microsoft.Owin.Security.Cookies
         public CookieAuthenticationOptions()
             : base(CookieAuthenticationDefaults.AuthenticationType)
         {
-            CookieName = CookieAuthenticationDefaults.CookiePrefix + CookieAuthenticationDefaults.AuthenticationType;
             ExpireTimeSpan = TimeSpan.FromDays(14);
             SlidingExpiration = true;
         }

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Owin.Security.IAuthenticationManager: records sign-in, sign-out and challenge requests in
-// the OWIN environment for the authentication middlewares, and asks them (none here) for identities.
+// the OWIN environment for the authentication middlewares, and asks them for identities.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
@@ -63,10 +64,12 @@ namespace Microsoft.Owin.Security
             set => _context.Set("security.Challenge", value);
         }
 
-        // Identities come from authentication middlewares; the stand-in ones read none, so there is no result.
+        // Identities come from the authentication middlewares of the chain: each one that ran put its reader into
+        // the environment's "security.Authenticate" entry (chained); none, or none of that type, gives no result.
         public Task<AuthenticateResult> AuthenticateAsync(string authenticationType)
         {
-            return Task.FromResult<AuthenticateResult>(null);
+            var authenticate = _context.Get<Func<string, Task<AuthenticateResult>>>("security.Authenticate");
+            return authenticate != null ? authenticate(authenticationType) : Task.FromResult<AuthenticateResult>(null);
         }
 
         public void SignIn(params ClaimsIdentity[] identities)
