@@ -192,7 +192,10 @@ namespace Microsoft.Owin.Host.SystemWeb
             {
                 callbacks[i]();
             }
-            httpContext.Response.StatusCode = (int)environment["owin.ResponseStatusCode"];
+            if (environment["owin.ResponseStatusCode"] is int statusCode && statusCode != httpContext.Response.StatusCode)
+            {
+                httpContext.Response.StatusCode = statusCode;
+            }
         }
 
         // The end of the chain tells the module the request goes on into System.Web.
