@@ -9,9 +9,7 @@ using Dorlavex.Cloud.Infrastructure.Aws;
 using Dorlavex.Cloud.Loggers.Unified;
 using Dorlavex.Cloud.Models;
 using Dorlavex.Cloud.Models.Users;
-using Dorlavex.Cloud.Properties;
 using Dorlavex.Master;
-using Dorlavex.Master.Abstractions.Usage;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Licencing;
 using Shared;
@@ -52,7 +50,7 @@ namespace Dorlavex.Cloud
             IAmazonSecurityTokenService securityTokenService = null
             )
         {
-            ConnectionString = Sql.AlterConnectionString(cloudConnectionString);
+            ConnectionString = Shared.Sql.Sql.AlterConnectionString(cloudConnectionString);
 
             if (!String.IsNullOrWhiteSpace(username))
             {

@@ -1,6 +1,7 @@
 using Amazon.Route53;
 using CSharpFunctionalExtensions;
 using Nito.AsyncEx;
+using Nito.AsyncEx.Synchronous;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -34,6 +35,7 @@ using Shared.App.Session;
 using Shared.EventBus;
 using Shared.Exceptions;
 using Shared.Extensions;
+using Shared.Extensions.Validation;
 using Shared.Helpers;
 using Shared.Helpers.FileSystem;
 using Shared.Models;
@@ -41,7 +43,6 @@ using Shared.PasswordGenerator;
 using Shared.Sql;
 using Shared.Validation;
 using NLog;
-using Dorlavex.Identity.OrganisationRead;
 using Database = Shared.Sql.Database;
 
 namespace Dorlavex.Cloud.Contexts
@@ -284,7 +285,7 @@ namespace Dorlavex.Cloud.Contexts
 
 					var sqlConnectionString = entity.SqlServer.ConnectionString("master");
 
-					foreach (var database in masterContext.DatabaseRepository.GetAll(includeDeleted: true))
+					foreach (var database in masterContext.DatabaseRepository.GetAll())
 					{
 						// The shared trial database is never dropped, whatever the case of its
 						// name. Both the database and its build database are dropped for every
@@ -356,7 +357,7 @@ namespace Dorlavex.Cloud.Contexts
 			try
 			{
 				// Master database access required to get reference to all databases, so drop user after
-				Sql.DropUser(entity.SqlServer.ConnectionString("master"), entity.UserName);
+				SQL.DropUser(entity.SqlServer.ConnectionString("master"), entity.UserName);
 			}
 			catch (Exception ex)
 			{
@@ -1519,7 +1520,7 @@ namespace Dorlavex.Cloud.Contexts
 					var dbServer = new SqlServerFacade(dbConnectionFactory, new SqlServerLoginService(dbConnectionFactory),
 						new MultiDatabaseUserSetUpService(dbConnectionFactory));
 
-					var databases = masterContext.DatabaseRepository.GetAll(includeDeleted: true);
+					var databases = masterContext.DatabaseRepository.GetAll();
 
 					new EtlNextGenUserInstallationService(organisation, credentialStore,
 						dbUserBuilder, dbServer).CreateOrUpdateEtlNextGenUser();
@@ -1552,7 +1553,7 @@ namespace Dorlavex.Cloud.Contexts
 			Logger.Info("Deleting the ETL SQL user {Username} for {subdomain}", username, subdomain);
 			try
 			{
-				Sql.DropUser(sqlConnectionString, username);
+				SQL.DropUser(sqlConnectionString, username);
 
 				Logger.Info("The ETL SQL user {Username} for {subdomain} was successfully deleted", username, subdomain);
 			}
@@ -1576,7 +1577,7 @@ namespace Dorlavex.Cloud.Contexts
 				Logger.Info("Deleting login {sqlUsername} for {organisation}", sqlUsername, subdomain);
 				try
 				{
-					Sql.DropUser(sqlConnectionString, sqlUsername);
+					SQL.DropUser(sqlConnectionString, sqlUsername);
 					Logger.Info("Deleted login {sqlUsername}", sqlUsername);
 				}
 				catch (Exception ex)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Dorlavex.Cloud.Entities;
 using Dorlavex.Cloud.Models;
-using Dorlavex.Cloud.Models.Helpers;
 using Shared.Exceptions;
 using Shared.Helpers;
 using Shared.Validation;

@@ -5,7 +5,7 @@ using Shared.Models;
 
 namespace Dorlavex.Cloud.Entities
 {
-    public class Organisation : IIdentifiable
+    public class Organisation : IIdentifiable, Dorlavex.Identity.IOrganisationDatabases
     {
         public int ID { get; set; }
         public Guid OrganisationUUID { get; set; }

@@ -1,10 +1,12 @@
+using Shared.Models;
+
 namespace Dorlavex.Cloud.Models.Organisations
 {
     /// <summary>
     /// The organisation details every organisation form carries, validated by
     /// OrganisationDetailsValidator.
     /// </summary>
-    public interface IOrganisationDetails
+    public interface IOrganisationDetails : IIdentifiable
     {
         string Name { get; set; }
 

@@ -40,16 +40,16 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 }
                 catch (System.Exception ex)
                 {
-                    CloudContext.LogException(ex, message: "Exception creating SQL user.", type: CloudConstants.UPGRADE, subdomain: query.Entity.Subdomain);
+                    CloudContext.LogException(ex, detail: "Exception creating SQL user.", component: CloudConstants.UPGRADE, subdomain: query.Entity.Subdomain);
                     return false;
                 }
             }
             else
             {
                 CloudContext.LogException(
-                    ex: new DatabaseAccessException((string)null),
-                    message: "Exception creating SQL user.",
-                    type: CloudConstants.UPGRADE,
+                    exception: new DatabaseAccessException((string)null),
+                    detail: "Exception creating SQL user.",
+                    component: CloudConstants.UPGRADE,
                     subdomain: query.Entity.Subdomain);
                 return false;
             }
@@ -115,16 +115,16 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 }
                 catch (System.Exception ex)
                 {
-                    CloudContext.LogException(ex, message: "Exception creating or upgrading CRM database.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                    CloudContext.LogException(ex, detail: "Exception creating or upgrading CRM database.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                     crmSuccess = false;
                 }
             }
             else
             {
                 CloudContext.LogException(
-                    ex: new DatabaseAccessException(entity.CRMDatabase),
-                    message: "Exception creating or upgrading CRM database.",
-                    type: CloudConstants.UPGRADE,
+                    exception: new DatabaseAccessException(entity.CRMDatabase),
+                    detail: "Exception creating or upgrading CRM database.",
+                    component: CloudConstants.UPGRADE,
                     subdomain: entity.Subdomain);
                 crmSuccess = false;
             }
@@ -151,16 +151,16 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 }
                 catch (System.Exception ex)
                 {
-                    CloudContext.LogException(ex, message: "Exception creating or upgrading master database.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                    CloudContext.LogException(ex, detail: "Exception creating or upgrading master database.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                     masterSuccess = false;
                 }
             }
             else
             {
                 CloudContext.LogException(
-                    ex: new DatabaseAccessException(entity.MasterDatabase),
-                    message: "Cannot create or update master database.",
-                    type: CloudConstants.UPGRADE,
+                    exception: new DatabaseAccessException(entity.MasterDatabase),
+                    detail: "Cannot create or update master database.",
+                    component: CloudConstants.UPGRADE,
                     subdomain: entity.Subdomain);
                 masterSuccess = false;
             }
@@ -178,16 +178,16 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 else
                 {
                     CloudContext.LogException(
-                        ex: new DatabaseAccessException(),
-                        message: "Could not install query engine.",
-                        type: CloudConstants.UPGRADE,
+                        exception: new DatabaseAccessException(),
+                        detail: "Could not install query engine.",
+                        component: CloudConstants.UPGRADE,
                         subdomain: entity.Subdomain);
                     masterSuccess = false;
                 }
             }
             catch (System.Exception ex)
             {
-                CloudContext.LogException(ex, message: "Exception installing query engine.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                CloudContext.LogException(ex, detail: "Exception installing query engine.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                 masterSuccess = false;
             }
 
@@ -212,7 +212,7 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 }
                 catch (System.Exception ex)
                 {
-                    CloudContext.LogException(ex, message: "Exception creating or upgrading rebates database.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                    CloudContext.LogException(ex, detail: "Exception creating or upgrading rebates database.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                     rebatesSuccess = false;
                 }
 
@@ -228,7 +228,7 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                     }
                     catch (System.Exception ex)
                     {
-                        CloudContext.LogException(ex, message: "Exception creating or upgrading rebates database.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                        CloudContext.LogException(ex, detail: "Exception creating or upgrading rebates database.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                         rebatesSuccess = false;
                     }
                 }
@@ -236,9 +236,9 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
             else
             {
                 CloudContext.LogException(
-                    ex: new DatabaseAccessException(entity.RebatesDatabase),
-                    message: "Cannot create or update rebates database.",
-                    type: CloudConstants.UPGRADE,
+                    exception: new DatabaseAccessException(entity.RebatesDatabase),
+                    detail: "Cannot create or update rebates database.",
+                    component: CloudConstants.UPGRADE,
                     subdomain: entity.Subdomain);
                 rebatesSuccess = false;
             }
@@ -266,16 +266,16 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers.Handlers
                 }
                 catch (System.Exception ex)
                 {
-                    CloudContext.LogException(ex, message: "Exception creating or upgrading sync database.", type: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
+                    CloudContext.LogException(ex, detail: "Exception creating or upgrading sync database.", component: CloudConstants.UPGRADE, subdomain: entity.Subdomain);
                     syncSuccess = false;
                 }
             }
             else
             {
                 CloudContext.LogException(
-                    ex: new DatabaseAccessException(entity.SyncDatabase),
-                    message: "Exception creating or upgrading sync database.",
-                    type: CloudConstants.UPGRADE,
+                    exception: new DatabaseAccessException(entity.SyncDatabase),
+                    detail: "Exception creating or upgrading sync database.",
+                    component: CloudConstants.UPGRADE,
                     subdomain: entity.Subdomain);
                 syncSuccess = false;
             }
