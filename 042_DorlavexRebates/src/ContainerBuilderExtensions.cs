@@ -45,7 +45,7 @@ public static class ContainerBuilderExtensions
                 throw new NotFoundException(typeof(IUser));
 
             return authorisationUser is AnonymousAuthorisationUser
-                ? new AnonymousRebatesUser()
+                ? (IUser)new AnonymousRebatesUser()
                 : User.FromAuthorisationUser(authorisationUser);
         }).As<IUser>().InstancePerLifetimeScope();
     }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dorlavex.Rebates.API.Logging;
 using Dorlavex.Rebates.Entities;
 using Dorlavex.Rebates.Helpers;
 using Dorlavex.Rebates.Models;
 using Shared.Exceptions;
 using Shared.Logging.Instrumentation;
+using Shared.Extensions;
 using Shared.Validation;
 using Message = Shared.Validation.Message;
 
@@ -40,7 +40,7 @@ namespace Dorlavex.Rebates.Contexts
             DeleteFromCalculationMasterHeader(model.ID);
             foreach (var ruleId in model.RebateIDs)
             {
-                Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(ruleId, model.ID, includeMutuallyExclusive: true, aggregateMustIncludes: true);
+                Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(ruleId, model.ID, deleteOnlyIfNoUnpostedTransactions: true, deleteOnlyIfNoPostedTransactions: true);
             }
 
             model.RebateIDs.Clear();
@@ -55,7 +55,7 @@ namespace Dorlavex.Rebates.Contexts
         public void CancelRebateLevelCalculation(Calculation model, int rebateID)
         {
             DeleteFromCalculationMasterHeader(model.ID);
-            Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(rebateID, model.ID, includeMutuallyExclusive: true, aggregateMustIncludes: true);
+            Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(rebateID, model.ID, deleteOnlyIfNoUnpostedTransactions: true, deleteOnlyIfNoPostedTransactions: true);
             model.RebateIDs.Clear();
             Update(model);
         }
@@ -510,7 +510,7 @@ namespace Dorlavex.Rebates.Contexts
             // With a yearly bracket, the total period must end before one year after the start of
             // the cumulative period that contains its start. Example: cumulative start 2023-04-01
             // and total end 2024-04-01 is rejected; total end 2024-03-31 passes.
-            if (bracketHeader.BracketPeriodID == (byte)RebateBracketPeriod.Year && totalPeriodCalculationEndDate >= currentCumulativePeriodStart.AddYears(1))
+            if (bracketHeader.BracketPeriodID == (byte)Dorlavex.Rebates.Domain.Entities.BracketPeriodType.Year && totalPeriodCalculationEndDate >= currentCumulativePeriodStart.AddYears(1))
             {
                 return CalculationValidationResult.CalculationPeriodCanNotSpanMoreThan12MonthsIfCumulativePeriodIsYear;
             }

@@ -43,7 +43,7 @@ namespace Dorlavex.Rebates.Contexts
                     var masterHeaderId = masterHeader.ID;
                     var headerEntity = Rebates.Rebate.GetEntityByID(masterHeaderId);
                     Rebates.Entities.AddAuditLogForRebate(headerEntity, true);
-                    Rebates.Bracket.DeleteAllForRebate(masterHeaderId);
+                    Rebates.Bracket.DeleteAllForRebate(masterHeaderId, false);
                     var bracketHeaderEntity = headerEntity.RBTMasterDetails.SingleOrDefault()?.RBTBracketHeader;
                     if (bracketHeaderEntity != null) {
                         Rebates.Entities.RBTBracketHeaders.Remove(bracketHeaderEntity);

@@ -386,7 +386,7 @@ namespace Dorlavex.Rebates.Contexts
                 var newBracketDetail = new RBTBracketDetail();
                 // ID and MasterDetailID are excluded so each copied detail gets a new key and is
                 // linked to the target's master detail.
-                newBracketDetail.CopyProperties(bracketDetail, excludedProperties: new[] { nameof(RBTBracketDetail.ID), nameof(RBTBracketDetail.MasterDetailID) });
+                newBracketDetail.CopyProperties(bracketDetail, readOnlyProperties: new[] { nameof(RBTBracketDetail.ID), nameof(RBTBracketDetail.MasterDetailID) });
                 newBracketDetail.MasterDetailID = targetBracket.RBTMasterDetail.ID;
                 newBracketDetail.RBTBracketHeader = targetBracket;
                 targetBracket.RBTBracketDetails.Add(newBracketDetail);
@@ -440,7 +440,7 @@ namespace Dorlavex.Rebates.Contexts
         {
             model.CopyProperties(
                 entity,
-                excludedMapping: ModelToRBTMasterHeaderPropertiesMap.Reverse());
+                modelToEntityPropertiesMap: ModelToRBTMasterHeaderPropertiesMap.Reverse());
 
             model.BasedOnDimension = entity.CalculationBasedOn?.MappedToName;
             model.PaymentFrequency = entity.PaymentFrequency == null ? (RebatePaymentFrequencyType?)null : (RebatePaymentFrequencyType)entity.PaymentFrequency;
@@ -453,8 +453,8 @@ namespace Dorlavex.Rebates.Contexts
 
             model.CopyProperties(
                 masterDetail,
-                excludedProperties: new[] { nameof(Rebate.ID) },
-                excludedMapping: ModelToRBTMasterDetailsPropertiesMap.Reverse());
+                readOnlyProperties: new[] { nameof(Rebate.ID) },
+                modelToEntityPropertiesMap: ModelToRBTMasterDetailsPropertiesMap.Reverse());
 
             model.PayToDimension = masterDetail.BasedOn?.MappedToName;
 
@@ -466,8 +466,8 @@ namespace Dorlavex.Rebates.Contexts
             var bracketHeader = masterDetail.RBTBracketHeader;
             model.CopyProperties(
                 bracketHeader,
-                excludedProperties: new[] { nameof(Rebate.ID) },
-                excludedMapping: ModelToRBTBracketHeaderPropertiesMap.Reverse());
+                readOnlyProperties: new[] { nameof(Rebate.ID) },
+                modelToEntityPropertiesMap: ModelToRBTBracketHeaderPropertiesMap.Reverse());
             model.BracketBasis = bracketHeader.BracketBasis?.MappedToName;
             model.BracketPeriod = (CumulativePeriodType)bracketHeader.BracketPeriodID;
             model.CalculationMethod = (BracketCalculationMethod)bracketHeader.CalculationMethodID;
@@ -509,8 +509,8 @@ namespace Dorlavex.Rebates.Contexts
             var setup = Rebates.Entities.RBTSetups.Find(model.ProjectID);
             entity.CopyProperties(
                 model,
-                excludedProperties: ReadOnlyProperties,
-                excludedMapping: ModelToRBTMasterHeaderPropertiesMap);
+                readOnlyProperties: ReadOnlyProperties,
+                modelToEntityPropertiesMap: ModelToRBTMasterHeaderPropertiesMap);
 
             entity.CalculationBasedOn = Rebates.MappingHelper.GetOrCreateMapping(setup.DatabaseId, model.BasedOnDimension, "BRANCH");
             entity.PaymentFrequency = (byte?)model.PaymentFrequency;
@@ -527,8 +527,8 @@ namespace Dorlavex.Rebates.Contexts
 
             detail.CopyProperties(
                 model,
-                excludedProperties: ReadOnlyProperties,
-                excludedMapping: ModelToRBTMasterDetailsPropertiesMap);
+                readOnlyProperties: ReadOnlyProperties,
+                modelToEntityPropertiesMap: ModelToRBTMasterDetailsPropertiesMap);
 
             // With no pay-to dimension, the mapping is cleared and the plain PayToCode is stored
             // in the link field instead.
@@ -762,8 +762,8 @@ namespace Dorlavex.Rebates.Contexts
             model.RetrospectiveType = model.IsRetrospective ? RetrospectiveType.Full : RetrospectiveType.None;
             bracketHeader.CopyProperties(
                 model,
-                excludedProperties: ReadOnlyProperties,
-                excludedMapping: ModelToRBTBracketHeaderPropertiesMap);
+                readOnlyProperties: ReadOnlyProperties,
+                modelToEntityPropertiesMap: ModelToRBTBracketHeaderPropertiesMap);
             SetBracketDetails(model, bracketHeader);
         }
 

@@ -97,7 +97,7 @@ namespace Dorlavex.Rebates.Contexts
                     if (unpostedCalculation != null)
                     {
                         //Delete all unposted transactions including the unposted header
-                        Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(rebateID, unpostedCalculation.ID, unpostedContext: true, logErrorsContext: true);
+                        Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(rebateID, unpostedCalculation.ID, deleteOnlyIfNoUnpostedTransactions: true, deleteOnlyIfNoPostedTransactions: true);
                     }
                 }
             }

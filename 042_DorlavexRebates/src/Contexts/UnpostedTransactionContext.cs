@@ -1,11 +1,10 @@
 using Dorlavex.Rebates.Entities;
-using Shared.Entities;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
 using Shared.Extensions;
 using System.Linq;
 using System.Collections.Generic;
-using Dorlavex.Constants.Rebates;
+using static Dorlavex.Constants.Rebates;
 using Dorlavex.Rebates.Models;
 
 namespace Dorlavex.Rebates.Contexts

@@ -12,7 +12,7 @@ namespace Dorlavex.Rebates.Entities
         /// On an unsaved calculation, ID is still 0, so the foreign key relies on the relationship
         /// fixup.
         /// </summary>
-        public static void AddLogEntry(this RBTCalculation calculation, string status, int? ruleId)
+        public static void AddLogEntry(this RBTCalculation calculation, string status, int? ruleId = null)
         {
             calculation.RBTCalculationLogs.Add(new RBTCalculationLog
             {

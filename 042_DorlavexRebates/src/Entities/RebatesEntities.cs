@@ -56,9 +56,23 @@ namespace Dorlavex.Rebates.Entities
         /// so audit entries then fail when the user ID is read.
         /// </summary>
         public RebatesEntities(string entityConnectionString, User user)
-            : base(entityConnectionString)
+            : base(ProviderConnectionString(entityConnectionString))
         {
             _user = user;
+        }
+
+        /// <summary>
+        /// Takes either a plain SQL connection string or an entity connection string
+        /// (metadata=...;provider connection string=...); the model is code-first, so only the
+        /// provider connection string is used.
+        /// </summary>
+        private static string ProviderConnectionString(string connectionString)
+        {
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+
+            return builder.ContainsKey("provider connection string")
+                ? (string)builder["provider connection string"]
+                : connectionString;
         }
 
         public IDbEntityEntryWrapper WrappedEntry(object entity) => new DbEntityEntryWrapper(Entry(entity));

@@ -9,6 +9,7 @@ namespace Dorlavex.Rebates.Helpers
     using Dorlavex.Rebates.Models;
     using Shared;
     using Shared.Extensions;
+    using Shared.Sql.Connection;
 
     /// <summary>
     /// Helper for reading the Cube.
@@ -81,7 +82,7 @@ namespace Dorlavex.Rebates.Helpers
                 var entitytable = $"Entity_{dimensionID}".QuoteIdentifier();
                 var query = $"select {catcolumn} from {entitytable} where [LinkField] = @entityCode";
                 // The result is cached whatever it is, including the default when no row matches.
-                cubeConnection.TryStringOrDefault(query, out string value, parameters: new SqlParameter("@entityCode", entityCode));
+                new WrappedSqlConnection(cubeConnection).TryStringOrDefault(query, out string value, parameters: new SqlParameter("@entityCode", entityCode));
                 this.CachedEntityValues[key] = value;
                 return this.CachedEntityValues[key];
             }
@@ -176,7 +177,7 @@ namespace Dorlavex.Rebates.Helpers
                 var catcolumn = $"Cat_{categoryID}".QuoteIdentifier();
                 var entitytable = $"Entity_{dimensionID}".QuoteIdentifier();
                 var query = $"select {catcolumn} from {entitytable} where [LinkField] = @entityCode";
-                cubeConnection.TryStringOrDefault(query, out string value, parameters: new SqlParameter("@entityCode", entityCode));
+                new WrappedSqlConnection(cubeConnection).TryStringOrDefault(query, out string value, parameters: new SqlParameter("@entityCode", entityCode));
                 return value;
             }
         }
@@ -220,13 +221,13 @@ namespace Dorlavex.Rebates.Helpers
         private static Property.DataType GetBranchFormatDataType(SqlConnection cubeConnection, int dimensionID)
         {
             // A null Format falls back to zero before the cast to the data type.
-            return (Property.DataType)(cubeConnection.IntegerOrDefault("select [Format] from [Branch] where [ID] = @dimensionID", new SqlParameter("@dimensionID", dimensionID)) ?? 0);
+            return (Property.DataType)(new WrappedSqlConnection(cubeConnection).IntegerOrDefault("select [Format] from [Branch] where [ID] = @dimensionID", new SqlParameter("@dimensionID", dimensionID)) ?? 0);
         }
 
         private static int GetCategoryID(SqlConnection cubeConnection, int dimensionID)
         {
             // The lowest category ID is the one used; zero means the dimension has no categories.
-            return cubeConnection.Integer("select isnull(min([ID]), 0) from [CategoryType] where [BranchID] = @dimensionID",
+            return new WrappedSqlConnection(cubeConnection).Integer("select isnull(min([ID]), 0) from [CategoryType] where [BranchID] = @dimensionID",
                 new SqlParameter("@dimensionID", dimensionID));
         }
 

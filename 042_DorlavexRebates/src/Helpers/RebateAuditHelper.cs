@@ -73,7 +73,7 @@ namespace Dorlavex.Rebates.Helpers
 				AmountsPer = rebate.RBTMasterDetail.RBTBracketHeader != null ? Enum.GetName(typeof(BracketPeriodType), rebate.RBTMasterDetail.RBTBracketHeader.BracketPeriodID) : null,
 				CumulativePeriodStart = rebate.RBTMasterDetail.RBTBracketHeader?.CumulativePeriodStart,
 				CalculationMethod = rebate.RBTMasterDetail.RBTBracketHeader != null ? Enum.GetName(typeof(BracketCalculationMethod), rebate.RBTMasterDetail.RBTBracketHeader.CalculationMethodID) : null,
-				CalculationType = rebate.RBTMasterDetail.RBTBracketHeader?.CalculationTypeID == 0 ? Enum.GetName(typeof(CalculationType), CalculationType.ValueBasesAmount) : Enum.GetName(typeof(CalculationType), CalculationType.BasedVolumePercentage),
+				CalculationType = rebate.RBTMasterDetail.RBTBracketHeader?.CalculationTypeID == 0 ? Enum.GetName(typeof(Data.EnumTypes.CalculationType), Data.EnumTypes.CalculationType.ValueBasesAmount) : Enum.GetName(typeof(Data.EnumTypes.CalculationType), Data.EnumTypes.CalculationType.BasedVolumePercentage),
 				Calendar = rebate.RBTMasterDetail.RBTBracketHeader?.SeasonalCalendarID,
 				Brackets = rebate.RBTMasterDetail.RBTBracketHeader?.RBTBracketDetails != null ? rebate.RBTMasterDetail.RBTBracketHeader.RBTBracketDetails.OrderBy(bd=>bd.BracketFromAmount).ThenBy(bd=>bd.BracketToAmount).Select(bd =>
 				{
@@ -109,11 +109,11 @@ namespace Dorlavex.Rebates.Helpers
 			switch(bracketCalculationType)
 			{
 				case BracketCalculationType.ValuePeriodOverPeriod:
-					return Enum.GetName(typeof(PreviousPeriodType), PreviousPeriodType.SamePeriodLastYear);
+					return Enum.GetName(typeof(Data.EnumTypes.PreviousPeriodType), Data.EnumTypes.PreviousPeriodType.SamePeriodLastYear);
 				case BracketCalculationType.BasedVolumePercentage:
-					return Enum.GetName(typeof(PreviousPeriodType), PreviousPeriodType.LastYear);
+					return Enum.GetName(typeof(Data.EnumTypes.PreviousPeriodType), Data.EnumTypes.PreviousPeriodType.LastYear);
 				case BracketCalculationType.ValueBasesAmount:
-					return Enum.GetName(typeof(PreviousPeriodType), PreviousPeriodType.CurrentYearValue);
+					return Enum.GetName(typeof(Data.EnumTypes.PreviousPeriodType), Data.EnumTypes.PreviousPeriodType.CurrentYearValue);
 				// Unlisted types return null, which the serializer then leaves out of the record.
 				default:
 					return null;

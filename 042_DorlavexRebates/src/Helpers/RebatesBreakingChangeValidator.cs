@@ -8,7 +8,7 @@ using Dorlavex.Master.Helpers;
 using Dorlavex.Master.Models.Project;
 using Shared.Logging.Instrumentation;
 using Shared.Extensions;
-using Dorlavex.Rebates.Helpers.Settings;
+using Shared.Sql.Connection;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Abstractions.Settings;

@@ -22,8 +22,8 @@ namespace Dorlavex.Rebates.Helpers
                 metadata);
 
             helper.Process(
-                commandTimeout: (int)Timeout.TotalSeconds,
-                maxRows: int.MaxValue);
+                timeout: (int)Timeout.TotalSeconds,
+                resultsRowLimit: int.MaxValue);
 
             return helper.Result;
         }

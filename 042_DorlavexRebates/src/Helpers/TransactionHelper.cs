@@ -211,7 +211,7 @@ namespace Dorlavex.Rebates.Helpers
                     // Zero removes the bulk copy timeout, unlike the 300 second limit used for the
                     // other statements.
                     bulkCopy.BulkCopyTimeout = 0;                   // Infinity
-                    using (Tracing.ActivitySource.StartActivityWithMethodName("bulkCopy", "WriteToServer"))
+                    using (Tracing.StartActivityWithMethodName("bulkCopy", "WriteToServer"))
                     {
                         bulkCopy.WriteToServer(dataTable);
                     }
@@ -235,7 +235,7 @@ namespace Dorlavex.Rebates.Helpers
         /// <param name="fileName">Name of the file.</param>
         /// <param name="replacementChar">The replacement character.</param>
         /// <param name="invalidChars">The invalid chars array.</param>
-        public static string ReplaceInvalidFileNameChars(string fileName, char replacementChar, char[] invalidChars = null)
+        public static string ReplaceInvalidFileNameChars(string fileName, char replacementChar = '_', char[] invalidChars = null)
         {
             if (invalidChars == null)
             {

@@ -9,6 +9,11 @@ namespace Dorlavex.Rebates.Models
     public class SeasonalCalendar
     {
         /// <summary>
+        /// A calendar holds one percentage for each month.
+        /// </summary>
+        public const int NUMBER_OF_MONTHS = 12;
+
+        /// <summary>
         /// The underlying calendar data the seasonal calendar falls under.
         /// </summary>
         public CalendarData Data { get; set; }
