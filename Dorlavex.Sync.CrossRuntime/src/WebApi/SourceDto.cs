@@ -37,6 +37,10 @@ namespace Dorlavex.Sync.CrossRuntime.WebApi
         /// <summary>The source's owners, as links to their users.</summary>
         public List<SourceOwnerLinkDto> OwnerLinks { get; set; }
 
+        /// <summary>The one source that holds every user's shared uploads (exact, case-sensitive name).</summary>
+        [JsonIgnore]
+        public bool IsTheSharedUserUploadSource => string.Equals(Name, "Shared User Uploads");
+
         /// <summary>A locked source's column mappings stay as they are.</summary>
         [JsonIgnore]
         public bool CanUpdateColumnMappings => !IsLocked;
