@@ -18,13 +18,11 @@ using Dorlavex.Rebates;
 using Shared.App;
 using Shared.App.Session;
 using static Shared.Cache.CacheCore;
-using Shared.Email.Newtonsoft;
 using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Logging.Logger.ApplicationErrors;
 using Shared.Sql;
 using Shared.Sql.Connection;
-using Shared.Type.Collections.Collections;
 using Shared.Web.App.Session;
 using Shared.Web.Infrastructure;
 using Shared.Web.Utilities;
@@ -42,13 +40,11 @@ using Shared.EventBus;
 using Dorlavex.Sync.Entities;
 using Dorlavex.App_Start;
 using Dorlavex.MultiLingual.LanguageResources;
-using Shared.Email.Base.Settings;
 using Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling;
 using Dorlavex.Models.Hangfire;
 using Dorlavex.Models.Hangfire.DatabaseBuild;
 using Dorlavex.Models.Hangfire.Context;
 using Newtonsoft.Json;
-using Shared.Logging.Logger.ScheduledJobs;
 using Dorlavex.Identity;
 using Dorlavex.Master.Connections;
 using Dorlavex.Master.Connectors.Permissions;
@@ -99,7 +95,7 @@ namespace Dorlavex
 		private bool disposeEnabled = true;
 		public AppContext(ICurrentSession currentSession, IConnectionStringProvider connectionStringProvider = null, IOrganisation organisation = null, IMasterEntities masterEntities = null, ISyncEntities syncEntities = null)
         {
-            SessionID = currentSession.SessionID;
+            SessionID = Guid.Parse(currentSession.SessionID);
             Username = currentSession.Username;
             // This validates the subdomain and throws on a cloud host if it is blank or
             // "localhost". Off cloud, Subdomain stays null.
@@ -107,7 +103,7 @@ namespace Dorlavex
             // The default provider depends on IsOnCloud and Subdomain, so SetSubdomain must run
             // before this line.
             ConnectionStringProvider = connectionStringProvider ?? CreateDefaultConnectionStringProvider();
-            Organisation = organisation ?? FetchOrganisation(ConnectionStringProvider, currentSession.Subdomain);
+            Organisation = organisation ?? FetchOrganisation(ConnectionStringProvider, Subdomain);
             // The order matters. Organisation must be resolved before the lazy contexts are
             // defined, because Master, Rebates and CRM capture it. Master has to be defined before
             // the services below, which take its LazyAuthorisationRequestor and LazyRestrictions.
@@ -131,7 +127,7 @@ namespace Dorlavex
 
         public CRMContext CRM => LazyCRM.Value;
 
-        public Events Events => events ??= new Events(this, ConnectionStringProvider);
+        public Dorlavex.App.Events Events => events ??= new Dorlavex.App.Events(this, ConnectionStringProvider);
 
         public FSAuthorisationService FSAuthorisationService { get; private set; }
 
@@ -250,7 +246,7 @@ namespace Dorlavex
             using var sqlConnectionCache = new SqlConnectionCache(((IConnectionStrings) connectionStrings).MasterConnectionString, new WrappedSqlConnectionFactory());
             var orgSettingProvider = new OrganisationSettingValueProvider(sqlConnectionCache);
             var factory = new OrganisationFactory(CloudOrganisationProvider, orgSettingProvider);
-            return factory.Create(Cloudy.Is, subdomain, connectionStrings);
+            return factory.Create(Cloudy.Is, subdomain, (IConnectionStrings) connectionStrings);
         }
 
         #endregion
@@ -259,16 +255,16 @@ namespace Dorlavex
 
         public string GetCRMConnectionString() => ((IConnectionStrings) ConnectionStringProvider).CRMConnectionString;
         public CRMContext GetCRMContextWithNoInitialAuth() => ConstructCRMContext(GetCRMConnectionString(), skipInitialAuth: true);
-        public string GetCRMDatabaseName() => Utilities.GetDatabaseName(GetCRMConnectionString());
+        public string GetCRMDatabaseName() => new SqlConnectionStringBuilder(GetCRMConnectionString()).InitialCatalog;
         public string GetHangfireSqlConnectionString() => ConnectionStringProvider.HangfireConnectionString;
         public string GetMasterConnectionString() => ((IConnectionStrings) ConnectionStringProvider).MasterConnectionString;
 
-        public string GetMasterDatabaseName() => Utilities.GetDatabaseName(GetMasterConnectionString());
+        public string GetMasterDatabaseName() => new SqlConnectionStringBuilder(GetMasterConnectionString()).InitialCatalog;
         public string GetRebatesConnectionString() => ((IConnectionStrings) ConnectionStringProvider).RebatesConnectionString;
         public string GetSignalRSqlConnectionString() => ConnectionStringProvider.SignalRConnectionString;
         public string GetSyncConnectionString() => ((IConnectionStrings) ConnectionStringProvider).SyncConnectionString;
 
-        public string GetSyncDatabaseName() => Utilities.GetDatabaseName(GetSyncConnectionString());
+        public string GetSyncDatabaseName() => new SqlConnectionStringBuilder(GetSyncConnectionString()).InitialCatalog;
 
         /// <summary>
         /// CRM requires two things: CRM enabled in the licence, and a current master user.
@@ -296,7 +292,7 @@ namespace Dorlavex
             var crmUser = new CRMUser();
             crmUser.CopyProperties(masterUser);
             // Restricted profile settings are redacted before they are copied onto the CRM user.
-            crmUser.ProfileSettings = Master.ProfileSettings.GetAllForUser(masterUser, redactRestricted: true);
+            crmUser.ProfileSettings = Master.ProfileSettings.GetAllForUser(masterUser, includeAggregateSettings: true);
 
             return crmUser;
         }
@@ -348,7 +344,7 @@ namespace Dorlavex
                 if(!Master.User.RebatesLicence || Master.User.ProfileID == null) 
 					return false;
 
-                var profiles = Master.ProfileSettings.GetAllForUser(Master.User, redactRestricted: true);
+                var profiles = Master.ProfileSettings.GetAllForUser(Master.User, includeAggregateSettings: true);
                 return profiles.ContainsKey("DorlavexRebates") && profiles["DorlavexRebates"];
 			}
         }

@@ -11,7 +11,6 @@ namespace Dorlavex.Cache
 	using Dorlavex.Models.Master;
 	using Dorlavex.Query.ListEntities;
 	using Dorlavex.QueryModels;
-	using Dorlavex.QueryModels.Restrictions;
 	using Dorlavex.SharedModels;
 	using Shared.Cache;
 	using Shared.Extensions;
@@ -360,7 +359,7 @@ namespace Dorlavex.Cache
 				// Size in MB: sys.master_files counts 8 KB pages, so SUM(size) * 8 / 1024 gives
 				// MB. For example, 12800 pages come to 100.00 MB. DECIMAL(8,2) caps the result
 				// below 1,000,000 MB.
-				dbSize = sqlConnection.Decimal("SELECT CAST(SUM(size) * 8. / 1024 AS DECIMAL(8,2)) FROM sys.master_files WITH(NOWAIT) WHERE database_id = DB_ID()");
+				dbSize = sqlConnection.List<decimal>("SELECT CAST(SUM(size) * 8. / 1024 AS DECIMAL(8,2)) FROM sys.master_files WITH(NOWAIT) WHERE database_id = DB_ID()")[0];
 			}
 			catch (System.Exception)
 			{

@@ -104,6 +104,28 @@ namespace Shared.Cache
             }
         }
 
+        /// <summary>
+        /// A snapshot of every entry in this cache (by region and key, with its version), for
+        /// <see cref="AddDictionaryValues"/> to copy into another cache.
+        /// </summary>
+        public Dictionary<(string Region, string Key), (object Value, string Version)> GetDictionaryValues()
+        {
+            return Regions
+                .SelectMany(r => r.Value.Entries.Select(e => (Region: r.Key, e.Key, e.Value)))
+                .ToDictionary(e => (e.Region, e.Key), e => (e.Value.Value, e.Value.Version));
+        }
+
+        /// <summary>
+        /// Stores the given entries (from <see cref="GetDictionaryValues"/>) in this cache, replacing
+        /// entries with the same region and key.
+        /// </summary>
+        public void AddDictionaryValues(Dictionary<(string Region, string Key), (object Value, string Version)> values)
+        {
+            var now = UtcNow;
+            foreach (var value in values)
+                Regions.GetOrAdd(value.Key.Region, _ => new Region()).Entries[value.Key.Key] = new Entry(value.Value.Value, value.Value.Version, now);
+        }
+
         private sealed class Region
         {
             public ConcurrentDictionary<string, Entry> Entries { get; } = new ConcurrentDictionary<string, Entry>();
