@@ -22,11 +22,11 @@ namespace Dorlavex.Models
             var isCash = new Property() { ID = id++, BuildID = 2, Name = "IsCash", Title = "IsCash", PropType = Dorlavex.Database.Metadata.Property.DataType.Bool, Position = 1, IsLocked = true };
 
             var accountID = id++;
-            var account = new Dimension() { Name = "Account", Title = "Account", IncludeAsPropertyType = Dimension.IncludeAsProperty.Name, BuildID = 1, ID = accountID, Position = 0, IsLocked = true, Properties = new List<Property> { name, isCash } };
+            var account = new Dimension() { Name = "Account", Title = "Account", IncludeAsPropertyType = Dimension.IncludeAsProperty.FirstProperty, BuildID = 1, ID = accountID, Position = 0, IsLocked = true, Properties = new List<Property> { name, isCash } };
             // Category and Classification are children of Account through ParentID, so accountID
             // is captured before id moves on.
-            var category = new Dimension() { Name = "Category", Title = "Category", IncludeAsPropertyType = Dimension.IncludeAsProperty.Name, BuildID = 2, ID = id++, Position = 1, ParentID = accountID, IsLocked = true };
-            var classification = new Dimension() { Name = "Classification", Title = "Classification", IncludeAsPropertyType = Dimension.IncludeAsProperty.Name, BuildID = 3, ID = id++, Position = 2, ParentID = accountID, IsLocked = true };
+            var category = new Dimension() { Name = "Category", Title = "Category", IncludeAsPropertyType = Dimension.IncludeAsProperty.FirstProperty, BuildID = 2, ID = id++, Position = 1, ParentID = accountID, IsLocked = true };
+            var classification = new Dimension() { Name = "Classification", Title = "Classification", IncludeAsPropertyType = Dimension.IncludeAsProperty.FirstProperty, BuildID = 3, ID = id++, Position = 2, ParentID = accountID, IsLocked = true };
 
             var dimensions = new List<Dimension>() { account, category, classification };
 

@@ -32,7 +32,7 @@ namespace Dorlavex.Models
             if (!string.IsNullOrEmpty(runAsUsername))
             {
                 var user = dorlavexMaster.User;
-                var userProfile = user.GetProfileOrDefault(false);
+                var userProfile = user.GetProfileOrDefault(false, false);
 
                 if (runAsUsername.ToLower().Trim() != user.Username.ToLower().Trim() && !userProfile.RunAs)
                 {

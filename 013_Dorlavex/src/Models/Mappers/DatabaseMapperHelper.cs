@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master.Contexts.Database.Cube;
-using Dorlavex.Master.Enumerations;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Tasks;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Master.Providers;
-using Shared.Logging.Ninject;
 using Dorlavex.Models.WebApi;
 using Shared.Sql.Connection;
 

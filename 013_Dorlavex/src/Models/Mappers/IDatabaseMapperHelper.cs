@@ -11,7 +11,7 @@ namespace Dorlavex.Models.Mappers
         /// <summary>
         /// populateMetadata controls whether metadata is loaded in addition to the database fields.
         /// </summary>
-        void PopulateViewModelFromMasterDatabaseAndMetadata(DatabaseViewModel databaseViewModel, Master.Database masterDatabase, ICache cache, bool isDesigned, bool populateMetadata);
+        void PopulateViewModelFromMasterDatabaseAndMetadata(DatabaseViewModel databaseViewModel, Master.Database masterDatabase, ICache cache, bool isDesigned, bool populateMetadata = false);
         BuildInfoViewModel RetrieveBuildInfo(Master.Database database);
     }
 }

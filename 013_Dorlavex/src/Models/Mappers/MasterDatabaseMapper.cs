@@ -17,7 +17,7 @@ namespace Dorlavex.Models.Mappers
             _databaseMapperHelper = databaseMapperHelper;
         }
 
-        public DatabaseViewModel MasterDatabaseToViewModel(Database database, ICache cache, bool isDesigned, bool includeBuildInfo = false, bool includeMetadata = false)
+        public DatabaseViewModel MasterDatabaseToViewModel(Master.Database database, ICache cache, bool isDesigned, bool includeBuildInfo = false, bool includeMetadata = false)
         {
             var result = new DatabaseViewModel();
             _databaseMapperHelper.PopulateViewModelFromMasterDatabaseAndMetadata(result, database, cache, isDesigned, includeMetadata);

@@ -39,7 +39,7 @@ namespace Dorlavex.Models.Mappers
         public override WebApi.Moment MasterToWebApi(Master.CustomPeriod masterModel, List<string> includes = null)
         {
             var output = new WebApi.Moment();
-            output.CopyProperties(masterModel, propsToRename: MASTER_TO_WEB_API_PROPERTIES_MAP);
+            output.CopyProperties(masterModel, modelToEntityPropertiesMap: MASTER_TO_WEB_API_PROPERTIES_MAP);
             return output;
         }
 
@@ -48,7 +48,7 @@ namespace Dorlavex.Models.Mappers
             var output = new Master.CustomPeriod();
             // When properties is given, only those are copied; for example a list holding only
             // "Start" sets StartAt alone.
-            output.CopyProperties(apiModel, properties: properties, propsToRename: WEB_API_TO_MASTER_PROPERTIES_MAP);
+            output.CopyProperties(apiModel, includeProperties: properties, modelToEntityPropertiesMap: WEB_API_TO_MASTER_PROPERTIES_MAP);
             return output;
         }
     }

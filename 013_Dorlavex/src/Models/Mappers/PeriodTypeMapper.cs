@@ -5,7 +5,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.Models.Sync;
 using Dorlavex.Sync.Client;
 using Shared.Extensions;
-using Shared.Repositories;
 
 namespace Dorlavex.Models.Mappers
 {

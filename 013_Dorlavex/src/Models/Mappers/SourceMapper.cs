@@ -33,6 +33,13 @@ namespace Dorlavex.Models.Mappers
            return output;
         }
 
+        public override Sync.Source WebApiToMaster(WebApi.Source apiModel, List<string> properties = null)
+        {
+            var output = new Sync.Source();
+            CopyWebApiPropertiesToMaster(apiModel, output, properties);
+            return output;
+        }
+
         private WebApi.Source MasterToWebApi(Sync.Source masterModel)
         {
             var output = new WebApi.Source();

@@ -15,6 +15,9 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using DatabaseAction = Dorlavex.Master.Contexts.DatabaseAction;
+using Moment = Dorlavex.Database.Metadata.Moment;
+using Property = Dorlavex.Database.Metadata.Property;
 
 namespace Dorlavex.Models.Master
 {

@@ -787,8 +787,8 @@ namespace Dorlavex.Models.Master
                 // user, returns null.
                 if (this["DynamicLogoPath"] != null || User["DynamicLogoPath"] != null)
                 {
-                    return (User["DynamicLogoPath"] ?? this["DynamicLogoPath"])
-                        .EncodeDynamicLogo(HttpContext.Current);
+                    return ServerUtilities.EncodeDynamicLogo(User["DynamicLogoPath"] ?? this["DynamicLogoPath"],
+                        HttpContext.Current);
                 }
 
                 return null;

@@ -228,7 +228,7 @@ namespace Dorlavex.Models.Master
             }
         }
 
-        public TimeZoneInfo TimeZoneInfo { get { return Utilities.TimeZoneInfoFromIanaZoneID(TimezoneOrDefault); } }
+        public TimeZoneInfo TimeZoneInfo { get { return Shared.Utilities.TimeZoneInfoFromIanaZoneID(TimezoneOrDefault); } }
 
         /// <summary>
         /// A blank or whitespace-only Timezone counts as "UTC", so TimeZoneInfo is always given a
@@ -401,7 +401,7 @@ namespace Dorlavex.Models.Master
 
             if (userTimeZoneInfo != null)
             {
-                return Utilities.DateTimeNowWithTimezone(userTimeZoneInfo);
+                return Shared.Utilities.DateTimeNowWithTimezone(userTimeZoneInfo);
             }
 
             // Used only when the zone ID did not give a TimeZoneInfo.

@@ -13,11 +13,11 @@ using Dorlavex.Identity;
 using Dorlavex.Master.BuiltDatabase;
 using Dorlavex.Master.Loaders;
 using Dorlavex.QueryModels;
-using Dorlavex.QueryModels.Restrictions;
 using Dorlavex.Query;
 using Dorlavex.Query.Extensions;
 
 using Newtonsoft.Json;
+using DefinedPeriodType = Dorlavex.Query.Constants.PeriodType;
 
 namespace Dorlavex.Models.Master
 {

@@ -4,9 +4,7 @@ namespace Dorlavex.Models.Master.UserPartials
     using System.Collections.Generic;
     using System.Data.Entity;
     using System.Linq;
-    using Dorlavex.Master.Helpers.Db;
     using Dorlavex.Master.Models.Users;
-    using Dorlavex.Master.Models.Users.Licences;
     using Shared.Web.Infrastructure;
 
     /// <summary>
