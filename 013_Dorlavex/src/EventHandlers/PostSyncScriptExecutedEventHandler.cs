@@ -30,7 +30,7 @@ namespace Dorlavex.EventHandlers
             AppContext
                 .Master
                 .DatabaseBuildFlagManager
-                .SetBuildTriggerForAllDatabases(TriggerBuildFlagsEnum.TriggerBuild_PostSyncScript);
+                .SetBuildTriggerForAllDatabases(TriggerBuildFlagsEnum.PostSyncScriptHasRun);
         }
     }
 }

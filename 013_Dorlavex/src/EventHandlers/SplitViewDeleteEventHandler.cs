@@ -23,7 +23,7 @@ namespace Dorlavex.EventHandlers
         {
             // The item is looked up by ID after the view is gone and logged with deleted: true.
             // User may be null, as on background runs.
-            MasterLogger.LogSyncItem(AppContext.Master.Items.GetByID(splitViewDeleteEvent.ItemID), AppContext.Master.Organisation.ID, AppContext.Master.User?.ID, deleted: true);
+            MasterLogger.LogSyncItem(AppContext.Master.Items.GetByID(splitViewDeleteEvent.ItemID), AppContext.Master.Organisation.ID, AppContext.Master.User?.ID, isDeleted: true);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace Dorlavex.Hangfire
                         // EnqueueScheduled then still leaves a scheduler-triggered start on
                         // record, and the whole method's catch ends the loop for the remaining
                         // actions.
-                        ctx.Master.CustomActions.LogStart(customAction.ID, CustomActionTrigger.Scheduler);
+                        ctx.Master.CustomActions.LogStart(customAction.ID, CustomActionTrigger.Schedule);
                         customActionService.EnqueueScheduled(customAction.ID);
                     }
                 }
@@ -240,7 +240,7 @@ namespace Dorlavex.Hangfire
                     foreach (var database in databases)
                     {
                         var buildRequest = new BuildRequest(database.ID, DatabaseBuildRequestType.Manual);
-                        BuildJobService.QueueBuildFireAndForget(Subdomain.Create(subdomain), buildRequest, BuildRequestOptions.Default);
+                        BuildJobService.QueueBuildFireAndForget(Subdomain.Create(subdomain), buildRequest, BuildRequestOptions.Default, highPriority: false);
                     }
                 }
             }
@@ -366,12 +366,12 @@ namespace Dorlavex.Hangfire
                     // cancellations, not only for successful builds.
                     new PostBuildSubscriptionsHandler(databaseId, subdomain, HangfireSubscription).Handle(buildRequest.BuildRequestType, buildResult);
 
-                    if (buildResult.Status == BuildStatus.VerifiedIncremental)
+                    if (buildResult.Status == BuildStatus.Verified)
                     {
                         Logger.Info("Build verified for Database: {id} - {title}.", databaseId, database.Title);
                     }
 
-                    if (buildResult.Status == BuildStatus.Failed)
+                    if (buildResult.Status == BuildStatus.Failure)
                     {
                         Logger.Info("Build failed for Database: {id} - {title}.", databaseId, database.Title);
 

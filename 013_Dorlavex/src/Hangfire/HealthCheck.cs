@@ -321,7 +321,7 @@ namespace Dorlavex.Hangfire
 			// Get the last used database data for the last three days and report on it
 			var start = DateTime.UtcNow.AddDays(-3);
 
-			foreach (var log in master.LogActivity.GetAllAfterDate(start, Dorlavex.Master.Contexts.LogActivityContext.ActivityType.Databases))
+			foreach (var log in master.LogActivity.GetAllAfterDate(start, Dorlavex.Master.Contexts.LogActivityContext.ActivityType.Database))
 			{
 				// DatabaseID is read with .Value, so a log without one throws; a missing Count
 				// becomes 0 through GetValueOrDefault.

@@ -124,7 +124,7 @@ namespace Dorlavex.Hangfire
 
         private static HangfireOrganisation GetCloudOrganisation(string subdomain)
         {
-            Organisation organisation = Cloudy.GetOrganisation(subdomain, true);
+            var organisation = Cloudy.GetOrganisation(subdomain, true);
 
             if (organisation == null)
             {
@@ -144,7 +144,7 @@ namespace Dorlavex.Hangfire
 
         private static HangfireOrganisation GetOnPremOrganisation()
         {
-            var connectionStringProvider = AppContext.CreateDefaultConnectionStringProvider();
+            var connectionStringProvider = AppContext.CreateDefaultConnectionStringProvider(isCloud: false, subdomain: null);
 
             return new HangfireOrganisation
             {

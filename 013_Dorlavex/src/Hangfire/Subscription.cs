@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using Autofac;
 using CSharpFunctionalExtensions;
 using Hangfire;
-using JobHelper;
+using static Dorlavex.Hangfire.JobHelper;
 using NLog;
 using Dorlavex.App;
 using Dorlavex.Branding;
@@ -190,7 +190,7 @@ namespace Dorlavex.Hangfire
                             // sender as decorators (see CreateSubscriptionSender). Both result
                             // flags are checked separately, so a failed send that was not skipped
                             // logs neither message.
-                            sender.Send(subscribe);
+                            sender.Send(subscribe, isTest: false);
                             if (sender.Result.SuccessfulSend)
                             {
                                 Logger.Info("Sending subscription {subscriptionID} {entityName} succeeded, attempt {attemptNumber}.", subscribe.ID, entityName, attemptNumber);
@@ -233,7 +233,7 @@ namespace Dorlavex.Hangfire
             string organisationName = licenceSettings.Licence_Name;
             // A Favourite placeholder only marks that a lookup is needed. It is replaced by the
             // database row, or by null if no row matches.
-            Favourite favourite = model.FavouriteID.HasValue ? new Favourite() : null;
+            Models.Master.Favourite favourite = model.FavouriteID.HasValue ? new Models.Master.Favourite() : null;
 
             using (DorlavexMaster database = GetDorlavexMaster(masterConnectionString))
             {

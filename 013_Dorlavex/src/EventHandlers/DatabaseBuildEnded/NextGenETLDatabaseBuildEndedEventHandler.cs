@@ -90,7 +90,7 @@ namespace Dorlavex.EventHandlers.DatabaseBuildEnded
                     break;
                 
                 case BuildStatus.Cancelled:
-                case BuildStatus.Failed:
+                case BuildStatus.Failure:
                     HandleBuildCancelledOrFailure(databaseBuildEndedEvent, nextGenETLSettingValue);
                     break;
             }

@@ -19,7 +19,7 @@ namespace Dorlavex.EventHandlers.DatabaseBuildEnded
             if (
                 buildResult.Status == BuildStatus.Success ||
                 buildResult.Status == BuildStatus.Warning ||
-                buildResult.Status == BuildStatus.Failed
+                buildResult.Status == BuildStatus.Failure
                 ) return true;
             return false;
         }
@@ -35,7 +35,7 @@ namespace Dorlavex.EventHandlers.DatabaseBuildEnded
 
             var subdomain = buildEndedEvent.Subdomain;
             var databaseName = buildEndedEvent.DatabaseBuildResult.DatabaseName;
-            var isFailed = buildEndedEvent.DatabaseBuildResult.Status == BuildStatus.Failed;
+            var isFailed = buildEndedEvent.DatabaseBuildResult.Status == BuildStatus.Failure;
             // A missing start or end time falls back to the default DateTimeOffset rather than
             // throwing, so the report may carry the year-one date.
             var buildStartTimeUtc = buildEndedEvent.DatabaseBuildResult.Timings.StartTime.GetValueOrDefault().UtcDateTime;

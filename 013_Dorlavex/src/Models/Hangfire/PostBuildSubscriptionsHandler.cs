@@ -4,6 +4,8 @@ using Dorlavex.Master.Models;
 
 namespace Dorlavex.Models.Hangfire
 {
+    using ISubscription = global::Dorlavex.Hangfire.ISubscription;
+
     /// <summary>
     /// Queues a database's subscriptions after a build, but only for scheduled builds that
     /// succeeded.

@@ -23,7 +23,7 @@ namespace Dorlavex.Models.Hangfire
 		public Result CancelScriptPreview(JobId jobId)
 		{
 			return Result.SuccessIf(
-				BackgroundJob.Delete(jobId),
+				BackgroundJob.Delete(jobId.Value),
 				$"Job cancellation failed for job ID '{jobId}'. Hangfire state transition failed."
 			);
 		}

@@ -18,7 +18,7 @@ namespace Dorlavex.Jobs.CustomActions.Hangfire
         {
             using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new IsCloudy())))
             {
-                LoggingMDLC loggingMDLC = appContext.Master.CustomActions.GetRunLoggingMDLC(customActionID, false, true, default(Dorlavex.Master.Settings.TypedValues.CustomActionsJobService));
+                LoggingMDLC loggingMDLC = appContext.Master.CustomActions.GetRunLoggingMDLC(customActionID, false, true, default(Dorlavex.Master.Helpers.CustomAction.CustomActionsJobService));
                 using (NLog.ScopeContext.PushProperty("customActionID", loggingMDLC))
                 {
                     try
@@ -47,7 +47,7 @@ namespace Dorlavex.Jobs.CustomActions.Hangfire
             {
                 // The second argument is true here and false in RunManual, telling the logging
                 // scope whether this is a scheduled run.
-                LoggingMDLC loggingMDLC = appContext.Master.CustomActions.GetRunLoggingMDLC(customActionID, true, true, default(Dorlavex.Master.Settings.TypedValues.CustomActionsJobService));
+                LoggingMDLC loggingMDLC = appContext.Master.CustomActions.GetRunLoggingMDLC(customActionID, true, true, default(Dorlavex.Master.Helpers.CustomAction.CustomActionsJobService));
                 using (NLog.ScopeContext.PushProperty("customActionID", loggingMDLC))
                 {
                     try

@@ -14,6 +14,7 @@ namespace Dorlavex.Jobs.DorlavexConnects.Hangfire
     using Dorlavex.Master.Helpers.CodeExecution;
     using Dorlavex.Master.Models;
     using Dorlavex.Models.Master;
+    using DorlavexConnectRun = Dorlavex.Master.Models.DorlavexConnectRun;
 
     using Shared.DateTimeProvider;
     using Shared.Exceptions;

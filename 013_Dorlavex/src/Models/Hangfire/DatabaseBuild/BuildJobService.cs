@@ -177,7 +177,7 @@ namespace Dorlavex.Models.Hangfire.DatabaseBuild
                 {
                     database.NextRun = null;
                 }
-                _ = databaseRepository.Update(database);
+                databaseRepository.Update(database);
                 // Status, job ID and NextRun only persist here; any earlier return rolls all of
                 // them back.
                 transaction.Commit();

@@ -164,7 +164,7 @@ namespace Dorlavex.Models.Hangfire.Rebates
 
 									foreach (var actionID in actionIDs)
 									{
-										dorlavexUserAppContext.Master.CustomActions.LogStart(actionID, Dorlavex.Master.Loggers.CustomActions.CustomActionTrigger.RebateScheduled);
+										dorlavexUserAppContext.Master.CustomActions.LogStart(actionID, Dorlavex.Master.Loggers.CustomActions.CustomActionTrigger.RebatesCalculation);
 
 										// The pushed scope property tags log lines written during
 										// the action with its run logging context.
