@@ -7,7 +7,6 @@ using System.Threading;
 using Autofac;
 using Hangfire;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.RequestModels;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;

@@ -2,7 +2,6 @@ using System;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Master.Infrastructure;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Shared.CQS;

@@ -1,6 +1,6 @@
 using System;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
+using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using UAParser;

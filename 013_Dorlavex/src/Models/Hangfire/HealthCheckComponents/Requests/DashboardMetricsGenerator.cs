@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
+using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.QueryModels;

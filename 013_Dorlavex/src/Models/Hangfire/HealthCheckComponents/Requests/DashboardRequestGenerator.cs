@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
+using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Master;
 using Dorlavex.Master.Contexts;
 
 namespace Dorlavex.Models.Hangfire.HealthCheckComponents.Requests
 {
+	using DashboardModel = Dorlavex.Cloud.HealthCheck.DashboardModel;
+
 	public class DashboardRequestGenerator
 	{
 		public DashboardRequestGenerator(MasterContext master, ILicenceSettingContext licenceSettings, IDashboardContext dashboardContext)
