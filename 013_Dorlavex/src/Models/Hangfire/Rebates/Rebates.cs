@@ -7,7 +7,6 @@ using System.Threading;
 using Autofac;
 using Hangfire;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Hangfire.HealthCheckComponents.Requests;
 using Dorlavex.Models.Hangfire.DatabaseBuild.Scheduling;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.RequestModels;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
@@ -164,7 +163,7 @@ namespace Dorlavex.Models.Hangfire.Rebates
 
 									foreach (var actionID in actionIDs)
 									{
-										dorlavexUserAppContext.Master.CustomActions.LogStart(actionID, Dorlavex.Master.Loggers.CustomActions.CustomActionTrigger.RebateScheduled);
+										dorlavexUserAppContext.Master.CustomActions.LogStart(actionID, Dorlavex.Master.Loggers.CustomActions.CustomActionTrigger.RebatesCalculation);
 
 										// The pushed scope property tags log lines written during
 										// the action with its run logging context.
