@@ -18,6 +18,7 @@ using Dorlavex.Security.Filters;
 using Dorlavex.ViewModels;
 using Shared;
 using Dashboard = Dorlavex.Models.Master.Dashboard;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Controllers
 {

@@ -58,6 +58,7 @@ using Shared.Exceptions;
 using Dorlavex.ProcessedQueryResult;
 using Shared.Logging.Tracing.Traces.MiniProfiling;
 using System.IO;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 using Shared.Queries;
 using Shared.Constants.Services;
 using Dorlavex.Sync.Processing;

@@ -36,6 +36,7 @@ using Shared.Logging.Logger;
 using Dorlavex.Master;
 using Dorlavex.MultiLingual.LanguageResources;
 using Shared.Exceptions;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Controllers.API
 {

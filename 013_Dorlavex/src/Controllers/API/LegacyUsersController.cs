@@ -54,6 +54,7 @@ using UserDatabase = Dorlavex.Models.Master.UserDatabase;
 using DefinedPeriod = Dorlavex.Models.WebApi.DefinedPeriod;
 using UserDashboard = Dorlavex.Models.WebApi.UserDashboard;
 using UserFavourite = Dorlavex.Models.WebApi.UserFavourite;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Controllers.API
 {

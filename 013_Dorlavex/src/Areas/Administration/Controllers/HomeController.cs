@@ -27,6 +27,7 @@ using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Logging;
 using Shared.Security.Signing;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.Administration.Controllers {
     public class HomeController : BaseController {

@@ -9,6 +9,7 @@ using Dorlavex.Extensions;
 using Dorlavex.Models.Master;
 using Dorlavex.MultiLingual;
 using Dorlavex.Security.AntiForgery;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.Administration.Controllers
 {

@@ -8,6 +8,7 @@ using Dorlavex.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Repositories;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.CRM.Controllers
 {

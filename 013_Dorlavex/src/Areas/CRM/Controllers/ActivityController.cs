@@ -7,6 +7,7 @@ using System.Web.Mvc;
 using Dorlavex.Identity;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Repositories;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.CRM.Controllers
 {

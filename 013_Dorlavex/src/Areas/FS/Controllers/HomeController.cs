@@ -33,6 +33,7 @@ using NLog;
 using Dorlavex.Controllers.ExternalFrontendAssets;
 using Dorlavex.Resources;
 using Shared.Logging.Extensions;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.FS.Controllers
 {

@@ -6,6 +6,7 @@ using System;
 using System.Web.Mvc;
 using Dorlavex.Identity;
 using Shared.Exceptions;
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.ItemUpload.Controllers
 {

@@ -16,6 +16,7 @@ using Dorlavex.SharedModels;
 using Newtonsoft.Json;
 using Dorlavex.Json;
 using Shared.Extensions; 
+using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.Rebates.Controllers
 {
