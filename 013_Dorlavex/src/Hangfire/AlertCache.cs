@@ -65,7 +65,7 @@ namespace Dorlavex.Hangfire
             // The explicit Func cast picks the IEnumerable overload of SelectMany. ToList
             // materialises the rows so removing them does not change a collection being
             // enumerated.
-            var alertCaches = database.Favourites.SelectMany((Func<Favourite, IEnumerable<Models.Master.AlertCache>>) (f => f.AlertCaches)).ToList();
+            var alertCaches = database.Favourites.SelectMany((Func<Models.Master.Favourite, IEnumerable<Models.Master.AlertCache>>) (f => f.AlertCaches)).ToList();
             foreach (var alertCache in alertCaches)
                 master.AlertCaches.Remove(alertCache);
             // All removals are saved in one call. A database with no caches saves no changes.
@@ -156,7 +156,7 @@ namespace Dorlavex.Hangfire
                     using (var scopedJobContainer = LazyExplicitSessionScopeFactory.Value.CreateNewScope(subdomain, master.User.Username))
                     using (var appContext = new AppContext(
                         CurrentSession.CreateExplicit(master.User.Username, subdomain, scopedJobContainer.Resolve<IIsCloudy>()),
-                        connectionStringProvider: null, organisation: null, master: null, sync: null))
+                        connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
                     {
                         var alertCacheContext = scopedJobContainer.Resolve<Dorlavex.Master.Contexts.IAlertCacheContext>();
                         var authRequestor = scopedJobContainer.Resolve<IAuthorisationRequestor>();

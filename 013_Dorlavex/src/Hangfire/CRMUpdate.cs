@@ -34,6 +34,29 @@ namespace Dorlavex.Hangfire
         }
 
         /// <summary>
+        /// Queues a run of the given update, or of a new manual update when none is given, as the
+        /// context's user. The update is marked Queued with the Hangfire job ID, so it can be
+        /// cancelled while it waits. Returns the update's ID.
+        /// </summary>
+        public static int QueueCRMUpdate(AppContext appContext, Dorlavex.CRM.Models.Update update)
+        {
+            if (update == null)
+            {
+                update = new Dorlavex.CRM.Models.Update { Type = "Manual", Status = "Queued" };
+                appContext.CRM.Updates.Create(update);
+            }
+
+            var updateID = update.ID;
+            var username = appContext.Username;
+            var subdomain = appContext.Subdomain?.Value;
+            update.JobID = BackgroundJob.Enqueue<CRMUpdate>(crmUpdate => crmUpdate.RunCRMUpdate(updateID, username, subdomain, JobCancellationToken.Null));
+            update.Status = "Queued";
+            appContext.CRM.Updates.Update(update);
+
+            return updateID;
+        }
+
+        /// <summary>
         /// Queue an update
         /// </summary>
         /// <param name="subdomain">Organisation subdomain</param>
@@ -46,7 +69,7 @@ namespace Dorlavex.Hangfire
 
                 // Runs as "dorlavex" because the check is organisation-wide.
                 using (var scopedJobContainer = ExplicitSessionScopeFactory.CreateNewScope(subdomain, "dorlavex"))
-                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, master: null, sync: null))
+                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
                 {
                     var licenceSettingContext = scopedJobContainer.Resolve<ILicenceSettingContext>();
 
@@ -77,7 +100,7 @@ namespace Dorlavex.Hangfire
         [Queue("alpha")]
         public void RunCRMUpdate(int updateID, string username, string subdomain, IJobCancellationToken cancellationToken)
         {
-            using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, master: null, sync: null))
+            using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
             {
                 var databaseName = appContext.GetSyncDatabaseName();
                 var overwriteExisting = appContext.Master.SystemSettingsRepository.CRM_OverwriteExistingValues;

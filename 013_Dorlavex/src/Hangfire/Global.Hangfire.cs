@@ -32,7 +32,6 @@ using Dorlavex.Rebates.Entities;
 using Shared.App;
 using Shared.App.Session;
 using Shared.Email;
-using Shared.InternalAnalytics;
 using Shared.Logging.Instrumentation;
 using Shared.Models;
 

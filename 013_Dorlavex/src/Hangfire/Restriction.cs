@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using Hangfire;
-using Dorlavex.Master.Contexts.Restrictions;
 using Dorlavex.Models.Master;
 using Dorlavex.QueryModels;
 using Shared.App.Session;

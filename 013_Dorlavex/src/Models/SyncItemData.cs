@@ -16,8 +16,8 @@ namespace Dorlavex.Models
     using Dorlavex.Sync.CrossRuntime.WebApi;
     using Dorlavex.Sync.Server.ItemData;
     using Dorlavex.Sync.Server.ItemData.Statistics;
+    using AppContext = Dorlavex.AppContext;
 
-    using Shared.Sql.QueryBuilder.Clauses;
 
     public class SyncItemData
     {
@@ -70,7 +70,7 @@ namespace Dorlavex.Models
 
         protected virtual TableResult Result { get; set; }
         
-        protected virtual Master.Contexts.Item.IItemContext ItemContext
+        protected virtual Dorlavex.Master.Contexts.Item.IItemContext ItemContext
         {
             get
             {
@@ -342,7 +342,7 @@ namespace Dorlavex.Models
                 return;
             }
 
-            DataSource = ItemContext.GetDataSource(new Master.Contexts.Item.SyncItemKey(SyncItem.ID, AsBudgetItem, BudgetSplitType, WorkingDayCalendarID));
+            DataSource = ItemContext.GetDataSource(new Dorlavex.Master.Contexts.Item.SyncItemKey(SyncItem.ID, AsBudgetItem, BudgetSplitType, WorkingDayCalendarID));
             NativeDataQuery = new SyncItemQuery(DataSource)
             {
                 Skip = SyncItem.IsView ? null : (int?)Skip,

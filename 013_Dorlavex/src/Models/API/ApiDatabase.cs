@@ -1,5 +1,4 @@
 using Dorlavex.Master.Models;
-using Shared.BusinessLogic;
 using Shared.Extensions;
 using System;
 using System.ComponentModel.DataAnnotations;

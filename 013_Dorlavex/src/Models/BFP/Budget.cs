@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Dorlavex.Master.BFP.Models;
-using Dorlavex.Master.BFP.Options;
 using Dorlavex.Models.Helpers;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace Dorlavex.Models.BFP
     /// </summary>
     public class BudgetResponse
     {
-        public BudgetResponse(Master.BFP.Models.Budget budget)
+        public BudgetResponse(global::Dorlavex.Master.BFP.Models.Budget budget)
         {
             ID = budget.ID;
             Name = budget.Name;

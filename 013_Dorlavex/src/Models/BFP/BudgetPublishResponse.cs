@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Dorlavex.Master.BFP.Models;
-using static Dorlavex.Master.BFP.Options.Extensions;
 
 namespace Dorlavex.Models.BFP
 {

@@ -21,10 +21,10 @@ namespace Dorlavex.Models.BFP
         /// </summary>
         public BudgetOptions Options { get; set; } = new BudgetOptions();
 
-        internal Master.BFP.Models.Budget ToBudget(DatabaseId databaseID, DatabaseGuid databaseGlobalId)
+        internal global::Dorlavex.Master.BFP.Models.Budget ToBudget(DatabaseId databaseID, DatabaseGuid databaseGlobalId)
         {
             // The identifier wrappers are unwrapped to raw values here.
-            return new Master.BFP.Models.Budget(null, databaseID.Value, databaseGlobalId.Value, null, Name, Dimensions, Measures,
+            return new global::Dorlavex.Master.BFP.Models.Budget(null, databaseID.Value, databaseGlobalId.Value, null, Name, Dimensions, Measures,
                 PeriodType, CustomPeriodTypeName, Options.StreamOptions.IsBalanceBroughtForward, Options.StreamOptions.IsStatistical);
         }
     }

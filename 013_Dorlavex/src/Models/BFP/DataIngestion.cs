@@ -2,7 +2,6 @@ using Newtonsoft.Json.Converters;
 using Dorlavex.Master.BFP.Models;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using static Dorlavex.Master.BFP.Options.Extensions;
 
 namespace Dorlavex.Models.BFP
 {

@@ -117,7 +117,7 @@ namespace Dorlavex.Models.Hangfire
 				}
 				catch (Exception exception)
 				{
-					LogException(exception, LOG_COMPONENT, GetMasterConnectionString(subdomain), shouldExcludeAuto: true);
+					LogException(exception, LOG_COMPONENT, GetMasterConnectionString(subdomain), logUsingNLog: true);
 				}
 			}
 		}

@@ -14,7 +14,6 @@ using Dorlavex.Master;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Helpers.Settings;
-using Dorlavex.Master.Storage;
 using Dorlavex.Models.Master;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links;

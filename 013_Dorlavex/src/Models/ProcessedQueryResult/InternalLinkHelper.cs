@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
 using Dorlavex.Master.Helpers.Settings;
-using Dorlavex.Master.Storage;
 using Dorlavex.Models.Master;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links;
 

@@ -83,7 +83,7 @@ namespace Dorlavex.Models.QueryExecution
         QueryResult CreateQueryAndExecute(GetClassicQueryResultQuery query, DatabaseMetadata databaseMetadata, ExecutionValidation validation)
         {
             var dbQuery = new DatabaseQuery(this.QueryService, query.QueryXml, query.DatabaseID, databaseMetadata, validation);
-            dbQuery.Process(this.Timeout, query.DoLog, runAsUser: query.RunAsUser.ID);
+            dbQuery.Process(this.Timeout, query.DoLog, runAsUserID: query.RunAsUser.ID);
 
             return dbQuery.Result;
         }

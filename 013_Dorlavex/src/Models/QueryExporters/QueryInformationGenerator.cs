@@ -33,7 +33,7 @@ namespace Dorlavex.Models.QueryExporters
             // Times are shown in the user's timezone, falling back to the default zone when none
             // is set.
             var tz = TimeZoneInfoFromIanaZoneID(masterContext.User.TimezoneOrDefault);
-            var now = DateTimeNowWithTimezone(tz);
+            var now = tz.DateTimeNowWithTimezone();
             var database = masterContext.DatabaseRepository.GetByID(databaseId);
             // Uses the database's last-verified time when it has one, otherwise the metadata build
             // time; with neither, .Value throws.
@@ -62,7 +62,7 @@ namespace Dorlavex.Models.QueryExporters
         {
             var queryInformation = new List<QueryInformationPoint>();
             // The export time is taken when Generate runs, not when the generator is built.
-            var now = DateTimeNowWithTimezone(TimeZoneInfoFromIanaZoneID(this.user.TimezoneOrDefault));
+            var now = TimeZoneInfoFromIanaZoneID(this.user.TimezoneOrDefault).DateTimeNowWithTimezone();
             queryInformation.Add(new QueryInformationPoint
             {
                 ID = "DATE_EXPORTED",

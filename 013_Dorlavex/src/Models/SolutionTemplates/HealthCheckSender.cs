@@ -1,11 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Dorlavex.Bootstrap;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models.Solutions;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Registration;
 using Shared.DateTimeProvider;
 using Newtonsoft.Json;
 

@@ -1,8 +1,6 @@
 using System;
-using Dorlavex.Bootstrap;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Master.Models.Solutions;
-using Dorlavex.Registration;
 using Newtonsoft.Json;
 
 namespace Dorlavex.Models.SolutionTemplates

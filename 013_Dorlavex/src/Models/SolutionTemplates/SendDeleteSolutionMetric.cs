@@ -1,6 +1,4 @@
-using Dorlavex.Bootstrap;
 using Dorlavex.Cloud.HealthCheck;
-using Dorlavex.Registration;
 using Newtonsoft.Json;
 using Dorlavex.Master.Models;
 

@@ -1,7 +1,5 @@
-using Dorlavex.Bootstrap;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Master.Models.Solutions;
-using Dorlavex.Registration;
 using Newtonsoft.Json;
 
 namespace Dorlavex.Models.SolutionTemplates

@@ -14,7 +14,6 @@ using Dorlavex.Master.PostSyncActions;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Sync;
 using Newtonsoft.Json;
-using Shared.Attributes;
 using Shared.Extensions;
 using System;
 using System.Collections.Generic;
@@ -142,9 +141,8 @@ namespace Dorlavex.Models.SolutionTemplates
 
                 solutionConnector.Connector = dorlavexConnector;
                 solutionConnector.Version = dorlavexConnectorVersion;
-                // Parameters pass through Sanitise with the OAuth type before being stored in the
-                // template.
-                solutionConnector.Parameters = ConnectorParameterMap.Sanitise(connectorDto.Parameters, ConnectorParameterType.OAuth);
+                // Secret parameters are blanked by Sanitise before being stored in the template.
+                solutionConnector.Parameters = ConnectorParameterMap.Sanitise(connectorDto.Parameters, ConnectorParameterType.Secret);
                 
                 // The signature key has the form "organisation:type name:ID", with an empty
                 // organisation when OrganisationName is null; dashboards, databases and
@@ -249,7 +247,7 @@ namespace Dorlavex.Models.SolutionTemplates
                             // Views the item depends on are added, along with a copy of its source
                             // holding only name, type and notes; both adds skip entries the
                             // template already has.
-                            var requiredViews = FindSyncViewsUsedBy(DependencyRequestType.Item, sourceItem.ID);
+                            var requiredViews = FindSyncViewsUsedBy(DependencyRequestType.SyncItem, sourceItem.ID);
                             foreach (var dependency in requiredViews)
                             {
                                 template.AddSyncViewIfUnique(dependency);
@@ -540,7 +538,7 @@ namespace Dorlavex.Models.SolutionTemplates
         {
             foreach (var itemID in viewIDs)
             {
-                AddSyncViews(template, itemID, DependencyRequestType.Item);
+                AddSyncViews(template, itemID, DependencyRequestType.SyncItem);
             }
         }
         
@@ -563,7 +561,7 @@ namespace Dorlavex.Models.SolutionTemplates
             var graph = ProvenanceHelper.UsesWhat(type, id, new DependencyGraphOptions {MaxDistance = -1});
             
             return graph.Nodes
-                .Where(kv => kv.Value.NodeType == DependencyNodeType.Item)
+                .Where(kv => kv.Value.NodeType == DependencyNodeType.SyncItem)
                 .Select(node => this.Sync.Items.Find(node.Value.ID))
                 .Select(item => new SyncView
                 {

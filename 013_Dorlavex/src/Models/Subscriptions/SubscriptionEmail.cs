@@ -22,7 +22,6 @@ using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.QueryModels;
 using Dorlavex.SharedModels;
 using Shared.Email;
-using Shared.Email.StandardEmails.Builders;
 using Shared.Email.StandardEmails.Models;
 using Shared.Email.StandardEmails.Templating;
 using Shared.Extensions;
@@ -376,7 +375,7 @@ namespace Dorlavex.Models.Subscriptions
 
             return new WorkbookExporterFactory(AppContext.Master, AppContext.StatementsService).CreateExporter(tableResult, queryXml, database.ID, DatabaseMetadata, workbookExportOptions, fileType);
         }
-        private String GetDatabaseLastVerifiedText(Database database)
+        private String GetDatabaseLastVerifiedText(Models.Master.Database database)
         {
             // Falls back to the metadata build time when the database has never been verified;
             // that path needs DatabaseMetadata with a LastBuilt value.

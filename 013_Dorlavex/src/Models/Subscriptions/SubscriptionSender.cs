@@ -17,7 +17,6 @@ using Dorlavex.SharedModels;
 using Dorlavex.Branding;
 using Dorlavex.App;
 using Dorlavex.Loggers;
-using Dorlavex.Registration;
 using Shared;
 using Shared.Email;
 

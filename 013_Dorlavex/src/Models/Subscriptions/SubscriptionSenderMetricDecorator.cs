@@ -1,7 +1,6 @@
 using System;
 using Dorlavex.Cloud.HealthCheck;
 using Dorlavex.Models.Hangfire.HealthCheckComponents.Requests;
-using Dorlavex.Registration;
 using Newtonsoft.Json;
 using Dorlavex.Models.Master;
 using Dorlavex.QueryModels;

@@ -53,7 +53,7 @@ namespace Dorlavex.Models.Subscriptions
             {
                 ScheduleForNextRun(subscription);
             }
-            else if (result.FailureType.EqualsOneOf(RetryableSubscriptionFailureTypes) && subscription.RetryCount < MAX_NUMBER_OF_RETRIES
+            else if (result.FailureType.EqualsOneOf(RetryableSubscriptionFailureTypes.ToArray()) && subscription.RetryCount < MAX_NUMBER_OF_RETRIES
                                                                                       && subscription.Schedule?.Frequency != "OnScheduledDatabaseBuild")
             {
                 LogFailedAttempt(LogLevel.Warn, subscription, result);

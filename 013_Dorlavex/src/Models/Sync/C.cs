@@ -94,7 +94,7 @@ namespace Dorlavex.Models.Sync
         /// Placeholders in SQL are substituted before the view is created; a failure is logged to
         /// the master context and then rethrown unchanged.
         /// </summary>
-        public void CreateView(Database syncDatabase, DorlavexMaster masterContext, AppContext appContext)
+        public void CreateView(System.Data.Entity.Database syncDatabase, DorlavexMaster masterContext, AppContext appContext)
         {
             try
             {
@@ -262,7 +262,7 @@ namespace Dorlavex.Models.Sync
                 }
                 else
                 {
-                    var org = subdomain.GetOrganisation(true);
+                    var org = Cloudy.GetOrganisation(subdomain, true);
                     if (org == null)
                         throw new Exception("No organisation for subdomain.");
                     return new SqlConnectionStringBuilder(org.SyncConnectionString);
@@ -299,7 +299,7 @@ namespace Dorlavex.Models.Sync
                     else
                     {
                         var entityConnectionString = EntityConnectionString();
-                        var org = subdomain.GetOrganisation(true);
+                        var org = Cloudy.GetOrganisation(subdomain, true);
                         // A null organisation throws here rather than giving the message
                         // SqlConnectionString gives.
                         if (string.IsNullOrEmpty(org.SyncDatabase))
@@ -342,6 +342,12 @@ namespace Dorlavex.Models.Sync
         public int ID { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// A personal source is one whose name starts with "User_" (ordinal, case-sensitive), as on
+        /// the sync entities.
+        /// </summary>
+        public bool IsAPersonalSource() => !String.IsNullOrEmpty(Name) && Name.StartsWith("User_");
 
         public DateTime? LastUpdated { get; set; }
 

@@ -15,7 +15,6 @@ using Dorlavex.Rebates.Helpers;
 using Dorlavex.Rebates.Models;
 using Shared.CQS;
 using Shared.Logging.Instrumentation;
-using Shared.Logging.Instrumentation.Masking;
 using NLog;
 using Shared.App.Session;
 
@@ -56,6 +55,22 @@ namespace Dorlavex.Models.Hangfire.Rebates
 				if (!string.IsNullOrEmpty(masterSqlConnectionString))
 					LogException(e, REBATES_CALCULATION, masterSqlConnectionString);
 			}
+		}
+
+		/// <summary>
+		/// Queues the calculation's run and records the Hangfire job on its project, so the
+		/// calculation can be cancelled through CancelCalculation.
+		/// </summary>
+		public void QueueRunCalculation(Dorlavex.AppContext appContext, Calculation calculation, Schedule schedule = null)
+		{
+			var subdomain = appContext.Subdomain?.Value;
+			var calculationID = calculation.ID;
+			var calculationDate = calculation.CalculationDate;
+			var jobID = BackgroundJob.Enqueue<Rebates>(rebates => rebates.RunCalculation(subdomain, calculationID, calculationDate, schedule, JobCancellationToken.Null));
+
+			var project = appContext.Rebates.Project.GetByCalculationID(calculationID);
+			project.JobID = jobID;
+			appContext.Rebates.Project.Update(project, false, false);
 		}
 
 		/// <summary>
@@ -167,7 +182,7 @@ namespace Dorlavex.Models.Hangfire.Rebates
 
 										// The pushed scope property tags log lines written during
 										// the action with its run logging context.
-										using (ScopeContext.PushProperty("customActionID", dorlavexUserAppContext.Master.CustomActions.GetRunLoggingMDLC(actionID, false)))
+										using (ScopeContext.PushProperty("customActionID", dorlavexUserAppContext.Master.CustomActions.GetRunLoggingMDLC(actionID, false, false, default(Dorlavex.Master.Helpers.CustomAction.CustomActionsJobService))))
 										{
 											dorlavexUserAppContext.Master.CustomActions.Run(actionID, databaseToBuildID, logData, false);
 										}

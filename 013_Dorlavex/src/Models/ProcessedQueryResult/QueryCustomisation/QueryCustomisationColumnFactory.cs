@@ -29,7 +29,7 @@ namespace Dorlavex.Models.ProcessedQueryResult.QueryCustomisation
                 // column directly before it; other modes never attach.
                 if (QueryXml.View.Mode == "Stream"
                     && previousMeasureColumn != null
-                    && previousMeasureColumn.Type == TableResult.MeasureColumn.MeasureColumnType.Measure
+                    && previousMeasureColumn.Type == TableResult.MeasureColumn.MeasureColumnType.Plain
                     && measureColumn.IsPercentVarianceOrTarget)
                 {
                     measureColumn.SetAppendTo(previousMeasureColumn);

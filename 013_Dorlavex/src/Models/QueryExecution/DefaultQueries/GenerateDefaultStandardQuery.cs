@@ -129,7 +129,7 @@ namespace Dorlavex.Models.QueryExecution.DefaultQueries
                 // All three periods share one saved single period, replacing the default period.
                 queryXml.View.StreamPeriod =
                     queryXml.View.VariancePeriod =
-                        queryXml.View.BasePeriod = QueryDefaults.GetSinglePeriod.ForDatabase(query.DatabaseMetadata);
+                        queryXml.View.BasePeriod = Dorlavex.Query.QueryDefaults.GetSinglePeriod.ForDatabase(query.DatabaseMetadata);
             }
 
             // Standard Users should lose all their set Levels, in case permissions have changed between logins, select all levels below

@@ -1,7 +1,6 @@
 using System;
 using Dorlavex.Query.ExecutionHelper;
 using Dorlavex.Query.ListEntities;
-using Dorlavex.Query.ListEntities.Models;
 using Shared.CQS;
 
 namespace Dorlavex.Models.QueryExecution.ListEntities

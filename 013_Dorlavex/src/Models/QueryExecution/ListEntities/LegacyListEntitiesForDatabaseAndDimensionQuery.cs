@@ -1,5 +1,4 @@
 using Dorlavex.Models.Master;
-using Dorlavex.Query.ListEntities.Models;
 using Shared.CQS;
 
 namespace Dorlavex.Models.QueryExecution.ListEntities

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dorlavex.Query.ListEntities;
-using Dorlavex.Query.ListEntities.Models;
 
 namespace Dorlavex.Models.QueryExecution.ListEntities
 {

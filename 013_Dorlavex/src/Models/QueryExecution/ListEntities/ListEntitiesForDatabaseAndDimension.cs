@@ -7,8 +7,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.Query;
 using Dorlavex.Query.ExecutionHelper;
 using Dorlavex.Query.ListEntities;
-using Dorlavex.Query.ListEntities.Models;
-using Dorlavex.QueryModels.Restrictions;
 using Shared.Sql.Connection;
 using Shared.CQS;
 
