@@ -9,5 +9,8 @@ namespace Dorlavex.InternalAnalytics.Logs
     {
         CORE_DORLAVEX,
         CONSOLE,
+
+        /// <summary>No application named (an error logged where the source is unknown).</summary>
+        None,
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Threading;
+using Shared.Extensions;
+using Shared.Models;
 
 namespace Shared
 {
@@ -28,6 +30,12 @@ namespace Shared
 
         /// <summary>The same, for a culture given by name, e.g. "en-GB".</summary>
         public static IDisposable AsCulture(string cultureName) => AsCulture(CultureInfo.GetCultureInfo(cultureName));
+
+        /// <summary>
+        /// The culture of a user's language, as the user interface supports it (see
+        /// <see cref="LanguageHelper.GetImplementedCulture"/>): a blank or unsupported language gives en-GB.
+        /// </summary>
+        public static IDisposable ForLanguage(IHasLanguage user) => AsCulture(user.Language.GetImplementedCulture());
 
         public static IDisposable AsDorlavexStandardCulture() => new CultureContext(DorlavexStandardCulture);
 

@@ -11,6 +11,11 @@ namespace Dorlavex.Master.Models
         SyncPending,
         AlreadyBuilding,
         Verified,
-        Suspended
+        Suspended,
+
+        /// <summary>The build finished and its log holds warnings.</summary>
+        SuccessWithWarnings,
+
+        Warning = SuccessWithWarnings
     }
 }

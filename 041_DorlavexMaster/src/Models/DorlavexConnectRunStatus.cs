@@ -8,6 +8,14 @@ namespace Dorlavex.Master.Models
         Finished,
         Cancelled,
         Failed,
-        None
+        None,
+
+        /// <summary>A cancellation was asked for and the job has not stopped yet.</summary>
+        Canceling,
+
+        // The job service's names for the same stored values.
+        InProgress = Started,
+        Complete = Finished,
+        Canceled = Cancelled
     }
 }

@@ -121,6 +121,12 @@ namespace Shared.Extensions
 
         public static bool IsNullOrWhiteSpace(this string text) => string.IsNullOrWhiteSpace(text);
 
+        /// <summary>
+        /// Whether the name is the reserved super user's, "dorlavex", in any letter case and with
+        /// surrounding spaces ignored (as the user models compare it).
+        /// </summary>
+        public static bool IsDorlavexUsername(this string username) => username?.Trim().ToLower() == "dorlavex";
+
         /// <summary>The text as an int, when it is one.</summary>
         public static CSharpFunctionalExtensions.Maybe<int> MaybeParseInt(this string text) =>
             int.TryParse(text, out var value) ? value : CSharpFunctionalExtensions.Maybe<int>.None;

@@ -7,7 +7,7 @@ namespace Shared.Sql
         /// <summary>
         /// Quotes a name for use as an identifier: [name], with any ] doubled.
         /// </summary>
-        public static string Escape(string name) => Identifier.Create(name).ToString();
+        public static string Escape(this string name) => Identifier.Create(name).ToString();
 
         /// <summary>
         /// The connection string as the program's Entity Framework contexts use it: with multiple
