@@ -354,7 +354,7 @@ namespace Dorlavex.Models
         {
             // Derived queries use the system build timeout, since computed expressions can run
             // longer than a plain read.
-            var dataTable = SyncDbConnection.DataTable(derivedColumnQuery.ToString(), commandTimeout: AppContext.Master.SystemSettingsRepository.Build_Sql_Timeout);
+            var dataTable = SyncDbConnection.DataTable(derivedColumnQuery.ToString(), TimeSpan.FromSeconds(AppContext.Master.SystemSettingsRepository.Build_Sql_Timeout));
             var result = TableResult.FromDataTable(dataTable, new Dorlavex.ProcessedQueryResult.ResultModels.StandardResult.TableRequest(), dataTable.Columns[0].ColumnName, null);
 
             // The first derived query to report a type decides the column type; later results do

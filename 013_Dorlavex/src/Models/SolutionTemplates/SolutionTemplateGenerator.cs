@@ -142,7 +142,7 @@ namespace Dorlavex.Models.SolutionTemplates
                 solutionConnector.Connector = dorlavexConnector;
                 solutionConnector.Version = dorlavexConnectorVersion;
                 // Secret parameters are blanked by Sanitise before being stored in the template.
-                solutionConnector.Parameters = ConnectorParameterMap.Sanitise(connectorDto.Parameters, ConnectorParameterType.Secret);
+                solutionConnector.Parameters = ConnectorParameterMap.Sanitise(connectorDto.Parameters, ConnectorParameterType.Secret).ToList();
                 
                 // The signature key has the form "organisation:type name:ID", with an empty
                 // organisation when OrganisationName is null; dashboards, databases and

@@ -32,13 +32,7 @@ namespace Dorlavex.Jobs.CustomActions.Hangfire
             if (!jobID.HasValue)
                 return JobStatus.NotFound;
 
-            string state;
-            using (var connection = JobStorage.Current.GetConnection())
-            {
-                state = connection.GetJobData(jobID)?.State;
-            }
-
-            switch (state)
+            switch (new global::Dorlavex.Hangfire.JobHelper().GetJobStatus(jobID))
             {
                 case "Deleted": return JobStatus.Canceled;
                 case "Enqueued": return JobStatus.Queued;
