@@ -13,6 +13,9 @@ namespace Dorlavex.Models.QueryExporters
     /// </summary>
     public class CsvExporter
     {
+        // Lines end in CRLF on every platform, as CSV readers expect.
+        private const string LINE_END = "\r\n";
+
         public CsvExporter(TableResult tableResult, ExportTimeoutChecker exportTimeoutChecker)
         {
             TableResult = tableResult;
@@ -28,7 +31,7 @@ namespace Dorlavex.Models.QueryExporters
             {
                 var columns = TableResult.Columns.Where(column => !column.IsHidden).ToList();
                 var csv = new StringBuilder();
-                csv.AppendLine(string.Join(",", columns.Select(column => column.Title.CleanField())));
+                csv.Append(string.Join(",", columns.Select(column => column.Title.CleanField()))).Append(LINE_END);
                 WriteRows(csv, columns, TableResult.Rows);
 
                 var encoding = new UTF8Encoding(true);
@@ -42,7 +45,7 @@ namespace Dorlavex.Models.QueryExporters
             {
                 new ExportRowChecker(ExportTimeoutChecker).ShouldCheckForTimeout(row);
 
-                csv.AppendLine(string.Join(",", columns.Select(column => GetValue(row, column.ID).CleanField())));
+                csv.Append(string.Join(",", columns.Select(column => GetValue(row, column.ID).CleanField()))).Append(LINE_END);
                 WriteRows(csv, columns, row.Rows);
             }
         }

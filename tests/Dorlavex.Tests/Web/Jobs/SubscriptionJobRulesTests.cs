@@ -1,0 +1,22 @@
+using Dorlavex.Models.Subscriptions;
+using Xunit;
+
+namespace Dorlavex.Tests.Web.Jobs
+{
+    /// <summary>
+    /// Whether the subscription job sends an e-mail for a run's result.
+    /// </summary>
+    public class SubscriptionJobRulesTests
+    {
+        [Theory]
+        [InlineData(false, false, true, 0, false)]
+        [InlineData(false, false, true, 3, true)]
+        [InlineData(false, false, false, 0, true)]
+        [InlineData(true, false, true, 0, true)]
+        [InlineData(false, true, true, 0, true)]
+        public void An_empty_result_is_skipped_only_when_suppressed_and_not_a_test_or_alert(bool isTest, bool isAlert, bool suppressOnEmptyResult, int rowCount, bool expected)
+        {
+            Assert.Equal(expected, ShouldSendBasedOnResults.Evaluate(isTest, isAlert, suppressOnEmptyResult, rowCount));
+        }
+    }
+}
