@@ -156,7 +156,7 @@ namespace Dorlavex.Hangfire
                     using (var scopedJobContainer = LazyExplicitSessionScopeFactory.Value.CreateNewScope(subdomain, master.User.Username))
                     using (var appContext = new AppContext(
                         CurrentSession.CreateExplicit(master.User.Username, subdomain, scopedJobContainer.Resolve<IIsCloudy>()),
-                        connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                        connectionStringProvider: null, organisation: null, master: null, sync: null))
                     {
                         var alertCacheContext = scopedJobContainer.Resolve<Dorlavex.Master.Contexts.IAlertCacheContext>();
                         var authRequestor = scopedJobContainer.Resolve<IAuthorisationRequestor>();

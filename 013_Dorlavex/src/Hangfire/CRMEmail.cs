@@ -94,7 +94,7 @@ namespace Dorlavex.Hangfire
 
                 // The first context runs as "dorlavex" to read all users. It is disposed before
                 // any mail is sent.
-                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, master: null, sync: null))
                 {
                     if (!appContext.Master.SystemSettingsRepository.IsSMTPConfigured)
                         return;
@@ -107,7 +107,7 @@ namespace Dorlavex.Hangfire
                 // built for that user.
                 foreach (var user in users)
                 {
-                    using (var appContext = new AppContext(CurrentSession.CreateExplicit(user.Username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                    using (var appContext = new AppContext(CurrentSession.CreateExplicit(user.Username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, master: null, sync: null))
                         SendAgendaEmail(appContext, user, subdomain);
                 }
             }
@@ -126,7 +126,7 @@ namespace Dorlavex.Hangfire
                 // The setup scope runs as "dorlavex" to read settings, the user and the
                 // notification.
                 using (var scopedJobContainer = ExplicitSessionScopeFactory.CreateNewScope(subdomain, "dorlavex"))
-                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, master: null, sync: null))
                 {
                     var systemSetting = scopedJobContainer.Resolve<Dorlavex.Master.Repositories.ISystemSettingRepository>();
 
@@ -144,7 +144,7 @@ namespace Dorlavex.Hangfire
 
                 // A second scope under the recipient's name is used to build and send the email.
                 using (var scopedJobContainer = ExplicitSessionScopeFactory.CreateNewScope(subdomain, user.Username))
-                using (var appContext = new AppContext(CurrentSession.CreateExplicit(user.Username, subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                using (var appContext = new AppContext(CurrentSession.CreateExplicit(user.Username, subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, master: null, sync: null))
                     SendNotificationEmail(appContext, scopedJobContainer.Resolve<Dorlavex.Master.Contexts.IUserNotificationContext>(), user, notification, appContext.Organisation);
             }
             catch (Exception exception)

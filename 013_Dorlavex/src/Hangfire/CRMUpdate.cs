@@ -69,7 +69,7 @@ namespace Dorlavex.Hangfire
 
                 // Runs as "dorlavex" because the check is organisation-wide.
                 using (var scopedJobContainer = ExplicitSessionScopeFactory.CreateNewScope(subdomain, "dorlavex"))
-                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+                using (var appContext = new AppContext(CurrentSession.CreateExplicit("dorlavex", subdomain, scopedJobContainer.Resolve<IIsCloudy>()), connectionStringProvider: null, organisation: null, master: null, sync: null))
                 {
                     var licenceSettingContext = scopedJobContainer.Resolve<ILicenceSettingContext>();
 
@@ -100,7 +100,7 @@ namespace Dorlavex.Hangfire
         [Queue("alpha")]
         public void RunCRMUpdate(int updateID, string username, string subdomain, IJobCancellationToken cancellationToken)
         {
-            using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, masterEntities: null, syncEntities: null))
+            using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new IsCloudy()), connectionStringProvider: null, organisation: null, master: null, sync: null))
             {
                 var databaseName = appContext.GetSyncDatabaseName();
                 var overwriteExisting = appContext.Master.SystemSettingsRepository.CRM_OverwriteExistingValues;

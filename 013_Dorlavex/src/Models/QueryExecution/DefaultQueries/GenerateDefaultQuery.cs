@@ -15,7 +15,7 @@ namespace Dorlavex.Models.QueryExecution.DefaultQueries
         public static QueryXml ForDorlavexUserDatabase(UserDatabase userDatabase,
             DatabaseMetadata databaseMetadata, UserDatabaseMetadata userDatabaseMetadata)
         {
-            var userProfile = userDatabase.User.GetProfileOrDefault(false, false);
+            var userProfile = userDatabase.User.GetProfileOrDefault();
 
             var defaultQueryQuery = new DefaultQueryQuery
             {
