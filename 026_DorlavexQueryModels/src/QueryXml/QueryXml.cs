@@ -212,6 +212,22 @@ namespace Dorlavex.QueryModels
                 .ToList();
         }
 
+        /// <summary>
+        /// Shows the dimension with these properties, in this order (a "Code" property is marked as
+        /// the code): the dimension's property list is replaced, or created when there is none.
+        /// </summary>
+        public void Properties(string dimension, IEnumerable<string> propertyNames)
+        {
+            var propertyList = View.PropertyLists.FirstOrDefault(p => p.Dimension == dimension);
+            if (propertyList == null)
+            {
+                propertyList = new PropertyList(dimension);
+                View.PropertyLists.Add(propertyList);
+            }
+
+            propertyList.Properties = propertyNames.Select(name => new Property(name) { Code = name == "Code" }).ToList();
+        }
+
         public bool HasLevels() => View.Levels.Count > 0;
 
         public bool HasMatrix() => Matrix != null && Matrix.CriteriaList.Count > 0;

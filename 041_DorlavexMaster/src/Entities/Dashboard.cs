@@ -7,7 +7,7 @@ namespace Dorlavex.Master.Entities
 	/// A dashboard: lines of widgets, shared with users directly (UserDashboards) or through folders. The layout itself is
 	/// kept in Xml.
 	/// </summary>
-	public partial class Dashboard
+	public partial class Dashboard : Dorlavex.Master.Models.IDashboard
 	{
 		public Dashboard()
 		{

@@ -11,7 +11,7 @@ namespace Dorlavex.Master.Entities
 	/// A database (cube) of the organisation: its build state, schedule and the design versions it was built from. The build
 	/// schedule is stored as JSON in the BuildSchedule column.
 	/// </summary>
-	public partial class EFDatabase
+	public partial class EFDatabase : IDatabaseModel
 	{
 		public EFDatabase()
 		{

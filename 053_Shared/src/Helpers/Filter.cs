@@ -28,6 +28,15 @@ namespace Shared.Helpers
             public const string In = "In";
         }
 
+        /// <summary>
+        /// The values a group's Grouping may hold.
+        /// </summary>
+        public static class GroupingTypes
+        {
+            public const string AND = "And";
+            public const string OR = "Or";
+        }
+
         public string Column { get; set; }
         public string Type { get; set; }
         public object Value1 { get; set; }
