@@ -81,6 +81,15 @@ namespace Shared.Cache
                 region.Entries.Clear();
         }
 
+        /// <summary>
+        /// Empties every region of this cache (and so of every cache built with the same ID).
+        /// </summary>
+        public void Clear()
+        {
+            foreach (var region in Regions.Values)
+                region.Entries.Clear();
+        }
+
         public T RetrieveOrGenerateValue<T>(string key, Func<T> generator, string version = null, bool storeNullValue = false, CachePolicy cachePolicy = CachePolicy.Allow, StoragePolicy policy = null)
         {
             if (cachePolicy == CachePolicy.Bypass || cachePolicy == CachePolicy.Off)

@@ -48,7 +48,13 @@ namespace Shared.Web.App.Session
             }
 
             // Takes the first dot-separated label. For example, "acme.example.com" gives "acme".
-            return hostHeader.Split('.')[0];
+            var subdomain = hostHeader.Split('.')[0];
+
+            // A cloud install reached as localhost has no organisation's subdomain to go by.
+            if (string.Equals(subdomain, "localhost", StringComparison.OrdinalIgnoreCase))
+                throw new LocalhostCloudSubdomainException("The cloud application was reached as localhost, which names no organisation: open it through the organisation's subdomain.");
+
+            return subdomain;
         }
 
         private static string GetHostFromHostHeader(string hostHeader)
