@@ -79,7 +79,7 @@ namespace Dorlavex.Models.Helpers
                 itemValidator.Validate();
 
                 // Rows are read by position: name, start, end, year, in the table's column order.
-                var rawData = conn.DataTable($"select {Utilities.GetPublicColumnNames(conn, item.TableName)} from [sync].{item.EscapedTableName}");
+                var rawData = conn.DataTable($"select {Shared.Utilities.GetPublicColumnNames(conn, item.TableName)} from [sync].{item.EscapedTableName}");
 
                 var customPeriods = new List<Moment>();
                 foreach (System.Data.DataRow row in rawData.Rows)

@@ -66,7 +66,7 @@ namespace Dorlavex.Authentication.Tokens.JWT
         /// </summary>
         private long GetTokenExpirationTimeSinceEpoch()
         {
-            return UnixEpoch.GetSecondsSince(KMSSigningContext.DateTimeProvider
+            return (long)UnixEpoch.GetSecondsSince(KMSSigningContext.DateTimeProvider
                                                               .GetNow()
                                                               .Add(TokenExpiry));
         }

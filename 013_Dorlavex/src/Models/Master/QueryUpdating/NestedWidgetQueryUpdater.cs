@@ -17,11 +17,11 @@ namespace Dorlavex.Models.Master.QueryUpdating
 
         private MasterContext Master { get; }
 
-        public void Update(Widget nestedWidget)
+        public void Update(Dorlavex.Models.Master.Widget nestedWidget)
         {
             bool widgetUpdated = false;
 
-            var widgetXml = nestedWidget.WidgetXml;
+            var widgetXml = WidgetXml.FromXml(nestedWidget.Xml);
             var widgetModifiedOn = nestedWidget.ModifiedOn;
 
             // Combine all method calls in an | to ensure that all three nested widgets are updated,
@@ -34,7 +34,7 @@ namespace Dorlavex.Models.Master.QueryUpdating
                 // The XML is only written back when at least one query changed. All three queries
                 // are checked against the original ModifiedOn.
                 nestedWidget.ModifiedOn = DateTime.UtcNow;
-                nestedWidget.WidgetXml = widgetXml;
+                nestedWidget.Xml = widgetXml.ToString(false);
             }
         }
 
