@@ -33,7 +33,9 @@ namespace Dorlavex.Models.Master
     public class User : IUserModel,
                         IUserCommunication,
                         ILicencedUser,
-                        IAppUser
+                        IAppUser,
+                        IHasLanguage,
+                        IPasswordDetailsAndMeta
     {
         /// <summary>
         /// Every collection starts empty so that the members below can enumerate or add without
@@ -368,7 +370,7 @@ namespace Dorlavex.Models.Master
         }
 
         [Obsolete("Use ProfileSettingContext.GetAllForUser instead")]
-        public Profile GetProfileOrDefault(bool includeFinancialStatements, bool includeBudgetingAndForecasting)
+        public Profile GetProfileOrDefault(bool includeFinancialStatements = false, bool includeBudgetingAndForecasting = false)
         {
             // With no Profile assigned, a new Profile with its default values is returned instead
             // of null.
