@@ -16,7 +16,6 @@ using Dorlavex.App_Start;
 using Dorlavex.Branding;
 using Dorlavex.Cache;
 using Dorlavex.Cloud.Entities;
-using Dorlavex.Cloud.Organisations;
 using Dorlavex.Cloud.Settings.Read;
 using Dorlavex.Controllers.API;
 using Dorlavex.Controllers.API.Databases.BFP;
@@ -40,11 +39,9 @@ using Dorlavex.Master.AWS;
 using Dorlavex.Master.Caches;
 using Dorlavex.Master.CellComments;
 using Dorlavex.Master.Connections;
-using Dorlavex.Master.ContextHelpers;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Database;
 using Dorlavex.Master.Contexts.Database.Cube;
-using Dorlavex.Master.Contexts.Extensions;
 using Dorlavex.Master.Contexts.Histories;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Contexts.Item;
@@ -122,6 +119,14 @@ using Shared.Web.App;
 using Shared.Web.App.Session;
 using Shared.Web.Infrastructure;
 using Shared.Web.Security.SSO.SAML;
+using AlertCache = Dorlavex.Hangfire.AlertCache;
+using Dashboard = Dorlavex.Master.Entities.Dashboard;
+using Folder = Dorlavex.Master.Entities.Folder;
+using ISubscription = Dorlavex.Hangfire.ISubscription;
+using Parameter = Autofac.Core.Parameter;
+using QueryXmlHelpers = Dorlavex.Master.Contexts.QueryXmlHelpers;
+using UserDashboard = Dorlavex.Master.Entities.UserDashboard;
+using UserFolder = Dorlavex.Master.Entities.UserFolder;
 
 namespace Dorlavex
 {
@@ -1102,7 +1107,7 @@ namespace Dorlavex
             // Both repositories are registered AsSelf above so that this delegate can pick one
             // based on deployment mode; consumers should take the interface, not either concrete
             // type.
-            builder.Register(
+            builder.Register<IBudgetingAndForecastingSettingsRepository>(
                     (c, p) =>
                     {
                         if (c.Resolve<IIsCloudy>().Is)

@@ -155,8 +155,8 @@ namespace Dorlavex
                 try
                 {
                     logID = AppContext.GetOrCreateFromCurrentHttpContext().Master.LogErrorLogger.LogException(
-                        ex: processedError.Exception,
-                        code: "EXCEPTION",
+                        exception: processedError.Exception,
+                        type: "EXCEPTION",
                         url: processedError.Url,
                         browser: processedError.Browser
                     );
@@ -213,10 +213,12 @@ namespace Dorlavex
             AreaRegistration.RegisterAllAreas();
             // The Web API config must run before the response-logging filter is added, which then
             // calls Configure again.
+            SwaggerConfig.Register(GlobalConfiguration.Configuration);
             GlobalConfiguration.Configure(WebApiConfig.Register);
             ConfigureResponseLogging();
             
             RegisterGlobalFilters(GlobalFilters.Filters);
+            App_Start.Filters.Start();
             RegisterRoutes(RouteTable.Routes);
             BundleConfig.RegisterBundles(BundleTable.Bundles);
 

@@ -175,7 +175,7 @@ namespace Dorlavex.App_Start {
 			GlobalConfiguration.Configuration
 					   .UseActivator(new AutofacJobActivator(container, false));
 
-			var hangfireConnectionString = AppContext.CreateDefaultConnectionStringProvider(container.Resolve<Shared.App.IIsCloudy>().Is).HangfireConnectionString;
+			var hangfireConnectionString = AppContext.CreateDefaultConnectionStringProvider(container.Resolve<Shared.App.IIsCloudy>().Is, null).HangfireConnectionString;
 
 			GlobalConfiguration.Configuration.UseSqlServerStorage(hangfireConnectionString);
 
@@ -239,7 +239,7 @@ namespace Dorlavex.App_Start {
 		const int BUS_STOP_TIMEOUT_SECONDS = 10;
 
 		public void ConfigureSignalR(IAppBuilder app) {
-			var signalRConnectionString = AppContext.CreateDefaultConnectionStringProvider(Cloudy.Is).SignalRConnectionString;
+			var signalRConnectionString = AppContext.CreateDefaultConnectionStringProvider(Cloudy.Is, null).SignalRConnectionString;
 			// The SQL Server backplane shares messages between servers, so clients can be reached
 			// from whichever node handles the send.
 			GlobalHost.DependencyResolver.UseSqlServer(signalRConnectionString);
