@@ -16,6 +16,7 @@ using Dorlavex.App_Start;
 using Dorlavex.Branding;
 using Dorlavex.Cache;
 using Dorlavex.Cloud.Entities;
+using Dorlavex.Cloud.Organisations;
 using Dorlavex.Cloud.Settings.Read;
 using Dorlavex.Controllers.API;
 using Dorlavex.Controllers.API.Databases.BFP;
