@@ -7,7 +7,6 @@ using Dorlavex.Constants;
 using Dorlavex.Controllers.ExternalFrontendAssets;
 using Dorlavex.Models.Master;
 using Shared;
-using Shared.API;
 using Shared.App.Session;
 using Shared.Exceptions;
 using Dorlavex.Master.Contexts;

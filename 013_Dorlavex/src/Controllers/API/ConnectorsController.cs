@@ -6,7 +6,6 @@ using Dorlavex.Master.Connectors;
 using Dorlavex.Master.Connectors.Edit;
 using Dorlavex.Models.Swagger;
 using Swashbuckle.Swagger.Annotations;
-using Dorlavex.Master.Connectors.Dispose;
 
 namespace Dorlavex.Controllers.API
 {

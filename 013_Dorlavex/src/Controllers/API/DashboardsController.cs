@@ -103,19 +103,19 @@ namespace Dorlavex.Controllers.API
 			{
 				case "hasexternallink":
 					sortByExtendedProperties = true;
-					pageRequest.SortColumn = nameof(Master.Models.Dashboard.HasExternalLink);
+					pageRequest.SortColumn = nameof(ApiDashboard.HasExternalLink);
 					break;
 				case "lastopeneddate":
 					sortByExtendedProperties = true;
-					pageRequest.SortColumn = nameof(Master.Models.Dashboard.LastOpenedDate);
+					pageRequest.SortColumn = nameof(ApiDashboard.LastOpenedDate);
 					break;
 				case "sharedfoldernames":
 					sortByExtendedProperties = true;
-					pageRequest.SortColumn = nameof(Master.Models.Dashboard.SharedFolderNamesString);
+					pageRequest.SortColumn = nameof(ApiDashboard.SharedFolderNamesString);
 					break;
 				case "numberofsubscribers":
 					sortByExtendedProperties = true;
-					pageRequest.SortColumn = nameof(Master.Models.Dashboard.NumberOfSubscribers);
+					pageRequest.SortColumn = nameof(ApiDashboard.NumberOfSubscribers);
 					break;
 				case "numberofsharedusers":
 					pageRequest.SortColumn = "userdashboards.count";

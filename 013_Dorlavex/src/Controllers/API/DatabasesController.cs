@@ -24,6 +24,8 @@ using System.Web.Http;
 using Dorlavex.Controllers.API.Databases;
 
 namespace Dorlavex.Controllers.API {
+	using Database = Dorlavex.Master.Models.Database;
+
 	[RoutePrefix("api/databases")]
 	[SwaggerDocumentationVersion(SwaggerApiVersion.Internal | SwaggerApiVersion.Public)]
 	[SwaggerProduces("application/json")]

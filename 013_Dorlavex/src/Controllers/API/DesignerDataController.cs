@@ -12,40 +12,24 @@ using Dorlavex.Controllers.Exceptions;
 using Dorlavex.ETL.SyncSources;
 using Dorlavex.Extensions;
 using Dorlavex.SharedModels;
-using Dorlavex.Master.Contexts.Sync;
 using Dorlavex.Master.Contexts.SyncSource.Authorisation;
 using Dorlavex.Master.Databases.Design;
-using Dorlavex.Master.Databases.FileTransform;
-using Dorlavex.Master.Databases.Transfer;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Values;
-using Dorlavex.Master.Webels.Core;
-using Dorlavex.Master.Webels.Execution.Shared;
 using Dorlavex.Models;
 using Dorlavex.ProcessedQueryResult.ResultModels;
 using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
 using Dorlavex.Sync.DataLoad;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Processing;
-using Dorlavex.Sync.Server.ConnectCore;
-using Dorlavex.Sync.Server.DictionaryClient;
-using Dorlavex.Sync.Server.DictionaryClient.EntityModels;
-using Dorlavex.Sync.Server.DictionaryClient.Models;
-using Dorlavex.Sync.Server.EFModels;
 using Dorlavex.Sync.Server.ItemData;
 using Dorlavex.Sync.Server.MappingExtensions;
-using Dorlavex.Sync.Server.Workers;
-using Shared.Aws.S3;
-using Shared.Data;
 using Shared.Exceptions;
 using Shared.Extensions;
-using Shared.Files;
 using Shared.Helpers;
-using Shared.JsonObject;
 using Shared.Logging;
-using Attribute = Dorlavex.Sync.Server.ItemData.Attribute;
 using BadRequestException = Shared.Exceptions.BadRequestException;
 
 namespace Dorlavex.Controllers.API
@@ -172,7 +156,7 @@ namespace Dorlavex.Controllers.API
                         }
 
                         // Filter out split items.
-                        if (!itemModel.Name.IsSplitItem())
+                        if (!SplitViewUtilities.IsSplitItem(itemModel.Name))
                         {
                             sourceModel.Items.Add(itemModel);
                         }
@@ -302,7 +286,7 @@ namespace Dorlavex.Controllers.API
             // Expression errors are returned as 200 with an Error property, so clients must check
             // the body rather than the status code.
             return DesignService.TestTransformExpression(request)
-                .Match(
+                .Match<IHttpActionResult, TransformColumnTestResponseDto>(
                     Ok,
                     error => Ok(new { Error = error }));
         }

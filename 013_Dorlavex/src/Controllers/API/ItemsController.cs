@@ -588,7 +588,7 @@ namespace Dorlavex.Controllers.API
                     };
 
                     // Start sync session for the direct upload process
-                    AppContext.Master.Sources.Sync_Start(source.ID, request);
+                    AppContext.Master.Sources.Sync_Start(source.ID, request, isUserUpload: true);
 
                     result = DirectUploadProcessor.ProcessUploadedFile(filePath, hasHeaderRow, fileType, dataItemName, source.ID);
                     AppContext.Master.Sources.Sync_Process(source.ID);

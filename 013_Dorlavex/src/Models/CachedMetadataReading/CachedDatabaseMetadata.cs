@@ -12,7 +12,7 @@ namespace Dorlavex.Models.CachedMetadataReading
     /// </summary>
     public class CachedDatabaseMetadata
     {
-        private Master.Models.Database Database { get; }
+        private Dorlavex.Master.Models.Database Database { get; }
         /// <summary>
         /// The cache is queried on every access rather than held, so each call sees whatever the
         /// cache currently returns.
@@ -20,7 +20,7 @@ namespace Dorlavex.Models.CachedMetadataReading
         private DatabaseMetadata DatabaseMetaData => DatabaseMetadataCache.GetOrGenerateValue(Database.Name);
         private IDatabaseMetadataCache DatabaseMetadataCache { get; }
 
-        public CachedDatabaseMetadata(Master.Models.Database database, IDatabaseMetadataCache databaseMetadataCache)
+        public CachedDatabaseMetadata(Dorlavex.Master.Models.Database database, IDatabaseMetadataCache databaseMetadataCache)
         {
             DatabaseMetadataCache = databaseMetadataCache;
             Database = database;

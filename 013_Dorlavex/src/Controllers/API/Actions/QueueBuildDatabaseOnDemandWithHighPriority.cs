@@ -29,7 +29,7 @@ public class QueueBuildDatabaseOnDemandWithHighPriority : ICommandHandler<int>
 			Identity.Subdomain.Create(this.Subdomain),
 			new BuildRequest(databaseID, DatabaseBuildRequestType.Manual),
 			BuildRequestOptions.Default,
-			isHighPriority: true
+			highPriority: true
 		);
 	}
 }

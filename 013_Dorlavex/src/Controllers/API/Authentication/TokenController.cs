@@ -3,7 +3,6 @@ namespace Dorlavex.Controllers.API.Authentication
     using System;
     using System.Web.Http;
 
-    using Authorisation;
     using Master.Contexts.Logging;
     using Master.Repositories;
 
@@ -57,7 +56,7 @@ namespace Dorlavex.Controllers.API.Authentication
         {
             var userID = this.AppContext.Master.User.ID;
 
-            var organisation = this.AppContext.IsOnCloud ? Cloudy.GetOrganisation(this.AppContext.Subdomain, readonlyDatabaseTransaction: true) : null;
+            var organisation = this.AppContext.IsOnCloud ? Cloudy.GetOrganisation(this.AppContext.Subdomain) : null;
             var orgUUID = organisation?.OrganisationUUID ?? Guid.Empty;
             var customerUUID = organisation?.CustomerUUID;
 

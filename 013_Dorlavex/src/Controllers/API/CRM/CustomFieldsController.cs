@@ -1,4 +1,4 @@
-using Microsoft.Ajax.Utilities;
+using Shared.Extensions;
 using Dorlavex.CRM;
 using Dorlavex.CRM.Models;
 using Dorlavex.Master;

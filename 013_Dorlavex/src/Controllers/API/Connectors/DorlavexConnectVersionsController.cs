@@ -173,7 +173,7 @@ namespace Dorlavex.Controllers.API.Connectors
 
             DorlavexConnectRunContext.Create(run);
 
-            using (var appContext = AppContext.GetOrCreateFromCurrentHttpContext())
+            using (var appContext = Dorlavex.AppContext.GetOrCreateFromCurrentHttpContext())
                 DorlavexConnectService.EnqueueManual(dorlavexConnectID, version, appContext.Subdomain, runWithDebug);
 
             return DorlavexConnectRunDto.FromModel(run, DorlavexConnectVersionContext);

@@ -218,7 +218,7 @@ namespace Dorlavex.Controllers.API.Connectors
 
             // The page is applied after the count, so X-Total-Count and the returned items can
             // differ in size.
-            var connectors = queryable.ApplyPageRequestSafely(request);
+            var connectors = queryable.ApplyPageRequestSafely(request, "ID");
             foreach (var connector in connectors.AsEnumerable())
             {
                 // The list is reset for every item so that only candidates that trigger this

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Dorlavex.Identity;
 using Dorlavex.Master.Contexts.Histories;
 using Dorlavex.Master.Models.History;
-using Shared.Controllers;
 using Shared.Extensions;
 using Shared.Helpers;
 

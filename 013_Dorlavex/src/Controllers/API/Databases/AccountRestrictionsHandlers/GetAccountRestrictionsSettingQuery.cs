@@ -1,5 +1,3 @@
-using Dorlavex.Master.Contexts.Master;
-using Dorlavex.Master.Models.Databases.AccountRestrictions;
 using static Shared.Constants;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Contexts;

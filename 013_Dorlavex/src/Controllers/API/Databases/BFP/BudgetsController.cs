@@ -23,6 +23,8 @@ using Shared.Time;
 
 namespace Dorlavex.Controllers.API.Databases.BFP
 {
+    using Database = Dorlavex.Master.Models.Database;
+
     /// <summary>
     /// Routes take the database either as an ordinal or a global identifier; GetBudget and
     /// UpdateBudget bind it as an int, so they accept only the ordinal form.

@@ -6,16 +6,12 @@ using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.Sync.Server.ItemData;
-using Shared.Email.Models;
 using Shared.Sql.Connection;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;
 using UAParser;
-using static Dorlavex.Controllers.API.ControllerExtensions.ErrorResponse;
-using static Dorlavex.Exceptions.ExchangeRateExceptions;
-using TokenWriter = Dorlavex.Sync.Server.ItemData.TokenWriter;
 using Dorlavex.Loggers;
 
 namespace Dorlavex.Controllers.API.Databases.FSCustomStatements

@@ -9,13 +9,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using OpenFeature;
-using CreateNewFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.CreateNewFinancialCurrency;
+using CreateNewFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.CreateNewFinancialCurrencyHandler;
 using CreateNewFinancialCurrencyCommand = Dorlavex.FS.Handlers.FinancialCurrency.CreateNewFinancialCurrencyCommand;
 using UpdateFinancialCurrencyCommand = Dorlavex.FS.Handlers.FinancialCurrency.UpdateFinancialCurrencyCommand;
-using UpdateFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.UpdateFinancialCurrency;
-using DeleteFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.DeleteFinancialCurrency;
+using UpdateFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.UpdateFinancialCurrencyHandler;
+using DeleteFinancialCurrencyCommandHandler = Dorlavex.FS.Handlers.FinancialCurrency.DeleteFinancialCurrencyHandler;
 using DeleteFinancialCurrencyCommand = Dorlavex.FS.Handlers.FinancialCurrency.DeleteFinancialCurrencyCommand;
-using GetAllFinancialCurrenciesHandler = Dorlavex.FS.Handlers.FinancialCurrency.GetAllFinancialCurrencies;
+using GetAllFinancialCurrenciesHandler = Dorlavex.FS.Handlers.FinancialCurrency.GetAllFinancialCurrenciesHandler;
 using GetFinancialCurrencyByDatabaseIDQuery = Dorlavex.FS.Handlers.FinancialCurrency.GetFinancialCurrencyByDatabaseIDQuery;
 
 namespace Dorlavex.Controllers.API.Databases.FSCustomStatements

@@ -367,7 +367,7 @@ namespace Dorlavex.Controllers.API.Databases.Query
 
         /// <summary>
         /// Maps a result to an HTTP status. Non-error results give 200. For error results,
-        /// NoAuthorisationToQueryDatabase gives 403 and DatabaseDoesNotExist gives 404; any other
+        /// DatabaseNotAuthorized gives 403 and DatabaseDoesNotExist gives 404; any other
         /// or unrecognised reason gives 500. For example, an ErrorReason of "DatabaseDoesNotExist"
         /// gives NotFound.
         /// </summary>
@@ -387,7 +387,7 @@ namespace Dorlavex.Controllers.API.Databases.Query
                     {
                         switch (reason)
                         {
-                            case DatabaseDataErrorReason.NoAuthorisationToQueryDatabase:
+                            case DatabaseDataErrorReason.DatabaseNotAuthorized:
                                 statusCode = HttpStatusCode.Forbidden;
                                 break;
                             case DatabaseDataErrorReason.DatabaseDoesNotExist:
