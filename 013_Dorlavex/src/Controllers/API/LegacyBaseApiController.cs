@@ -239,20 +239,20 @@ namespace Dorlavex.Controllers.API
         /// </remarks>
         [Obsolete("Used for STAR-380, will be removed when endpoints are confirmed to work with AuthZ checks")]
         public static void AuthzWithLogMaybeThrow(
-            Action authz,
-            Action log,
-            bool shouldThrow)
+            Action authzAction,
+            Action logUnauthorisedCaller,
+            bool featureFlagEnabled)
         {
             try
             {
-                // A denial is always logged; it only propagates when shouldThrow is set, otherwise
+                // A denial is always logged; it only propagates when featureFlagEnabled is set, otherwise
                 // the call carries on.
-                authz();
+                authzAction();
             }
             catch (Shared.Exceptions.NotAuthorisedException)
             {
-                log();
-                if (shouldThrow)
+                logUnauthorisedCaller();
+                if (featureFlagEnabled)
                     throw;
             }
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Data.Entity;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Collections.Generic;
 using System.Web.Http;
 using Newtonsoft.Json;
@@ -10,7 +10,6 @@ using Dorlavex.Models.WebApi;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Constants;
-using Shared.Config;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Mappers;
 using Dorlavex.Models.Swagger;
@@ -24,6 +23,7 @@ using Shared.App.Session;
 using Shared.Extensions;
 using Shared.Helpers;
 using Dorlavex.Controllers.API.Actions;
+using LogBuild = Dorlavex.Master.Models.LogBuild;
 
 namespace Dorlavex.Controllers.API;
 
@@ -145,8 +145,8 @@ public class LegacyDatabasesController : BaseApiController
         using var master = DorlavexMaster.Instance();
 
         LegacyApiAuthzHelper.AuthzWithLogMaybeThrow(
-            authzFunc: () => AuthorisationRequestor.Authorise("Administration_Databases"),
-            logAction: () => Logger.Warn("api/legacy/databases/id endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
+            authzAction: () => AuthorisationRequestor.Authorise("Administration_Databases"),
+            logUnauthorisedCaller: () => Logger.Warn("api/legacy/databases/id endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
             featureFlagEnabled: FeatureFlagRepository.Feature_LegacyApiAuthN
         );
 
@@ -238,8 +238,8 @@ public class LegacyDatabasesController : BaseApiController
     {
         var databaseId = LookupDatabaseOrdinalId(id);
         LegacyApiAuthzHelper.AuthzWithLogMaybeThrow(
-            authzFunc: () => DatabaseAuthoriser.AuthoriseReadByID(databaseId.Value),
-            logAction: () => Logger.Warn("api/legacy/databases/id/metadata endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
+            authzAction: () => DatabaseAuthoriser.AuthoriseReadByID(databaseId.Value),
+            logUnauthorisedCaller: () => Logger.Warn("api/legacy/databases/id/metadata endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
             featureFlagEnabled: FeatureFlagRepository.Feature_LegacyApiAuthN
         );
 
@@ -265,8 +265,8 @@ public class LegacyDatabasesController : BaseApiController
         using var master = DorlavexMaster.Instance();
 
         LegacyApiAuthzHelper.AuthzWithLogMaybeThrow(
-            authzFunc: () => AuthorisationRequestor.Authorise("Administration_Databases"),
-            logAction: () => Logger.Warn("api/legacy/databases/id/build-logs endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
+            authzAction: () => AuthorisationRequestor.Authorise("Administration_Databases"),
+            logUnauthorisedCaller: () => Logger.Warn("api/legacy/databases/id/build-logs endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
             featureFlagEnabled: FeatureFlagRepository.Feature_LegacyApiAuthN
         );
 
@@ -300,8 +300,8 @@ public class LegacyDatabasesController : BaseApiController
         using var master = DorlavexMaster.Instance();
         
         LegacyApiAuthzHelper.AuthzWithLogMaybeThrow(
-            authzFunc: () => DatabaseAuthoriser.AuthoriseReadByID(id),
-            logAction: () => Logger.Warn("api/legacy/databases/id/sub-databases endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
+            authzAction: () => DatabaseAuthoriser.AuthoriseReadByID(id),
+            logUnauthorisedCaller: () => Logger.Warn("api/legacy/databases/id/sub-databases endpoint accessed without required auth (STAR-380) Org: {organisation.id}, User: {username}, Database ID: {database.id}", AppContext.Organisation.ID, AppContext.Username, id),
             featureFlagEnabled: FeatureFlagRepository.Feature_LegacyApiAuthN
         );
 

@@ -99,7 +99,7 @@ namespace Dorlavex.Controllers.API
             int skip = 0,
             int take = 100,
             int truncateLength = 0,
-            BudgetSplitType budgetSplitType = BudgetSplitType.Auto,
+            BudgetSplitType budgetSplitType = BudgetSplitType.None,
             int? workingDayCalendarID = null)
         {
             return QueryItemData(sourceID, id, transformedColumns, asBudgetItem, includeTypeRow, includeSumRow, includeColumnMappings, skip, take, truncateLength, budgetSplitType, workingDayCalendarID);
@@ -119,7 +119,7 @@ namespace Dorlavex.Controllers.API
             int skip = 0,
             int take = 100,
             int truncateLength = 0,
-            BudgetSplitType budgetSplitType = BudgetSplitType.Auto,
+            BudgetSplitType budgetSplitType = BudgetSplitType.None,
             int? workingDayCalendarID = null)
         {
             return QueryItemData(sourceID, id, transformedColumns, asBudgetItem, includeTypeRow, includeSumRow, includeColumnMappings, skip, take, truncateLength, budgetSplitType, workingDayCalendarID);
@@ -131,7 +131,7 @@ namespace Dorlavex.Controllers.API
             var objectType = item.IsView ? "view" : "table";
             var escapedTableName = item.EscapedTableName;
 
-            appContext.Master.Items.Delete(item.ID, triggerProcessing: false);
+            appContext.Master.Items.Delete(item.ID);
 
             sync.Database.ExecuteSqlCommand(
                 $"if exists (select * from sys.{objectType}s where name = @name) drop {objectType} [sync]." +
@@ -190,7 +190,7 @@ namespace Dorlavex.Controllers.API
             bool canAccessColumnMappings = includeColumnMappingsIfEditable
                 && appContext.Master.AuthorisationRequestor.IsSuperUser()
                 && appContext.Master.Items.CanUpdateColumnMappings(id, sourceID);
-            using (var conn = new SqlConnection(appContext.Master.GetQueryUserConnectionString(Master.Connections.ConnectionDb.dorlavexCache)))
+            using (var conn = new SqlConnection(appContext.Master.GetQueryUserConnectionString(Master.Connections.ConnectionDb.Sync)))
             {
                 var itemDataSql = new SyncItemData(appContext, conn, item, asBudgetItem, budgetSplitType, workingDayCalendarID, skip, take, derivedColumns);
                 var result = itemDataSql.Values(includeTypeRow, includeSumRow, canAccessColumnMappings, truncateLength);

@@ -21,7 +21,7 @@ using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.Models.Users.Restrictions;
 using Dorlavex.Master.Queryables;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Master.Users;
+using Dorlavex.SharedModels;
 using Dorlavex.Master.Values;
 using Dorlavex.Models;
 using Dorlavex.Models.FS;
@@ -55,6 +55,9 @@ using DefinedPeriod = Dorlavex.Models.WebApi.DefinedPeriod;
 using UserDashboard = Dorlavex.Models.WebApi.UserDashboard;
 using UserFavourite = Dorlavex.Models.WebApi.UserFavourite;
 using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
+using UserDetails = Dorlavex.Master.Models.BulkRestrictionSummary.UserDetails;
+using UserFolder = Dorlavex.Master.Entities.UserFolder;
+using DorlavexLicenceTypes = Dorlavex.Master.Constants.DorlavexLicenceTypes;
 
 namespace Dorlavex.Controllers.API
 {
@@ -211,7 +214,7 @@ namespace Dorlavex.Controllers.API
                 FeatureFlagRepository.Feature_LegacyApiAuthN
             );
 
-            master.PreFetchAllUserFavourites(resolvedUserId, includeDeleted: false, includeSubDatabaseFavourites: true);
+            master.PreFetchAllUserFavourites(resolvedUserId);
 
             var user = master.Users.Find(resolvedUserId.Value);
             var query = user.AllFavourites.Where(f => f.QueryXml.IsAlert());
@@ -261,7 +264,7 @@ namespace Dorlavex.Controllers.API
                 FeatureFlagRepository.Feature_LegacyApiAuthN
             );
 
-            master.PreFetchAllUserFavourites(resolvedUserId, includeDeleted: false, includeSubDatabaseFavourites: true);
+            master.PreFetchAllUserFavourites(resolvedUserId);
 
             var user = master.Users.Find(resolvedUserId.Value);
             var query = user.AllFavourites;
@@ -820,7 +823,7 @@ namespace Dorlavex.Controllers.API
                 //Load the profileid for logging updates without the potential for race conditions, that erm might be because I added it after this entity was instanciated, dont know.
                 var previousProfileID = user.ProfileID;
 
-                if (AuthorisationRequestor.CanAdminister(Constants.Security.RightNames.UsersProfiles) || userModel.DorlavexLicence == DorlavexLicence.Viewer) //  Functional Analysis21 User Roles & Profiles Section 4.1
+                if (AuthorisationRequestor.CanAdminister(Constants.Security.RightNames.UsersProfiles) || userModel.DorlavexLicence == DorlavexLicenceTypes.VIEWER) //  Functional Analysis21 User Roles & Profiles Section 4.1
                 {
                     var newSettings = userModel.Settings ?? new Dictionary<string, bool>();
 
@@ -1092,7 +1095,7 @@ namespace Dorlavex.Controllers.API
                         continue;
                     }
 
-                    var loggedInUserExternal = master.User.DorlavexLicence == DorlavexLicence.External;
+                    var loggedInUserExternal = master.User.DorlavexLicence == DorlavexLicenceTypes.EXTERNAL;
                     var loggedInIsEditingSelf = master.User.ID == user.ID;
 
                     if (AuthorisationRequestor.IsAuthorised(Constants.Security.RightNames.Administration_AllUsers)) // Functional Analysis21 User Roles & Profiles Section 4.1
@@ -1128,7 +1131,7 @@ namespace Dorlavex.Controllers.API
 
                     if (!string.IsNullOrWhiteSpace(model.DorlavexLicence) && !loggedInIsEditingSelf)
                     {
-                        if (user.DorlavexLicence == DorlavexLicence.Viewer)
+                        if (user.DorlavexLicence == DorlavexLicenceTypes.VIEWER)
                         {
                             AuditLogger.Update(() => user.ProfileID, viewerProfileID);
                         }
@@ -1158,7 +1161,7 @@ namespace Dorlavex.Controllers.API
 
                     if (AuthorisationRequestor.IsAuthorised(Constants.Security.RightNames.Administration_UsersProfiles)) // Functional Analysis21 User Roles & Profiles Section 4.1
                     {
-                        if (model.Profile.HasValue && user.DorlavexLicence != DorlavexLicence.Viewer)
+                        if (model.Profile.HasValue && user.DorlavexLicence != DorlavexLicenceTypes.VIEWER)
                         {
                             AuditLogger.Update(() => user.ProfileID, model.Profile == 0 ? null : model.Profile);
                         }
@@ -1313,7 +1316,7 @@ namespace Dorlavex.Controllers.API
 
             IEnumerable<(EFUser User, EFDatabase Database, EFUserDatabase UserDatabase, int DefaultPeriodID)> GetFilteredUsers_WithDatabasesAndDefaultPeriodID()
             {
-                var periodsByDatabaseId = model.Databases.OrEmpty().ToDictionary(p => (DatabaseId)p.Key, p => p.Value);
+                var periodsByDatabaseId = model.Periods.OrEmpty().ToDictionary(p => (DatabaseId)p.Key, p => p.Value);
                 var primitiveDatabaseIds = periodsByDatabaseId.Keys.Select(id => id.Value).ToList();
                 var filteredUsers = MasterEntities.EFUsers.Where(user => model.UserIDs.Contains(user.ID));
                 return (from user

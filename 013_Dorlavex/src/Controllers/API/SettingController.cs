@@ -1,5 +1,4 @@
 using Dorlavex.Master.Contexts;
-using Dorlavex.Master.Handlers.SSOSettings;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Repositories;
 using Dorlavex.Master.Values;

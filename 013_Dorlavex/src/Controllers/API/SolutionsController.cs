@@ -7,7 +7,6 @@ using Dorlavex.Models;
 using Dorlavex.Models.Master;
 using Dorlavex.Models.Mappers;
 using Shared.Web.ActionFilters;
-using Shared.Web.Attributes;
 using Dorlavex.Models.WebApi.Mediator;
 using Dorlavex.Models.WebApi;
 using Dorlavex.Models.SolutionTemplates;

@@ -5,11 +5,7 @@ using Dorlavex.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Abstractions.Settings;
 using Dorlavex.Master.Contexts;
-using Dorlavex.Master.Contexts.Sync;
-using Dorlavex.Master.Contexts.SyncLogEntry;
-using Dorlavex.Master.Contexts.SyncScript;
 using Dorlavex.Master.Contexts.SyncSource.Authorisation;
-using Dorlavex.Master.Contexts.UploadSession;
 using Dorlavex.Master.Entities;
 using Dorlavex.Master.Models;
 using Dorlavex.Models;
@@ -805,7 +801,7 @@ namespace Dorlavex.Controllers.API
             {
                 if (SyncProcessingStrategySetting.TypedValue == SyncProcessingStrategy.Default)
                 {
-                    AppContext.Master.Sources.Sync_Start(sourceID, request);
+                    AppContext.Master.Sources.Sync_Start(sourceID, request, isUserUpload: false);
                 }
                 else
                 {

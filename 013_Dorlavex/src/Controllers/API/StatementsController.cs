@@ -7,10 +7,8 @@ using Dorlavex.Master.Models;
 using Dorlavex.Models;
 using Dorlavex.Models.API;
 using Dorlavex.Models.Mappers;
-using Shared.Ef.Extensions;
 using Shared.Exceptions;
 using Shared.Extensions;
-using Shared.Json;
 using Shared.Security;
 using Shared.Validation;
 using Dorlavex.Models.WebApi.Mediator;
@@ -30,7 +28,6 @@ using Dorlavex.Database.Metadata;
 using Dorlavex.Identity;
 using System.Collections.Generic;
 using System;
-using Shared.Ef;
 using Dorlavex.Master;
 
 namespace Dorlavex.Controllers.API

@@ -17,10 +17,9 @@ using Shared.App.Session;
 using Shared.Cache;
 using Shared.Context;
 using Shared.Exceptions;
-using Shared.Json;
 using Shared.Web.ActionFilters;
-using Shared.Web.Attributes;
 using Shared.Xml;
+using ISubscription = Dorlavex.Hangfire.ISubscription;
 
 namespace Dorlavex.Controllers.API
 {
@@ -55,7 +54,7 @@ namespace Dorlavex.Controllers.API
 
 		protected override void Initialize(System.Web.Http.Controllers.HttpControllerContext controllerContext)
 		{
-			controllerContext.Configuration.Formatters.JsonFormatter.SerializerSettings = Identity.GlobalIdentifierConverter.AsSerializerSettings(GlobalIdentifierLookup, Json.StandardJsonSerializerSettings.Settings);
+			controllerContext.Configuration.Formatters.JsonFormatter.SerializerSettings = Identity.GlobalIdentifierConverter.AsSerializerSettings(GlobalIdentifierLookup, Dorlavex.Json.StandardJsonSerializerSettings.Settings);
 			base.Initialize(controllerContext);
 		}
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using NLog;
-using Dorlavex.Helpers;
 using Dorlavex.Master.Contexts.SyncSource.Authorisation;
 using Dorlavex.Models.Swagger;
 using Dorlavex.Sync.Entities;
@@ -46,7 +45,7 @@ namespace Dorlavex.Controllers.API
             // work.
             this.SourceAuthoriserContext.AuthoriseRead();
 
-            var minSupportedVersion = GetMinSupportedVersion(AppDomain.VersionDorlavexCore);
+            var minSupportedVersion = GetMinSupportedVersion(typeof(SyncClientVersionsController).Assembly.GetName().Version.ToString());
 
             List<SyncClientUsageDto> clientsWithUnsupportedVersion;
             // Limit to last week due the huge amount of SourceLogs

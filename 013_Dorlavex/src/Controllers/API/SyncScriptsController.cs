@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Web.Http;
 
-using Dorlavex.Helpers;
 using Dorlavex.Master.Contexts.Histories;
 using Dorlavex.Master.Models;
 using Dorlavex.Models;

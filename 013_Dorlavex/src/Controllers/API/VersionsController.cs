@@ -12,6 +12,7 @@ using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Helpers;
 using Version = Dorlavex.Models.Master.Version;
+using LogBuild = Dorlavex.Master.Models.LogBuild;
 
 namespace Dorlavex.Controllers.API
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Http;
-using Dorlavex.Helpers;
 using Dorlavex.Master.Contexts.Histories;
 using Dorlavex.Master.Contexts.SyncSource.Authorisation;
 using Dorlavex.Sync.CrossRuntime.WebApi;

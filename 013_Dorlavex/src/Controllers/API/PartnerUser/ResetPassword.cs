@@ -26,7 +26,7 @@ namespace Dorlavex.Controllers.API.PartnerUser
     public string Handle(ResetPasswordQuery query)
     {
       UserContext.ValidateUserHasExpectedLicenceType(query.UserID, "Partner");
-      var password = PasswordGenerator.Generate();
+      var password = PasswordGenerator.Build().Generate();
       UserContext.SetPassword(query.UserID, password);
 
       return password;

@@ -23,7 +23,7 @@ namespace Dorlavex.Controllers.API.Rebates
             , int page = 1)
         {
             var entities = AppContext.Rebates.Cube.GetDimensionEntities(databaseId, dimension);
-            var entityRows = entities.AsEnumerable();
+            System.Collections.Generic.IEnumerable<DataRow> entityRows = entities.AsEnumerable();
 
             if (!string.IsNullOrWhiteSpace(query))
             {

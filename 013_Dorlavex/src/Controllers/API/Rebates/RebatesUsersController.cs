@@ -30,7 +30,7 @@ namespace Dorlavex.Controllers.API.Rebates
 
     [HttpGet]
     [Route("{userID}/databases")]
-    public IEnumerable<Database> GetDatabases(GlobalIdentifier userID)
+    public IEnumerable<Master.Models.Database> GetDatabases(GlobalIdentifier userID)
     {
       // The route value is resolved to an internal user ID first, so the authorisation check, the
       // warning and the repository query all use the same resolved ID.

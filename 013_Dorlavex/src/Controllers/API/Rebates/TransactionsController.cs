@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Dorlavex.Loggers;
 using Dorlavex.Models;
 using Dorlavex.Models.QueryExporters;
-using Shared.Compression;
 using System;
 using System.Collections.Generic;
 using System.IO;

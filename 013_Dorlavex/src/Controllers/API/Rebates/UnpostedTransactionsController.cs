@@ -10,6 +10,7 @@ using Dorlavex.Models;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Rebates;
 using Dorlavex.Rebates.Handlers.GetUnpostedResultsForProject;
+using Dorlavex.Rebates.Handlers.GetUnpostedTransactionsForProject;
 using Dorlavex.Rebates.Models;
 using Shared.Extensions;
 using Shared.Helpers;

@@ -8,7 +8,6 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
 using Shared.Extensions;
-using Shared.Languages;
 
 namespace Dorlavex.Controllers.API.Users
 {

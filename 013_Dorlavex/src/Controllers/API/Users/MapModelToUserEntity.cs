@@ -1,11 +1,11 @@
-using Dorlavex.Master.Models.Users.Profile;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Master.Repositories.Profiles;
 using Dorlavex.Master.Models;
 using Dorlavex.Models.Master;
 using System;
 using System.Linq;
-using Dorlavex.Master.Contexts.Folder.FolderStructure;
+using User = Dorlavex.Models.Master.User;
+using UserFolder = Dorlavex.Models.Master.UserFolder;
+using Setting = Dorlavex.Models.Master.Setting;
 
 namespace Dorlavex.Controllers.API.Users
 {

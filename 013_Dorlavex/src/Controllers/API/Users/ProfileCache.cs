@@ -1,5 +1,4 @@
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Repositories.Profiles;
 using System.Collections.Generic;
 
 namespace Dorlavex.Controllers.API.Users

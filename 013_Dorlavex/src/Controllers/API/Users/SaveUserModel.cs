@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Dorlavex.Identity;
 using Dorlavex.Master.Helpers.LicenceRequestValidation;
 using System.Collections.Generic;
-using User = Dorlavex.Master.Models.Users.User;
 
 namespace Dorlavex.Controllers.API.Users
 {
