@@ -18,6 +18,8 @@ using Dorlavex.Security.Filters;
 using Dorlavex.ViewModels;
 using Shared;
 using Dashboard = Dorlavex.Models.Master.Dashboard;
+using Line = Dorlavex.Models.Master.Line;
+using UserDashboard = Dorlavex.Models.Master.UserDashboard;
 using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Controllers
@@ -206,8 +208,8 @@ namespace Dorlavex.Controllers
             {
                 var user = master.User;
                 var ownerUserID = string.IsNullOrWhiteSpace(model.OwnerID)
-                    ? (UserId?)null
-                    : LookupUserId(GlobalIdentifier.From(model.OwnerID), GlobalIdentifierLookup);
+                    ? (int?)null
+                    : LookupUserId(GlobalIdentifier.From(model.OwnerID), GlobalIdentifierLookup).Value;
 
                 Dashboard dashboard;
                 if(model.ID > 0)
@@ -240,7 +242,7 @@ namespace Dorlavex.Controllers
                     }
                 }
 
-                var profile = user.GetProfileOrDefault();
+                var profile = user.GetProfileOrDefault(false, false);
                 if(ownerUserID != user.ID && !profile.ManageDashboards && !user.IsAdministrator)
                 {
                     throw new Exception(LanguageResources.Language.YouAreNotAuthorised);

@@ -10,6 +10,7 @@ using System.Web.Mvc;
 using Dorlavex.QueryModels;
 using Dorlavex.Master.Settings.TypedValues;
 using Dorlavex.Master.Exceptions;
+using Dorlavex.Master.Loggers.CustomActions;
 using NLog;
 using Dorlavex.MultiLingual.LanguageResources;
 
@@ -84,8 +85,8 @@ namespace Dorlavex.Controllers
                 var database = master.Databases.Find(databaseID);
                 var now = AppContext.Master.DateTimeNowForCurrentUser();
 
-                AppContext.Master.CustomActions.LogStart(id);
-                using (ScopeContext.PushProperty("customActionID", AppContext.Master.CustomActions.GetRunLoggingMDLC(id)))
+                AppContext.Master.CustomActions.LogStart(id, CustomActionTrigger.QueryScreen);
+                using (ScopeContext.PushProperty("customActionID", AppContext.Master.CustomActions.GetRunLoggingMDLC(id, false, false, default)))
                 {
                     if (queryXml != null)
                     {

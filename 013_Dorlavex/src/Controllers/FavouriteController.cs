@@ -16,7 +16,6 @@ using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Security.Filters;
 using Dorlavex.SharedModels;
 using Dorlavex.ViewModels;
-using Shared.BackgroundService;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Master;
 using Dorlavex.Master.Contexts;

@@ -17,7 +17,6 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Extensions;
 using Dorlavex.Master.Helpers.DatabaseBuild;
 using Dorlavex.Master.Models;
-using Dorlavex.Master.Models.DataLoad.ProcessorConfigurations.SpreadsheetUpload;
 using Dorlavex.Master.Models.Project;
 using Dorlavex.Master.Models.Users;
 using Dorlavex.Master.Repositories;
@@ -56,21 +55,16 @@ using System.Dynamic;
 using System.Web.Script.Serialization;
 using Shared.Exceptions;
 using Dorlavex.ProcessedQueryResult;
-using Shared.Logging.Tracing.Traces.MiniProfiling;
 using System.IO;
 using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
-using Shared.Queries;
-using Shared.Constants.Services;
+using Dashboard = Dorlavex.Models.Master.Dashboard;
 using Dorlavex.Sync.Processing;
 using Dorlavex.Sync.Processing.Exceptions;
 using Dorlavex.Controllers.API;
-using Shared.Services.Configuration;
 using Dorlavex.Cloud;
 using Dorlavex.Sync.Server;
 using CSharpFunctionalExtensions;
-using Dorlavex.Sync.Server.Extensions;
 using static Dorlavex.Constants.CodeExecution;
-using Shared.Exceptions.Data;
 using OpenFeature;
 
 namespace Dorlavex.Controllers
@@ -220,7 +214,7 @@ namespace Dorlavex.Controllers
                 .OrderBy(x => x.Value)
                 .ToDictionary(x => x.Key, x => x.Value),
                 Designer = typeof(MasterConstants.Designer).AsDictionary(),
-                DeziEntityTypes = typeof(EntityTypes).AsDictionary(),
+                DeziEntityTypes = typeof(Dorlavex.Master.Constants.EntityTypes).AsDictionary(),
                 ErrorCodes = typeof(ErrorCodes).AsDictionary(),
                 ExportConstants = typeof(ExportConstants).AsDictionary(),
                 IncludeAsProperty = typeof(Dorlavex.Master.Models.Project.Dimension.IncludeAsProperty).AsDictionary(),
@@ -393,7 +387,7 @@ namespace Dorlavex.Controllers
 
             // When the feature flag is off, Head and Body are set to empty strings. The view can
             // then rely on them always being set and never null.
-            if (ReactHomepage.CanLoadReactHomepage.Check(FeatureFlagRepository.User_ReactHomePage))
+            if (ExternalFrontendAssets.ReactHomepage.CanLoadReactHomepage.Check(FeatureFlagRepository.User_ReactHomePage))
             {
                 // Load the external frontend assets
                 var baseUrl = GetFrontendAssetsUrl.GetBaseUrlForPage(ExternalFrontendPages.HomePage);

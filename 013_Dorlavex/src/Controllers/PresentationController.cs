@@ -11,9 +11,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.Models.Mappers;
 
 using Dorlavex.Controllers.Handlers;
-using Dorlavex.Cloud.Models.Enums;
-using Dorlavex.Cloud.Models.Models.Branding;
-using Dorlavex.Cloud.Repositories.Repositories.Interfaces;
 using Dorlavex.Constants;
 using Dorlavex.Database;
 using Dorlavex.Identity;

@@ -162,7 +162,7 @@ namespace Dorlavex.Controllers
                 }
 
                 var customiseQuery = new CustomiseQuery(AppContext.Master.Query.QueryService, queryXml, database.ID, AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(database.Name));
-                customiseQuery.Process(runAsBasicUserId: AppContext.Master.User.ID);
+                customiseQuery.Process(runAsUserID: AppContext.Master.User.ID);
                 var result = customiseQuery.Result;
 
                 result.Columns = new QueryCustomisationColumnFactory(queryXml)
@@ -210,7 +210,7 @@ namespace Dorlavex.Controllers
                 }
 
                 var customiseQuery = new CustomiseFsTransactionQuery(AppContext.Master.Query.QueryService, queryXml, database.ID, AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(database.Name));
-                customiseQuery.Process(runAsBasicUserId: AppContext.Master.User.ID);
+                customiseQuery.Process(runAsUserID: AppContext.Master.User.ID);
                 var result = customiseQuery.Result;
 
                 // update columns with derived fields for cost, price and quantity
@@ -449,7 +449,7 @@ namespace Dorlavex.Controllers
                     var queryXml = Newtonsoft.Json.JsonConvert.DeserializeObject<QueryXml>(queryJson);
 
                     var query = new QueryDebug(AppContext.Master.Query.QueryService, queryXml, database.ID, AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(database.Name));
-                    query.Process(runAsBasicUserId: AppContext.Master.User.ID);
+                    query.Process(runAsUserID: AppContext.Master.User.ID);
 
                     var result = query.Result;
 
@@ -1335,7 +1335,7 @@ namespace Dorlavex.Controllers
 
             var databaseMetadata = cachedDatabaseMetadata ?? this.AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(DatabaseRepository.GetByID(databaseID).Name);
             var query = new DatabaseQuery(AppContext.Master.Query.QueryService, queryXml, databaseID, databaseMetadata);
-            query.Process(master.Timeout, log, runAsBasicUserId: runAsUser?.ID);
+            query.Process(master.Timeout, log, runAsUserID: runAsUser?.ID);
 
             return query.Result;
         }

@@ -36,7 +36,6 @@ using Shared.App.Session;
 using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Models;
-using Shared.Models.Backup;
 using Shared.Security;
 using Shared.Web.Extensions;
 using Shared.Web.Security;

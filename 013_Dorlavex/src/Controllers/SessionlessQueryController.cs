@@ -5,7 +5,6 @@ using Dorlavex.Branding;
 using Dorlavex.Constants;
 using Dorlavex.Identity;
 using Dorlavex.App;
-using Dorlavex.Master.Authorisers.DashboardAuthoriser;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Models;
@@ -21,7 +20,6 @@ using Dorlavex.Security.Filters;
 using Dorlavex.SharedModels;
 using Dorlavex.ViewModels;
 using Shared.Logging.Logger.ApplicationErrors;
-using Shared.App.Exceptions;
 using Shared.App.Session;
 
 namespace Dorlavex.Controllers

@@ -14,6 +14,7 @@ using Shared.Exceptions;
 using System.Linq;
 using Dorlavex.QueryModels;
 using Dorlavex.Identity;
+using Favourite = Dorlavex.Models.Master.Favourite;
 #endregion
 
 namespace Dorlavex.Controllers

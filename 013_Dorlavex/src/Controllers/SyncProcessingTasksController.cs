@@ -13,7 +13,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
-using Shared.Configuration;
 
 #pragma warning disable HAA0302 // Display class is allocated to pass captures as closure
 #pragma warning disable HAA0502 // Explicit new reference type allocation

@@ -2,7 +2,6 @@ using Dorlavex.Master.Contexts;
 using Dorlavex.Models.Master;
 using Dorlavex.ViewModels;
 using Shared;
-using Shared.Interface;
 using System;
 using System.Linq;
 using System.Web.Mvc;
