@@ -14,7 +14,7 @@ namespace Dorlavex.ViewModels
 		/// </summary>
 		public bool IsAdministration => Area == Area.Administration || Area == Area.CRMAdministration;
 
-		public StandardViewModel(AppContext appContext, bool withDefaultBundles, bool isUserSignedIn = true, bool useScopedBootstrap = false)
+		public StandardViewModel(AppContext appContext, bool withDefaultBundles = true, bool isUserSignedIn = true, bool useScopedBootstrap = false)
 			: base(appContext, withDefaultBundles, isUserSignedIn, useScopedBootstrap)
 		{
 		}

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Repositories;
-using ConfigurationVariables = Dorlavex.Constants.ConfigurationVariables;
-using DataTypeConstants = Dorlavex.Constants.DataTypes;
 using Dorlavex.Models.ProcessedQueryResult;
 using Dorlavex.Master.Settings.TypedValues;
 

@@ -20,9 +20,9 @@ namespace Dorlavex.Areas.Rebates
 
         public override void RegisterArea(AreaRegistrationContext context)
         {
-            context.MapRoute("Rebates_app", "rebates/app/{*url}", new { controller = "App", action = nameof(Controllers.Rebates.AppController.Index) });
+            context.MapRoute("Rebates_app", "rebates/app/{*url}", new { controller = "App", action = nameof(Controllers.AppController.Index) });
             context.MapRoute("Rebates_default", "Rebates/{controller}/{action}/{id}",
-                new { action = nameof(Controllers.Rebates.HomeController.Index), id = UrlParameter.Optional }, // Parameter defaults
+                new { action = nameof(Controllers.HomeController.Index), id = UrlParameter.Optional }, // Parameter defaults
                 new { controller = new NoApiControllerConstraint() } // Parameter constraints
             );
         }

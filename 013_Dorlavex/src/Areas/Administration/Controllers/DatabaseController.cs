@@ -32,6 +32,11 @@ using Shared.Extensions;
 using Shared.Logging.Logger.ApplicationErrors;
 using Shared.Sql;
 using Shared.Sql.Connection;
+using CustomView = Dorlavex.Models.Master.CustomView;
+using Favourite = Dorlavex.Models.Master.Favourite;
+using Folder = Dorlavex.Models.Master.Folder;
+using Setting = Dorlavex.Models.Master.Setting;
+using UserDatabase = Dorlavex.Models.Master.UserDatabase;
 
 
 namespace Dorlavex.Areas.Administration.Controllers

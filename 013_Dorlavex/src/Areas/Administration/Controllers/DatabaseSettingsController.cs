@@ -40,7 +40,7 @@ namespace Dorlavex.Areas.Administration.Controllers
         {
             AppContext.Master.AuthoriseSuperuser();
 
-            Database db = master.Databases.Find(databaseID);
+            var db = master.Databases.Find(databaseID);
 
             DataTable table = new DataTable();
             table.Columns.Add("ID", typeof(int));
@@ -84,7 +84,7 @@ namespace Dorlavex.Areas.Administration.Controllers
             {
                 AppContext.Master.AuthoriseSuperuser();
 
-                Database db = master.Databases.Find(setting.DatabaseID.Value);
+                var db = master.Databases.Find(setting.DatabaseID.Value);
                 if (setting.ID == 0)
                 {
                     // SAVE NEW

@@ -86,7 +86,7 @@ namespace Dorlavex.Areas.Administration.Controllers
             {
                 // The connector is migrated before it is loaded, so the version and configuration
                 // read below are the migrated ones.
-                new MigrationService(ConnectorRepository, DorlavexConnectVersionContext).Migrate(connectorId.Value);
+                new MigrationService(ConnectorRepository, DorlavexConnectVersionContext).Migrate(ConnectorId.From(connectorId.Value));
                 var connector = DorlavexConnectContext.GetByIdOrThrow(connectorId.Value);
                 // Connectors that belong to a solution cannot be configured here; the page fails
                 // with a validation error carrying this message code.
@@ -128,7 +128,7 @@ namespace Dorlavex.Areas.Administration.Controllers
             {
                 var bundles = DorlavexConnectMetadataContext.GetAllBundles();
                 var channels = DorlavexConnectMetadataContext.GetAllChannels();
-                return new ConnectorViewModel(allConnectors, bundles, channels);
+                return new ConnectorViewModel(allConnectors, bundles, channels, Maybe.None, Maybe.None);
             }
         }
 

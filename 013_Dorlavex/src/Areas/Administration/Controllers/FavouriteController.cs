@@ -142,7 +142,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 }
 
                 // Evaluate the favourite.
-                Database database = null;
+                MODEL.Master.Database database = null;
                 QueryXml q = null;
 
                 MODEL.Master.Favourite favourite = this.master.Favourites.Single(f => f.ID == favouriteID.Value);

@@ -11,9 +11,7 @@ using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Interfaces;
 using Dorlavex.Master.Licencing;
-using Dorlavex.Master.Queries;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Master.Services.Licencing;
 using Dorlavex.Master.Smtp;
 using Dorlavex.Models.CRM;
 using Dorlavex.Models.Master;
@@ -789,7 +787,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
                 }
 
                 var dr = dt.NewRow();
-                dr["ID"] = this.GlobalIdentifierLookup.ToGlobalId(user.ID);
+                dr["ID"] = this.GlobalIdentifierLookup.ToGlobalId<Identity.UserId>(user.ID);
                 dr["Name"] = HttpUtility.HtmlEncode(user.DisplayName);
 
                 foreach (var dba in this.master.Databases) {

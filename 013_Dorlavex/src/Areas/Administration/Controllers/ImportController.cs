@@ -97,7 +97,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 foreach (DefinedPeriod period in master.DefinedPeriods.Where(dp => dp.DatabaseID == database.ID))
                 {
                     // Period names are HTML-encoded because the markup is built as a raw string.
-                    sb.Append(string.Format("<option value = {0}>{1}</option>", period.ID, EncodingExtensions.HtmlEncode(period.Name)));
+                    sb.Append(string.Format("<option value = {0}>{1}</option>", period.ID, period.Name.HtmlEncode()));
                 }
                 sb.Append("</select>");
                 return sb.ToString();
@@ -271,7 +271,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                         // through the directory.
                         if (emailDetails && !string.IsNullOrWhiteSpace(user.Email))
                         {
-                            SendEmailSignInDetails.Send(user);
+                            SendEmailSignInDetails.Send(user, null);
                         }
                     }
                 }

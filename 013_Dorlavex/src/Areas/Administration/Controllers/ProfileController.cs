@@ -6,7 +6,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.ViewModels;
 using System.Web.Mvc;
 using Dorlavex.Controllers.API;
-using Dorlavex.Master.Helpers.ErrorHandling;
 using Shared;
 
 namespace Dorlavex.Areas.Administration.Controllers

@@ -46,7 +46,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 SourceAuthoriserContext.SingleSourceAuthoriser.AuthoriseCreate();
             }
 
-            var model = new StandardViewModel(AppContext, includeJQueryUi: true, includeUnderscore: true, includeKnockoutValidation: false);
+            var model = new StandardViewModel(AppContext, true, true, false);
 
             var hasLinkedSolutions = false;
 
@@ -101,7 +101,7 @@ namespace Dorlavex.Areas.Administration.Controllers
         [HttpGet]
         public ActionResult PostSyncAction(int sourceId, int actionId, string type)
         {
-            var model = new StandardViewModel(AppContext, includeJQueryUi: true, includeUnderscore: true, includeKnockoutValidation: false);
+            var model = new StandardViewModel(AppContext, true, true, false);
 
             // An actionId of 0 means a new action; any other value loads an existing one whose
             // type is fixed.

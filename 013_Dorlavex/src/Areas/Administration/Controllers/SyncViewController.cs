@@ -16,7 +16,7 @@ namespace Dorlavex.Areas.Administration.Controllers
         [HttpGet]
         public ActionResult Index(int? id, int? sourceID)
         {
-            var model = new StandardViewModel(AppContext, includeJQueryUi: true, includeUnderscore: true, includeKnockoutValidation: false);
+            var model = new StandardViewModel(AppContext, true, true, false);
 
             // Both null and 0 mean a new view is being created.
             if (id != null && id != 0)

@@ -7,7 +7,6 @@ using Request = Dorlavex.Extensions.Table.Request;
 using Dorlavex.Identity;
 using Dorlavex.Master;
 using Dorlavex.Master.Authorisers;
-using Dorlavex.Master.Constants.EventTypes;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Contexts.Users.PartnerUser;
 using Dorlavex.Master.Converters;
@@ -26,18 +25,14 @@ using Dorlavex.SharedModels;
 using Dorlavex.Sync.Entities;
 using Dorlavex.UserEmails;
 using Shared;
-using Shared.Configuration;
 using Shared.Exceptions;
-using Shared.ExportFormats;
 using Shared.Extensions;
-using Shared.Helpers.Authorisation;
-using Shared.Util;
-using Shared.Web.CSRF;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Configuration;
 using System.Web.Mvc;
+using Favourite = Dorlavex.Models.Master.Favourite;
 using System.Web.Mvc.Filters;
 using HtmlEncode = System.Web.HttpUtility;
 using System.Data;
@@ -552,7 +547,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 var user = UserContext.WithoutAuth_GetByID(userID.Value);
                 if (master.User.CanAdminister(user) && !String.IsNullOrWhiteSpace(user.Email))
                 {
-                    SendEmailSignInDetails.Send(user);
+                    SendEmailSignInDetails.Send(user, null);
 
                     master.AddEmailDetailsLog(user, master.User);
                     master.SaveChanges();

@@ -12,6 +12,7 @@ using Dorlavex.Master.Models;
 using Dorlavex.MultiLingual.LanguageResources;
 using Dorlavex.Security.AntiForgery;
 using Shared.Web;
+using Calendar = Dorlavex.Master.Models.Calendar;
 
 namespace Dorlavex.Areas.Administration.Controllers
 {

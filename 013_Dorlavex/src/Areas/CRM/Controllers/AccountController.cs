@@ -35,7 +35,7 @@ namespace Dorlavex.Areas.CRM.Controllers
         [HttpGet]
         public ActionResult Index(int? id, string number)
         {
-            var viewModel = new Dorlavex.ViewModels.StandardViewModel(AppContext, projectMode: true, wider: true, searchBar: false);
+            var viewModel = new Dorlavex.ViewModels.StandardViewModel(AppContext, true, true, false);
             Dorlavex.CRM.Models.Account account = null;
             // An id of 0 is treated like no id and opens the new-account page.
             bool hasAccount = id != null && id != 0;

@@ -33,7 +33,7 @@ namespace Dorlavex.Areas.CRM.Controllers
 
         public ActionResult Index(int? id, int? parentID, int? typeID, int? contactID, string type)
         {
-            var viewModel = new Dorlavex.ViewModels.StandardViewModel(AppContext, projectMode: true, wider: true, searchBar: false);
+            var viewModel = new Dorlavex.ViewModels.StandardViewModel(AppContext, true, true, false);
             Dorlavex.CRM.Models.Activity activity = null;
             Dorlavex.CRM.Models.ActivityType actType;
 

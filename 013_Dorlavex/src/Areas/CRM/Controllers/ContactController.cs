@@ -67,8 +67,8 @@ namespace Dorlavex.Areas.CRM.Controllers
 			// Account and dashboard links depend on the current user, favourites and system
 			// settings, so they are resolved here rather than in the script.
 			var crmValues = CRMViewModelHelper.GetConfiguredUrlValues(AppContext.Master, ApplicationUser, Favourites, SystemSettings, Url);
-			var crmAccountUrl = crmValues.crmAccountUrl;
-			var crmDashboardUrl = crmValues.crmDashboardUrl;
+			var crmAccountUrl = crmValues.CrmAccountUrl;
+			var crmDashboardUrl = crmValues.CrmDashboardUrl;
 			model.KeyValues.Add("crmAccountUrl", crmAccountUrl);
 			model.KeyValues.Add("crmDashboardUrl", crmDashboardUrl);
 

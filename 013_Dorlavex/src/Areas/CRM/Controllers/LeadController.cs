@@ -42,7 +42,7 @@ namespace Dorlavex.Areas.CRM.Controllers
             var contactMethods = this.AppContext.CRM.ContactMethods.GetAll();
             viewModel.KeyValues.Add("contactMethods", contactMethods);
 
-            var customisations = this.AppContext.CRM.Customisations.GetCustomisationConfigurationForRelatedEntity("Lead", showDeleted: false, lead?.CustomFieldValues);
+            var customisations = this.AppContext.CRM.Customisations.GetCustomisationConfigurationForRelatedEntity("Lead", loadAll: false, lead?.CustomFieldValues);
             viewModel.KeyValues.Add("customisationConfiguration", customisations);
 
             var jobTitles = this.AppContext.CRM.JobTitles.GetAll();

@@ -5,10 +5,8 @@ using Dorlavex.Controllers.Handlers;
 using Dorlavex.Json;
 using Dorlavex.Master;
 using Dorlavex.Master.Contexts;
-using Dorlavex.Master.Errors;
 using Dorlavex.Master.Models;
 using Dorlavex.Master.Repositories;
-using Dorlavex.Master.ResultTypes;
 using Dorlavex.Master.Settings.TypedValues;
 using Dorlavex.Master.Values;
 using Dorlavex.Models;
@@ -28,11 +26,9 @@ using System.Web.Http;
 using System.Web.Mvc;
 using Dorlavex.Identity;
 using System.Threading.Tasks;
-using FinancialStatement = Dorlavex.Master.Models.FinancialStatement;
 using NLog;
 using Dorlavex.Controllers.ExternalFrontendAssets;
 using Dorlavex.Resources;
-using Shared.Logging.Extensions;
 using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
 
 namespace Dorlavex.Areas.FS.Controllers

@@ -31,7 +31,7 @@ namespace Dorlavex.Areas.ItemUpload.Controllers
             }
 
             // projectMode and wider change the layout; searchBar is off for this page.
-            var viewModel = new StandardViewModel(AppContext, projectMode: true, wider: true, searchBar: false);
+            var viewModel = new StandardViewModel(AppContext, true, true, false);
 
             // Both script bundles are added in this order.
             viewModel.ScriptBundleNames.Add("views-user-upload-index");
