@@ -12,7 +12,7 @@ public static class PeriodTextGenerationExtensions
     /// Builds "Current: X to Y (Previous: A to B)", collapsing each range to one name when its
     /// start and end names match, and appends a budget range only when both budget bounds are set.
     /// </summary>
-    public static string TranslatedPeriodText(IDefinedPeriod definedPeriod, DatabaseMetadata databaseMetadata, DateTime offsetFromDate)
+    public static string TranslatedPeriodText(this IDefinedPeriod definedPeriod, DatabaseMetadata databaseMetadata, DateTime offsetFromDate)
     {
         bool hasBudgetVariance = definedPeriod.BudgetStartActual.HasValue && definedPeriod.BudgetEndActual.HasValue;
 
