@@ -17,8 +17,9 @@ namespace Dorlavex.Models.Hangfire
 		}
 
 		/// <summary>
-		/// Queues the preview run of the given SQL for the action under the current session's
-		/// user and subdomain; the Hangfire job ID becomes the action's job ID.
+		/// Queues the sync script preview job for the action (a post sync action is a sync script)
+		/// under the current session's user and subdomain; the Hangfire job ID becomes the action's
+		/// job ID.
 		/// </summary>
 		public Result<JobId> QueueScriptPreview(PostSyncActionId actionId, PostSyncActionSql sql)
 		{
@@ -26,24 +27,8 @@ namespace Dorlavex.Models.Hangfire
 			var subdomain = _currentSession.Subdomain;
 			var actionIdValue = actionId.Value;
 			var sqlValue = sql.Value;
-			return Result.Try(() => JobId.From(BackgroundJob.Enqueue(() => RunScriptPreview(actionIdValue, sqlValue, username, subdomain, JobCancellationToken.Null))),
+			return Result.Try(() => JobId.From(BackgroundJob.Enqueue(() => SyncScript.RunSyncScriptPreview(actionIdValue, sqlValue, username, subdomain, JobCancellationToken.Null))),
 				ex => $"Queuing the script preview of Post Sync Action {actionId} failed with exception: {ex.Message}");
-		}
-
-		/// <summary>
-		/// The Hangfire job: runs the preview in a context rebuilt from the username and
-		/// subdomain given at enqueue time; a cancel in Hangfire cancels the running SQL.
-		/// </summary>
-		public static void RunScriptPreview(int actionId, string sql, string username, string subdomain, IJobCancellationToken cancellationToken)
-		{
-			using (var appContext = new AppContext(CurrentSession.CreateExplicit(username, subdomain, new Dorlavex.Models.Master.IsCloudy())))
-			using (var cancellationMonitor = new Dorlavex.Hangfire.HangfireCancellationMonitor(cancellationToken))
-			{
-				var cts = new System.Threading.CancellationTokenSource();
-				cancellationMonitor.RegisterCancellationTokenSource(cts);
-				cancellationMonitor.Start();
-				appContext.Master.SyncScripts.ExecutePreview(actionId, sql, cts.Token);
-			}
 		}
 
 		/// <summary>

@@ -33,6 +33,30 @@ namespace Dorlavex.Models.Hangfire
 		}
 
 		/// <summary>
+		/// Queues a preview run of the given SQL for the script as the context's user. The script
+		/// is marked Queued before the job exists, so a job that starts at once is not overwritten,
+		/// and then records the job's ID so the preview can be cancelled.
+		/// </summary>
+		public static void QueueSyncScriptPreview(Dorlavex.AppContext appContext, int syncScriptID, string sql)
+		{
+			appContext.Master.SyncScripts.CheckCanStartNewRun(syncScriptID);
+
+			var syncScript = appContext.Master.SyncScripts.GetByID(syncScriptID);
+			syncScript.JobStatus = "Queued";
+			syncScript.JobMessage = null;
+			syncScript.JobSubmitted = DateTime.UtcNow;
+			appContext.Master.SyncScripts.Update(syncScript);
+
+			var username = appContext.Username;
+			var subdomain = appContext.Subdomain?.Value;
+			var jobID = BackgroundJob.Enqueue(() => RunSyncScriptPreview(syncScriptID, sql, username, subdomain, JobCancellationToken.Null));
+
+			syncScript = appContext.Master.SyncScripts.GetByID(syncScriptID);
+			syncScript.JobID = jobID;
+			appContext.Master.SyncScripts.Update(syncScript);
+		}
+
+		/// <summary>
 		/// No retries because a preview runs user SQL and re-running it after a failure or
 		/// cancellation is not wanted.
 		/// </summary>
