@@ -10,7 +10,6 @@ using Dorlavex.Models.Master;
 using Dorlavex.Query.Extensions;
 using Dorlavex.QueryModels;
 using IDefinedPeriod = Dorlavex.Query.IDefinedPeriod;
-using IDefinedPeriodParsable = Dorlavex.Query.IDefinedPeriodParsable;
 using IDefinedPeriodExtensions = Dorlavex.Query.Extensions.IDefinedPeriodExtensions;
 
 namespace Dorlavex.Extensions

@@ -6,6 +6,7 @@ using Dorlavex.InternalAnalytics;
 using Dorlavex.InternalAnalytics.Logs;
 using Dorlavex.Master;
 using Dorlavex.Master.Contexts;
+using Dorlavex.QueryModels;
 using Shared.Extensions;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Dorlavex.Master.Contexts.Logging;
-using Shared.Web.Logging;
 using NLog;
 using System;
 
