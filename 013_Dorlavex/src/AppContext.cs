@@ -86,14 +86,14 @@ namespace Dorlavex
                     sessionId: Guid.Parse(httpContext.Session.SessionID)
                 ),
                 connectionStringProvider: connectionStringProvider,
-                master: masterEntities,
-                sync: syncEntities
+                masterEntities: masterEntities,
+                syncEntities: syncEntities
             )
         {
         }
 
 		private bool disposeEnabled = true;
-		public AppContext(ICurrentSession currentSession, IConnectionStringProvider connectionStringProvider = null, IOrganisation organisation = null, IMasterEntities master = null, ISyncEntities sync = null)
+		public AppContext(ICurrentSession currentSession, IConnectionStringProvider connectionStringProvider = null, IOrganisation organisation = null, IMasterEntities masterEntities = null, ISyncEntities syncEntities = null)
         {
             SessionID = Guid.Parse(currentSession.SessionID);
             Username = currentSession.Username;
@@ -107,7 +107,7 @@ namespace Dorlavex
             // The order matters. Organisation must be resolved before the lazy contexts are
             // defined, because Master, Rebates and CRM capture it. Master has to be defined before
             // the services below, which take its LazyAuthorisationRequestor and LazyRestrictions.
-            InitialiseLazyContexts(Username, master, sync);
+            InitialiseLazyContexts(Username, masterEntities, syncEntities);
             InitialiseLazyCloud();
             InitialiseFinancialStatementsAndAuthorisationServices();
 
