@@ -15,6 +15,18 @@ namespace Shared.App
             CRMConnectionString = crmConnectionString;
         }
 
+        /// <summary>
+        /// The four connection strings the provider gives (as the container builds it for a request).
+        /// </summary>
+        public ConnectionStrings(IConnectionStringProvider connectionStringProvider)
+            : this(
+                connectionStringProvider.MasterConnectionString,
+                connectionStringProvider.SyncConnectionString,
+                connectionStringProvider.RebatesConnectionString,
+                connectionStringProvider.CRMConnectionString)
+        {
+        }
+
         public string MasterConnectionString { get; }
 
         public string SyncConnectionString { get; }
