@@ -332,7 +332,7 @@ namespace Dorlavex.Controllers
                         return string.Format("<i class='ico-favourite-list ico12'></i> {0} (" + Language.Unavailable + ")", (string)row["Name"]);
                     }
 
-                    var url = Url.Action(nameof(Query.QueryController.Favourite), "Query", new { id = (int)row["ID"] });
+                    var url = Url.Action(nameof(QueryController.Favourite), "Query", new { id = (int)row["ID"] });
                     var html = (bool)row["IsNew"] ? "<span class='label label-info right'> " + Language.New + "</span>" : "";
 
                     return string.Format("<a href='{0}'><i class='ico-favourite-list ico12'></i> {1}</a>{2}", url, (string)row["Name"], html);

@@ -336,8 +336,8 @@ namespace Dorlavex.Controllers
                 DatabaseAuthoriser,
                 new NextGenModesSetting(AppContext),
                 GlobalIdentifierLookup,
-                genieModel: genieModel,
-                configureApplicationError: this.ApplicationErrorLogger
+                genie: genieModel,
+                errorLogger: this.ApplicationErrorLogger
             );
 
             LogRecentContext.LogRecentDatabaseForCurrentUser(database.ID, database.DisplayName);
@@ -415,7 +415,7 @@ namespace Dorlavex.Controllers
                 DatabaseAuthoriser,
                 new NextGenModesSetting(AppContext),
                 GlobalIdentifierLookup,
-                configureApplicationError: this.ApplicationErrorLogger
+                errorLogger: this.ApplicationErrorLogger
             );
 
             LogRecentContext.LogRecentDatabaseForCurrentUser(database.ID, database.DisplayName);
@@ -1200,7 +1200,7 @@ namespace Dorlavex.Controllers
                 DatabaseAuthoriser,
                 new NextGenModesSetting(AppContext),
                 GlobalIdentifierLookup,
-                widgetName: widget.Name);
+                title: widget.Name);
 
             model.SecondaryTitle = model.DatabaseDisplayName;
             return View("Index", model);

@@ -1,29 +1,58 @@
 using System;
 using System.Data.Entity;
 using System.Data.Entity.Core.EntityClient;
-using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.Web;
 using System.Web.Configuration;
+using Dorlavex.CRM.Entities;
 using Dorlavex.Models.Master;
 using Shared.Web.Extensions;
 
 namespace Dorlavex.Models.CRM
 {
-    // DorlavexCRM
+    /// <summary>
+    /// The request's context over the CRM pick-list tables (the CRM database is created by its own
+    /// script, never by Entity Framework).
+    /// </summary>
     public class DorlavexCRM : DbContext
     {
-        public DorlavexCRM()
-            : base("name=DorlavexCRM")
+        static DorlavexCRM()
+        {
+            System.Data.Entity.Database.SetInitializer<DorlavexCRM>(null);
+        }
+
+        public DorlavexCRM(string sqlConnectionString)
+            : base(new SqlConnection(sqlConnectionString), true)
         {
         }
 
-        /// <summary>
-        /// The model comes from an existing mapping, so building it code-first is refused.
-        /// </summary>
+        public virtual DbSet<EFActivity_CallType> CallTypes { get; set; }
+        public virtual DbSet<EFContact_ContactMethod> ContactMethods { get; set; }
+        public virtual DbSet<EFContact_JobTitle> JobTitles { get; set; }
+        public virtual DbSet<EFContact_PaymentStatus> PaymentStatus { get; set; }
+        public virtual DbSet<EFActivity_Status> Status { get; set; }
+
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            modelBuilder.Entity<EFActivity_CallType>().ToTable("Activity_CallType", "dbo");
+            modelBuilder.Entity<EFActivity_Status>().ToTable("Activity_Status", "dbo");
+            modelBuilder.Entity<EFContact_ContactMethod>().ToTable("Contact_ContactMethod", "dbo");
+            modelBuilder.Entity<EFContact_JobTitle>().ToTable("Contact_JobTitle", "dbo");
+            modelBuilder.Entity<EFContact_PaymentStatus>().ToTable("Contact_PaymentStatus", "dbo");
+        }
+
+        /// <summary>
+        /// One context is shared per request through HttpContext.Items; BaseController disposes it
+        /// at the end of the request.
+        /// </summary>
+        public static DorlavexCRM Instance(HttpContextBase httpContext)
+        {
+            if (httpContext.Items.Contains("DorlavexCRM"))
+                return (DorlavexCRM)httpContext.Items["DorlavexCRM"];
+
+            var context = new DorlavexCRM(SqlConnectionString().ToString());
+            httpContext.Items["DorlavexCRM"] = context;
+            return context;
         }
 
         //--- Static ---
