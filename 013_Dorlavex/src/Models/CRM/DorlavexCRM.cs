@@ -26,6 +26,7 @@ namespace Dorlavex.Models.CRM
         {
         }
 
+        public virtual DbSet<EFContact> Contacts { get; set; }
         public virtual DbSet<EFActivity_CallType> CallTypes { get; set; }
         public virtual DbSet<EFContact_ContactMethod> ContactMethods { get; set; }
         public virtual DbSet<EFContact_JobTitle> JobTitles { get; set; }
@@ -34,6 +35,13 @@ namespace Dorlavex.Models.CRM
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
+            // Only the contact rows themselves are read here; their relationships are mapped by
+            // 040's CRMEntities.
+            var contact = modelBuilder.Entity<EFContact>().ToTable("Contact", "dbo");
+            contact.Ignore(c => c.Parent);
+            contact.Ignore(c => c.Children);
+            contact.Ignore(c => c.Activities);
+            contact.Ignore(c => c.Attendees);
             modelBuilder.Entity<EFActivity_CallType>().ToTable("Activity_CallType", "dbo");
             modelBuilder.Entity<EFActivity_Status>().ToTable("Activity_Status", "dbo");
             modelBuilder.Entity<EFContact_ContactMethod>().ToTable("Contact_ContactMethod", "dbo");
