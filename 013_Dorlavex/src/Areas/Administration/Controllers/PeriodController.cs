@@ -233,7 +233,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 row["Type"] = pType == null ? Language.Unavailable : pType.Name;
                 // Period text is computed against the current user's date, so the same period can
                 // show different ranges on different days.
-                row["Period"] = pType == null ? Language.Unavailable : PeriodTextGenerationExtensions.TranslatedPeriodText(p, metadata, master.User.GetUserDate());
+                row["Period"] = pType == null ? Language.Unavailable : p.TranslatedPeriodText(metadata, master.User.GetUserDate());
 
                 dataTable.Rows.Add(row);
             }

@@ -7,6 +7,11 @@ using Dorlavex.Extensions;
 using Dorlavex.Models.CRM;
 using Dorlavex.MultiLingual.LanguageResources;
 using Shared.Exceptions;
+using CallType = Dorlavex.CRM.Entities.EFActivity_CallType;
+using ContactMethod = Dorlavex.CRM.Entities.EFContact_ContactMethod;
+using JobTitle = Dorlavex.CRM.Entities.EFContact_JobTitle;
+using PaymentStatus = Dorlavex.CRM.Entities.EFContact_PaymentStatus;
+using Status = Dorlavex.CRM.Entities.EFActivity_Status;
 
 namespace Dorlavex.Areas.CRM.Controllers
 {
