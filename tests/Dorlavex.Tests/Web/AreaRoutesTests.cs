@@ -5,6 +5,7 @@ using Dorlavex.Areas.Administration;
 using Dorlavex.Areas.CRM;
 using Dorlavex.Areas.FS;
 using Dorlavex.Areas.ItemUpload;
+using Dorlavex.Areas.Rebates;
 using Xunit;
 
 namespace Dorlavex.Tests.Web
@@ -33,7 +34,7 @@ namespace Dorlavex.Tests.Web
         {
             var routes = new RouteCollection();
             foreach (AreaRegistration area in new AreaRegistration[]
-                { new AdministrationAreaRegistration(), new CRMAreaRegistration(), new FSAreaRegistration(), new ItemUploadAreaRegistration() })
+                { new AdministrationAreaRegistration(), new CRMAreaRegistration(), new FSAreaRegistration(), new ItemUploadAreaRegistration(), new RebatesAreaRegistration() })
             {
                 area.RegisterArea(new AreaRegistrationContext(area.AreaName, routes));
             }
@@ -48,6 +49,8 @@ namespace Dorlavex.Tests.Web
         [InlineData("~/CRM/Contact", "CRM", "Contact", "Index", "namespace", "Dorlavex.Areas.CRM.Controllers")]
         [InlineData("~/fs/statements/12", "fs", "Home", "Index", "url", "statements/12")]
         [InlineData("~/ItemUpload/UserUpload", "ItemUpload", "UserUpload", "Index", "id", "")]
+        [InlineData("~/rebates/app/projects/5", "Rebates", "App", "Index", "url", "projects/5")]
+        [InlineData("~/Rebates/Project", "Rebates", "Project", "Index", "id", "")]
         public void Url_reaches_its_area_controller_and_action(string url, string area, string controller, string action, string key, string value)
         {
             var data = AreaRoutes().GetRouteData(new Context(url));
@@ -64,6 +67,7 @@ namespace Dorlavex.Tests.Web
 
         [Theory]
         [InlineData("~/CRM/api/Accounts")]
+        [InlineData("~/Rebates/api/Projects")]
         [InlineData("~/ItemUpload")]
         public void Url_without_a_matching_area_route_is_not_taken(string url)
         {
