@@ -21,7 +21,7 @@ namespace Dorlavex.Models
     public class QueryViewModel
     {
         private readonly Dorlavex.Master.Contexts.Database.Cube.IFailSafeCubeProxyFactory _failSafeCubeProxyFactory;
-        public QueryViewModel(DorlavexMaster master, Cache.Cache cache, UserDatabase userDatabase, QueryXml queryXml, string querySource, ICalendarContext calendarContext, IDatabaseAuthoriser databaseAuthoriser, NextGenModesSetting nextGenModesSetting, IGlobalIdentifierLookup globalIdentifierLookup, string widgetName = "", bool initialQueryIsAlert = false, FSAppFavouriteModel fsAppFavourite = null, GenieViewModel genieModel = null, IApplicationErrorLogger configureApplicationError = null)
+        public QueryViewModel(DorlavexMaster master, Cache.Cache cache, UserDatabase userDatabase, QueryXml queryXml, string querySource, ICalendarContext calendarContext, IDatabaseAuthoriser databaseAuthoriser, NextGenModesSetting nextGenModesSetting, IGlobalIdentifierLookup globalIdentifierLookup, string title = "", bool initialQueryIsAlert = false, FSAppFavouriteModel fsAppFavourite = null, GenieViewModel genie = null, IApplicationErrorLogger errorLogger = null)
         {
             {
                 var databaseMetadata = cache.DatabaseMetadataCache.GetOrGenerateValue(userDatabase.Database.Name);
@@ -47,7 +47,7 @@ namespace Dorlavex.Models
                     var proxy = _failSafeCubeProxyFactory.CreateFromMasterSqlConnection(
                         userDatabase.Database.Name,
                         sqlconnection,
-                        configureApplicationError);
+                        errorLogger);
                     DatabaseStatusProps = new DatabaseStatusProperties
                     {
                         Status = userDatabase.Database.Status,
@@ -155,7 +155,7 @@ namespace Dorlavex.Models
                 SelectedStream = queryXml.View.Stream;
                 SelectedVarianceStream = queryXml.View.VarianceStreams.FirstOrDefault()?.Name ?? string.Empty;
 
-                if (string.IsNullOrWhiteSpace(widgetName))
+                if (string.IsNullOrWhiteSpace(title))
                 {
                     // An empty title is only allowed for these three sources. Any other
                     // querySource with no title throws.
@@ -169,7 +169,7 @@ namespace Dorlavex.Models
                 }
                 else
                 {
-                    Title = widgetName;
+                    Title = title;
                 }
 
                 // The database name becomes a subtitle only when the title came from a favourite's
@@ -236,7 +236,7 @@ namespace Dorlavex.Models
 
             InitialQueryIsAlert = initialQueryIsAlert;
 
-            Genie = genieModel;
+            Genie = genie;
         }
 
         public FSAppFavouriteModel FSAppFavourite { get; set; }
