@@ -447,7 +447,7 @@ Write(Html.RenderScriptBundle("views-query-index"));
             WriteLiteral(";\r\n        var FAVOURITE_OWNER_ID = \"");
             
             #line 84 "..\..\Views\Query\Index.cshtml"
-                            Write(Html.Raw(Model.OwnerID.HasValue ? appContext.GlobalIdentifierLookup.ToGlobalId(Model.OwnerID.Value) : "-1"));
+                            Write(Html.Raw(Model.OwnerID.HasValue ? appContext.GlobalIdentifierLookup.ToGlobalId<Dorlavex.Identity.UserId>(Model.OwnerID.Value) : "-1"));
 
             
             #line default

@@ -9,7 +9,7 @@ namespace __ASP {
     using System.Web.Security;
     using System.Web.UI;
     using System.Web.WebPages;
-    using WebUI.Models;
+    using Dorlavex.Models;
     using System.Web.UI.WebControls;
     
     internal class FastObjectFactory_app_web_kmzhvs2m {
@@ -48,11 +48,8 @@ namespace ASP {
     using System.Web.UI.WebControls.WebParts;
     using System.Web.UI.HtmlControls;
     using System.Web.Util;
-    using WebUI;
-    using WebUI.Models;
-    using WebUI.Core.Models;
-    using WebUI.App.CRM.ViewModels;
-    using WebUI.App.CRM.Forms;
+    using Dorlavex;
+    using Dorlavex.Models;
     
     
     #line default

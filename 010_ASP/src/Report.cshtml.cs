@@ -12,7 +12,6 @@ namespace ASP
     using System.Web.Security;
     using System.Web.UI;
     using Microsoft.AspNet.Identity;
-    using Microsoft.AspNet.Identity.EntityFramework;
     using Microsoft.AspNet.Identity.Owin;
     using Microsoft.Owin;
     using Microsoft.Owin.Security;
