@@ -10,14 +10,12 @@ namespace ASP {
     using System.Web.UI;
     
     #line 3 "..\..\Views\Designer\Index.cshtml"
-    using Dorlavex.Components.Classes.Extensions;
     
     #line default
     #line hidden
     using System.Web.WebPages;
     
     #line 4 "..\..\Views\Designer\Index.cshtml"
-    using Dorlavex.IdentityProvider;
     
     #line default
     #line hidden

@@ -30,8 +30,6 @@ namespace ASP {
     #line default
     #line hidden
     using System.Web.Optimization;
-    using ServiceStack.Text.Pools;
-    using Dorlavex.Models.Shaping;
     using Dorlavex.Models.Master.UserPartials;
     
     #line 10 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
@@ -39,11 +37,7 @@ namespace ASP {
     
     #line default
     #line hidden
-    using Shared.Web.HandleError;
-    using Thinktecture.IdentityModel.Client;
-    using Polly;
     using Shared.Extensions;
-    using Dorlavex.Models.Master.ReportSharingActivationPartials;
     
     #line 8 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
     using Dorlavex.Models;
@@ -56,14 +50,12 @@ namespace ASP {
     
     #line default
     #line hidden
-    using Dorlavex.ViewModels.Logic;
     
     #line 9 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
     using Shared.Web.Extensions;
     
     #line default
     #line hidden
-    using Dorlavex.Links;
     using Shared.Web.Infrastructure;
     
     #line 4 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"

@@ -43,18 +43,12 @@ namespace ASP {
     using Dorlavex.Extensions;
     using Dorlavex.Models;
     using Dorlavex.Models.Master.UserPartials;
-    using Dorlavex.ViewModels.Logic;
-    using ServiceStack.Text.Pools;
-    using Dorlavex.Models.Shaping;
-    using Dorlavex.Models.Master.ReportSharingActivationPartials;
     using System.Web.Optimization;
     
     #line 4 "C:\repos\dashboard\Views\Dashboard\Print.cshtml"
-    using Shared.Web.HandleError;
     
     #line default
     #line hidden
-    using Thinktecture.IdentityModel.Client;
     
     /// <summary>
     /// Standalone printable view of one dashboard. It writes a complete HTML document, links its

@@ -37,22 +37,15 @@ namespace ASP {
     #line hidden
     using System.Web.Optimization;
     using Dorlavex.Extensions;
-    using ServiceStack.Text.Pools;
-    using Dorlavex.Models.Shaping;
-    using Shared.Web.HandleError;
-    using Thinktecture.IdentityModel.Client;
     using Dorlavex.Models;
     
     #line 3 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-    using Dorlavex.ViewModels.Logic;
     
     #line default
     #line hidden
-    using Dorlavex.Links;
     using Shared.Web.Infrastructure;
     using Dorlavex.Models.Master;
     using Dorlavex.Models.Master.UserPartials;
-    using Dorlavex.Models.Master.ReportSharingActivationPartials;
     
     /// <summary>
     /// Styling dialog for a text widget, covering border style, background colour, border colour

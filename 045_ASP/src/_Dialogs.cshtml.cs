@@ -8,15 +8,11 @@ namespace ASP {
     using System.Web.Security;
     using System.Web.UI;
     using System.Web.WebPages;
-    using ServiceStack.Text.Pools;
-    using Dorlavex.Models.Shaping;
     using System.Web.Optimization;
     using Dorlavex.Models.Master.UserPartials;
-    using Dorlavex.Models.Master.ReportSharingActivationPartials;
     using Dorlavex.Models.Master;
     using Dorlavex.Models;
     using Dorlavex.Extensions;
-    using Dorlavex.Links;
     
     #line 9 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
     using Shared.Extensions;
@@ -24,15 +20,12 @@ namespace ASP {
     #line default
     #line hidden
     using Shared.Web.Infrastructure;
-    using Shared.Web.HandleError;
     
     #line 7 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
     using Shared.Web.Extensions;
     
     #line default
     #line hidden
-    using Thinktecture.IdentityModel.Client;
-    using Polly;
     
     #line 3 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
     using Dorlavex.MultiLingual.LanguageResources;
@@ -41,26 +34,23 @@ namespace ASP {
     #line hidden
     
     #line 4 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
-    using Shared.Extensions.OptionalExtensions;
+    using static Shared.Extensions.OptionalExtensions;
     
     #line default
     #line hidden
     
     #line 5 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
-    using Dorlavex.Extensions.DataSourceExtensions;
     
     #line default
     #line hidden
     
     #line 8 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
-    using Dorlavex.Extensions.AccountLicenceTypeExtensions;
     
     #line default
     #line hidden
     using System.Security.Cryptography;
     
     #line 6 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
-    using Dorlavex.ViewModels.Logic;
     
     #line default
     #line hidden

@@ -3,7 +3,6 @@
 namespace ASP
 {
     using Dorlavex.Extensions;
-    using Dorlavex.LanguageSupport.ShellClasses;
     using Dorlavex.Models;
     using Dorlavex.MultiLingual.LanguageResources;
     using System;
@@ -13,9 +12,7 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.UI;
-    using RegionCode;
     using Shared.Web.Extensions;
-    using WebMatrix.Data;
     
     #line 1 "..\..\Views\Shared\_Query.cshtml"
     
@@ -24,7 +21,6 @@ namespace ASP
     #line hidden
     
     #line 2 "..\..\Views\Shared\_Query.cshtml"
-    using Dorlavex.Configuration;
     
     #line default
     #line hidden

@@ -8,6 +8,7 @@ using Dorlavex.Branding;
 using Dorlavex.Identity;
 using Dorlavex.ViewModels;
 using Shared;
+using Dorlavex;
 using Shared.Web.Extensions;
 
 namespace ASP

@@ -169,7 +169,7 @@ namespace ASP
                     }
                     // The Admin area gets a reduced profile menu: no settings, no What's New link,
                     // and a sign-out that returns to a fixed path instead of the default.
-                    if (area != Area.Admin)
+                    if (area != Area.Administration)
                     {
                         WriteLiteralTo(writer, "                    <li><a");
                         WriteAttributeValue(writer, "href", url.Action("Settings", "Home", new { library = "" }));
@@ -180,13 +180,13 @@ namespace ASP
                     WriteLiteralTo(writer, "                <li class=\"visible-xs-device\"><a id=\"aFullViewToggle\"><i class=\"ico-expand\"></i>");
                     WriteTo(writer, LanguageResources.Language.DesktopView);
                     WriteLiteralTo(writer, "</a></li>\r\n");
-                    if (area != Area.Admin)
+                    if (area != Area.Administration)
                     {
                         WriteLiteralTo(writer, "                    <li><a href=\"https://docs.example/wiki/spaces/userdoc/pages/590137\" target=\"_blank\"><i class=\"ico-info\"></i>");
                         WriteTo(writer, string.Format(LanguageResources.Language.WhatsNewIn_, version));
                         WriteLiteralTo(writer, "</a></li>\r\n");
                     }
-                    if (area != Area.Admin)
+                    if (area != Area.Administration)
                     {
                         WriteLiteralTo(writer, "                    <li><a");
                         WriteAttributeValue(writer, "href", url.Action("SignOut", "Security", new { returnPath = "" }));
@@ -194,7 +194,7 @@ namespace ASP
                         WriteTo(writer, LanguageResources.Language.SignOut);
                         WriteLiteralTo(writer, "</a></li>\r\n");
                     }
-                    if (area == Area.Admin)
+                    if (area == Area.Administration)
                     {
                         WriteLiteralTo(writer, "                    <li><a");
                         // area is cleared so the sign-out action resolves outside the Admin area.
@@ -213,7 +213,7 @@ namespace ASP
                 }
                 if (isUserSignedIn)
                 {
-                    if (area != Area.Admin)
+                    if (area != Area.Administration)
                     {
                         WriteLiteralTo(writer, "        <div class=\"btn-group break-left dropdown toolbar-item pull-right\" id=\"actionMenu\">\r\n");
                         WriteLiteralTo(writer, "            <a class=\"dropdown-toggle\" data-help=\"ActionsMenu\" data-toggle=\"dropdown\" href=\"#\"><i class=\"ico-favourite ico14\"></i></a>\r\n");
@@ -254,7 +254,7 @@ namespace ASP
                             WriteTo(writer, html.Hide());
                             WriteLiteralTo(writer, ">\r\n                <a href=\"#\" id=\"commentButton\" data-help=\"CommentIcon\"><i class=\"ico-comment ico14\"></i></a>\r\n            </div>\r\n");
                         }
-                        if (area != Area.Admin)
+                        if (area != Area.Administration)
                         {
                             // The Viewer badge is left out on licence pages, but the notifications
                             // bell below still shows there.
@@ -285,7 +285,7 @@ namespace ASP
                                 WriteLiteralTo(writer, "            <script");
                                 WriteAttributeValue(writer, "nonce", HttpContext.Current.GetNonce());
                                 WriteLiteralTo(writer, " type=\"text/javascript\" data-user=\"");
-                                WriteTo(writer, appContext.GlobalIdentifierLookup.ToGlobalId(master.User.ID));
+                                WriteTo(writer, appContext.GlobalIdentifierLookup.ToGlobalId<Dorlavex.Identity.UserId>(master.User.ID));
                                 WriteLiteralTo(writer, "\" data-element-id=\"dapNotifications\" src=\"https://campaigns.example/js/plugin.js\"></script>\r\n");
                             }
 
@@ -295,7 +295,7 @@ namespace ASP
                 }
                 // Only the Admin area on a calendars URL gets the old-page feedback container.
                 // Every other page gets the standard one.
-                if (area == Area.Admin && showCalendars)
+                if (area == Area.Administration && showCalendars)
                 {
                     WriteLiteralTo(writer, "        <div class=\"break-left toolbar-item pull-right\" id=\"oldPageGiveFeedbackContainer\"></div>\r\n");
                 }

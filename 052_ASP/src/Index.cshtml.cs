@@ -19,6 +19,7 @@ namespace ASP
     using Dorlavex.Models;
     using Dorlavex.Models.Master;
     using Dorlavex.MultiLingual.LanguageResources;
+    using LanguageResources = Dorlavex.MultiLingual.LanguageResources;
     using Dorlavex.Security;
     using Profile = Dorlavex.Models.Master.Profile;
     using Shared.Extensions;

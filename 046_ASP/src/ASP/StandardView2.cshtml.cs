@@ -90,9 +90,9 @@ namespace ASP
         
                         #line default
                         #line hidden
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "        ");
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "null");
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "\r\n");
+WriteLiteralTo(@__razor_helper_writer, "        ");
+WriteLiteralTo(@__razor_helper_writer, "null");
+WriteLiteralTo(@__razor_helper_writer, "\r\n");
 
             
             #line 13 "..\..\Views\Shared\StandardView2.cshtml"
@@ -102,18 +102,18 @@ __razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "\r\n");
     
                         #line default
                         #line hidden
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "        ");
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "\"");
+WriteLiteralTo(@__razor_helper_writer, "        ");
+WriteLiteralTo(@__razor_helper_writer, "\"");
 
             
             #line 16 "..\..\Views\Shared\StandardView2.cshtml"
-__razor_helper_writer.WriteTo(@__razor_helper_writer, stringToWrite);
+WriteTo(@__razor_helper_writer, stringToWrite);
 
             
             #line default
             #line hidden
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "\"");
-__razor_helper_writer.WriteLiteralTo(@__razor_helper_writer, "\r\n");
+WriteLiteralTo(@__razor_helper_writer, "\"");
+WriteLiteralTo(@__razor_helper_writer, "\r\n");
 
             
             #line 17 "..\..\Views\Shared\StandardView2.cshtml"

@@ -41,31 +41,26 @@ namespace ASP {
     #line hidden
     
     #line 8 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.ActionFilters;
     
     #line default
     #line hidden
     
     #line 9 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Attributes;
     
     #line default
     #line hidden
     
     #line 10 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Branding.Assets;
     
     #line default
     #line hidden
     
     #line 11 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.BrowserUtilities;
     
     #line default
     #line hidden
     
     #line 13 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Exceptions;
     
     #line default
     #line hidden
@@ -77,37 +72,31 @@ namespace ASP {
     #line hidden
     
     #line 15 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Identity.Authentication.LDAP.Exceptions;
     
     #line default
     #line hidden
     
     #line 16 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Models.Admin;
     
     #line default
     #line hidden
     
     #line 17 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Cloud.Services;
     
     #line default
     #line hidden
     
     #line 18 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Models.Dashboards;
     
     #line default
     #line hidden
     
     #line 19 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Models.Deployment;
     
     #line default
     #line hidden
     
     #line 20 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Models.Import;
     
     #line default
     #line hidden
@@ -119,19 +108,16 @@ namespace ASP {
     #line hidden
     
     #line 22 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Models.Masters;
     
     #line default
     #line hidden
     
     #line 23 "..\..\Views\Shared\_Dashboard.cshtml"
-    using MetaDataService;
     
     #line default
     #line hidden
     
     #line 24 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.MultiLingual.Cultures;
     
     #line default
     #line hidden
@@ -143,13 +129,11 @@ namespace ASP {
     #line hidden
     
     #line 26 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.OperationResponse;
     
     #line default
     #line hidden
     
     #line 27 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Plugins.Toolbar;
     
     #line default
     #line hidden
@@ -173,13 +157,11 @@ namespace ASP {
     #line hidden
     
     #line 31 "..\..\Views\Shared\_Dashboard.cshtml"
-    using SharedModels.ActionFilters;
     
     #line default
     #line hidden
     
     #line 32 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Tutorials.Models.SuggestedTutorials;
     
     #line default
     #line hidden
@@ -191,31 +173,26 @@ namespace ASP {
     #line hidden
     
     #line 34 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Utilities.DataFormats;
     
     #line default
     #line hidden
     
     #line 35 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Utilities.Folders;
     
     #line default
     #line hidden
     
     #line 36 "..\..\Views\Shared\_Dashboard.cshtml"
-    using global::Dorlavex.Utilities.FormatSpecifiers.FormattingDatasources;
     
     #line default
     #line hidden
     
     #line 37 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Utilities.Logger;
     
     #line default
     #line hidden
     
     #line 38 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.Utilities.Serializer;
     
     #line default
     #line hidden
@@ -227,7 +204,6 @@ namespace ASP {
     #line hidden
     
     #line 40 "..\..\Views\Shared\_Dashboard.cshtml"
-    using ThumbnailService;
     
     #line default
     #line hidden
@@ -245,7 +221,6 @@ namespace ASP {
     #line hidden
     
     #line 43 "..\..\Views\Shared\_Dashboard.cshtml"
-    using Dorlavex.ViewModels.Dashboards;
     
     #line default
     #line hidden

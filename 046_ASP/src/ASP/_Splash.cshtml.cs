@@ -13,13 +13,10 @@ namespace ASP
     using Microsoft.CSharp.RuntimeBinder;
     using Dorlavex;
     using Dorlavex.Cloud;
-    using Dorlavex.ExportTags;
     using Dorlavex.Extensions;
     using Dorlavex.Identity;
     using Dorlavex.Models;
     using Dorlavex.MultiLingual.LanguageResources;
-    using Dorlavex.Web.ModelStateExtensions;
-    using Dorlavex.Web.UI.Utils.MVC;
     using Shared.Web.Extensions;
 
     /// <summary>

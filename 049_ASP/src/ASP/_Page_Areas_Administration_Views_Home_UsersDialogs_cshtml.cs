@@ -133,23 +133,8 @@ namespace ASP
     #line hidden
     using Dorlavex.Areas.Administration.Controllers;
     using Dorlavex.Areas.Administration.ViewModels;
-    using Dorlavex.Components.Web;
-    using Dorlavex.Components.Web.Authorisation;
-    using Dorlavex.Components.Web.Localization;
-    using Dorlavex.Components.Web.Mvc.Html;
-    using Dorlavex.Components.Web.Navigation;
-    using Dorlavex.Components.Web.Plugins;
-    using Dorlavex.Components.Web.Plugins.Configuration;
-    using Dorlavex.Components.Web.Plugins.Navigation;
-    using Dorlavex.Components.Web.Plugins.Pages;
     using Dorlavex.Controllers;
-    using Dorlavex.Exceptions;
-    using Dorlavex.Integration.Configuration;
-    using Dorlavex.Integration.Entities;
     using Dorlavex.Models.Master;
-    using Dorlavex.Models.Dorlavex;
-    using Dorlavex.Models.Reporting.Configuration;
-    using Dorlavex.Models.Reporting.Entities;
     
     #line 33 "..\..\Areas\Administration\Views\Home\UsersDialogs.cshtml"
     using Dorlavex.Extensions;
@@ -164,10 +149,9 @@ namespace ASP
     #line hidden
     using Shared;
     using Shared.Extensions;
-    using Shared.Extensions.DateExtensions;
-    using Shared.Extensions.EnumExtensions;
-    using Shared.Extensions.StringExtensions;
-    using Shared.Mapping;
+    using static Shared.Extensions.DateExtensions;
+    using static Shared.Extensions.EnumExtensions;
+    using static Shared.Extensions.StringExtensions;
     using Shared.Models;
     using Shared.Web;
     using Dorlavex;
