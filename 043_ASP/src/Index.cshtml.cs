@@ -26,6 +26,7 @@ namespace ASP
     
     #line 10 "..\..\Views\Designer\Index.cshtml"
     using AppContext = Dorlavex.AppContext;
+    using Project = Dorlavex.Master.Models.Project;
     
     #line default
     #line hidden

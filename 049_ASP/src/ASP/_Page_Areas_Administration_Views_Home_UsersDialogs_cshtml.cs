@@ -155,6 +155,7 @@ namespace ASP
     using Shared.Models;
     using Shared.Web;
     using Dorlavex;
+    using UserControllerHelpers = Dorlavex.Areas.Administration.Controllers.UserControllerHelpers;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "5.0.0.0")]
     [System.Web.WebPages.PageVirtualPathAttribute("~/Areas/Administration/Views/Home/UsersDialogs.cshtml")]
