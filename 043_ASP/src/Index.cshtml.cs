@@ -14,37 +14,19 @@ namespace ASP
     using System.Web.UI;
     using System.Xml.Linq;
     using Dorlavex;
-    using Dorlavex.Components.Web.HtmlHelpers;
     using Dorlavex.Content.help;
     using Dorlavex.Extensions;
-    using Dorlavex.Handlebars;
     using Dorlavex.Master;
     using Dorlavex.Master.Models;
     using Dorlavex.Models;
     using Dorlavex.Models.Master;
     using Dorlavex.MultiLingual.LanguageResources;
-    using Dorlavex.Program.Tasks;
-    using Dorlavex.Program.Tasks.DataCaching;
-    using Dorlavex.Program.Tasks.DataCaching.Arguments;
-    using Dorlavex.Program.Tasks.Loading;
-    using Dorlavex.Program.Tasks.Loading.Arguments;
-    using Dorlavex.Program.Tasks.Monitoring;
-    using Dorlavex.Program.Tasks.Optimization;
-    using Dorlavex.Program.Tasks.Reporting;
-    using Dorlavex.Program.Tasks.SyncItems;
-    using Dorlavex.Program.Tasks.SyncItems.Arguments;
-    using Dorlavex.Program.Tasks.SyncItems.Cube;
-    using Dorlavex.Program.Tasks.SyncItems.Cube.Arguments;
-    using Dorlavex.Program.Tasks.SyncItems.Cube.Save;
-    using Dorlavex.Program.Tasks.SyncItems.Load;
-    using Dorlavex.Program.Tasks.SyncItems.Sample;
-    using Dorlavex.Program.Tasks.SyncItems.Sample.Arguments;
-    using Dorlavex.Validation;
     using Dorlavex.ViewModels;
     using Shared.Web.Extensions;
     
     #line 10 "..\..\Views\Designer\Index.cshtml"
     using AppContext = Dorlavex.AppContext;
+    using Project = Dorlavex.Master.Models.Project;
     
     #line default
     #line hidden
