@@ -11,6 +11,5 @@ namespace Dorlavex.ViewModels
         CRMAdministration,
         Rebates,
         MBA,
-        License,
     }
 }

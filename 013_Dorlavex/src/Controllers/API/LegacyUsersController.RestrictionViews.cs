@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using Dorlavex.Master.Models;
 
 namespace Dorlavex.Controllers.API
@@ -14,13 +13,6 @@ namespace Dorlavex.Controllers.API
         /// </summary>
         private (List<IUserModel> users, int databaseID)? GetUsersAndDatabaseForRestrictionViewRequest(RestrictionViewRequest request)
         {
-            // Restrictions are part of the users' database access, so the same area right as the
-            // single-user database endpoints is required.
-            if (!master.User.CanAdminister(Constants.Security.RightNames.UsersDatabaseAccess))
-            {
-                ThrowExceptionWithMessage(HttpStatusCode.Unauthorized, MultiLingual.LanguageResources.Language.YouAreNotAuthorised);
-            }
-
             if (request?.UserIDs == null || !request.UserIDs.Any() || !int.TryParse(request.DatabaseID, out var databaseID))
             {
                 return null;
