@@ -183,7 +183,16 @@ namespace Dorlavex.Sync.Client.SyncApi
 
         public async Task<SourceDto> GetSourceAsync(string sourceName)
         {
-            return await TypedHttpClient.GetAsync<SourceDto>($"api/sources?name={WebUtility.UrlEncode(sourceName)}");
+            try
+            {
+                return await TypedHttpClient.GetAsync<SourceDto>($"api/sources?name={WebUtility.UrlEncode(sourceName)}");
+            }
+            catch (HttpResponseException ex) when (ex.StatusCode == HttpStatusCode.NotFound)
+            {
+                // The service answers 404 for a name it doesn't hold; callers read null as "no such
+                // source" (the batch sync then creates it).
+                return null;
+            }
         }
 
         public async Task<SourceDto> GetSourceAsync(int sourceID)
