@@ -153,7 +153,8 @@ namespace Dorlavex.Tests.SyncClient
             using (var folder = new TempFolder())
             using (var service = new FakeSyncService())
             {
-                // The .sync file sits in a folder of its own: 031 puts its "<name>_Files" folder beside it.
+                // 031 names its work folder "<folder>\<name>_Files": on Linux one entry beside the .sync file's
+                // folder, so that folder is a subfolder of the temporary one.
                 Directory.CreateDirectory(folder.File("source"));
                 var csv = folder.File("source", "sales.csv");
                 File.WriteAllText(csv, "Region,N0:Units\nNorth,12\nSouth,7\n");
