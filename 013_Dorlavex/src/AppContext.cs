@@ -292,7 +292,7 @@ namespace Dorlavex
             var crmUser = new CRMUser();
             crmUser.CopyProperties(masterUser);
             // Restricted profile settings are redacted before they are copied onto the CRM user.
-            crmUser.ProfileSettings = Master.ProfileSettings.GetAllForUser(masterUser, includeAggregateSettings: true);
+            crmUser.ProfileSettings = Master.ProfileSettings.GetAllForUser(masterUser);
 
             return crmUser;
         }
@@ -344,7 +344,7 @@ namespace Dorlavex
                 if(!Master.User.RebatesLicence || Master.User.ProfileID == null) 
 					return false;
 
-                var profiles = Master.ProfileSettings.GetAllForUser(Master.User, includeAggregateSettings: true);
+                var profiles = Master.ProfileSettings.GetAllForUser(Master.User);
                 return profiles.ContainsKey("DorlavexRebates") && profiles["DorlavexRebates"];
 			}
         }

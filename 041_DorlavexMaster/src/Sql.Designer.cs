@@ -59,13 +59,8 @@ internal class Sql {
     }
     
     /// <summary>
-    /// Looks up a localized string similar to IF EXISTS(SELECT name FROM sys.databases WHERE name = &apos;Master&apos;) DROP DATABASE Master;
-    ///
-    ///---- Equivalent to master script /Master/Database/Master.dbfoundry.sql
-    ///
-    ///create database Master;
-    ///create database Dorlavex;
-    ///GO.
+    /// Looks up a localized string similar to -- The base tables of a new analysis database. CreateDatabaseStep runs this on the build database (the current
+    ///-- database), then compresses these tables; the later build steps write them [rest of string was truncated]";.
     /// </summary>
     internal static string Database {
         get {
@@ -74,8 +69,20 @@ internal class Sql {
     }
     
     /// <summary>
-    /// Looks up a localized string similar to IF EXISTS (SELECT 1 FROM [Master].dbo.SyncItems AS A WHERE A.SyncItemTypeID = {syncItemTypeId} AND A.ExternalId = @externalId AND NOT EXISTS (SELECT 1 FROM [Master].dbo.SyncItems AS B WHERE B.SyncItemTypeID = {syncItemTypeId} AND B.ExternalId = @externalId AND B.Created &gt; A.Created))
-    ///SELECT 1 ELSE SELECT 0.
+    /// Looks up a localized string similar to -- The sync schema&apos;s items whose table or view exists (SyncItemRepository.GetSyncItems fills {{schema}} and
+    ///-- {{quoted_schema}}). An item&apos;s object is named after its source and itself, as the entity model&apos;s ObjectName.
+    ///select
+    ///    i.[ID],
+    ///    i.[SourceID],
+    ///    s.[Name] as [SourceName],
+    ///    i.[Name] as [ItemName],
+    ///    o.[name] as [ObjectName],
+    ///    convert(bit, 1) as [IsExisty],
+    ///    convert(bit, case when o.[type] = &apos;V&apos; then 1 else 0 end) as [IsView]
+    ///from {{quoted_schema}}.[Item] as i
+    ///join {{quoted_schema}}.[Source] as s on s.[ID] = i.[SourceID]
+    ///join sys.objects as o on o.[schema_id] = schema_id(N&apos;{{schema}}&apos;) and o.[name] = s.[Name] + N&apos;_&apos; + i.[Name] and o.[type] in (&apos;U&apos;, &apos;V&apos;)
+    ///order by s.[Name], i.[Name];.
     /// </summary>
     internal static string FindExistySyncItems {
         get {

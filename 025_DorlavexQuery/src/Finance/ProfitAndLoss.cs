@@ -34,7 +34,7 @@ internal class ProfitAndLoss : FinanceResultsProcessor
         // Signs are adjusted before the calculated rows are added, so totals are built from the
         // adjusted values.
         AdjustSigns();
-        StatementRows.AddCalculatedRows(includeDependencies: true);
+        StatementRows.AddCalculatedRows();
 
         // Custom reports take their own columns in place of variance and percentage. Percentage of
         // revenue and percentage of contribution are added in both branches, in the same order,

@@ -83,9 +83,14 @@ namespace Dorlavex.Sync.Processing.Consumers
 					() => SyncEntities.SourceProcessingTasks.Find(message.TaskID),
 					"Fetched source processing task entity.");
 
-				if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.AllChecksPassed_Process)
+				if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.AllChecksPassed_Process ||
+					preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.TaskAlreadyProcessing_ProcessAnyway)
 				{
 					// 1. Proceed with local processing of item
+				}
+				else if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.TaskInNonProcessableStatus_Abort)
+				{
+					return;
 				}
 				else if (preProcessingCheckResult.ResultCode == PreProcessingCheckResultCode.UploadSessionProcessingTerminated_AbortWithCancel)
 				{

@@ -101,7 +101,7 @@ namespace Dorlavex.Master.Contexts
             // The query is materialised before the values are overwritten, so the licence changes
             // apply to these copies and are never saved back.
             var entities = GetAllEntitiesForProfile(user.ProfileID.Value).ToList();
-            var models = CreateModelsFromEntities(entities);
+            var models = CreateModelsFromEntities(entities).ToList();
 
             foreach (var setting in models)
             {

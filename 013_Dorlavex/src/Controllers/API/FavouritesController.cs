@@ -402,7 +402,7 @@ namespace Dorlavex.Controllers.API
 
             if (listView) return apiFavourite;
 
-            var userSettings = ProfileSettings.GetAllForUser(user, includeAggregateSettings: true);
+            var userSettings = ProfileSettings.GetAllForUser(user);
 
             apiFavourite.Name = user.Name;
             apiFavourite.Email = user.Email;
@@ -453,7 +453,7 @@ namespace Dorlavex.Controllers.API
 
         private bool CanDeleteFavourite(Favourite favourite)
         {
-            var profileSettings = ProfileSettings.GetAllForUser(AppContext.Master.User, includeAggregateSettings: true);
+            var profileSettings = ProfileSettings.GetAllForUser(AppContext.Master.User);
             // Deletion needs ManageFavourites, or SaveFavourite on a favourite the caller owns.
             var canManageFavourites = profileSettings["ManageFavourites"] ||
                                       (profileSettings["SaveFavourite"] && favourite.OwnerID == AuthorisationRequestor.ID);

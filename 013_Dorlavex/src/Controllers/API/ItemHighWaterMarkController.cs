@@ -24,14 +24,14 @@ namespace Dorlavex.Controllers.API
 		[Route("statistics/high-water-mark/preview")]
 		public string GetHighWaterMarkForPreview(string sourceName, string itemName, string colName)
 		{
-			return ItemHighWaterMarkFinder.GetHighWaterMark(sourceName, itemName, colName, quoteDateHwm: true);
+			return ItemHighWaterMarkFinder.GetHighWaterMark(sourceName, itemName, colName);
 		}
 
 		[HttpPost]
 		[Route("statistics/high-water-mark/preview")]
 		public string GetHighWaterMarkForPreview(string sourceName, string itemName, string colName, [FromBody] List<HwmFilterDto> hwmFilters)
 		{
-			return ItemHighWaterMarkFinder.GetHighWaterMark(sourceName, itemName, colName, hwmFilters, quoteDateHwm: true);
+			return ItemHighWaterMarkFinder.GetHighWaterMark(sourceName, itemName, colName, hwmFilters);
 		}
 
 		[HttpGet]

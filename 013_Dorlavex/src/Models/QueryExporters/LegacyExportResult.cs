@@ -24,6 +24,8 @@ namespace Dorlavex.Models.QueryExporters
             Result.Version = ExcelVersion.Version97to2003;
             if (ExportFileType == WorkbookExportFileType.Excel97)
                 Result.SaveToStream(ms, FileFormat.Version97to2003);
+            else if (ExportFileType == WorkbookExportFileType.PDF)
+                Result.SaveToStream(ms, FileFormat.PDF);
             else
                 Result.SaveToStream(ms, FileFormat.Version2010);
             return ms.ToArray();
