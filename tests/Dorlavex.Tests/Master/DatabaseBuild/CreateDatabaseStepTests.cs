@@ -41,7 +41,7 @@ namespace Dorlavex.Tests.Master.DatabaseBuild
         {
             var server = new FakeSqlConnection
             {
-                Answer = (m, a) => m == "DatabaseExists" ? false : m == "GetSQLServerHostPlatform" ? "Linux" : m == "DatabaseName" ? "Sync" : m == "DataTable" ? SyncFiles() : (object)0
+                Answer = (m, a) => m == "DatabaseExists" ? false : m == "GetSQLServerHostPlatform" ? "Linux" : m == "get_DatabaseName" ? "Sync" : m == "DataTable" ? SyncFiles() : (object)0
             };
             var build = new FakeSqlConnection { Answer = (m, a) => m == "ExecuteSqlCommand" ? 0 : (object)null };
 #pragma warning disable CS0618 // the features are set here as the build's settings would set them
