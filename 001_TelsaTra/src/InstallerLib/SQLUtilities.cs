@@ -85,6 +85,38 @@ namespace InstallerLib
             });
         }
 
+        /// <summary>An open connection to the named database on the server.</summary>
+        public static SqlConnection GetSQLConnection(SQLConnectionDetails connectionDetails, string databaseName)
+        {
+            var builder = new SqlConnectionStringBuilder(GetSqlConnectionString(connectionDetails, false)) { InitialCatalog = databaseName };
+            var connection = new SqlConnection(builder.ConnectionString);
+            try
+            {
+                connection.Open();
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
+            return connection;
+        }
+
+        /// <summary>True when the connection's database holds every one of the tables, named with their schema ("dbo.Setting").</summary>
+        public static bool HasTables(SqlConnection connection, params string[] tableNames)
+        {
+            foreach (var tableName in tableNames)
+            {
+                using (var command = new SqlCommand("SELECT OBJECT_ID(@table, N'U')", connection))
+                {
+                    command.Parameters.AddWithValue("@table", tableName);
+                    if (command.ExecuteScalar() is DBNull)
+                        return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>Runs a script in the master database, one batch for each part between GO lines.</summary>
         public static void RunSQL(SQLConnectionDetails connectionDetails, string sql)
         {

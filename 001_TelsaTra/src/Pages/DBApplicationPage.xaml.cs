@@ -15,7 +15,6 @@ using static TelsaTra.Controller.DorlavexRebatesUtilities;
 using static TelsaTra.Controller.DorlavexSyncUtilities;
 using FirstFloor.ModernUI.Windows.Controls;
 using Dorlavex.Branding;
-using static TelsaTra.Controller.Logger;
 
 namespace TelsaTra.Pages
 {
