@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data.Entity.Core.EntityClient;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -7,7 +8,9 @@ using System.Xml.Linq;
 namespace TelsaTra.Controller
 {
     /// <summary>
-    /// Reads and writes the web.config of an application folder.
+    /// Reads and writes the web.config of an application folder. The application's connection strings are Entity
+    /// Framework ones around a SqlClient string, the form the web application reads (013
+    /// WebConfigConnectionStringProvider).
     /// </summary>
     public static class WebConfigUtilities
     {
@@ -70,7 +73,7 @@ namespace TelsaTra.Controller
             string master;
             if (details.ConnectionStrings.TryGetValue(DorlavexMasterConnectionName, out master))
             {
-                var builder = new SqlConnectionStringBuilder(master);
+                var builder = new SqlConnectionStringBuilder(GetProviderConnectionString(master));
                 details.DBServerName = builder.DataSource;
                 details.DBIsUsingIntegratedSecurity = builder.IntegratedSecurity;
                 details.DBUsername = builder.UserID;
@@ -103,7 +106,12 @@ namespace TelsaTra.Controller
             string connectionString;
             if (!details.ConnectionStrings.TryGetValue(connectionName, out connectionString))
                 return null;
-            return new SqlConnectionStringBuilder(connectionString).InitialCatalog;
+            return new SqlConnectionStringBuilder(GetProviderConnectionString(connectionString)).InitialCatalog;
+        }
+
+        private static string GetProviderConnectionString(string connectionString)
+        {
+            return new EntityConnectionStringBuilder(connectionString).ProviderConnectionString;
         }
 
         private static XElement GetOrAddElement(XElement parent, string name)
@@ -135,10 +143,17 @@ namespace TelsaTra.Controller
                 builder.Password = details.DBPassword ?? "";
             }
 
+            var entityBuilder = new EntityConnectionStringBuilder
+                                {
+                                    Metadata = "res://*/",
+                                    Provider = "System.Data.SqlClient",
+                                    ProviderConnectionString = builder.ConnectionString
+                                };
+
             connectionStrings.Add(new XElement("add",
                 new XAttribute("name", name),
-                new XAttribute("connectionString", builder.ConnectionString),
-                new XAttribute("providerName", "System.Data.SqlClient")));
+                new XAttribute("providerName", "System.Data.EntityClient"),
+                new XAttribute("connectionString", entityBuilder.ConnectionString)));
         }
 
         private static void SetEntry(XElement systemWeb, string name, string entry)
