@@ -316,16 +316,20 @@ namespace Dorlavex.Models.Master
                                            !string.IsNullOrEmpty(this["SMTPFromAddress"]));
 
 
+        static DorlavexMaster()
+        {
+            // The tables come from the master database script (041 Sql/Sql.resx), never from Entity Framework.
+            System.Data.Entity.Database.SetInitializer<DorlavexMaster>(null);
+        }
+
         public DorlavexMaster()
-            : base("name=DorlavexMaster")
+            : this(WebConfigurationManager.ConnectionStrings["DorlavexMaster"].ConnectionString)
         {
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // The model comes from an EDMX mapping; this forces the context to be used only
-            // through the named connection and never to build its schema by code first.
-            throw new UnintentionalCodeFirstException();
+            DorlavexMasterModel.Configure(modelBuilder);
         }
 
         public DbSet<AlertCache> AlertCaches { get; set; }
@@ -380,9 +384,23 @@ namespace Dorlavex.Models.Master
 
         public DbSet<UserLoginAttempt> UserLoginAttempts { get; set; }
 
+        /// <summary>
+        /// Takes either the entity connection string Web.config holds (metadata=...;provider connection string=...) or a
+        /// plain SQL connection string; the model is code-first (DorlavexMasterModel), so only the provider connection
+        /// string is used.
+        /// </summary>
         public DorlavexMaster(string connectionString)
-            : base(connectionString)
+            : base(ProviderConnectionString(connectionString))
         {
+        }
+
+        private static string ProviderConnectionString(string connectionString)
+        {
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
+
+            return builder.ContainsKey("provider connection string")
+                ? (string)builder["provider connection string"]
+                : connectionString;
         }
 
         public string OrganisationName { get; private set; }

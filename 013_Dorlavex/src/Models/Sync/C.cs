@@ -196,17 +196,37 @@ namespace Dorlavex.Models.Sync
     // DorlavexSync
     public class DorlavexSync : DbContext
     {
+        static DorlavexSync()
+        {
+            // The tables come from the sync database script, never from Entity Framework.
+            System.Data.Entity.Database.SetInitializer<DorlavexSync>(null);
+        }
+
         public DorlavexSync()
-            : base("name=DorlavexSync")
+            : this(WebConfigurationManager.ConnectionStrings["DorlavexSync"].ConnectionString)
         {
         }
 
         /// <summary>
-        /// The model comes from an existing mapping, so building it code-first is refused.
+        /// The code-first mapping onto the sync tables, the same tables and columns as 033's SyncEntities (the sync
+        /// database script follows that model). Column.Sequence and Source.Title are no columns of theirs.
         /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            modelBuilder.Entity<Column>().ToTable("Column", "sync").Ignore(c => c.Sequence);
+            modelBuilder.Entity<Item>().ToTable("Item", "sync");
+            modelBuilder.Entity<ItemLog>().ToTable("ItemLog", "sync");
+            modelBuilder.Entity<Part>().ToTable("Part", "sync");
+            modelBuilder.Entity<Source>().ToTable("Source", "sync").Ignore(s => s.Title);
+            modelBuilder.Entity<SourceLog>().ToTable("SourceLog", "sync");
+            modelBuilder.Entity<SourceOwner>().ToTable("SourceOwner", "sync").HasKey(o => new { o.SourceID, o.OwnerID });
+            modelBuilder.Entity<StagingItemTemplate>().ToTable("StagingItemTemplate", "sync");
+            modelBuilder.Entity<SyncScript>().ToTable("SyncScript", "sync");
+            modelBuilder.Entity<SyncScriptLog>().ToTable("SyncScriptLog", "sync");
+
+            modelBuilder.Entity<SourceLog>().Property(l => l.ClientVersion).IsUnicode(false);
+            modelBuilder.Entity<SourceLog>().HasMany(l => l.ItemLogs).WithRequired(l => l.SourceLog).WillCascadeOnDelete(false);
+            modelBuilder.Entity<SyncScript>().HasMany(s => s.StagingItemTemplate).WithRequired(t => t.SyncScript).HasForeignKey(t => t.ScriptID);
         }
 
         public virtual DbSet<Item> Items { get; set; }
@@ -219,9 +239,22 @@ namespace Dorlavex.Models.Sync
         public virtual DbSet<Part> Parts { get; set; }
         public virtual DbSet<SourceOwner> SourceOwners { get; set; }
 
+        /// <summary>
+        /// Takes either the entity connection string Web.config holds (metadata=...;provider connection string=...) or a
+        /// plain SQL connection string; the model is code-first, so only the provider connection string is used.
+        /// </summary>
         public DorlavexSync(string connectionString)
-            : base(connectionString)
+            : base(ProviderConnectionString(connectionString))
         {
+        }
+
+        private static string ProviderConnectionString(string connectionString)
+        {
+            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+
+            return builder.ContainsKey("provider connection string")
+                ? (string)builder["provider connection string"]
+                : connectionString;
         }
 
         //--- Static ---
