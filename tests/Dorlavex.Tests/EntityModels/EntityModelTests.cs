@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Data.Entity.Core.Mapping;
+using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.Linq;
@@ -62,6 +64,11 @@ namespace Dorlavex.Tests.EntityModels
             using var context = create();
             using var model = new ModelContext(context);
 
+            var mapping = (StorageMappingItemCollection)((IObjectContextAdapter)model).ObjectContext.MetadataWorkspace.GetItemCollection(DataSpace.CSSpace);
+            var errors = new List<EdmSchemaError>();
+            mapping.GenerateViews(errors);
+
+            Assert.Empty(errors);
             Assert.Contains("FROM " + table, model.Set(entity).ToString());
             Assert.IsType<SqlConnection>(context.Database.Connection);
         }
