@@ -214,15 +214,24 @@ namespace Dorlavex
             var appContext = CreateFromHttpContext(httpContext);
             if (appContext != null)
             {
-				// Disposal is tied to the end of the request pipeline through the proxy. After
-				// this call, a plain Dispose on the shared instance is ignored, and every OWIN
-				// consumer can use it until the request finishes.
-				httpContext.DisposeOnPipelineCompleted(appContext.CreateDisposeProxy());
+				// Disposal is tied to the end of the request through the proxy, which
+				// MvcApplication.Application_EndRequest disposes (Mono's System.Web has no
+				// DisposeOnPipelineCompleted). After this call, a plain Dispose on the shared
+				// instance is ignored, and every OWIN consumer can use it until the request finishes.
+				httpContext.Items[typeof(DisposeProxy)] = appContext.CreateDisposeProxy();
 
 				owin.Set(appContext);
                 owin.Set<IAppContext>(appContext);
             }
             return appContext;
+        }
+
+        /// <summary>
+        /// Disposes the context the request created, at its end.
+        /// </summary>
+        internal static void DisposeAtRequestEnd(HttpContextBase httpContext)
+        {
+            (httpContext.Items[typeof(DisposeProxy)] as IDisposable)?.Dispose();
         }
 
         public static AppContext GetOrCreateFromHttpContext(HttpContext context)
@@ -241,8 +250,7 @@ namespace Dorlavex
                 Cloudy.GetOrganisation(cloudSubdomain);
 
             // Only this lookup uses the connection cache, so it is disposed as soon as the
-            // organisation is built. The provider must also implement IConnectionStrings, or the
-            // cast throws.
+            // organisation is built.
             using var sqlConnectionCache = new SqlConnectionCache(((IConnectionStrings) connectionStrings).MasterConnectionString, new WrappedSqlConnectionFactory());
             var orgSettingProvider = new OrganisationSettingValueProvider(sqlConnectionCache);
             var factory = new OrganisationFactory(CloudOrganisationProvider, orgSettingProvider);

@@ -127,11 +127,12 @@ namespace Dorlavex
 
         /// <summary>
         /// Runs on every response so each outgoing cookie gets its properties set before it is
-        /// sent.
+        /// sent, and the request's AppContext is disposed.
         /// </summary>
         protected void Application_EndRequest()
         {
             var context = HttpContext.Current;
+            AppContext.DisposeAtRequestEnd(new HttpContextWrapper(context));
             var cookies = context.Response.Cookies;
             foreach (var cookieKey in cookies.AllKeys)
             {

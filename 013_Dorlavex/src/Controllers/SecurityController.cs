@@ -1612,6 +1612,7 @@ namespace Dorlavex.Controllers
         private void CreateNewSessionID()
         {
             var oldSessionIdManager = new SessionIDManager();
+            oldSessionIdManager.Initialize();
 
             // This uses System.Web.HttpContext.Current, not the controller's HttpContext, because
             // SessionIDManager takes the concrete HttpContext type.

@@ -1,3 +1,5 @@
+using Dorlavex.Identity;
+
 namespace Shared.App
 {
     /// <summary>
@@ -5,12 +7,8 @@ namespace Shared.App
     /// the configuration on premises, from the organisation on the cloud). The Hangfire and SignalR
     /// strings are the master database's, under their own application names.
     /// </summary>
-    public interface IConnectionStringProvider
+    public interface IConnectionStringProvider : IConnectionStrings
     {
-        string MasterConnectionString { get; }
-        string SyncConnectionString { get; }
-        string RebatesConnectionString { get; }
-        string CRMConnectionString { get; }
         string HangfireConnectionString { get; }
         string SignalRConnectionString { get; }
     }

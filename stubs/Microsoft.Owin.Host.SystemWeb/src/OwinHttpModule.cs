@@ -1,6 +1,8 @@
 // Stand-in for Microsoft.Owin.Host.SystemWeb's OwinHttpModule: runs the OWIN start-up class once, then runs the
-// middleware chain for every request from System.Web's AuthenticateRequest stage with the request's OWIN environment
-// dictionary. A request the chain answers itself (a middleware that does not call on) ends there.
+// middleware chain for every request with the request's OWIN environment dictionary, in stages as the integrated
+// pipeline does: the middleware before a stage marker (UseStageMarker) at that System.Web event, what follows the last
+// marker at PreRequestHandlerExecute (after the session state is acquired). A request a stage answers itself (a
+// middleware that does not call on) ends there.
 // The start-up class comes from the appSetting owin:appStartup ("Namespace.Type, Assembly"), else an assembly's
 // [OwinStartup], else a class named Startup in a namespace named after its assembly; owin:AutomaticAppStartup=false
 // turns the host off. The user the chain sets (server.User) becomes HttpContext.User; what middlewares hand to
@@ -19,6 +21,7 @@ using Microsoft.Owin.Builder;
 using Owin;
 
 [assembly: PreApplicationStartMethod(typeof(Microsoft.Owin.Host.SystemWeb.PreApplicationStart), "Initialize")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dorlavex.Tests")]
 
 namespace Microsoft.Owin.Host.SystemWeb
 {
@@ -41,18 +44,35 @@ namespace Microsoft.Owin.Host.SystemWeb
 
         private static readonly object StartLock = new object();
         private static readonly CancellationTokenSource AppDisposing = new CancellationTokenSource();
-        private static AppFunc _app;
+        private static List<KeyValuePair<string, AppFunc>> _stages;
         private static bool _started;
 
         public void Init(HttpApplication context)
         {
             EnsureStarted();
-            if (_app == null)
+            if (_stages == null)
             {
                 return;
             }
-            var helper = new EventHandlerTaskAsyncHelper((sender, e) => RunPipeline(((HttpApplication)sender)));
-            context.AddOnAuthenticateRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
+            var events = new Dictionary<string, Action<BeginEventHandler, EndEventHandler>>
+            {
+                ["Authenticate"] = context.AddOnAuthenticateRequestAsync,
+                ["PostAuthenticate"] = context.AddOnPostAuthenticateRequestAsync,
+                ["Authorize"] = context.AddOnAuthorizeRequestAsync,
+                ["PostAuthorize"] = context.AddOnPostAuthorizeRequestAsync,
+                ["ResolveCache"] = context.AddOnResolveRequestCacheAsync,
+                ["PostResolveCache"] = context.AddOnPostResolveRequestCacheAsync,
+                ["MapHandler"] = context.AddOnMapRequestHandlerAsync,
+                ["PostMapHandler"] = context.AddOnPostMapRequestHandlerAsync,
+                ["AcquireState"] = context.AddOnAcquireRequestStateAsync,
+                ["PostAcquireState"] = context.AddOnPostAcquireRequestStateAsync,
+                ["PreHandlerExecute"] = context.AddOnPreRequestHandlerExecuteAsync,
+            };
+            foreach (var stage in _stages)
+            {
+                var helper = new EventHandlerTaskAsyncHelper((sender, e) => RunPipeline((HttpApplication)sender, stage.Value));
+                events[stage.Key](helper.BeginEventHandler, helper.EndEventHandler);
+            }
             context.EndRequest += (sender, e) => RunSendingHeaders(((HttpApplication)sender).Context);
         }
 
@@ -78,9 +98,7 @@ namespace Microsoft.Owin.Host.SystemWeb
                 builder.Properties["host.OnAppDisposing"] = AppDisposing.Token;
                 builder.Properties["host.AppName"] = HttpRuntime.AppDomainAppId;
                 builder.Properties["owin.Version"] = "1.0";
-                startup(builder);
-                builder.Use(new Func<AppFunc, AppFunc>(next => ReachEnd));
-                _app = (AppFunc)builder.Build(typeof(AppFunc));
+                _stages = BuildStages(builder, startup);
                 AppDomain.CurrentDomain.DomainUnload += (sender, e) => AppDisposing.Cancel();
             }
         }
@@ -110,13 +128,37 @@ namespace Microsoft.Owin.Host.SystemWeb
             return app => configuration.Invoke(instance, new object[] { app });
         }
 
-        private static async Task RunPipeline(HttpApplication application)
+        // The stages in order, each with its first middleware. Build goes from the end of the chain, so a marker met
+        // there starts the stage after it and ends its own (a marker naming no earlier stage than the one after it
+        // adds none); the first stage starts the chain.
+        internal static List<KeyValuePair<string, AppFunc>> BuildStages(IAppBuilder builder, Action<IAppBuilder> startup)
+        {
+            var stages = new List<KeyValuePair<string, AppFunc>>();
+            var stage = PipelineStage.PreHandlerExecute;
+            builder.Properties["integratedpipeline.StageMarker"] = new Action<IAppBuilder, string>((app, name) => app.Use(new Func<AppFunc, AppFunc>(next =>
+            {
+                if (!Enum.TryParse(name, out PipelineStage marked) || marked >= stage)
+                {
+                    return next;
+                }
+                stages.Insert(0, new KeyValuePair<string, AppFunc>(stage.ToString(), next));
+                stage = marked;
+                return ReachEnd;
+            })));
+            startup(builder);
+            builder.Use(new Func<AppFunc, AppFunc>(next => ReachEnd));
+            var first = (AppFunc)builder.Build(typeof(AppFunc));
+            stages.Insert(0, new KeyValuePair<string, AppFunc>(stage.ToString(), first));
+            return stages;
+        }
+
+        private static async Task RunPipeline(HttpApplication application, AppFunc stage)
         {
             var httpContext = application.Context;
             var environment = GetOrCreateEnvironment(httpContext);
             var reachedEnd = false;
             environment[EndMarkerKey] = new Action(() => reachedEnd = true);
-            await _app(environment);
+            await stage(environment);
             if (environment.TryGetValue("server.User", out var user) && user is IPrincipal principal && principal != httpContext.User)
             {
                 httpContext.User = principal;
@@ -198,7 +240,7 @@ namespace Microsoft.Owin.Host.SystemWeb
             }
         }
 
-        // The end of the chain tells the module the request goes on into System.Web.
+        // The end of a stage tells the module the request goes on into System.Web.
         internal static Task ReachEnd(IDictionary<string, object> environment)
         {
             if (environment.TryGetValue(EndMarkerKey, out var marker) && marker is Action action)

@@ -2,7 +2,8 @@
 // cookie has its identity put into server.User (Active mode) and readable through AuthenticateAsync; a SignIn of this
 // authentication type writes the cookie (claims encrypted and signed with System.Web's MachineKey), a SignOut deletes
 // it, a 401 on an Active middleware with a LoginPath is sent there through the provider, and an expired cookie counts
-// for nothing. With SlidingExpiration, a cookie past half its time is issued again for its full time.
+// for nothing. With SlidingExpiration, a cookie past half its time is issued again for its full time. As in Katana, the
+// middleware added up to here runs at the Authenticate stage (UseStageMarker).
 using System;
 using System.Linq;
 using System.Security.Claims;
@@ -22,7 +23,8 @@ namespace Owin
             {
                 throw new ArgumentNullException(nameof(app));
             }
-            return app.Use(typeof(CookieAuthenticationMiddleware), options ?? throw new ArgumentNullException(nameof(options)));
+            app.Use(typeof(CookieAuthenticationMiddleware), options ?? throw new ArgumentNullException(nameof(options)));
+            return app.UseStageMarker(PipelineStage.Authenticate);
         }
     }
 }
