@@ -21,7 +21,6 @@ using Microsoft.Owin.Builder;
 using Owin;
 
 [assembly: PreApplicationStartMethod(typeof(Microsoft.Owin.Host.SystemWeb.PreApplicationStart), "Initialize")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dorlavex.Tests")]
 
 namespace Microsoft.Owin.Host.SystemWeb
 {
