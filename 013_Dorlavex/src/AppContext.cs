@@ -214,15 +214,24 @@ namespace Dorlavex
             var appContext = CreateFromHttpContext(httpContext);
             if (appContext != null)
             {
-				// Disposal is tied to the end of the request pipeline through the proxy. After
-				// this call, a plain Dispose on the shared instance is ignored, and every OWIN
-				// consumer can use it until the request finishes.
-				httpContext.DisposeOnPipelineCompleted(appContext.CreateDisposeProxy());
+				DisposeOnPipelineCompleted(httpContext, appContext);
 
 				owin.Set(appContext);
                 owin.Set<IAppContext>(appContext);
             }
             return appContext;
+        }
+
+        /// <summary>
+        /// Disposal is tied to the end of the request pipeline through the proxy. After this call, a plain Dispose on
+        /// the shared instance is ignored, and every OWIN consumer can use it until the request finishes. A method of
+        /// its own: Mono's System.Web lacks HttpContextBase.DisposeOnPipelineCompleted, and a method calling it can't be
+        /// compiled there, so the lookup above stays usable.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void DisposeOnPipelineCompleted(HttpContextBase httpContext, AppContext appContext)
+        {
+            httpContext.DisposeOnPipelineCompleted(appContext.CreateDisposeProxy());
         }
 
         public static AppContext GetOrCreateFromHttpContext(HttpContext context)

@@ -181,6 +181,7 @@ WriteLiteral("\r\n</head>\r\n<body>\r\n");
         // time.
         if (ViewBag.IsException ?? false)
         {
+            RenderBody(); // not written: a layout must take up its body
 
             
             #line default
@@ -291,6 +292,7 @@ WriteLiteral("</p>\r\n        </div>\r\n");
     }
     else if (ViewBag.IsError ?? false)
     {
+        RenderBody(); // not written
 
             
             #line default
@@ -571,7 +573,7 @@ WriteLiteral("</p>\r\n        </noscript>\r\n");
             
             #line 70 "..\..\Views\Shared\_Splash.cshtml"
    // RenderBody is called only in this branch. The exception and error branches skip the content
-   // page's body entirely, while its sections can still render.
+   // page's body entirely (they take it up without writing it), while its sections can still render.
    Write(RenderBody());
 
             

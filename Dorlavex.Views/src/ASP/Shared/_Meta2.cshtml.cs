@@ -1,0 +1,35 @@
+#pragma warning disable 1591
+namespace ASP
+{
+    using System;
+    using System.Web;
+    using System.Web.Mvc;
+    using Dorlavex;
+    using Dorlavex.Extensions;
+    using Dorlavex.ViewModels;
+
+    /// <summary>
+    /// The head's meta tags of StandardView2 (StandardViewModel2), with the icon of the model's area.
+    /// </summary>
+    [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Shared/_Meta2.cshtml")]
+    public class _Page_Views_Shared__Meta2_cshtml : System.Web.Mvc.WebViewPage<StandardViewModel2>
+    {
+        public _Page_Views_Shared__Meta2_cshtml()
+        {
+        }
+        protected global_asax ApplicationInstance
+        {
+            get
+            {
+                return ((global_asax)(Context.ApplicationInstance));
+            }
+        }
+        public override void Execute()
+        {
+WriteLiteral("<meta charset=\"utf-8\" />\r\n    <meta http-equiv=\"X-UA-Compatible\" content=\"IE=edge\" />\r\n    <meta name=\"viewport\" content=\"width=device-width, initial-scale=1\" />\r\n    <link rel=\"icon\" type=\"image/png\" href=\"");
+Write(Url.Images().Favicon(Model.Area));
+WriteLiteral("\" />\r\n");
+        }
+    }
+}
+#pragma warning restore 1591
