@@ -8,8 +8,9 @@ namespace ASP
     using Dorlavex.Extensions;
 
     /// <summary>
-    /// The base (Razor's @inherits) of the Security pages, laid out by _Splash: the panel with the sign-in logo and the
-    /// page's heading, the errors of the model state, and the footer.
+    /// The base (Razor's @inherits) of the Security pages, laid out by _Splash: the panel with the sign-in logo, the
+    /// page's heading, the trial's message (ViewBag.Message, from IsConnectedAndPopulateViewBag) and the errors of the
+    /// model state, and the footer.
     /// </summary>
     public abstract class SecurityViewPage<TModel> : System.Web.Mvc.WebViewPage<TModel>
     {
@@ -29,6 +30,12 @@ Write(Url.Images().SignInLogo());
 WriteLiteral("\" id=\"imgDorlavexBrand\" />\r\n        <h3>");
 Write(heading);
 WriteLiteral("</h3>\r\n");
+            if (!string.IsNullOrWhiteSpace(ViewBag.Message))
+            {
+WriteLiteral("        <p class=\"alert alert-warning\">");
+Write(ViewBag.Message);
+WriteLiteral("</p>\r\n");
+            }
             foreach (var state in ViewData.ModelState.Values)
             {
                 foreach (var error in state.Errors)

@@ -10,10 +10,10 @@ namespace ASP
     using Dorlavex.ViewModels.Security;
 
     /// <summary>
-    /// The sign-in page (SecurityController.SignIn), laid out by _Splash: the trial message, the errors of the model
-    /// state (the "SamlErrorMessage" key among them), the username and password form posting SignInModel back to
-    /// SignIn, or the single sign-on form posting to ExternalSignIn when only SSO may be used, the forgotten-password
-    /// link the ViewBag offers, the marketing panel and the footer.
+    /// The sign-in page (SecurityController.SignIn), laid out by _Splash: the errors of the model state (the
+    /// "SamlErrorMessage" key among them), the delay after failed attempts, the username and password form posting
+    /// SignInModel back to SignIn, or the single sign-on form posting to ExternalSignIn when only SSO may be used, the
+    /// forgotten-password link the ViewBag offers, the marketing panel and the footer.
     /// </summary>
     [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Security/SignIn.cshtml")]
     public class _Page_Views_Security_SignIn_cshtml : SecurityViewPage<SignInViewModel>
@@ -26,12 +26,6 @@ namespace ASP
             var model = Model ?? new SignInViewModel();
             var returnUrl = Request.QueryString["returnUrl"] ?? Request.Form["ReturnUrl"];
             WritePanelStart(Language.SignIn);
-            if (!string.IsNullOrWhiteSpace(ViewBag.Message))
-            {
-WriteLiteral("        <p class=\"alert alert-warning\">");
-Write(ViewBag.Message);
-WriteLiteral("</p>\r\n");
-            }
             if (model.NextAllowedAttemptUnixTime.HasValue)
             {
 WriteLiteral("        <p class=\"alert alert-danger\" id=\"signInDelay\" data-next-allowed-attempt=\"");
