@@ -27,6 +27,8 @@ namespace ASP
         }
         public override void Execute()
         {
+    // A script is never laid out, whichever way it is rendered.
+    Layout = null;
     Response.ContentType = "application/javascript";
 
 WriteLiteral("var _RESOURCES=");
