@@ -11,5 +11,6 @@ namespace Dorlavex.ViewModels
         CRMAdministration,
         Rebates,
         MBA,
+        License,
     }
 }
