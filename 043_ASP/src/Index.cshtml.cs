@@ -2212,7 +2212,7 @@ WriteLiteral(" class=\"form-control\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 24590), Tuple.Create("\"", 24670)
             
             #line 442 "..\..\Views\Designer\Index.cshtml"
-, Tuple.Create(Tuple.Create("", 24598), Tuple.Create<System.Object, System.Int32>(Convert.ToInt32(Project.RollingHistoryTypes.Months)
+, Tuple.Create(Tuple.Create("", 24598), Tuple.Create<System.Object, System.Int32>(Convert.ToInt32(Project.RollingHistoryTypes.Month)
 , 24598), false)
 );
 
@@ -2233,7 +2233,7 @@ WriteLiteral(" class=\"form-control\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 24767), Tuple.Create("\"", 24846)
             
             #line 443 "..\..\Views\Designer\Index.cshtml"
-, Tuple.Create(Tuple.Create("", 24775), Tuple.Create<System.Object, System.Int32>(Convert.ToInt32(Project.RollingHistoryTypes.Years)
+, Tuple.Create(Tuple.Create("", 24775), Tuple.Create<System.Object, System.Int32>(Convert.ToInt32(Project.RollingHistoryTypes.Year)
 , 24775), false)
 );
 
