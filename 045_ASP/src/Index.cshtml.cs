@@ -148,7 +148,7 @@ WriteLiteral("\r\n\r\n        var DASHBOARD_JSON = ");
 
             
             #line 15 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
-                        Write(Html.SafelyBootstrapJsonString(Model.DashboardJson));
+                        Write(Html.SafelyBootstrapJsonString(Model.DashboardJson(appContext.GlobalIdentifierLookup)));
 
             
             #line default
@@ -176,7 +176,9 @@ WriteLiteral(";\r\n        var DATE_FORMATS = ");
             
             #line 19 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
                       // DATE_FORMATS is defined only on this page; the print view never sets it.
-                      Write(Html.SafelyBootstrapJsonString(new JavaScriptSerializer().Serialize(user.FormatsBasedOnUserDateFormat)));
+                      // The user's date formats are those of the request's culture, which follows the user's language.
+                      var dateFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat;
+                      Write(Html.SafelyBootstrapJsonString(new JavaScriptSerializer().Serialize(new { dateFormat.ShortDatePattern, dateFormat.LongDatePattern, dateFormat.ShortTimePattern, dateFormat.LongTimePattern })));
 
             
             #line default
@@ -361,10 +363,9 @@ WriteLiteral("\r\n\r\n");
             
             #line 43 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
     
-        object raw;
-        // Same optional raw body markup as the print page: a missing key writes nothing, a
-        // non-string value throws at the cast, and the text is not encoded.
-        if (Model.KeyValues.TryGetValue("fsAppAssetsBody", out raw))
+        // Same optional raw body markup as the print page (the FS app assets' body): with no assets
+        // nothing is written, and the text is not encoded.
+        if (Model.FsAppAssets != null)
         {
 
             
@@ -372,7 +373,7 @@ WriteLiteral("\r\n\r\n");
             #line hidden
             
             #line 46 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
-        Write(Html.Raw((string)raw));
+        Write(Html.Raw(Model.FsAppAssets.Body));
 
             
             #line default

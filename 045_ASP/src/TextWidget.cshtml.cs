@@ -53,7 +53,7 @@ namespace ASP {
     /// inside a larger page.
     /// </summary>
     [System.Runtime.CompilerServices.CompilerGlobalScopeAttribute()]
-    public class _Page_Views_Dashboard_TextWidget_cshtml : System.Web.Mvc.WebViewPage<Dorlavex.ViewModels.DashboardsContextViewModel> {
+    public class _Page_Views_Dashboard_TextWidget_cshtml : System.Web.Mvc.WebViewPage<Dorlavex.ViewModels.TextWidgetViewModel> {
         
         #line hidden
         public _Page_Views_Dashboard_TextWidget_cshtml() {
@@ -179,7 +179,7 @@ WriteLiteral(" id=\"text-widget-background-colour\"");
 WriteAttribute("name", Tuple.Create(" name=\"", 1383), Tuple.Create("\"", 1402)
             
             #line 25 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-, Tuple.Create(Tuple.Create("", 1388), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+, Tuple.Create(Tuple.Create("", 1388), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
@@ -189,18 +189,18 @@ WriteAttribute("name", Tuple.Create(" name=\"", 1383), Tuple.Create("\"", 1402)
 WriteAttribute("data-name", Tuple.Create(" data-name=\"", 1403), Tuple.Create("\"", 1422)
             
             #line 25 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-              , Tuple.Create(Tuple.Create("", 1415), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+              , Tuple.Create(Tuple.Create("", 1415), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
 , 1415), false)
 );
 
-// data-old-value holds the widget's current colour. WriteAttribute HTML-encodes it, and when the
-// value is null the whole attribute is left out rather than written empty, so scripts must handle
-// a missing data-old-value as well as an empty one.
+// data-old-value holds the widget's current colour. Nothing stores a text widget's colours (Widget and
+// WidgetXml hold none), so the value is null, and WriteAttribute then leaves the whole attribute out
+// rather than writing it empty: scripts must handle a missing data-old-value as well as an empty one.
 WriteAttribute("data-old-value", Tuple.Create(" data-old-value=\"", 1423), Tuple.Create("\"", 1481)
-, Tuple.Create(Tuple.Create("", 1438), Tuple.Create<System.Object, System.Int32>(Model.WidgetCurrentProperties.BackgroundColour
+, Tuple.Create(Tuple.Create("", 1438), Tuple.Create<System.Object, System.Int32>((string)null
 , 1438), false)
 );
 
@@ -238,7 +238,7 @@ WriteLiteral(" id=\"text-widget-border-colour\"");
 WriteAttribute("name", Tuple.Create(" name=\"", 1840), Tuple.Create("\"", 1859)
             
             #line 33 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-, Tuple.Create(Tuple.Create("", 1845), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+, Tuple.Create(Tuple.Create("", 1845), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
@@ -248,7 +248,7 @@ WriteAttribute("name", Tuple.Create(" name=\"", 1840), Tuple.Create("\"", 1859)
 WriteAttribute("data-name", Tuple.Create(" data-name=\"", 1860), Tuple.Create("\"", 1879)
             
             #line 33 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-              , Tuple.Create(Tuple.Create("", 1872), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+              , Tuple.Create(Tuple.Create("", 1872), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
@@ -256,7 +256,7 @@ WriteAttribute("data-name", Tuple.Create(" data-name=\"", 1860), Tuple.Create("\
 );
 
 WriteAttribute("data-old-value", Tuple.Create(" data-old-value=\"", 1880), Tuple.Create("\"", 1935)
-, Tuple.Create(Tuple.Create("", 1895), Tuple.Create<System.Object, System.Int32>(Model.WidgetCurrentProperties.BorderColour
+, Tuple.Create(Tuple.Create("", 1895), Tuple.Create<System.Object, System.Int32>((string)null
 , 1895), false)
 );
 
@@ -296,7 +296,7 @@ WriteLiteral(" id=\"text-widget-border-highlight\"");
 WriteAttribute("name", Tuple.Create(" name=\"", 2349), Tuple.Create("\"", 2368)
             
             #line 40 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-, Tuple.Create(Tuple.Create("", 2354), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+, Tuple.Create(Tuple.Create("", 2354), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
@@ -306,16 +306,16 @@ WriteAttribute("name", Tuple.Create(" name=\"", 2349), Tuple.Create("\"", 2368)
 WriteAttribute("data-name", Tuple.Create(" data-name=\"", 2369), Tuple.Create("\"", 2388)
             
             #line 40 "C:\repos\dashboard\Views\Dashboard\TextWidget.cshtml"
-              , Tuple.Create(Tuple.Create("", 2381), Tuple.Create<System.Object, System.Int32>(Model.Widget.Id
+              , Tuple.Create(Tuple.Create("", 2381), Tuple.Create<System.Object, System.Int32>(Model.Widget.ID
             
             #line default
             #line hidden
 , 2381), false)
 );
 
-// The field labelled BorderHighlight is filled from HighlightColour, not from a border property.
+// The field labelled BorderHighlight is the highlight colour, not a border property.
 WriteAttribute("data-old-value", Tuple.Create(" data-old-value=\"", 2389), Tuple.Create("\"", 2448)
-, Tuple.Create(Tuple.Create("", 2404), Tuple.Create<System.Object, System.Int32>(Model.WidgetCurrentProperties.HighlightColour
+, Tuple.Create(Tuple.Create("", 2404), Tuple.Create<System.Object, System.Int32>((string)null
 , 2404), false)
 );
 

@@ -91,9 +91,9 @@ WriteLiteral("\r\n    <script>\r\n        var QUERY_MODE = \"");
 
             
             #line 12 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
-                     // Only Location.Designer yields designer; every other value of Location
-                     // yields viewer.
-                     Write(Model.Location == Location.Designer ? "designer" : "viewer");
+                     // Only a dashboard the user may edit yields designer; every other one yields
+                     // viewer.
+                     Write(Model.IsEditable ? "designer" : "viewer");
 
             
             #line default
@@ -125,8 +125,8 @@ WriteLiteral("\r\n    ");
             
             #line 18 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
      // The designer dialogs bundle follows views-dashboard-dialogs and is left out entirely for
-     // every location other than Designer.
-     if (Model.Location == Location.Designer)
+     // a dashboard the user may not edit.
+     if (Model.IsEditable)
     {
 
             
@@ -399,8 +399,8 @@ WriteLiteral("\r\n");
             
             #line 59 "C:\repos\dashboard\Views\Dashboard\_Dialogs.cshtml"
 // This sits outside the Header section, so the dialog lands in the body where this view is
-// rendered. The token dialog receives the model's organisations.
-Write(UI.AddTokenDialog(Model.Organisations));
+// rendered. The token dialog offers the organisation the master belongs to.
+Write(UI.AddTokenDialog(new[] { DorlavexMaster.Instance().OrganisationName }));
 
             
             #line default

@@ -958,6 +958,86 @@ namespace ASP
             });
         }
 
+        /// <summary>
+        /// The shell the dashboard's client dialogs are drawn in: script fills the title, body and buttons.
+        /// </summary>
+        public static HelperResult DialogTemplates()
+        {
+            return new HelperResult(writer =>
+            {
+                WriteScriptStart(writer, "divDialog", "text/x-handlebars-template");
+                WriteLiteralTo(writer, @"
+        <div class=""modal dorlavex-dialog"" data-id=""{{id}}"">
+            <div class=""modal-dialog"">
+                <div class=""modal-content"">
+                    <div class=""modal-header""><h4 class=""modal-title"">{{title}}</h4></div>
+                    <div class=""modal-body"">{{{body}}}</div>
+                    <div class=""modal-footer"">
+                        <button class=""btn btn-default"" data-id=""btnCancel"">");
+                WriteTo(writer, LanguageResources.Language.Cancel);
+                WriteLiteralTo(writer, @"</button>
+                        <button class=""btn btn-primary"" data-id=""btnSave"">{{saveText}}</button>
+                    </div>
+                </div>
+            </div>
+        </div>
+    </script>
+");
+            });
+        }
+
+        /// <summary>
+        /// A token's name and the organisation it is for, one option an organisation.
+        /// </summary>
+        public static HelperResult AddTokenDialog(IEnumerable<string> organisations)
+        {
+            return new HelperResult(writer =>
+            {
+                WriteLiteralTo(writer, "<div id=\"dgAddToken\" class=\"modal dorlavex-dialog\">\r\n    <div class=\"modal-dialog\">\r\n        <div class=\"modal-content\">\r\n            <div class=\"modal-header\"><h4 class=\"modal-title\">");
+                WriteTo(writer, LanguageResources.Language.Add);
+                WriteLiteralTo(writer, "</h4></div>\r\n            <div class=\"modal-body\">\r\n                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"name\">");
+                WriteTo(writer, LanguageResources.Language.Name);
+                WriteLiteralTo(writer, "</label>\r\n                        <input class=\"form-control required\" type=\"text\" name=\"name\" />\r\n                    </div>\r\n                    <div class=\"form-group\">\r\n                        <select class=\"form-control\" name=\"organisation\">\r\n");
+                foreach (var organisation in organisations)
+                {
+                    WriteLiteralTo(writer, "                            <option");
+                    WriteAttributeValue(writer, "value", organisation);
+                    WriteLiteralTo(writer, ">");
+                    WriteTo(writer, organisation);
+                    WriteLiteralTo(writer, "</option>\r\n");
+                }
+                WriteLiteralTo(writer, "                        </select>\r\n                    </div>\r\n                </form>\r\n            </div>\r\n");
+                WriteDialogFooter(writer);
+            });
+        }
+
+        /// <summary>
+        /// The users and groups a dashboard is shared with: Dashboard/Save's Users (global ids) and Groups.
+        /// </summary>
+        public static HelperResult AssignUsersDialog()
+        {
+            return new HelperResult(writer =>
+            {
+                WriteLiteralTo(writer, "<div id=\"dgAssignUsers\" class=\"modal dorlavex-dialog\">\r\n    <div class=\"modal-dialog\">\r\n        <div class=\"modal-content\">\r\n            <div class=\"modal-header\"><h4 class=\"modal-title\">");
+                WriteTo(writer, LanguageResources.Language.Users);
+                WriteLiteralTo(writer, "</h4></div>\r\n            <div class=\"modal-body\">\r\n                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"Users\">");
+                WriteTo(writer, LanguageResources.Language.Users);
+                WriteLiteralTo(writer, "</label>\r\n                        <select class=\"form-control\" name=\"Users\" multiple></select>\r\n                    </div>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"Groups\">");
+                WriteTo(writer, LanguageResources.Language.Groups);
+                WriteLiteralTo(writer, "</label>\r\n                        <select class=\"form-control\" name=\"Groups\" multiple data-number></select>\r\n                    </div>\r\n                </form>\r\n            </div>\r\n");
+                WriteDialogFooter(writer);
+            });
+        }
+
+        private static void WriteDialogFooter(TextWriter writer)
+        {
+            WriteLiteralTo(writer, "            <div class=\"modal-footer\">\r\n                <button class=\"btn btn-default\" data-id=\"btnCancel\">");
+            WriteTo(writer, LanguageResources.Language.Cancel);
+            WriteLiteralTo(writer, "</button>\r\n                <button class=\"btn btn-primary\" data-id=\"btnSave\">");
+            WriteTo(writer, LanguageResources.Language.Save);
+            WriteLiteralTo(writer, "</button>\r\n            </div>\r\n        </div>\r\n    </div>\r\n</div>\r\n");
+        }
+
         private static void WriteAttributeValue(TextWriter writer, string name, object value)
         {
             // A null value drops the whole attribute, not just its value. This is why optional
