@@ -176,9 +176,8 @@ WriteLiteral(";\r\n        var DATE_FORMATS = ");
             
             #line 19 "C:\repos\dashboard\Views\Dashboard\Index.cshtml"
                       // DATE_FORMATS is defined only on this page; the print view never sets it.
-                      // The user's date formats are those of the request's culture, which follows the user's language.
-                      var dateFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat;
-                      Write(Html.SafelyBootstrapJsonString(new JavaScriptSerializer().Serialize(new { dateFormat.ShortDatePattern, dateFormat.LongDatePattern, dateFormat.ShortTimePattern, dateFormat.LongTimePattern })));
+                      // No user has a date format of its own: these are the formats the application writes dates in.
+                      Write(Html.SafelyBootstrapJsonString(new JavaScriptSerializer().Serialize(new { DateFormat = DateExtensions.DorlavexDateFormat, DateTimeFormat = DateExtensions.DorlavexDateTimeFormat })));
 
             
             #line default
