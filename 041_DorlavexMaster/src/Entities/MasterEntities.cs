@@ -36,7 +36,7 @@ namespace Dorlavex.Master.Entities
             MasterEntitiesModel.Configure(modelBuilder);
         }
 
-        private static string ProviderConnectionString(string connectionString)
+        public static string ProviderConnectionString(string connectionString)
         {
             var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
 

@@ -572,7 +572,7 @@ WriteLiteral("</p>\r\n        </noscript>\r\n");
             #line hidden
             
             #line 70 "..\..\Views\Shared\_Splash.cshtml"
-   // RenderBody is called only in this branch. The exception and error branches skip the content
+   // The body is written only in this branch. The exception and error branches skip the content
    // page's body entirely (they take it up without writing it), while its sections can still render.
    Write(RenderBody());
 

@@ -323,7 +323,7 @@ namespace Dorlavex.Models.Master
         }
 
         public DorlavexMaster()
-            : this(WebConfigurationManager.ConnectionStrings["DorlavexMaster"].ConnectionString)
+            : this(WebConfigurationManager.ConnectionStrings["DorlavexMaster"]?.ConnectionString ?? "name=DorlavexMaster")
         {
         }
 
@@ -390,17 +390,8 @@ namespace Dorlavex.Models.Master
         /// string is used.
         /// </summary>
         public DorlavexMaster(string connectionString)
-            : base(ProviderConnectionString(connectionString))
+            : base(Dorlavex.Master.Entities.MasterEntities.ProviderConnectionString(connectionString))
         {
-        }
-
-        private static string ProviderConnectionString(string connectionString)
-        {
-            var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
-
-            return builder.ContainsKey("provider connection string")
-                ? (string)builder["provider connection string"]
-                : connectionString;
         }
 
         public string OrganisationName { get; private set; }

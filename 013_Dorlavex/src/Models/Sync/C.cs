@@ -203,7 +203,7 @@ namespace Dorlavex.Models.Sync
         }
 
         public DorlavexSync()
-            : this(WebConfigurationManager.ConnectionStrings["DorlavexSync"].ConnectionString)
+            : this(WebConfigurationManager.ConnectionStrings["DorlavexSync"]?.ConnectionString ?? "name=DorlavexSync")
         {
         }
 
@@ -244,17 +244,8 @@ namespace Dorlavex.Models.Sync
         /// plain SQL connection string; the model is code-first, so only the provider connection string is used.
         /// </summary>
         public DorlavexSync(string connectionString)
-            : base(ProviderConnectionString(connectionString))
+            : base(Dorlavex.Master.Entities.MasterEntities.ProviderConnectionString(connectionString))
         {
-        }
-
-        private static string ProviderConnectionString(string connectionString)
-        {
-            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
-
-            return builder.ContainsKey("provider connection string")
-                ? (string)builder["provider connection string"]
-                : connectionString;
         }
 
         //--- Static ---

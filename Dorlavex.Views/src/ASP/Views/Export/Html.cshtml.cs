@@ -32,7 +32,7 @@ namespace ASP
         {
     IEnumerable<string> properties = ViewBag.Properties ?? new List<string>();
 
-WriteLiteral("<form class=\"export\" method=\"post\" action=\"");
+WriteLiteral("<form class=\"export\" method=\"post\" enctype=\"multipart/form-data\" action=\"");
 Write(Url.Action("Run", "Export"));
 WriteLiteral("\">\r\n    <h3>");
 Write(Model.Name);
@@ -98,7 +98,8 @@ WriteLiteral(InputType(parameter.Type));
 WriteLiteral("\" name=\"");
 Write(name);
 WriteLiteral("\" value=\"");
-Write(parameter.Value);
+// A secret's stored value never goes into the page.
+Write(parameter.Type == MasterConstants.ParameterTypes.SECRET ? null : parameter.Value);
 WriteLiteral("\"");
 WriteLiteral(required);
 WriteLiteral(" />");
