@@ -82,23 +82,38 @@ namespace Dorlavex.Tests.EntityModels
         private static void AssertMapsOnto(Dictionary<string, string> columns, Dictionary<string, string> expected) =>
             Assert.All(columns, c => Assert.Equal(c.Key + " " + c.Value, c.Key + " " + (expected.TryGetValue(c.Key, out var type) ? type : "(no such column)")));
 
+        // Each column the master script (041's Sql.DorlavexMaster) creates, as schema.table.column.
+        private static IEnumerable<string> MasterScriptColumns()
+        {
+            var script = new ResourceManager("Dorlavex.Master.Sql.Sql", typeof(Dorlavex.Master.Entities.MasterEntities).Assembly).GetString("DorlavexMaster");
+            return Regex.Matches(script, @"create table \[(\w+)\]\.\[(\w+)\] \((.*?)\n\);", RegexOptions.Singleline).Cast<Match>()
+                .SelectMany(t => Regex.Matches(t.Groups[3].Value, @"^\s*\[(\w+)\]", RegexOptions.Multiline).Cast<Match>().Select(c => (t.Groups[1].Value + "." + t.Groups[2].Value + "." + c.Groups[1].Value).ToLowerInvariant()));
+        }
+
         [Fact]
         public void DorlavexMaster_maps_the_master_scripts_columns_as_MasterEntities_does()
         {
             using var master = new DorlavexMaster(EntityForm("DorlavexMaster"));
-            var script = new ResourceManager("Dorlavex.Master.Sql.Sql", typeof(Dorlavex.Master.Entities.MasterEntities).Assembly).GetString("DorlavexMaster");
-            var created = Regex.Matches(script, @"create table \[(\w+)\]\.\[(\w+)\] \((.*?)\n\);", RegexOptions.Singleline).Cast<Match>()
-                .SelectMany(t => Regex.Matches(t.Groups[3].Value, @"^\s*\[(\w+)\]", RegexOptions.Multiline).Cast<Match>().Select(c => (t.Groups[1].Value + "." + t.Groups[2].Value + "." + c.Groups[1].Value).ToLowerInvariant()));
 
             Assert.Equal("DorlavexMaster", master.Database.Connection.Database);
             var columns = Columns(master);
-            Assert.Empty(columns.Keys.Except(created));
+            Assert.Empty(columns.Keys.Except(MasterScriptColumns()));
             AssertMapsOnto(columns, Columns(new Dorlavex.Master.Entities.MasterEntities(Sql)));
 
             using var model = new ModelContext(master);
             var sql = model.Set<User>().Where(u => u.Username == "dorlavex").SelectMany(u => u.OwnedDatabases).ToString();
             Assert.Contains("[dbo].[DatabaseOwner]", sql);
             Assert.Contains("[dbo].[Databases]", sql);
+        }
+
+        // FSEntities is built on the master connection string (013's RegisterFSEntities, 041's MasterContext) and creates
+        // no tables itself: the master script must create its fs schema.
+        [Fact]
+        public void The_master_script_creates_every_table_and_column_of_FSEntities()
+        {
+            using var fs = new Dorlavex.FS.Entities.FSEntities(Sql);
+
+            Assert.Empty(Columns(fs).Keys.Except(MasterScriptColumns()));
         }
 
         [Fact]
