@@ -206,7 +206,7 @@ namespace ASP
             });
         }
 
-        private static void WriteStart(TextWriter writer, string id, string title, string helpUrl)
+        internal static void WriteStart(TextWriter writer, string id, string title, string helpUrl)
         {
             WriteLiteralTo(writer, "<div id=\"" + id + "\" class=\"modal dorlavex-dialog\">\r\n    <div class=\"modal-dialog\">\r\n        <div class=\"modal-content\">\r\n            <div class=\"modal-header\">\r\n                <h4 class=\"modal-title\">");
             WriteTo(writer, title);
@@ -223,7 +223,7 @@ namespace ASP
         /// <summary>
         /// Closes the body and writes Cancel and, with a text, the primary button (btnSave); without one, only Close.
         /// </summary>
-        private static void WriteEnd(TextWriter writer, string primary)
+        internal static void WriteEnd(TextWriter writer, string primary)
         {
             WriteLiteralTo(writer, "            </div>\r\n            <div class=\"modal-footer\">\r\n                <button class=\"btn btn-default\" data-id=\"btnCancel\">");
             WriteTo(writer, primary == null ? Language.Close : Language.Cancel);

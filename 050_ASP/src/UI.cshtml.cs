@@ -993,9 +993,8 @@ namespace ASP
         {
             return new HelperResult(writer =>
             {
-                WriteLiteralTo(writer, "<div id=\"dgAddToken\" class=\"modal dorlavex-dialog\">\r\n    <div class=\"modal-dialog\">\r\n        <div class=\"modal-content\">\r\n            <div class=\"modal-header\"><h4 class=\"modal-title\">");
-                WriteTo(writer, LanguageResources.Language.Add);
-                WriteLiteralTo(writer, "</h4></div>\r\n            <div class=\"modal-body\">\r\n                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"name\">");
+                Dialog.WriteStart(writer, "dgAddToken", LanguageResources.Language.Add, null);
+                WriteLiteralTo(writer, "                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"name\">");
                 WriteTo(writer, LanguageResources.Language.Name);
                 WriteLiteralTo(writer, "</label>\r\n                        <input class=\"form-control required\" type=\"text\" name=\"name\" />\r\n                    </div>\r\n                    <div class=\"form-group\">\r\n                        <select class=\"form-control\" name=\"organisation\">\r\n");
                 foreach (var organisation in organisations)
@@ -1006,8 +1005,8 @@ namespace ASP
                     WriteTo(writer, organisation);
                     WriteLiteralTo(writer, "</option>\r\n");
                 }
-                WriteLiteralTo(writer, "                        </select>\r\n                    </div>\r\n                </form>\r\n            </div>\r\n");
-                WriteDialogFooter(writer);
+                WriteLiteralTo(writer, "                        </select>\r\n                    </div>\r\n                </form>\r\n");
+                Dialog.WriteEnd(writer, LanguageResources.Language.Save);
             });
         }
 
@@ -1018,24 +1017,14 @@ namespace ASP
         {
             return new HelperResult(writer =>
             {
-                WriteLiteralTo(writer, "<div id=\"dgAssignUsers\" class=\"modal dorlavex-dialog\">\r\n    <div class=\"modal-dialog\">\r\n        <div class=\"modal-content\">\r\n            <div class=\"modal-header\"><h4 class=\"modal-title\">");
-                WriteTo(writer, LanguageResources.Language.Users);
-                WriteLiteralTo(writer, "</h4></div>\r\n            <div class=\"modal-body\">\r\n                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"Users\">");
+                Dialog.WriteStart(writer, "dgAssignUsers", LanguageResources.Language.Users, null);
+                WriteLiteralTo(writer, "                <form>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"Users\">");
                 WriteTo(writer, LanguageResources.Language.Users);
                 WriteLiteralTo(writer, "</label>\r\n                        <select class=\"form-control\" name=\"Users\" multiple></select>\r\n                    </div>\r\n                    <div class=\"form-group\">\r\n                        <label class=\"control-label\" for=\"Groups\">");
                 WriteTo(writer, LanguageResources.Language.Groups);
-                WriteLiteralTo(writer, "</label>\r\n                        <select class=\"form-control\" name=\"Groups\" multiple data-number></select>\r\n                    </div>\r\n                </form>\r\n            </div>\r\n");
-                WriteDialogFooter(writer);
+                WriteLiteralTo(writer, "</label>\r\n                        <select class=\"form-control\" name=\"Groups\" multiple data-number></select>\r\n                    </div>\r\n                </form>\r\n");
+                Dialog.WriteEnd(writer, LanguageResources.Language.Save);
             });
-        }
-
-        private static void WriteDialogFooter(TextWriter writer)
-        {
-            WriteLiteralTo(writer, "            <div class=\"modal-footer\">\r\n                <button class=\"btn btn-default\" data-id=\"btnCancel\">");
-            WriteTo(writer, LanguageResources.Language.Cancel);
-            WriteLiteralTo(writer, "</button>\r\n                <button class=\"btn btn-primary\" data-id=\"btnSave\">");
-            WriteTo(writer, LanguageResources.Language.Save);
-            WriteLiteralTo(writer, "</button>\r\n            </div>\r\n        </div>\r\n    </div>\r\n</div>\r\n");
         }
 
         private static void WriteAttributeValue(TextWriter writer, string name, object value)
