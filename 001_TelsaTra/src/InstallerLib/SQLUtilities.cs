@@ -61,7 +61,12 @@ namespace InstallerLib
         /// <summary>An open connection to the server's master database.</summary>
         public static SqlConnection GetSQLConnection(SQLConnectionDetails connectionDetails)
         {
-            var connection = new SqlConnection(GetSqlConnectionString(connectionDetails));
+            return OpenConnection(GetSqlConnectionString(connectionDetails));
+        }
+
+        private static SqlConnection OpenConnection(string connectionString)
+        {
+            var connection = new SqlConnection(connectionString);
             try
             {
                 connection.Open();
@@ -89,17 +94,7 @@ namespace InstallerLib
         public static SqlConnection GetSQLConnection(SQLConnectionDetails connectionDetails, string databaseName)
         {
             var builder = new SqlConnectionStringBuilder(GetSqlConnectionString(connectionDetails, false)) { InitialCatalog = databaseName };
-            var connection = new SqlConnection(builder.ConnectionString);
-            try
-            {
-                connection.Open();
-            }
-            catch
-            {
-                connection.Dispose();
-                throw;
-            }
-            return connection;
+            return OpenConnection(builder.ConnectionString);
         }
 
         /// <summary>True when the connection's database holds every one of the tables, named with their schema ("dbo.Setting").</summary>

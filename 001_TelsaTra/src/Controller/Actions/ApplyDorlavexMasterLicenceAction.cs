@@ -59,10 +59,8 @@ IF @@ROWCOUNT = 0
 				{ "LicenceBudgetingAndForecasting", false.ToString() }
 			};
 
-			var builder = new SqlConnectionStringBuilder(SQLUtilities.GetSqlConnectionString(ConnectionDetails, false)) { InitialCatalog = MasterDatabaseName };
-			using (var connection = new SqlConnection(builder.ConnectionString))
+			using (var connection = SQLUtilities.GetSQLConnection(ConnectionDetails, MasterDatabaseName))
 			{
-				connection.Open();
 				using (var transaction = connection.BeginTransaction())
 				{
 					foreach (var setting in settings)
