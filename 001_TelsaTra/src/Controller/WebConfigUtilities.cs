@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.Entity.Core.EntityClient;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace TelsaTra.Controller
@@ -36,6 +38,8 @@ namespace TelsaTra.Controller
             SetConnectionString(connectionStrings, DorlavexSyncConnectionName, details, details.DorlavexSyncName);
             SetConnectionString(connectionStrings, DorlavexCRMConnectionName, details, details.CRMDatabaseName);
             SetConnectionString(connectionStrings, DorlavexRebatesConnectionName, details, details.DorlavexRebatesName);
+            if (details.DBCredentialsAreEncrypted)
+                ProtectSection(connectionStrings);
 
             var systemWeb = GetOrAddElement(configuration, "system.web");
             SetEntry(systemWeb, "machineKey", details.MachineKeyEntry);
@@ -45,7 +49,7 @@ namespace TelsaTra.Controller
         }
 
         /// <summary>
-        /// Reads the web.config in the folder at path, or gives null when there is none.
+        /// Reads the web.config in the folder at path, or gives details with nothing loaded when there is none.
         /// </summary>
         public static WebConfigDetails LoadWebConfigDetails(string path)
         {
@@ -54,12 +58,16 @@ namespace TelsaTra.Controller
 
             var filePath = Path.Combine(System.Environment.ExpandEnvironmentVariables(path), WebConfigFileName);
             if (!File.Exists(filePath))
-                return null;
+                return new WebConfigDetails();
 
             var configuration = XDocument.Load(filePath).Root;
             var details = new WebConfigDetails { ConnectionStrings = new Dictionary<string, string>() };
 
             var connectionStrings = configuration.Element("connectionStrings");
+            var protectionProvider = (string)connectionStrings?.Attribute("configProtectionProvider");
+            details.DBCredentialsAreEncrypted = protectionProvider != null;
+            if (details.DBCredentialsAreEncrypted)
+                connectionStrings = UnprotectSection(connectionStrings, protectionProvider);
             if (connectionStrings != null)
             {
                 foreach (var add in connectionStrings.Elements("add"))
@@ -127,14 +135,13 @@ namespace TelsaTra.Controller
 
         private static void SetConnectionString(XElement connectionStrings, string name, WebConfigDetails details, string databaseName)
         {
+            // Every entry is written, a blank name too: the web application reads all four.
             connectionStrings.Elements("add").Where(a => (string)a.Attribute("name") == name).Remove();
-            if (string.IsNullOrWhiteSpace(databaseName))
-                return;
 
             var builder = new SqlConnectionStringBuilder
                           {
                               DataSource = details.DBServerName ?? "",
-                              InitialCatalog = databaseName,
+                              InitialCatalog = databaseName ?? "",
                               IntegratedSecurity = details.DBIsUsingIntegratedSecurity
                           };
             if (!details.DBIsUsingIntegratedSecurity)
@@ -154,6 +161,32 @@ namespace TelsaTra.Controller
                 new XAttribute("name", name),
                 new XAttribute("providerName", "System.Data.EntityClient"),
                 new XAttribute("connectionString", entityBuilder.ConnectionString)));
+        }
+
+        /// <summary>
+        /// Protects the section as the framework's protected configuration does (SectionInformation.ProtectSection):
+        /// its XML encrypted by the machine's default provider, which configProtectionProvider names, so
+        /// WebConfigurationManager reads it decrypted. Written into this document, as Configuration.Save would
+        /// rewrite the whole file.
+        /// </summary>
+        private static void ProtectSection(XElement section)
+        {
+            var provider = ProtectedConfiguration.Providers[ProtectedConfiguration.DefaultProvider];
+            var encrypted = provider.Encrypt(ToXmlNode(section));
+            section.ReplaceAll(new XAttribute("configProtectionProvider", provider.Name), XElement.Parse(encrypted.OuterXml));
+        }
+
+        private static XElement UnprotectSection(XElement section, string providerName)
+        {
+            var decrypted = ProtectedConfiguration.Providers[providerName].Decrypt(ToXmlNode(section.Elements().First()));
+            return XElement.Parse(decrypted.OuterXml);
+        }
+
+        private static XmlNode ToXmlNode(XElement element)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(element.ToString());
+            return document.DocumentElement;
         }
 
         private static void SetEntry(XElement systemWeb, string name, string entry)

@@ -87,14 +87,27 @@ namespace Dorlavex.Tests.Installer
             Assert.False(loaded.DBIsUsingIntegratedSecurity);
             Assert.Equal("Master1", loaded.DorlavexMasterName);
             Assert.Equal("Sync1", loaded.DorlavexSyncName);
-            Assert.Null(loaded.CRMDatabaseName);
+            Assert.Equal("", loaded.CRMDatabaseName);
             Assert.True(loaded.ConnectionStrings.ContainsKey("DorlavexMaster"));
         }
 
         [Fact]
-        public void LoadWebConfigDetails_gives_null_for_a_folder_without_web_config()
+        public void A_folder_without_web_config_gives_details_with_nothing_loaded_that_the_install_goes_on_with()
         {
-            Assert.Null(WebConfigUtilities.LoadWebConfigDetails(root));
+            // As WebServerPage's Next: the details are stored and their carried-over entries copied; the credential
+            // page and the LDAP step (InstallWork) read them after, and InstallWork writes the new web.config.
+            var config = Configuration.Instance;
+            config.NewWebConfigDetails = new WebConfigDetails { DBServerName = "127.0.0.1", DBUsername = "eda", DBPassword = "secret", DorlavexMasterName = "Master1" };
+            config.ExistingWebConfigDetails = WebConfigUtilities.LoadWebConfigDetails(root);
+            config.NewWebConfigDetails.MachineKeyEntry = config.ExistingWebConfigDetails.MachineKeyEntry;
+            config.NewWebConfigDetails.SessionStateEntry = config.ExistingWebConfigDetails.SessionStateEntry;
+
+            Assert.Null(config.ExistingWebConfigDetails.ConnectionStrings);
+            Assert.Null(config.ExistingWebConfigDetails.DBUsername);
+            Assert.True(config.ExistingWebConfigDetails.IsUsingDorlavexAuthentication);
+
+            WebConfigUtilities.CreateWebConfig(new DirectoryInfo(root), config.NewWebConfigDetails);
+            Assert.Equal("Master1", WebConfigUtilities.LoadWebConfigDetails(root).DorlavexMasterName);
         }
 
         [Fact]
