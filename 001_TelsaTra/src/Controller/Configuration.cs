@@ -1386,6 +1386,11 @@ GO
                 else
                     progress.NumCompletedMinorSteps++;
 
+                if (BackupRecord.DorlavexRebatesBackupRecord != null)
+                    BackupAppDatabaseStep(AppDatabaseType.Rebates, BackupRecord.DorlavexRebatesBackupRecord.DatabaseName);
+                else
+                    progress.NumCompletedMinorSteps++;
+
                 if (BackupRecord.DorlavexMasterBackupRecord != null)
                 {
                     progress.StepMinor = $"Restoring {AppDatabaseType.Master.UserFacingName()} Database";
@@ -1410,10 +1415,19 @@ GO
 
                 progress.NumCompletedMinorSteps++;
 
+                if (BackupRecord.DorlavexRebatesBackupRecord != null)
+                {
+                    progress.StepMinor = $"Restoring {AppDatabaseType.Rebates.UserFacingName()} Database";
+                    RestoreDatabase(BackupRecord.DorlavexRebatesBackupRecord);
+                }
+
+                progress.NumCompletedMinorSteps++;
+
                 if (!(string.IsNullOrWhiteSpace(currentInstallBackupRecord.ApplicationFilesZipFilename) &&
                       currentInstallBackupRecord.DorlavexMasterBackupRecord == null &&
                       currentInstallBackupRecord.DorlavexSyncBackupRecord == null) ||
-                    currentInstallBackupRecord.DorlavexCRMBackupRecord != null)
+                    currentInstallBackupRecord.DorlavexCRMBackupRecord != null ||
+                    currentInstallBackupRecord.DorlavexRebatesBackupRecord != null)
                 {
                     progress.StepMajor = @"Finalising New Backup";
 
@@ -1499,6 +1513,7 @@ GO
                 DorlavexMasterBackupRecord = deserialized.DorlavexMasterBackupRecord;
                 DorlavexSyncBackupRecord = deserialized.DorlavexSyncBackupRecord;
                 DorlavexCRMBackupRecord = deserialized.DorlavexCRMBackupRecord;
+                DorlavexRebatesBackupRecord = deserialized.DorlavexRebatesBackupRecord;
                 Version = deserialized.Version;
             }
 
@@ -1564,8 +1579,8 @@ GO
             {
                 worker = _worker;
                 NumCompletedMinorSteps = 0;
-                // 9 minor steps in total for "Restore", 22 for any other name.
-                NumMinorSteps = processName == @"Restore" ? 9 : 22;
+                // 11 minor steps in total for "Restore", 22 for any other name.
+                NumMinorSteps = processName == @"Restore" ? 11 : 22;
 
                 Result = new Result();
             }
