@@ -1138,6 +1138,8 @@ namespace Dorlavex.Controllers
             if (widget.Type == "Nested")
             {
                 query = EnsureNestedWidgetQueryIsUpToDate(widget, user, index);
+                var nestedQuery = index == 2 ? widget.WidgetXml.Query2 : index == 3 ? widget.WidgetXml.Query3 : widget.WidgetXml.Query1;
+                userDatabase = user.UserDatabases.Single(ud => ud.DatabaseID == nestedQuery.DatabaseID);
             }
             else
             {
