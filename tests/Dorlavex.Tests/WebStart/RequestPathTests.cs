@@ -77,6 +77,24 @@ namespace Dorlavex.Tests.WebStart
         }
 
         [Fact]
+        public void A_request_without_a_session_cookie_gets_a_new_Guid_session_and_a_non_Guid_id_is_refused()
+        {
+            // As Mono's session module joins the manager Web.config names: no id read, so a new one is made and sent.
+            var type = (string)WebConfig().Element("system.web").Element("sessionState").Attribute("sessionIDManagerType");
+            var manager = (ISessionIDManager)Activator.CreateInstance(Type.GetType(type, true));
+            manager.Initialize();
+            var firstVisit = NewHttpContext();
+
+            Assert.Null(manager.GetSessionID(firstVisit));
+            manager.SaveSessionID(firstVisit, manager.CreateSessionID(firstVisit), out _, out _);
+            Assert.True(Guid.TryParse(firstVisit.Response.Cookies["ASP.NET_SessionId"].Value, out _));
+
+            var forged = NewHttpContext();
+            forged.Request.Cookies.Add(new HttpCookie("ASP.NET_SessionId", "not-a-guid"));
+            Assert.Throws<HttpException>(() => manager.GetSessionID(forged));
+        }
+
+        [Fact]
         public void Sign_out_sends_a_new_Guid_session_id()
         {
             // The session id manager reads the web application's settings: it runs in a domain set up as the host does.
