@@ -41,25 +41,11 @@ namespace Dorlavex.Tests.Views
                 if (RouteTable.Routes.Count == 0)
                     ASP.global_asax.RegisterRoutes(RouteTable.Routes);
 
-                // The application at "/" of a web root of its own: the pages' bundle and content files (no part holds
-                // them) are found there as empty files, made when a page first asks for them.
+                // The application at "/" of a web root of its own; the pages' bundle files are the empty placeholders
+                // 013_Dorlavex/Content ships, where the requests map their paths.
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 AppDomain.CurrentDomain.SetData(".appPath", WebRoot);
-                foreach (var bundles in new[] { Extensions.HtmlExtensions.SCRIPT_BUNDLE_PATH, Extensions.HtmlExtensions.STYLESHEET_BUNDLE_PATH })
-                    Directory.CreateDirectory(Path.Combine(WebRoot, bundles.TrimStart('~', '/')));
-                while (true)
-                {
-                    try
-                    {
-                        return Render(engine, virtualPath, model, viewData, controller, area);
-                    }
-                    catch (FileNotFoundException missing) when (missing.FileName != null && missing.FileName.StartsWith(WebRoot, StringComparison.Ordinal)
-                        && !File.Exists(missing.FileName))
-                    {
-                        Directory.CreateDirectory(Path.GetDirectoryName(missing.FileName));
-                        File.WriteAllText(missing.FileName, "");
-                    }
-                }
+                return Render(engine, virtualPath, model, viewData, controller, area);
             }
         }
 
@@ -108,15 +94,23 @@ namespace Dorlavex.Tests.Views
             return virtualPath.StartsWith("~", StringComparison.Ordinal) ? virtualPath.Substring(1) : virtualPath;
         }
 
+        /// <summary>The checkout's web root, 013_Dorlavex: the precompiled map and the Content placeholders.</summary>
+        private static string SiteRoot
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "013_Dorlavex", "precompiled")))
+                    dir = dir.Parent;
+                if (dir == null)
+                    throw new DirectoryNotFoundException("013_Dorlavex/precompiled not found above " + AppDomain.CurrentDomain.BaseDirectory);
+                return Path.Combine(dir.FullName, "013_Dorlavex");
+            }
+        }
+
         private static Dictionary<string, string[]> ReadMap()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "013_Dorlavex", "precompiled")))
-                dir = dir.Parent;
-            if (dir == null)
-                throw new DirectoryNotFoundException("013_Dorlavex/precompiled not found above " + AppDomain.CurrentDomain.BaseDirectory);
-
-            return Directory.GetFiles(Path.Combine(dir.FullName, "013_Dorlavex", "precompiled"), "*.compiled")
+            return Directory.GetFiles(Path.Combine(SiteRoot, "precompiled"), "*.compiled")
                 .Select(file => XDocument.Load(file).Root)
                 .Where(entry => (string)entry.Attribute("resultType") == "3")
                 .ToDictionary(entry => (string)entry.Attribute("virtualPath"),
@@ -150,7 +144,7 @@ namespace Dorlavex.Tests.Views
             }
 
             public override string MapPath(string virtualPath) =>
-                Path.Combine(WebRoot, virtualPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
+                Path.Combine(SiteRoot, virtualPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
         }
 
         /// <summary>The program's view engine (RazorViewEngine, Global.asax removes the Web Forms one) over the map.</summary>
