@@ -62,8 +62,7 @@ WriteLiteral("\r\n");
             #line 6 "..\..\Views\Shared\_HeapAnalytics.cshtml"
   
     var appContext = Dorlavex.AppContext.GetOrCreateFromCurrentHttpContext();
-    // A request refused before its session (e.g. an id that is not a Guid) has no AppContext: its error page has no Heap script.
-    if (appContext != null && appContext.IsOnCloud && !string.IsNullOrWhiteSpace(appContext.HeapAnalyticsId) && !HeapUtils.IsAnonymousUser(appContext.Master.User) && HeapUtils.IsMonitoredUrl(appContext.ApplicationUrl))
+    if (appContext.IsOnCloud && !string.IsNullOrWhiteSpace(appContext.HeapAnalyticsId) && !HeapUtils.IsAnonymousUser(appContext.Master.User) && HeapUtils.IsMonitoredUrl(appContext.ApplicationUrl))
     {
         var heapIdentifier = HeapUtils.GetHeapIdentifier(appContext.Master.User, appContext.Organisation);
         var heapProperties = JsonConvert.SerializeObject(HeapUtils.GetHeapProperties(appContext, appContext.Master.User, appContext.Organisation, appContext.Master.AuthorisationRequestor));

@@ -29,16 +29,5 @@ namespace Dorlavex.Tests.Views
             Assert.Contains("This link has been removed", html);
             Assert.Contains("logID\\&quot;:42", html);
         }
-
-        [Fact]
-        public void The_error_page_renders_for_a_request_refused_before_its_session()
-        {
-            // ErrorController's page when no AppContext can be made: Mono refuses a session id that is not a Guid.
-            var html = ViewRendering.Render("~/Views/Shared/StandardView.cshtml",
-                () => new StandardViewModel(null, true, false, false) { PageTitle = "Error" },
-                controller: "Error", appContext: false);
-
-            Assert.Contains("<title>Error</title>", html);
-        }
     }
 }

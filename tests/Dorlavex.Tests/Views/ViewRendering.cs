@@ -27,11 +27,10 @@ namespace Dorlavex.Tests.Views
 
         /// <summary>
         /// Renders <paramref name="virtualPath"/> (e.g. "~/Views/Security/SignIn.cshtml") as an action's view; the model
-        /// is built once the request is current (the standard page models read it). Without
-        /// <paramref name="appContext"/> the request has none, as one refused before its session.
+        /// is built once the request is current (the standard page models read it).
         /// </summary>
         public static string Render(string virtualPath, Func<object> model = null, Action<ViewDataDictionary> viewData = null,
-            string controller = "Home", string area = null, bool appContext = true)
+            string controller = "Home", string area = null)
         {
             lock (Map)
             {
@@ -46,20 +45,18 @@ namespace Dorlavex.Tests.Views
                 // 013_Dorlavex/Content ships, where the requests map their paths.
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 AppDomain.CurrentDomain.SetData(".appPath", WebRoot);
-                return Render(engine, virtualPath, model, viewData, controller, area, appContext);
+                return Render(engine, virtualPath, model, viewData, controller, area);
             }
         }
 
         private static readonly string WebRoot = Path.Combine(Path.GetTempPath(), "dorlavex-views-" + System.Diagnostics.Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
 
-        private static string Render(MapViewEngine engine, string virtualPath, Func<object> model, Action<ViewDataDictionary> viewData, string controller, string area,
-            bool appContext)
+        private static string Render(MapViewEngine engine, string virtualPath, Func<object> model, Action<ViewDataDictionary> viewData, string controller, string area)
         {
             var http = new HttpContext(new WorkerRequest(controller + "/" + Path.GetFileNameWithoutExtension(virtualPath)));
             // The request's AppContext is made from the master database, which isn't here: the views find an empty one
             // (off the hosted service, IsOnCloud is false and nothing else is read of it by the shared views).
-            if (appContext)
-                http.GetOwinContext().Set((AppContext)FormatterServices.GetUninitializedObject(typeof(AppContext)));
+            http.GetOwinContext().Set((AppContext)FormatterServices.GetUninitializedObject(typeof(AppContext)));
             var before = HttpContext.Current;
             HttpContext.Current = http;
             try
