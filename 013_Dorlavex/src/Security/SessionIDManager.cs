@@ -20,13 +20,13 @@ namespace Dorlavex.Security
     }
 
     /// <summary>
-    /// A request without a session cookie has no id, and a new session starts, as under .NET: Mono's
-    /// GetSessionID validates the missing id too, and Validate refuses it.
+    /// A request without a session cookie, or whose cookie holds an id that Validate refuses, has no id,
+    /// and a new session starts, as under .NET: Mono's GetSessionID throws for such an id.
     /// </summary>
     string ISessionIDManager.GetSessionID(HttpContext context)
     {
       var config = (SessionStateSection)WebConfigurationManager.GetSection("system.web/sessionState");
-      return context.Request.Cookies[config.CookieName] == null ? null : GetSessionID(context);
+      return Validate(context.Request.Cookies[config.CookieName]?.Value) ? GetSessionID(context) : null;
     }
 
     public override bool Validate(string id)

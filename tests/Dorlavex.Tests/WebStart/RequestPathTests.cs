@@ -77,7 +77,7 @@ namespace Dorlavex.Tests.WebStart
         }
 
         [Fact]
-        public void A_request_without_a_session_cookie_gets_a_new_Guid_session_and_a_non_Guid_id_is_refused()
+        public void A_request_without_a_Guid_session_cookie_gets_a_new_Guid_session()
         {
             // As Mono's session module joins the manager Web.config names: no id read, so a new one is made and sent.
             var type = (string)WebConfig().Element("system.web").Element("sessionState").Attribute("sessionIDManagerType");
@@ -91,7 +91,11 @@ namespace Dorlavex.Tests.WebStart
 
             var forged = NewHttpContext();
             forged.Request.Cookies.Add(new HttpCookie("ASP.NET_SessionId", "not-a-guid"));
-            Assert.Throws<HttpException>(() => manager.GetSessionID(forged));
+            Assert.Null(manager.GetSessionID(forged));
+            var known = NewHttpContext();
+            var id = Guid.NewGuid().ToString();
+            known.Request.Cookies.Add(new HttpCookie("ASP.NET_SessionId", id));
+            Assert.Equal(id, manager.GetSessionID(known));
         }
 
         [Fact]
