@@ -131,7 +131,8 @@ namespace Dorlavex
         /// </summary>
         protected void Application_EndRequest()
         {
-            var context = HttpContext.Current;
+            // The request this application serves: Mono resumes the pipeline after an async handler without HttpContext.Current.
+            var context = Context;
             AppContext.DisposeAtRequestEnd(new HttpContextWrapper(context));
             var cookies = context.Response.Cookies;
             foreach (var cookieKey in cookies.AllKeys)
@@ -199,11 +200,35 @@ namespace Dorlavex
         protected void Application_PostMapRequestHandler()
         {
             // debug, server-side toggle to disable global write-locks (i.e. sessions).
-            if (Request.Cookies.Get("Feature_DisableGlobalSessionLock") is {Value: { } dorlavexRole } && dorlavexRole.ToLower() == "true")
+            var readOnly = Request.Cookies.Get("Feature_DisableGlobalSessionLock") is {Value: { } dorlavexRole } && dorlavexRole.ToLower() == "true";
+            if (readOnly)
             {
                 HttpContext.Current.SetSessionStateBehavior(System.Web.SessionState.SessionStateBehavior.ReadOnly);
             }
+
+            // Mono's session module reads no SetSessionStateBehavior, only the handler's IRequiresSessionState/IReadOnlySessionState:
+            // a handler that declares less than asked (Web API's declares neither) is handed on through one that declares it.
+            if (Context.Handler is { } handler && !(readOnly ? handler is System.Web.SessionState.IReadOnlySessionState : handler is System.Web.SessionState.IRequiresSessionState))
+            {
+                Context.Handler = readOnly ? new ReadOnlySessionHandler(handler) : new SessionHandler(handler);
+            }
         }
+
+        private class SessionHandler(IHttpHandler handler) : HttpTaskAsyncHandler, System.Web.SessionState.IRequiresSessionState
+        {
+            public override Task ProcessRequestAsync(HttpContext context)
+            {
+                if (handler is IHttpAsyncHandler asyncHandler)
+                {
+                    return Task.Factory.FromAsync(asyncHandler.BeginProcessRequest, asyncHandler.EndProcessRequest, context, null);
+                }
+
+                handler.ProcessRequest(context);
+                return Task.CompletedTask;
+            }
+        }
+
+        private class ReadOnlySessionHandler(IHttpHandler handler) : SessionHandler(handler), System.Web.SessionState.IReadOnlySessionState;
 
         protected void Application_Start()
         {

@@ -94,18 +94,16 @@ namespace Dorlavex.Tests.WebStart
             Assert.Throws<HttpException>(() => manager.GetSessionID(forged));
         }
 
-        [Fact]
-        public void Sign_out_sends_a_new_Guid_session_id()
+        // What reads the web application's settings runs in a domain set up as the host does; it hands back what it saw.
+        private static object InWebDomain(CrossAppDomainDelegate callback)
         {
-            // The session id manager reads the web application's settings: it runs in a domain set up as the host does.
             var domain = AppDomain.CreateDomain("web", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             try
             {
                 domain.SetData(".appPath", WebRoot() + "/");
                 domain.SetData(".appVPath", "/");
-                domain.DoCallBack(SignOut);
-
-                Assert.True(Guid.TryParse((string)domain.GetData("sessionId"), out _));
+                domain.DoCallBack(callback);
+                return domain.GetData("result");
             }
             finally
             {
@@ -113,12 +111,41 @@ namespace Dorlavex.Tests.WebStart
             }
         }
 
+        [Fact]
+        public void Sign_out_sends_a_new_Guid_session_id()
+        {
+            Assert.True(Guid.TryParse((string)InWebDomain(SignOut), out _));
+        }
+
         private static void SignOut()
         {
             HttpContext.Current = NewHttpContext();
             var controller = FormatterServices.GetUninitializedObject(typeof(SecurityController));
             typeof(SecurityController).GetMethod("CreateNewSessionID", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
-            AppDomain.CurrentDomain.SetData("sessionId", HttpContext.Current.Response.Cookies["ASP.NET_SessionId"].Value);
+            AppDomain.CurrentDomain.SetData("result", HttpContext.Current.Response.Cookies["ASP.NET_SessionId"].Value);
+        }
+
+        [Fact]
+        public void An_API_request_gets_the_writable_session_the_application_asks_for()
+        {
+            Assert.Equal("writable", InWebDomain(ApiRequest));
+        }
+
+        // The application's request events as Mono's pipeline raises them for a Web API route, then Mono's session module.
+        private static void ApiRequest()
+        {
+            var context = HttpContext.Current = NewHttpContext();
+            context.Handler = new System.Web.Http.WebHost.HttpControllerHandler(new System.Web.Routing.RouteData());
+            var application = new MvcApplication();
+            typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(application, context);
+            var factory = typeof(HttpApplication).Assembly.GetType("System.Web.HttpApplicationFactory");
+            factory.GetField("app_start_needed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(factory.GetField("theFactory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), false);
+            foreach (var stage in new[] { "Application_PostAuthorizeRequest", "Application_PostMapRequestHandler" })
+                typeof(MvcApplication).GetMethod(stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(application, null);
+            var sessions = new SessionStateModule();
+            sessions.Init(application);
+            typeof(SessionStateModule).GetMethod("OnAcquireRequestState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sessions, new object[] { application, EventArgs.Empty });
+            AppDomain.CurrentDomain.SetData("result", context.Session == null ? "none" : context.Session.IsReadOnly ? "read-only" : "writable");
         }
 
         [Fact]
