@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Web.Mvc;
 
 namespace Dorlavex.Models.Security
@@ -8,6 +9,8 @@ namespace Dorlavex.Models.Security
     /// </summary>
     public class SignInModel
     {
+        // An empty name stays empty, so SignIn's Username.From answers the name's own message.
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
         public string Username { get; set; }
         [AllowHtml]
         public string Password { get; set; }
