@@ -38,7 +38,8 @@ namespace TelsaTra.InstallerLib
 		public void AddActionToQueue(InstallerAction action)
 		{
 			action.Context = this;
-			Queue.Add(action);
+			lock (Queue)
+				Queue.Add(action);
 		}
 		public double PercentageComplete()
 		{
@@ -85,22 +86,38 @@ namespace TelsaTra.InstallerLib
 			{
 				// The total is fixed here, so actions added later still run but push the
 				// percentage past 100.
-				InitialQueueCount = Queue.Count;
+				lock (Queue)
+					InitialQueueCount = Queue.Count;
 
-				RunQueue_Inner();
+				try
+				{
+					RunQueue_Inner();
+				}
+				catch (Exception ex)
+				{
+					PostError(ex.Message);
+					TriggerQueueFinishedEvent(false);
+				}
 			}, System.Threading.CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 		}
 
 		private void RunQueue_Inner()
 		{
 			//If the queue is empty then tell the caller the process was successful
-			if (Queue.Count == 0)
+			bool empty;
+			lock (Queue)
+				empty = Queue.Count == 0;
+			if (empty)
 				TriggerQueueFinishedEvent(true);
 			else
 			{
 				// Takes the front item, so actions run in the order they were added.
-				InstallerAction action = (from a in Queue select a).First();
-				Queue.Remove(action);
+				InstallerAction action;
+				lock (Queue)
+				{
+					action = (from a in Queue select a).First();
+					Queue.Remove(action);
+				}
 				bool result = true;
 				// A skipped action counts as a success and still advances progress.
 				if (action.ShouldRun())

@@ -143,5 +143,21 @@ namespace Dorlavex.Tests.Installer
             Assert.Single(errors);
             Assert.Equal(75, context.PercentageComplete());
         }
+
+        [Fact]
+        public void ActionContext_ends_the_queue_as_failed_when_an_action_throws()
+        {
+            var context = new ActionContext();
+            bool? finished = null;
+            var done = new ManualResetEventSlim();
+            context.QueueFinished += (s, e) => { finished = e.Value; done.Set(); };
+
+            // The folder is missing, so the action throws while checking whether it should run.
+            context.AddActionToQueue(new DeleteFilesFromDirectoryAction("S", "Deleting", Path.Combine(root, "missing")));
+            context.StartQueue();
+
+            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(finished);
+        }
     }
 }
