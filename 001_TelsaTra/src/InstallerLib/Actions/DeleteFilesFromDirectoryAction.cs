@@ -33,7 +33,7 @@ namespace TelsaTra.InstallerLib.Actions
 					if (DeleteDirectory)
 						directoryInfo.Delete();
 				}
-				catch { }
+				catch { throw; }
 				return new ActionResult(true);
 			}
 			catch (Exception ex)
