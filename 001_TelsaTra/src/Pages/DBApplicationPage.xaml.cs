@@ -401,6 +401,12 @@ namespace TelsaTra.Pages
             Form.IsEnabled = Button_Back.IsEnabled = Button_Next.IsEnabled = true;
             ProgressBar.Visibility = Visibility.Collapsed;
 
+            if (e.Error != null)
+            {
+                ModernDialog.ShowMessage(e.Error.Message, "Error", MessageBoxButton.OK);
+                return;
+            }
+
             // Populate details from result
             var dorlavexAppDbDetails = e.Result as List<DorlavexAppDbDetails>;
             // Navigation is blocked only by entries whose IsExistingDbValid is false. Types other
