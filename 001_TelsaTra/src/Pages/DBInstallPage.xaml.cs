@@ -226,6 +226,12 @@ namespace TelsaTra.Pages {
         /// Runs on the UI thread after the work finishes.
         /// </summary>
         private void validateCredentialsWorkComplete(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                ProgressBar.Visibility = Visibility.Hidden;
+                Text_SQLError.Text = e.Error.Message;
+                Form.IsEnabled = Button_Back.IsEnabled = Button_Next.IsEnabled = true;
+                return;
+            }
             Result result = e.Result as Result;
             ProgressBar.Visibility = Visibility.Hidden;
             if (result.Passed && result.Warning) {
