@@ -194,7 +194,7 @@ namespace TelsaTra.Pages
                 Text_FilesLocation_Error.Text = "Files location can not contain this installer.";
                 isValid = false;
             }
-            else if (applicationPath.Trim() != "/" && (Path.GetFullPath(sitePhysicalPath).TrimEnd('\\') + @"\").ToLower() == (Path.GetFullPath(filesLocation).TrimEnd('\\') + @"\").ToLower())
+            else if (applicationPath.Trim() != "/" && !string.IsNullOrWhiteSpace(sitePhysicalPath) && (Path.GetFullPath(sitePhysicalPath).TrimEnd('\\') + @"\").ToLower() == (Path.GetFullPath(filesLocation).TrimEnd('\\') + @"\").ToLower())
             {
                 // Root applications are exempt because their files location mirrors the site
                 // physical path.
