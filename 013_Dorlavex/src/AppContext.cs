@@ -236,6 +236,9 @@ namespace Dorlavex
 
         public static AppContext GetOrCreateFromHttpContext(HttpContext context)
         {
+            if (context == null)
+                return null;
+
             return GetOrCreateFromHttpContext(new HttpContextWrapper(context));
         }
 
