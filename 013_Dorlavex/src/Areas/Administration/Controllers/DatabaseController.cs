@@ -370,6 +370,8 @@ namespace Dorlavex.Areas.Administration.Controllers
         [HttpPost, DorlavexAntiForgery]
         public JsonResult Convert(int id)
         {
+            Authorise("Databases");
+
             var appContext = AppContext.GetOrCreateFromCurrentHttpContext();
             var database = DatabaseRepository.GetByID(id);
             DatabaseMetadata databaseMetadata = null;
@@ -740,6 +742,8 @@ namespace Dorlavex.Areas.Administration.Controllers
         {
             try
             {
+                Authorise("Databases");
+
                 master.Databases.Find(databaseID);
 
                 var defaultSplit = master.Settings
