@@ -143,7 +143,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
             table.Columns.Single(c => c.Name == "Name").Formatter = (row, _name) => {
                 string url = Url.Action("Index", "WorkingDays", new { id = (int)row["ID"] });
 
-                return "<a href='" + url + "'>" + (string)row["Name"] + "</a>";
+                return "<a href='" + url + "'>" + HttpUtility.HtmlEncode((string)row["Name"]) + "</a>";
             };
 
             table.Columns.Single(c => c.Name == "Start").Formatter = (row, _name) => {
@@ -317,7 +317,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
             table.Columns.Single(c => c.Name == "Name").Formatter = (row, _name) => {
                 string url = Url.Action("Index", "CustomPeriodType", new { id = (int)row["ID"] });
 
-                return string.Format("<a href='{0}'>{1}</a>", url, (string)row["Name"]);
+                return string.Format("<a href='{0}'>{1}</a>", url, HttpUtility.HtmlEncode((string)row["Name"]));
             };
 
             table.Columns.Single(c => c.Name == "Name").Title = LanguageResources.Language.Name;
