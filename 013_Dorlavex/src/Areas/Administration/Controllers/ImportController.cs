@@ -546,7 +546,7 @@ namespace Dorlavex.Areas.Administration.Controllers
             {
                 // Rows whose password fails the system policy are styled "error"; Save creates
                 // those users without setting a password.
-                p.RowCss = delegate (DataRow row) { return (row.ToString() != "" ? (SystemSettings.IsPasswordValid((string)row["Password"], (string)row["Username"]) == false ? "error" : "") : ""); };
+                p.RowCss = delegate (DataRow row) { return (row.ToString() != "" ? (SystemSettings.IsPasswordValid(row["Password"].ToString(), row["Username"].ToString()) == false ? "error" : "") : ""); };
             }
 
             return Json(p.Process(table, request));
