@@ -403,10 +403,10 @@ namespace Dorlavex.Areas.Administration.Controllers
                 foreach (var userID in userIDs)
                 {
                     var user = master.Users.Find(userID.Value);
-                    // The built-in account, matched by display name here, is never deleted.
+                    // The built-in account, matched by username here, is never deleted.
                     // Neither is the caller's own account or any user the caller cannot
                     // administer.
-                    if (!String.IsNullOrEmpty(user.Name) && user.Name.ToLower().Trim() == "dorlavex") { continue; }
+                    if (!String.IsNullOrEmpty(user.Username) && user.Username.ToLower().Trim() == "dorlavex") { continue; }
                     if (user.ID == master.User.ID || !master.User.CanAdminister(user)) { continue; }
 
                     // Sessions are ended first so the deleted user cannot keep acting on an open
