@@ -221,6 +221,8 @@ namespace Dorlavex.Areas.CRM.Controllers
 
         public ActionResult Lookup(string phone)
         {
+            this.AppContext.CRM.AuthoriseAccess();
+
             if (string.IsNullOrWhiteSpace(phone))
             {
                 throw new Exception(Language.Error);
