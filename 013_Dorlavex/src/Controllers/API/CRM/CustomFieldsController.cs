@@ -60,7 +60,7 @@ namespace Dorlavex.Controllers.API.CRM
             if (cacheRows.ContainsKey(id))
             {
                 var rows = cacheRows[id];
-                var rowsCount = rows.Count;
+                var rowsCount = rows.Count(row => search.IsNullOrWhiteSpace() || row.Value.ToLowerInvariant().Contains(search.ToLowerInvariant()));
                 // Pages hold 100 rows and page is 1-based: page 3 skips 200 and takes 100. The
                 // search is case-insensitive and matches substrings; a null or blank search keeps
                 // every row.
