@@ -189,6 +189,10 @@ namespace Dorlavex.Controllers.API
 
             var commentEntity = CommentsController.CommentDtoToEntity(model);
             var favourite = master.Favourites.Find(id);
+            if (favourite == null)
+            {
+                ThrowExceptionWithMessage(HttpStatusCode.NotFound, "favourite does not exist");
+            }
             commentEntity.Favourite = favourite;
 
             master.Comments.Add(commentEntity);
@@ -236,6 +240,10 @@ namespace Dorlavex.Controllers.API
 
             var commentEntity = CommentsController.CommentDtoToEntity(model);
             var dashboard = master.Dashboards.Find(id);
+            if (dashboard == null)
+            {
+                ThrowExceptionWithMessage(HttpStatusCode.NotFound, "dashboard does not exist");
+            }
             commentEntity.Dashboard = dashboard;
 
             master.Comments.Add(commentEntity);
