@@ -281,6 +281,12 @@ namespace Dorlavex.Controllers.API
 				throw new BadRequestException("Invalid ID");
 			}
 
+			// The admin-panel scope is for those who may open the dashboards admin panel.
+			if (isAdminPanel)
+			{
+				Dashboards.AuthoriseAdministrativeRead();
+			}
+
 			var isAdmin = isAdminPanel || AuthorisationRequestor.IsSuperUser();
 
 			var users = new GetDashboardSharingTargets(UserContext, Dashboards, DatabaseContext, DashboardRepository)

@@ -264,6 +264,11 @@ namespace Dorlavex.Controllers.API
         public ApiSharingTargets GetSharingTargets(int databaseID, bool
             isAdminPanel = false)
         {
+            if (isAdminPanel)
+            {
+                Favourites.AuthoriseAdministrativeRead();
+            }
+
             var users = AppContext.Master.Users.GetAllForDatabase(Identity.DatabaseId.From(databaseID)).Select(ContextToApi);
 
             // Outside the admin panel, the flag passed here is true.
