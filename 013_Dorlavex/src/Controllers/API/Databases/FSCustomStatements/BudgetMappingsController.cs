@@ -5,6 +5,8 @@ using Dorlavex.Master.Models;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Web.Http;
 using Dorlavex.FS.Handlers.CreateNewBudgetMapping;
@@ -66,6 +68,9 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         public BudgetMapping GetBudgetMappingByID(int databaseID, int budgetMappingID, bool includeDetails = false)
         {
             DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            var databaseMappings = AppContext.BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new GetBudgetMappingsByDatabaseIDQuery() { DatabaseID = databaseID });
+            if (databaseMappings == null || !databaseMappings.Any(m => m.ID == budgetMappingID))
+                throw new HttpResponseException(HttpStatusCode.NotFound);
             return AppContext.BudgetMappingsService.GetBudgetMappingByID.Handle(new GetBudgetMappingByIDQuery()
             {
                 BudgetMappingID = budgetMappingID,
