@@ -44,7 +44,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         [Route("")]
         public void Replace(int databaseID, [FromBody] IEnumerable<BudgetMapping> models)
         {
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             //Delete all existing then recreate
             var existingMappings = AppContext.BudgetMappingsService.GetBudgetMappingsByDatabaseID.Handle(new GetBudgetMappingsByDatabaseIDQuery() { DatabaseID = databaseID });

@@ -35,7 +35,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         [DefaultWebApiNamingStrategyWithoutDictionaryKeyProcessing]
         public FinancialCurrency Create(int databaseID, [FromBody] FinancialCurrency financialCurrency)
         {
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             var createCommand = new CreateNewFinancialCurrencyCommand
             {
@@ -51,7 +51,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         [DefaultWebApiNamingStrategyWithoutDictionaryKeyProcessing]
         public FinancialCurrency Update(int databaseID, [FromBody] FinancialCurrency financialCurrency)
         {
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             var command = new UpdateFinancialCurrencyCommand
             {

@@ -33,7 +33,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         [Route("")]
         public void Replace(int databaseID, [FromBody] IEnumerable<FinancialYearBand> models)
         {
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             //Delete all existing then recreate
             var existingYearBands = GetAllByDatabaseID(databaseID);
