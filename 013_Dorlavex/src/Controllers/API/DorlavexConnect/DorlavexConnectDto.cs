@@ -41,7 +41,7 @@ namespace Dorlavex.Controllers.API.DorlavexConnect
     public Master.Models.DorlavexConnect ToModel()
     {
       return new Master.Models.DorlavexConnect
-        { ID = ID, Name = Name, Description = Description, Schedule = Schedule.ToJson() };
+        { ID = ID, Name = Name, Description = Description, Schedule = Schedule?.ToJson() };
     }
   }
 }
