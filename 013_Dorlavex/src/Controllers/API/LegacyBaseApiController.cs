@@ -87,9 +87,10 @@ namespace Dorlavex.Controllers.API
 
         protected void AllowedContentType(string contentType)
         {
-            // A request with no Content-Type header is let through; only a present header without
-            // the expected value is rejected with 415.
-            if (Request.Headers.TryGetValues("Content-Type", out var headerValues) && !headerValues.Contains(contentType))
+            // A request with no Content-Type header is let through; only a present header whose
+            // media type (parameters such as charset aside) differs is rejected with 415.
+            var mediaType = Request.Content?.Headers.ContentType?.MediaType;
+            if (mediaType != null && !string.Equals(mediaType, contentType, StringComparison.OrdinalIgnoreCase))
             {
                 throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.UnsupportedMediaType)
                 {
