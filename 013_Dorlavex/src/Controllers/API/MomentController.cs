@@ -154,6 +154,8 @@ namespace Dorlavex.Controllers.API
             // The moment is checked to exist before the body is validated, so an unknown momentId
             // gives 404 even if the body is also invalid.
             var existingMoment = GetMasterEntityOrThrowNotFound<Dorlavex.Models.Master.CustomPeriod>(momentId);
+            if (!periodType.CustomPeriods.Contains(existingMoment))
+                throw new HttpResponseException(HttpStatusCode.NotFound);
             var validator = new MomentValidator(moment, periodType);
             validator.Validate();
 
