@@ -114,6 +114,7 @@ namespace Dorlavex.Controllers.API
             var profile = new Profile();
 
             profile.CopyProperties(profileAndSettings);
+            profileAndSettings.Settings = profileAndSettings.Settings ?? Enumerable.Empty<ProfileSetting>();
             AuthoriseProfileSettingsMutation(profileAndSettings.Settings.ToArray());
 
             AppContext.Master.Profiles.Create(profile);
@@ -131,6 +132,7 @@ namespace Dorlavex.Controllers.API
         public ApiProfile Put(int profileID, [FromBody]ApiProfile profileAndSettings)
         {
             profileAndSettings.ID = profileID;
+            profileAndSettings.Settings = profileAndSettings.Settings ?? Enumerable.Empty<ProfileSetting>();
             AuthoriseProfileSettingsMutation(profileAndSettings.Settings.ToArray());
             AppContext.Master.Profiles.Update(profileAndSettings);
 
