@@ -53,7 +53,7 @@ namespace Dorlavex.Controllers.API.Rebates
             return new
             {
                 data = entities,
-                hasMoreItems = !getAll || count > (page * PageSize)
+                hasMoreItems = !getAll && count > (page * PageSize)
             };
         }
     }
