@@ -27,8 +27,9 @@ namespace Dorlavex.Controllers.API.Rebates
         public Schedule GetByID(int id)
         {
             DorlavexLogger.LogHitRestEndpoint(AppContext, HttpContext.Current.Request);
-            // The project ID is passed straight to the schedule lookup by ID.
-            return AppContext.Rebates.Schedule.GetByID(id);
+            // The project's current schedule is looked up; nothing is returned when it has none.
+            var scheduleID = AppContext.Rebates.Project.GetByID(id).ScheduleID;
+            return scheduleID.HasValue ? AppContext.Rebates.Schedule.GetByID(scheduleID.Value) : null;
         }
 
         [HttpPost, Route("~/rebates/api/projects/{id}/schedule")]
