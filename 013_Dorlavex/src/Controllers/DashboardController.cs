@@ -359,10 +359,15 @@ namespace Dorlavex.Controllers
                     throw new NotAuthorisedException(LanguageResources.Language.YouAreNotAuthorised);
                 }
 
+                if (!dashboard.Lines.Any(l => l.ID == lineID))
+                {
+                    throw new NotAuthorisedException(LanguageResources.Language.YouAreNotAuthorised);
+                }
+
                 foreach (var w in widgets)
                 {
                     var widget = master.Widgets.Find(w.WidgetID);
-                    if (widget != null)
+                    if (widget != null && dashboard.Lines.Any(l => l.ID == widget.LineID))
                     {
                         widget.LineID = lineID;
                         widget.Position = w.Position;
@@ -402,6 +407,11 @@ namespace Dorlavex.Controllers
 
                 foreach (var lineID in lineOrder)
                 {
+                    if (!dashboard.Lines.Any(l => l.ID == lineID))
+                    {
+                        continue;
+                    }
+
                     var line = master.Lines.Find(lineID);
                     if (line != null)
                     {
@@ -415,7 +425,7 @@ namespace Dorlavex.Controllers
                         foreach (var widgetID in lineWithWidgetsOrder.WidgetIDs)
                         {
                             var widget = master.Widgets.Find(widgetID);
-                            if (widget != null)
+                            if (widget != null && dashboard.Lines.Any(l => l.ID == widget.LineID))
                             {
                                 widget.LineID = lineID;
                                 widget.Position = lineWithWidgetsOrder.WidgetIDs.IndexOf(widgetID);
@@ -452,7 +462,7 @@ namespace Dorlavex.Controllers
                 foreach (var s in sizes)
                 {
                     var widget = master.Widgets.Find(s.WidgetID);
-                    if (widget != null)
+                    if (widget != null && dashboard.Lines.Any(l => l.ID == widget.LineID))
                     {
                         widget.Height = s.Height;
                         widget.Width = s.Width;
