@@ -209,6 +209,12 @@ namespace Dorlavex.Controllers
             try
             {
                 var entity = master.Favourites.Single(f => f.ID == id);
+
+                if (!master.User.IsAdministrator && !entity.IsAuthorised(master.User))
+                {
+                    throw new Exception(Language.YouAreNotAuthorisedToViewThisFavourite);
+                }
+
                 var queryXml = entity.QueryXml;
 
                 return Json(
@@ -329,13 +335,13 @@ namespace Dorlavex.Controllers
                 {
                     if (!((bool)row["IsAvailable"]))
                     {
-                        return string.Format("<i class='ico-favourite-list ico12'></i> {0} (" + Language.Unavailable + ")", (string)row["Name"]);
+                        return string.Format("<i class='ico-favourite-list ico12'></i> {0} (" + Language.Unavailable + ")", HttpUtility.HtmlEncode((string)row["Name"]));
                     }
 
                     var url = Url.Action(nameof(QueryController.Favourite), "Query", new { id = (int)row["ID"] });
                     var html = (bool)row["IsNew"] ? "<span class='label label-info right'> " + Language.New + "</span>" : "";
 
-                    return string.Format("<a href='{0}'><i class='ico-favourite-list ico12'></i> {1}</a>{2}", url, (string)row["Name"], html);
+                    return string.Format("<a href='{0}'><i class='ico-favourite-list ico12'></i> {1}</a>{2}", url, HttpUtility.HtmlEncode((string)row["Name"]), html);
                 };
             }
 
