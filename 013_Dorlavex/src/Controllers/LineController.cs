@@ -22,6 +22,11 @@ namespace Dorlavex.Controllers
 					return Json(new { error = "Line does not exist to clone." });
 				}
 
+				if (!line.Dashboard.IsEditable(master.User))
+				{
+					throw new Exception(Language.YouAreNotAuthorised);
+				}
+
 				var newline = new Line()
 				{
 					DashboardID = line.DashboardID,
