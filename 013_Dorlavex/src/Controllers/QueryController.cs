@@ -1115,7 +1115,7 @@ namespace Dorlavex.Controllers
                 throw new NotFoundException(Language.WidgetDoesNotExist);
             }
 
-            if (widget.Database.Type == "Finance")
+            if (widget.Database?.Type == "Finance")
             {
                 DorlavexLogger.FinanceDatabaseAccessed(AppContext, this);
             }

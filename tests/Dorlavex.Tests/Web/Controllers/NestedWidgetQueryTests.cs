@@ -45,7 +45,7 @@ namespace Dorlavex.Tests.Web.Controllers
             field.SetValue(target, Activator.CreateInstance(field.FieldType, value));
         }
 
-        private static QueryController Controller(List<string> metadataAsked)
+        private static QueryController Controller(List<string> metadataAsked, bool ownDatabase = true)
         {
             var user = new User { ID = 1, Username = "ann" };
             foreach (var (id, name) in new[] { (7, "Sales"), (8, "Stock"), (9, "Budget") })
@@ -55,7 +55,7 @@ namespace Dorlavex.Tests.Web.Controllers
             WidgetXml.NestedQuery Nested(int databaseID) => new WidgetXml.NestedQuery { DatabaseID = databaseID, Query = new QueryXml { View = { Mode = "Period", Dimension = "Customer" } } };
             var widget = new Widget
             {
-                ID = 5, Type = "Nested", DatabaseID = 7, Database = user.UserDatabases.First().Database, Line = new Line { Dashboard = dashboard },
+                ID = 5, Type = "Nested", DatabaseID = ownDatabase ? 7 : (int?)null, Database = ownDatabase ? user.UserDatabases.First().Database : null, Line = new Line { Dashboard = dashboard },
                 ModifiedOn = DateTime.UtcNow, WidgetXml = new WidgetXml { Query1 = Nested(8), Query2 = Nested(9) }
             };
             var master = new DorlavexMaster { User = user, Widgets = new Widgets(widget) };
@@ -97,6 +97,16 @@ namespace Dorlavex.Tests.Web.Controllers
 
             Assert.Equal(Language.YouAreNotAuthorised, thrown.Message);
             Assert.Equal(new[] { database, database, database }, asked);
+        }
+
+        [Fact]
+        public void A_nested_table_with_no_database_of_its_own_opens_on_its_nested_querys_database()
+        {
+            var asked = new List<string>();
+
+            Assert.Throws<NotAuthorisedException>(() => Controller(asked, ownDatabase: false).Widget(5, 1));
+
+            Assert.Equal(new[] { "Stock", "Stock", "Stock" }, asked);
         }
 
         [Fact]
