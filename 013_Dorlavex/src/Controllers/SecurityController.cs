@@ -1470,7 +1470,7 @@ namespace Dorlavex.Controllers
 
             var user = UserContext.WithoutAuth_GetByUserName(appUserState.Username);
             // Session.SessionID must parse as a Guid, because it becomes the Dorlavex session ID.
-            var currentSessionId = Guid.Parse(Session.SessionID);
+            var currentSessionId = Guid.Parse(newSessionID ?? Session.SessionID);
 
             // Starting a session ends every other session of the user, except for the super user,
             // who can stay signed in in several places.
