@@ -177,6 +177,8 @@ namespace Dorlavex.Controllers
 		{
 			try
 			{
+				if (!IsUserSignedIn) throw new Exception(Language.YouAreNotAuthorised);
+
 				if (string.IsNullOrWhiteSpace(query)) throw new Exception(Language.QueryIsInvalid);
 
 				var queryXml = QueryContext.ConvertFromJsonString(query);
@@ -193,7 +195,7 @@ namespace Dorlavex.Controllers
 
 		private ActionResult ExecuteQueryForWidget(Dorlavex.QueryModels.QueryXml queryXml, Dorlavex.Master.Models.Widget widget, Dorlavex.ProcessedQueryResult.ResultModels.StandardResult.TableRequest tableRequest)
 		{
-			var widgetValueCanBeCached = CanWidgetValueBeCached(queryXml);
+			var widgetValueCanBeCached = CanWidgetValueBeCached(queryXml) && WidgetContext.IsWidgetQueryMatchPersistedWidget(queryXml, widget);
 
 			if (widgetValueCanBeCached && widget.DatabaseID.HasValue)
 			{
