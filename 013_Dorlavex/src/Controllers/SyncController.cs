@@ -602,8 +602,9 @@ namespace Dorlavex.Controllers
                         throw new Exception("Could not update file.\n" + warningsAndErrors);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new Exception("Error patching file " + extractedFilePart + ".", ex);
             }
         }
 
