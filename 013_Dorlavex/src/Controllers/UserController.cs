@@ -85,6 +85,8 @@ namespace Dorlavex.Controllers
         {
             var userId = LookupUserId(userID, GlobalIdentifierLookup);
             var user = master.Users.Find(userId.Value);
+            if (user.ID != master.User.ID)
+                return Json(new { success = false }, JsonRequestBehavior.AllowGet);
             var success = user.SaveProfilePicture(null);
             return Json(new { success = success }, JsonRequestBehavior.AllowGet);
         }
