@@ -73,6 +73,8 @@ namespace Dorlavex.Controllers
                 var existingWidget = master.Widgets.SingleOrDefault(w => w.ID == id);
                 if (existingWidget == null)
                     return Json(new { error = "Widget does not exist to clone." });
+                if (!existingWidget.Line.Dashboard.IsEditable(master.User))
+                    throw new Exception(Dorlavex.MultiLingual.LanguageResources.Language.YouAreNotAuthorised);
 
                 var newWidget = CloneWidget(master, existingWidget);
                 return Json(new { id = newWidget.ID, type = newWidget.Type });
