@@ -40,9 +40,8 @@ namespace Dorlavex.Extensions
             // Builds a new XmlSerializer for T on every call; the element must match T's root
             // element name or Deserialize throws.
             var xmlSerializer = new XmlSerializer(typeof(T));
-            // The XML is encoded as ASCII, so any non-ASCII character becomes '?' before it is
-            // parsed.
-            using (var memoryStream = new MemoryStream(Encoding.ASCII.GetBytes(xElement.ToString())))
+            // The XML is encoded as UTF-8 so every character survives before it is parsed.
+            using (var memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(xElement.ToString())))
             {
                 return (T)xmlSerializer.Deserialize(memoryStream);
             }
@@ -71,9 +70,9 @@ namespace Dorlavex.Extensions
                     var xmlSerializerNamespaces = new XmlSerializerNamespaces();
                     var xmlSerializer = new XmlSerializer(typeof(T));
                     xmlSerializer.Serialize(streamWriter, obj, xmlSerializerNamespaces);
-                    // The stream is read while the writer is still open; ASCII decoding mangles
-                    // non-ASCII bytes.
-                    return XElement.Parse(Encoding.ASCII.GetString(memoryStream.ToArray()));
+                    // The stream is read while the writer is still open; the bytes are decoded as
+                    // UTF-8 to match the writer's encoding.
+                    return XElement.Parse(Encoding.UTF8.GetString(memoryStream.ToArray()));
                 }
             }
         }
