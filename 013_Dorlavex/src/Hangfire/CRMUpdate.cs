@@ -84,7 +84,7 @@ namespace Dorlavex.Hangfire
                         QueueCRMUpdate(appContext, update);
                 }
             }
-            catch (DuplicateWaitObjectException exception)
+            catch (Exception exception)
             {
                 LogException(exception, LOG_COMPONENT, GetMasterConnectionString(subdomain));
             }
