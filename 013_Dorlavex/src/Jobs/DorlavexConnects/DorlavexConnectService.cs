@@ -155,8 +155,9 @@ namespace Dorlavex.Jobs.DorlavexConnects
             switch (run.JobStatus)
             {
                 case DorlavexConnectRunStatus.Queued:
-                case DorlavexConnectRunStatus.InProgress:
                     return JobStatus.Queued;
+                case DorlavexConnectRunStatus.InProgress:
+                    return JobStatus.InProgress;
                 case DorlavexConnectRunStatus.Canceled:
                     return JobStatus.Canceled;
                 case DorlavexConnectRunStatus.Failed:

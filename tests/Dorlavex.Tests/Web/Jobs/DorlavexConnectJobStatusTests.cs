@@ -16,7 +16,7 @@ namespace Dorlavex.Tests.Web.Jobs
 
         [Theory]
         [InlineData(DorlavexConnectRunStatus.Queued, JobStatus.Queued)]
-        [InlineData(DorlavexConnectRunStatus.InProgress, JobStatus.Queued)]
+        [InlineData(DorlavexConnectRunStatus.InProgress, JobStatus.InProgress)]
         [InlineData(DorlavexConnectRunStatus.Canceling, JobStatus.InProgress)]
         [InlineData(DorlavexConnectRunStatus.Canceled, JobStatus.Canceled)]
         [InlineData(DorlavexConnectRunStatus.Failed, JobStatus.Failed)]
