@@ -39,12 +39,16 @@ namespace Dorlavex.Loggers
                 // OS and browser field below then becomes null.
                 var clientInfo = request.UserAgent != null ? userAgentParser.Parse(request.UserAgent) : null;
                 string body;
-                // Disposing the reader also disposes request.InputStream, so nothing later in the
-                // same request can read the body from this stream.
-                using (var reader = new StreamReader(request.InputStream))
+                // The reader leaves request.InputStream open and its position is restored, so the
+                // body can still be read later in the same request.
+                var inputStream = request.InputStream;
+                var originalPosition = inputStream.CanSeek ? inputStream.Position : 0;
+                if (inputStream.CanSeek) inputStream.Position = 0;
+                using (var reader = new StreamReader(inputStream, Encoding.UTF8, true, 1024, true))
                 {
                     body = reader.ReadToEnd();
                 }
+                if (inputStream.CanSeek) inputStream.Position = originalPosition;
                 return new InternalAnalytics.Logs.HitRestEndpoint(
                     appContext.Username,
                     appContext.Subdomain,
