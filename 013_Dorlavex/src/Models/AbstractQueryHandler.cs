@@ -356,9 +356,9 @@ namespace Dorlavex.Models
                 foreach (DataRow result in geocodeResult.Rows)
                 {
                     // Columns 0 to 3 are label, description, latitude and longitude, and any
-                    // further columns are values. A row counts as located when either coordinate
-                    // is non-empty.
-                    if (result[2].ToString() != "" || result[3].ToString() != "")
+                    // further columns are values. A row counts as located when both coordinates
+                    // are non-empty.
+                    if (result[2].ToString() != "" && result[3].ToString() != "")
                     {
                         var description =
                             "<div id='infoWindow' style='display:block; min-width: auto; min-height: auto; width: auto; height: auto; padding: 5px;line-height: normal; white-space: nowrap; overflow: visible;'>";
