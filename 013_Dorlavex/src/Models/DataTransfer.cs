@@ -224,8 +224,9 @@ namespace Dorlavex.Models
                 }
                 catch (ThreadAbortException)
                 {
-                    // Ignore an abort exception, so we can let the current import finish
+                    // Cancel the abort and report the unfinished batch as a failed insertion
                     Thread.ResetAbort();
+                    throw new Exception($"Bulk insertion failed for {tempSQLTable}.\nThe write was aborted before the batch completed.");
                 }
                 catch (Exception exception)
                 {
