@@ -148,7 +148,7 @@ namespace Dorlavex.Models.Hangfire.DatabaseBuild
                 if (enqueueAt.HasValue)
                 {
                     // Schedule for future time
-                    enqueueState = new ScheduledState(enqueueAt.Value.DateTime);
+                    enqueueState = new ScheduledState(enqueueAt.Value.UtcDateTime);
                 }
                 else
                 {
