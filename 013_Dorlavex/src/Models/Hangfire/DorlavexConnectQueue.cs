@@ -97,6 +97,8 @@ namespace Dorlavex.Models.Hangfire
 						.ToList()
 						.ForEach(connector =>
 						{
+							try
+							{
 							var latestVersion = dorlavexConnectVersionContext.GetLatestForDorlavexConnectOrThrow(connector.ID);
 
 							// The run row is created before the job is queued, so the next pass
@@ -113,6 +115,11 @@ namespace Dorlavex.Models.Hangfire
 							var schedule = dorlavexConnectContext.GetSchedule(connector.ID);
 
 							dorlavexConnectContext.UpdateScheduleAndNextRun(connector.ID, schedule);
+							}
+							catch (Exception exception)
+							{
+								LogException(exception, LOG_COMPONENT, GetMasterConnectionString(subdomain), logUsingNLog: true);
+							}
 						});
 				}
 				catch (Exception exception)
