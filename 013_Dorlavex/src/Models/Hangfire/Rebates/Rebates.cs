@@ -264,10 +264,10 @@ namespace Dorlavex.Models.Hangfire.Rebates
 			foreach (var databaseId in scheduledDatabaseIds)
 			{
 				var database = appContext.Master.DatabaseRepository.GetByID(databaseId);
-				// A null lookup result is yielded too. A database that is not the source and has
+				// A null lookup result is skipped. A database that is not the source and has
 				// no build schedule of its own is yielded. A database with its own schedule is
 				// skipped, and so is the source database when it has one.
-				if (database == null || database.ID != sourceDatabaseId && string.IsNullOrWhiteSpace(database.BuildScheduleJSON))
+				if (database != null && database.ID != sourceDatabaseId && string.IsNullOrWhiteSpace(database.BuildScheduleJSON))
 					yield return database;
 			}
 		}
