@@ -103,7 +103,7 @@ namespace Dorlavex.Models.Master
         public static bool IsLockedCloudOrg(string subdomain) {
             // Short-circuits before the lookup when not cloudy. Bypasses the cache so the lock
             // state is always fetched fresh.
-            return Is && !string.IsNullOrWhiteSpace(subdomain) && GetOrganisation(subdomain, false).IsLocked;
+            return Is && !string.IsNullOrWhiteSpace(subdomain) && GetOrganisation(subdomain, false)?.IsLocked == true;
         }
 
         /// <summary>
