@@ -46,5 +46,16 @@ namespace Dorlavex.Tests.WebCore
             Assert.False(new User().GetProfileOrDefault().Administration);
         }
 #pragma warning restore CS0618
+
+        [Fact]
+        public void A_setting_stored_twice_reads_as_its_first_value()
+        {
+            var profile = new Profile();
+            profile.ProfileSettings.Add(new ProfileSetting { Name = "ManageDashboards", Value = true });
+            profile.ProfileSettings.Add(new ProfileSetting { Name = "ManageDashboards", Value = false });
+
+            Assert.True(profile.ManageDashboards);
+            Assert.True(profile.Settings["ManageDashboards"]);
+        }
     }
 }

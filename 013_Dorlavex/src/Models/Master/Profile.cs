@@ -124,7 +124,10 @@ namespace Dorlavex.Models.Master
 
                 foreach (var profileSetting in ProfileSettings)
                 {
-                    settings.AddUnique(new KeyValuePair<string, bool>(profileSetting.Name, profileSetting.Value));
+                    if (!settings.ContainsKey(profileSetting.Name))
+                    {
+                        settings.Add(profileSetting.Name, profileSetting.Value);
+                    }
                 }
 
                 return settings;
@@ -137,14 +140,14 @@ namespace Dorlavex.Models.Master
         public bool Subscribe => this["Subscribe"];
         public bool TimedRefresh => this["TimedRefresh"];
         /// <summary>
-        /// Reading a name stored more than once throws, because Single needs exactly one match;
+        /// Reading a name stored more than once returns the first match, the one the setter keeps;
         /// only the setter removes such duplicates.
         /// </summary>
         public bool this[string name]
         {
             get
             {
-                return ProfileSettings.Any(s => s.Name == name) && ProfileSettings.Single(s => s.Name == name).Value;
+                return ProfileSettings.Any(s => s.Name == name) && ProfileSettings.First(s => s.Name == name).Value;
             }
             set
             {
