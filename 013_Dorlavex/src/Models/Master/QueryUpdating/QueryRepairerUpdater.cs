@@ -126,9 +126,9 @@ namespace Dorlavex.Models.Master.QueryUpdating
                     //If the property is a transaction property it has no dimension and is not Date then just check vs. the transaction properties.
                     if (propertyItem.Dimension == null && propertyItem.Name != "Date" && !DatabaseMetadata.TransactionProperties.Any(p => p.Name == propertyItem.Name) ||
                         //If the property is a dimension property then it must only be in the transaction properties if the dimension exists..
-                        (propertyItem.Dimension != null && DatabaseMetadata.Dimensions.Any(d => d.Name == propertyItem.Dimension) &&
+                        (propertyItem.Dimension != null && (!DatabaseMetadata.Dimensions.Any(d => d.Name == propertyItem.Dimension) ||
                         //.. and if it coresponds with a real dimension property.
-                        !DatabaseMetadata.Dimensions.Single(d => d.Name == propertyItem.Dimension).Properties.Any(d => d.Name.Replace("->", " ") == propertyItem.Name)))
+                        !DatabaseMetadata.Dimensions.Single(d => d.Name == propertyItem.Dimension).Properties.Any(d => d.Name.Replace("->", " ") == propertyItem.Name))))
                     {
                         transProps.Add(propertyItem);
                     }
@@ -147,9 +147,9 @@ namespace Dorlavex.Models.Master.QueryUpdating
                 if (query.Matrix.CriteriaList.Any(c => c.Entities.Count == 2))
                 {
                     var matrixCriteria = new SelectionsList();
-                    foreach (var criteria in query.Matrix.CriteriaList.Where(c => c.Entities.Count == 2))
+                    foreach (var criteria in query.Matrix.CriteriaList)
                     {
-                        matrixCriteria.Add(new QueryXml.Criteria(criteria.Dimension, criteria.Entities.First().Link));
+                        matrixCriteria.Add(criteria.Entities.Count == 2 ? new QueryXml.Criteria(criteria.Dimension, criteria.Entities.First().Link) : criteria);
                     }
                     query.Matrix.CriteriaList = matrixCriteria;
                     queryChanged = true;
