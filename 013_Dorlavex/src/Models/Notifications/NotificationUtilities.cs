@@ -86,7 +86,7 @@ namespace Dorlavex.Models.Notifications {
         /// </summary>
         public void ProcessNewCRMActivity(Activity activity) {
             var owner = activity.OwnerID;
-            if (AuthorisationRequestor.ID == owner) {
+            if (AuthorisationRequestor.ID == owner || !activity.ParentID.HasValue) {
                 return;
             }
 
@@ -136,8 +136,8 @@ namespace Dorlavex.Models.Notifications {
 
             var currentAuthUserID = AuthorisationRequestor.ID;
 
-            // User owner hasn't been changed, no need to send an email
-            if (existingActivityOwner == updatedActivityOwner) {
+            // User owner hasn't been changed, or there is no parent, no need to send an email
+            if (existingActivityOwner == updatedActivityOwner || !updatedActivity.ParentID.HasValue) {
                 return;
             }
 
