@@ -505,7 +505,7 @@ namespace Dorlavex.Models.SolutionTemplates
         }
 
         /// <summary>
-        /// The script's source is always added, with no check for personal sources, followed by the
+        /// Scripts on personal sources are skipped; for others the script's source is added, followed by the
         /// post-sync action keyed by source and script ID and carrying the script's sequence.
         /// </summary>
         private void AddSyncScripts(Solution template, List<int> syncScriptIDs)
@@ -514,7 +514,7 @@ namespace Dorlavex.Models.SolutionTemplates
             {
                 var syncScript = Sync.SyncScripts.Find(syncScriptID);
 
-                if (syncScript != null)
+                if (syncScript != null && !syncScript.Source.IsAPersonalSource())
                 {
                     var sourceName = syncScript.Source.Name;
                     var sourceTemplate = new SyncSource
