@@ -28,12 +28,16 @@ namespace Dorlavex.Models.Subscriptions
         }
 
         /// <summary>
-        /// Expects a non-empty status list; an empty or null list fails in
-        /// GetShortAlertStatusString.
+        /// An empty or null status list gives the long form's no-status text, as such an alert
+        /// is never sent.
         /// </summary>
         public static string GenerateForAlert(ISubscription subscription)
         {
             var alertStatuses = subscription.Schedule.AlertStatuses;
+            if (alertStatuses == null || alertStatuses.Count == 0)
+            {
+                return Language.SubscriptionEmail_ScheduleText_AlertNoStatuses;
+            }
             string alertOnlyOn = ", " + String.Format(
                 Language.Subscription_Schedule_Frequency_AlertOnlyOn.ToLower(CultureInfo.CurrentCulture),
                 GetShortAlertStatusString(alertStatuses)

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using Dorlavex.Master.Models;
 using Dorlavex.Models.Subscriptions;
+using Dorlavex.MultiLingual.LanguageResources;
 using Xunit;
 
 namespace Dorlavex.Tests.Web.Jobs
@@ -17,6 +20,14 @@ namespace Dorlavex.Tests.Web.Jobs
         public void An_empty_result_is_skipped_only_when_suppressed_and_not_a_test_or_alert(bool isTest, bool isAlert, bool suppressOnEmptyResult, int rowCount, bool expected)
         {
             Assert.Equal(expected, ShouldSendBasedOnResults.Evaluate(isTest, isAlert, suppressOnEmptyResult, rowCount));
+        }
+
+        [Fact]
+        public void An_alert_with_no_statuses_gets_the_no_status_short_text()
+        {
+            var subscription = new TestSubscription { Schedule = new SubscribeSchedule { Frequency = "Daily", AlertStatuses = new List<string>() } };
+
+            Assert.Equal(Language.SubscriptionEmail_ScheduleText_AlertNoStatuses, SubscriptionFrequencyShortTextGenerator.GenerateForAlert(subscription));
         }
     }
 }
