@@ -257,11 +257,11 @@ namespace Dorlavex.Models.Subscriptions
         }
 
         /// <summary>
-        /// Cached for the life of this sender; later calls return the first database's metadata
-        /// whatever name is passed.
+        /// Looked up from the application cache on each call for the name passed; the latest
+        /// result is kept on this sender.
         /// </summary>
         private DatabaseMetadata GetDatabaseMetadata(string databaseName) =>
-            DatabaseMetadata ??= AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(databaseName);
+            DatabaseMetadata = AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(databaseName);
 
         /// <summary>
         /// Test sends always go out. For alert favourites, a send happens only when the alert's
