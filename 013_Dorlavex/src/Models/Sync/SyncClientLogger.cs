@@ -38,21 +38,22 @@ namespace Dorlavex.Models.Sync
             switch (entry.Severity)
             {
                 case "ERROR":
-                    Logger.Error(logEventInfo);
+                    logEventInfo.Level = LogLevel.Error;
                     break;
 
                 case "WARNING":
-                    Logger.Warn(logEventInfo);
+                    logEventInfo.Level = LogLevel.Warn;
                     break;
 
                 case "DEBUG":
-                    Logger.Debug(logEventInfo);
+                    logEventInfo.Level = LogLevel.Debug;
                     break;
 
                 default:
-                    Logger.Info(logEventInfo);
+                    logEventInfo.Level = LogLevel.Info;
                     break;
             }
+            Logger.Log(logEventInfo);
         }
         public void WriteLogEntryList(IEnumerable<LogEntryDto> entries)
         {
