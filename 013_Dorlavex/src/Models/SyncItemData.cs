@@ -166,7 +166,7 @@ namespace Dorlavex.Models
                 // Get the base query again, and add the derived columns
                 var query = new SyncItemQuery(this.NativeDataQuery)
                 {
-                    Skip = this.Skip, Take = this.Take
+                    Skip = this.NativeDataQuery.Skip, Take = this.Take
                 };
 
                 query.AddOutputColumn(derivedColumn);
