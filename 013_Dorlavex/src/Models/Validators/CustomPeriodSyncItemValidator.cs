@@ -37,8 +37,8 @@ namespace Dorlavex.Models.Validators
         }
 
         /// <summary>
-        /// Any exception, including the ValidationException thrown for invalid input, is swallowed;
-        /// callers read ValidationResults afterwards.
+        /// The ValidationException thrown for invalid input is swallowed, and any other failure is
+        /// recorded as a result; callers read ValidationResults afterwards.
         /// </summary>
         public override void TryValidate()
         {
@@ -46,7 +46,12 @@ namespace Dorlavex.Models.Validators
             {
                 this.Validate();
             }
-            catch { }
+            catch (ValidationException) { }
+            catch (Exception ex)
+            {
+                this.ValidationResults.Add(new ValidationResult(ex.Message));
+                Validated = true;
+            }
         }
 
         public override void Validate()

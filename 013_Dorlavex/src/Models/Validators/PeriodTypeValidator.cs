@@ -52,8 +52,8 @@ namespace Dorlavex.Models.Validators
                 validationResults.Add(new ValidationResult(Language.TheSyncItemDoesNotExist));
                 return validationResults;
             }
-            // The connection is disposed when the check ends. The validator swallows its own
-            // exceptions, including query failures.
+            // The connection is disposed when the check ends. The validator reports a query
+            // failure as one of its results.
             using (var SyncDbConnection = new SqlConnection(SyncContext.Database.Connection.ConnectionString))
             {
                 var validator = new CustomPeriodSyncItemValidator(item, SyncDbConnection);
