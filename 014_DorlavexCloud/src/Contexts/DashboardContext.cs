@@ -129,14 +129,11 @@ namespace Dorlavex.Cloud.Contexts
             var account = Cloud.Accounts.FindEntityByID(model.AccountID);
             if (account == null)
                 messages.Add(new Message(nameof(Dashboard.AccountID), MessageCode.INVALID_VALUE));
-            // The uniqueness check runs only for new dashboards. On update the existing row would
-            // match itself.
-            if (model.ID == 0)
-            {
-                var existentDashboard = FindEntityByPerAccountIDInAccount(model.PerAccountID, model.AccountID);
-                if (existentDashboard != null)
-                    messages.Add(new Message(nameof(Dashboard.PerAccountID), MessageCode.NOT_UNIQUE));
-            }
+            // The uniqueness check ignores the dashboard's own row, so on update the existing row
+            // does not match itself.
+            var existentDashboard = FindEntityByPerAccountIDInAccount(model.PerAccountID, model.AccountID);
+            if (existentDashboard != null && existentDashboard.ID != model.ID)
+                messages.Add(new Message(nameof(Dashboard.PerAccountID), MessageCode.NOT_UNIQUE));
 
             if (messages.Any())
                 throw new NotValidException(new Report(nameof(Dashboard), model.ID.ToString(), messages));
