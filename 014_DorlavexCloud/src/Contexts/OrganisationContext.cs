@@ -491,6 +491,8 @@ namespace Dorlavex.Cloud.Contexts
 
 			if (filter != null)
 				query = ApplyFilterToQuery(query, filter);
+			else
+				query = query.Where(o => !o.IsDeleted);
 
 			// Callers without the administration role only see organisations in their own groups.
 			// Organisations with no group are hidden from them.
@@ -641,7 +643,7 @@ namespace Dorlavex.Cloud.Contexts
 				UpdateMasterLicenceKey(entity);
 			}
 
-			if (subdomainChanged)
+			if (subdomainChanged && entity.Subdomain != oldSubdomain)
 			{
 				try
 				{
