@@ -206,7 +206,9 @@ namespace Dorlavex.Cloud.Contexts
         /// <returns>The profile with the specified name.</returns>
         public Profile GetByName(string name)
         {
-            // No authorisation check is made here, unlike GetByID.
+            // The read permission is checked, as in GetByID.
+            AuthoriseRead();
+
             var entity = GetEntityByName(name);
 
             return CreateModelFromEntity(entity);
