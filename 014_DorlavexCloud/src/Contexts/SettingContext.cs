@@ -211,9 +211,8 @@ namespace Dorlavex.Cloud.Contexts
             auditLogEntry.AppendLine("Setting " + type + ":");
             auditLogEntry.AppendLine($"ID: {model.ID}");
             auditLogEntry.AppendLine("Name: " + model.Name);
-            // The value goes into the audit log verbatim, including values such as
-            // ModifySettingsPassword.
-            auditLogEntry.AppendLine("Value: " + model.Value);
+            // The settings password is a secret, so its value is not written to the audit log.
+            auditLogEntry.AppendLine("Value: " + (string.Equals(model.Name, "ModifySettingsPassword", StringComparison.OrdinalIgnoreCase) ? "[not recorded]" : model.Value));
 
             LogContext.WriteAuditLog(auditLogEntry.ToString(), "SETTING", null);
         }
