@@ -267,7 +267,7 @@ namespace Dorlavex.Cloud.Contexts
         /// </summary>
         public void ProcessGroupMembershipChangeSet(int id, ChangeSet<int, Membership> changeSet)
         {
-            AuthoriseWrite(id);
+            Cloud.Authorise(AccessLevel.Administration_Users);
 
             switch (changeSet.DefaultState)
             {
