@@ -164,7 +164,7 @@ namespace Dorlavex.ETL.DatabaseDesigns
             IFormatProvider provider,
             out VersionNumber result)
         {
-            if (int.TryParse(s, style, provider, out var parsedValue))
+            if (int.TryParse(s, style, provider, out var parsedValue) && Validate(parsedValue) == Vogen.Validation.Ok)
             {
                 result = From(parsedValue);
                 return true;
@@ -177,7 +177,7 @@ namespace Dorlavex.ETL.DatabaseDesigns
         /// <inheritdoc />
         public static bool TryParse(string s, out VersionNumber result)
         {
-            if (int.TryParse(s, out var parsedValue))
+            if (int.TryParse(s, out var parsedValue) && Validate(parsedValue) == Vogen.Validation.Ok)
             {
                 result = From(parsedValue);
                 return true;

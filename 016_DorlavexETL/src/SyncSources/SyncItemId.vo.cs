@@ -94,13 +94,13 @@ namespace Dorlavex.ETL.SyncSources
         public static explicit operator int(SyncItemId value)  => value.Value;
         
         /// <summary>
-        /// Parses the string into the underlying primitive and creates the value object from it. Throws if the parsed value is not valid.
+        /// Parses the string into the underlying primitive and creates the value object from it. Returns false if the parsed value is not valid.
         /// </summary>
         /// <param name="s">The string to parse.</param>
         /// <param name="result">The created value object, or default if the string could not be parsed.</param>
         /// <returns>False if the string could not be parsed.</returns>
         public static bool TryParse(string s, System.Globalization.NumberStyles style, System.IFormatProvider provider, out SyncItemId result) {
-            if (int.TryParse(s, style, provider, out var value))
+            if (int.TryParse(s, style, provider, out var value) && Validate(value) == Vogen.Validation.Ok)
             {
                 result = From(value);
                 return true;
@@ -110,13 +110,13 @@ namespace Dorlavex.ETL.SyncSources
         }
 
         /// <summary>
-        /// Parses the string into the underlying primitive and creates the value object from it. Throws if the parsed value is not valid.
+        /// Parses the string into the underlying primitive and creates the value object from it. Returns false if the parsed value is not valid.
         /// </summary>
         /// <param name="s">The string to parse.</param>
         /// <param name="result">The created value object, or default if the string could not be parsed.</param>
         /// <returns>False if the string could not be parsed.</returns>
         public static bool TryParse(string s, out SyncItemId result) {
-            if (int.TryParse(s, out var value))
+            if (int.TryParse(s, out var value) && Validate(value) == Vogen.Validation.Ok)
             {
                 result = From(value);
                 return true;

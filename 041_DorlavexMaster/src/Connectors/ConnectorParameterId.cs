@@ -159,7 +159,7 @@ namespace Dorlavex.Master.Connectors
 
         public static bool TryParse(string s, out ConnectorParameterId result)
         {
-            var success = int.TryParse(s, out int temp);
+            var success = int.TryParse(s, out int temp) && Validate(temp) == Validation.Ok;
 
             if (success)
             {
@@ -173,7 +173,7 @@ namespace Dorlavex.Master.Connectors
 
         public static bool TryParse(string s, System.Globalization.NumberStyles style, IFormatProvider provider, out ConnectorParameterId result)
         {
-            var success = int.TryParse(s, style, provider, out int temp);
+            var success = int.TryParse(s, style, provider, out int temp) && Validate(temp) == Validation.Ok;
 
             if (success)
             {
