@@ -117,7 +117,7 @@ public readonly partial struct SnapshotDayEnd : IEquatable<SnapshotDayEnd>, IEqu
 
     public static bool TryParse(string input, IFormatProvider formatProvider, out SnapshotDayEnd result)
     {
-        if (System.TimeSpan.TryParse(input, formatProvider, out var temp))
+        if (System.TimeSpan.TryParse(input, formatProvider, out var temp) && Validate(temp) == Validation.Ok)
         {
             result = From(temp);
             return true;
@@ -127,7 +127,7 @@ public readonly partial struct SnapshotDayEnd : IEquatable<SnapshotDayEnd>, IEqu
     }
     public static bool TryParse(string s, out SnapshotDayEnd result)
     {
-        if (System.TimeSpan.TryParse(s, out var temp))
+        if (System.TimeSpan.TryParse(s, out var temp) && Validate(temp) == Validation.Ok)
         {
             result = From(temp);
             return true;
