@@ -115,7 +115,7 @@ public readonly partial struct SnapshotRetentionDays : IEquatable<SnapshotRetent
 
     public static bool TryParse(string s, NumberStyles style, IFormatProvider provider, out SnapshotRetentionDays result)
     {
-        if (int.TryParse(s, style, provider, out var temp))
+        if (int.TryParse(s, style, provider, out var temp) && Validate(temp) == Validation.Ok)
         {
             result = From(temp);
             return true;
@@ -125,7 +125,7 @@ public readonly partial struct SnapshotRetentionDays : IEquatable<SnapshotRetent
     }
     public static bool TryParse(string s, out SnapshotRetentionDays result)
     {
-        if (int.TryParse(s, out var temp))
+        if (int.TryParse(s, out var temp) && Validate(temp) == Validation.Ok)
         {
             result = From(temp);
             return true;
