@@ -173,9 +173,8 @@ namespace Dorlavex.Exports.Workbooks
 			}
 			if (row.HeaderRowType != HeaderRowType.TotalGroup)
 			{
-				// Rows that are not group totals show their row type in the name cell. Group
+				// Rows that are not group totals keep their name. Group
 				// totals keep their name, or use the row key if the name is empty.
-				row.Values[nameKey] = row.HeaderRowType.ToString();
 			}
 			else
 			{
@@ -329,6 +328,12 @@ namespace Dorlavex.Exports.Workbooks
 				{
 					currentRow.NumberFormat = "#,##0.00";
 				}
+				rowIndex++;
+			}
+
+			if (rowIndex > CurrentRowIndex)
+			{
+				CurrentRowIndex = rowIndex;
 			}
 		}
 
