@@ -151,10 +151,10 @@ namespace Dorlavex.FluentSql.DataDefinition
 
 		public static IndexDataCompression ColumnStoreArchive() => new IndexDataCompression(IndexDataCompressionType.ColumnStoreArchive);
 		/// <summary>
-		/// The enum member name is upper-cased, so ColumnStoreArchive renders as
-		/// COLUMNSTOREARCHIVE; renaming a member changes the SQL produced.
+		/// The enum member name is upper-cased, except that ColumnStoreArchive renders as
+		/// COLUMNSTORE_ARCHIVE; renaming a member changes the SQL produced.
 		/// </summary>
-		protected override string OptionValue => _type.ToString("G").ToUpperInvariant();
+		protected override string OptionValue => _type == IndexDataCompressionType.ColumnStoreArchive ? "COLUMNSTORE_ARCHIVE" : _type.ToString("G").ToUpperInvariant();
 		#endregion
 	}
 }
