@@ -52,9 +52,9 @@ namespace Dorlavex.FluentSql.Expression
             {
                 throw new ArgumentNullException(nameof(when));
             }
-            // When the predicate is true but the name is invalid, Value throws instead of
-            // returning a failed result.
-            Result<Maybe<Identifier>, Error> result = when(identifier) ? (Maybe<Identifier>)Create(identifier).Value : Maybe.None;
+            // When the predicate is true but the name is invalid, the validation failure is
+            // returned as a failed result.
+            Result<Maybe<Identifier>, Error> result = when(identifier) ? Validate(identifier).Map(i => (Maybe<Identifier>)new Identifier(i)) : (Maybe<Identifier>)Maybe.None;
             return result;
         }
 
