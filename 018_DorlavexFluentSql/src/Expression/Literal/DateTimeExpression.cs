@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Dorlavex.FluentSql.Expression.Literal
 {
@@ -20,7 +21,7 @@ namespace Dorlavex.FluentSql.Expression.Literal
 
                 // The format is fixed, so output does not depend on the current culture;
                 // fractional seconds and any time zone offset are dropped.
-                return "'" + _value.Value.ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                return "'" + _value.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             }
         }
     }
