@@ -16,9 +16,9 @@ namespace Dorlavex.FluentSql.Expression.Literal
                 if (!_value.HasValue)
                     return Null.Value.SQL;
 
-                // Integer formatting has no group separators, so the current culture does not
-                // change the digits; a negative value keeps its sign.
-                return _value.ToString();
+                // Integer formatting has no group separators; the invariant culture keeps the
+                // sign of a negative value as an ASCII hyphen.
+                return _value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
