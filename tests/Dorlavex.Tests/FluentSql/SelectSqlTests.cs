@@ -45,6 +45,18 @@ namespace Dorlavex.Tests.FluentSql
         }
 
         [Fact]
+        public void A_set_operation_on_the_left_of_another_is_parenthesized()
+        {
+            var sql = Select.All("Region").From("North").Union(Select.All("Region").From("South"))
+                .Intersect(Select.All("Region").From("Active")).Value.ToSQLOrError();
+
+            Assert.Equal(
+                "(SELECT  [Region] \r\nFROM [North]\r\nUNION\r\nSELECT  [Region] \r\nFROM [South])\r\n" +
+                "INTERSECT\r\nSELECT  [Region] \r\nFROM [Active];",
+                sql);
+        }
+
+        [Fact]
         public void An_empty_select_list_is_reported_as_an_error_comment()
         {
             Assert.Equal("-- SQL Error: Select expression list cannot be empty.", Select.All().From("Sales").ToSQLOrError());

@@ -19,11 +19,11 @@ namespace Dorlavex.FluentSql.Expression.Set {
         public override string SubQuerySuffix => ")";
 
         /// <summary>
-        /// The parts go on separate CRLF lines. Only the right operand is wrapped, so (a UNION b)
-        /// EXCEPT c renders flat, while a set operation on the right is parenthesized.
+        /// The parts go on separate CRLF lines. Both operands are wrapped, so a set operation
+        /// on either side is parenthesized.
         /// </summary>
         public override string SQL =>
-            _leftOperand.SQL + "\r\n" +
+            _leftOperand.SubQueryPrefix + _leftOperand.SQL + _leftOperand.SubQuerySuffix + "\r\n" +
             _setOperator.SQL + "\r\n" +
             _rightOperand.SubQueryPrefix + _rightOperand.SQL + _rightOperand.SubQuerySuffix;
 
