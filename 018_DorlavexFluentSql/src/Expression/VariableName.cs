@@ -10,6 +10,7 @@ namespace Dorlavex.FluentSql.Expression {
 
         public static new IResult<VariableName, Error> Create(string identifier) =>
             Validate(identifier)
+                .Bind(i => ValidateVariableName(i))
                 .Map(i => new VariableName(i));
 
         /// <summary>
