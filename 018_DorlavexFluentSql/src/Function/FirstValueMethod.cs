@@ -26,9 +26,10 @@ namespace Dorlavex.FluentSql.Function
         {
             get
             {
-                // Reading Value on an empty Maybe throws, so enumerating Children needs the
-                // expression to be present.
-                yield return _expression.Value;
+                // Reading Value on an empty Maybe throws, so Children yields the
+                // expression only when it is present.
+                if (_expression.HasValue)
+                    yield return _expression.Value;
             }
         }
     }
