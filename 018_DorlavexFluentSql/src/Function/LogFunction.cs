@@ -27,9 +27,9 @@ namespace Dorlavex.FluentSql.Function
             get
             {
                 yield return _expression;
-                // When no base was given this yields null, so consumers of Children must tolerate
-                // a null entry.
-                yield return _logBase.GetValueOrDefault(default);
+                // The base is yielded only when one was given.
+                if (_logBase.HasValue)
+                    yield return _logBase.Value;
             }
         }
     }

@@ -68,6 +68,17 @@ namespace Dorlavex.Tests.FluentSqlParsing
             Assert.Equal(new[] { "@@LANGUAGE" }, analyser.Found);
         }
 
+        [Theory]
+        [InlineData("LOG([Amount])")]
+        public void An_analyser_walk_passes_functions_without_their_optional_argument(string text)
+        {
+            var analyser = new ConfigurationFunctionFinder();
+
+            analyser.Visit(Parse(text).Value);
+
+            Assert.Empty(analyser.Found);
+        }
+
         class ConfigurationFunctionFinder : Analyser
         {
             public List<string> Found { get; } = new List<string>();
