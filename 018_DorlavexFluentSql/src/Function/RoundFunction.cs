@@ -48,9 +48,10 @@ namespace Dorlavex.FluentSql.Function
             {
                 yield return _expression;
                 yield return _length;
-                // Yields null when no truncate flag was given; Children may therefore hold a null
-                // last entry.
-                yield return _truncate.GetValueOrDefault(default(BooleanExpression));
+                // Yields the truncate flag only when one was given; Children never holds a null
+                // entry.
+                if (_truncate.HasValue)
+                    yield return _truncate.GetValueOrDefault(default(BooleanExpression));
             }
         }
     }

@@ -69,6 +69,7 @@ namespace Dorlavex.Tests.FluentSqlParsing
         }
 
         [Theory]
+        [InlineData("ROUND([Amount], 2)")]
         [InlineData("LOG([Amount])")]
         public void An_analyser_walk_passes_functions_without_their_optional_argument(string text)
         {
