@@ -17,9 +17,8 @@ namespace Dorlavex.FluentSql.Function
         }
 
         /// <summary>
-        /// The culture is appended as given, so the caller must supply it as valid SQL, such as a
-        /// quoted literal.
+        /// The culture is appended as a quoted string literal.
         /// </summary>
-        public override string SQL => "PARSE(" + _expression.SQL + " AS " + _dataType.SQL + (_culture == null ? "" : " USING " + _culture) + ")";
+        public override string SQL => "PARSE(" + _expression.SQL + " AS " + _dataType.SQL + (_culture == null ? "" : " USING '" + _culture.Replace("'", "''") + "'") + ")";
     }
 }

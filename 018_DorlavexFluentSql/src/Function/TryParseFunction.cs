@@ -18,8 +18,8 @@ namespace Dorlavex.FluentSql.Function
         }
 
         /// <summary>
-        /// The culture is appended unquoted, exactly as passed in.
+        /// The culture is appended as a quoted string literal.
         /// </summary>
-        public override string SQL => "TRY_PARSE(" + _expression.SQL + " AS " + _dataType.SQL + (_culture == null ? "" : " USING " + _culture) + ")";
+        public override string SQL => "TRY_PARSE(" + _expression.SQL + " AS " + _dataType.SQL + (_culture == null ? "" : " USING '" + _culture.Replace("'", "''") + "'") + ")";
     }
 }
