@@ -58,7 +58,7 @@ namespace Dorlavex.FluentSql.Query
 		}
 
 		/// <summary>
-		/// Only the grouping expressions are listed; the HAVING condition is not included.
+		/// The grouping expressions are listed, followed by the HAVING condition when present.
 		/// </summary>
 		public IEnumerable<ISQLElement> Children
 		{
@@ -67,6 +67,11 @@ namespace Dorlavex.FluentSql.Query
 				foreach (var expr in _expressions)
 				{
 					yield return expr;
+				}
+
+				if (_searchCondition.HasValue)
+				{
+					yield return _searchCondition.Value;
 				}
 			}
 		}
