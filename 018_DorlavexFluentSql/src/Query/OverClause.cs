@@ -38,9 +38,9 @@ namespace Dorlavex.FluentSql.Query
 					_orderByClause.Map(expr => expr.SQL),
 				};
 
-                // The two parts are joined with ", ", for example "OVER(PARTITION BY a, ORDER BY
+                // The two parts are joined with " ", for example "OVER(PARTITION BY a ORDER BY
                 // b)".
-                var SQL = $"OVER({string.Join(", ", operativeClauses.Choose())})";
+                var SQL = $"OVER({string.Join(" ", operativeClauses.Choose())})";
 
 				return SQL;
 			}

@@ -57,6 +57,14 @@ namespace Dorlavex.Tests.FluentSql
         }
 
         [Fact]
+        public void A_window_with_a_partition_and_an_order_has_no_comma_between_them()
+        {
+            var rowNumber = Ranking.RowNumber().Over((Identifier)"Region").OrderBy(((Identifier)"Amount").Descending());
+
+            Assert.Equal("ROW_NUMBER() OVER(PARTITION BY [Region] ORDER BY [Amount] DESC)", rowNumber.SQL);
+        }
+
+        [Fact]
         public void An_empty_select_list_is_reported_as_an_error_comment()
         {
             Assert.Equal("-- SQL Error: Select expression list cannot be empty.", Select.All().From("Sales").ToSQLOrError());
