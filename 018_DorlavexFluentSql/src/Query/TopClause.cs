@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Dorlavex.FluentSql.Units;
 
@@ -32,10 +33,10 @@ namespace Dorlavex.FluentSql.Query
         private string IsPercentageSQL => _isPercentage ? " PERCENT" : "";
 
         /// <summary>
-        /// The decimal is formatted with the current culture, so the number text may vary between
+        /// The decimal is formatted with the invariant culture, so the number text does not vary between
         /// cultures.
         /// </summary>
-        public string SQL => $"TOP ({_expression}){IsPercentageSQL}";
+        public string SQL => $"TOP ({_expression.ToString(CultureInfo.InvariantCulture)}){IsPercentageSQL}";
         public IEnumerable<ISQLElement> Children => Enumerable.Empty<ISQLElement>();
     }
 }
