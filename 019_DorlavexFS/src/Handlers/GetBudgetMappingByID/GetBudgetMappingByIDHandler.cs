@@ -29,6 +29,8 @@ namespace Dorlavex.FS.Handlers.GetBudgetMappingByID
         {
             // FirstOrDefault takes the first mapping with this ID.
             var result = _mapper.Map<BudgetMapping>(_dbBudgetMappings.Where(budgetMap => budgetMap.ID == query.BudgetMappingID).FirstOrDefault());
+            if (result == null)
+                return null;
 
             // Streams are loaded only when IncludeDetails is set. Otherwise the property is set to
             // an empty sequence instead of being left unset.
