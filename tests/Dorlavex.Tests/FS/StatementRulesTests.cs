@@ -11,6 +11,7 @@ using Dorlavex.FS.Entities;
 using Dorlavex.FS.Handlers;
 using Dorlavex.FS.Handlers.GetTopologicallyOrderedDetails;
 using Dorlavex.FS.Handlers.UpdateBudgetMapping;
+using Dorlavex.Master.Handlers.RenameStatement;
 using Dorlavex.FS.Mapping;
 using Dorlavex.FS.Models;
 using Dorlavex.FS.Validation;
@@ -59,6 +60,25 @@ namespace Dorlavex.Tests.FS
             var invalid = Assert.Throws<NotValidException>(() => decorator.Handle(missingStream));
             Assert.Contains(invalid.Report.Messages, m => m.Property.EndsWith("StatisticalVarianceStream") && m.Value == "REQUIRED_PROPERTY");
             Assert.Equal(2, inner.Handled);
+        }
+
+        [Fact]
+        public void A_statement_cannot_be_renamed_to_the_name_of_another_statement_of_its_database()
+        {
+            var stored = new FakeDbSet<EFStatement>(
+                new EFStatement { ID = 1, DatabaseID = 7, Name = "P&L", Type = "Profit and Loss" },
+                new EFStatement { ID = 2, DatabaseID = 7, Name = "Budget P&L", Type = "Profit and Loss" });
+            var inner = AutoFake.Of<ICommandHandler<RenameStatementCommand>>();
+            var mapper = new MapperConfiguration(c => c.AddProfile<MappingProfile>()).CreateMapper();
+            var decorator = (ICommandHandler<RenameStatementCommand>)Activator.CreateInstance(typeof(StatementsService).Assembly
+                .GetType("Dorlavex.FS.Handlers.RenameStatement.RenameStatementValidationDecorator`1").MakeGenericType(typeof(RenameStatementCommand)), inner.Object, stored, mapper);
+            var statement = new Statement { ID = 2, DatabaseID = 7, Name = "Budget P&L", Type = "Profit and Loss" };
+
+            decorator.Handle(new RenameStatementCommand { Statement = statement, NewStatementName = "Forecast P&L" });
+            var clash = Assert.Throws<NotValidException>(() => decorator.Handle(new RenameStatementCommand { Statement = statement, NewStatementName = "p&l" }));
+
+            Assert.Contains(clash.Report.Messages, m => m.Property == "Name" && m.Value == "NOT_UNIQUE");
+            Assert.Single(inner.Calls);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Data.Entity;
 using AutoMapper;
 using Shared.CQS;
 using Shared.Exceptions;
+using Shared.Extensions;
 using Shared.Validation;
 using Dorlavex.FS.Entities;
 using Dorlavex.FS.Validation;
@@ -41,8 +42,10 @@ namespace Dorlavex.FS.Handlers.RenameStatement
         public void Handle(TCommand command)
         {
             // Validation runs first, so an invalid name throws before the wrapped handler changes
-            // anything.
-            Validate(command.Statement);
+            // anything. The statement is checked under the new name, which the handler stores.
+            var renamedStatement = new Models.Statement().CopyProperties(command.Statement);
+            renamedStatement.Name = command.NewStatementName;
+            Validate(renamedStatement);
 
             Decorated.Handle(command);
         }
@@ -52,11 +55,11 @@ namespace Dorlavex.FS.Handlers.RenameStatement
         /// </summary>
         private void Validate(Models.Statement statement)
         {
-            // Compares against the statements of the same database, leaving out those whose name
-            // equals the model's name so it is not flagged as clashing with itself. The rows are
+            // Compares against the statements of the same database, leaving out the row with the
+            // model's ID so it is not flagged as clashing with itself. The rows are
             // loaded before mapping.
             var allOtherStatementsForStatementDatabase = Mapper.Map<List<Models.Statement>>(DbSetStatement.Where(s =>
-                s.DatabaseID == statement.DatabaseID && s.Name != statement.Name)
+                s.DatabaseID == statement.DatabaseID && s.ID != statement.ID)
                 .ToList());
 
             var messages = StatementValidatorFactory
