@@ -315,14 +315,14 @@ namespace Dorlavex.FS
         }
 
         /// <summary>
-        /// Returns the same cached handler as GetDetailsByStatementID, with no sequence sorting
+        /// Wraps the same cached handler as GetDetailsByStatementID in the sequence sorting
         /// decorator.
         /// </summary>
         public IQueryHandler<GetDetailsByStatementIDQuery, IEnumerable<StatementDetail>> GetOrderedDetailsByStatementID
         {
             get
             {
-                return LazyGetDetailsByStatementID.Value;
+                return new DetailsCollectionQuerySortBySequenceDecorator<GetDetailsByStatementIDQuery>(LazyGetDetailsByStatementID.Value);
             }
         }
 
