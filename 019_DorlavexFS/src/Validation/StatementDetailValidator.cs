@@ -102,6 +102,7 @@ namespace Dorlavex.FS.Validation
             // Names are unique without regard to case, so "Sales" and "sales" clash.
             RuleFor(statementDetail => statementDetail.Name)
                 .Must(value => !OtherModels.Select(sd => sd.Name).Contains(value, StringComparison.InvariantCultureIgnoreCase))
+                .When(sd => !string.IsNullOrEmpty(sd.Name))
                 .WithMessage("NOT_UNIQUE");
         }
     }
