@@ -22,9 +22,9 @@ namespace Dorlavex.Identity
             : Vogen.Validation.Ok;
 
         /// <summary>
-        /// Negative numbers parse as ints, so From can still throw here instead of returning None.
+        /// Negative numbers parse as ints but give None rather than reaching From.
         /// </summary>
         public static Maybe<DatabaseId> MaybeParse(string raw) =>
-            int.TryParse(raw, out var val) ? From(val) : Maybe<DatabaseId>.None;
+            int.TryParse(raw, out var val) && val >= 0 ? From(val) : Maybe<DatabaseId>.None;
     }
 }

@@ -22,12 +22,12 @@ namespace Dorlavex.Identity
         }
 
         /// <summary>
-        /// Only non-integer text yields None. A negative integer still reaches From, which fails
-        /// validation and throws instead of returning None.
+        /// Non-integer text and negative integers yield None; a negative integer does not reach
+        /// From.
         /// </summary>
         public static CSharpFunctionalExtensions.Maybe<StatementId> MaybeParse(string raw)
         {
-            if (int.TryParse(raw, out int value))
+            if (int.TryParse(raw, out int value) && value >= 0)
             {
                 return CSharpFunctionalExtensions.Maybe.From(From(value));
             }

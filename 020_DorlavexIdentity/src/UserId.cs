@@ -24,8 +24,8 @@ namespace Dorlavex.Identity
 
         public static CSharpFunctionalExtensions.Maybe<UserId> MaybeParse(string raw)
         {
-            // A negative integer parses but then throws in From instead of returning None.
-            if (int.TryParse(raw, out int value))
+            // A negative integer parses but returns None rather than reaching From.
+            if (int.TryParse(raw, out int value) && value >= 0)
             {
                 return CSharpFunctionalExtensions.Maybe.From(From(value));
             }

@@ -120,6 +120,14 @@ namespace Dorlavex.Tests.Identity
         }
 
         [Fact]
+        public void A_negative_id_parses_to_nothing_rather_than_throwing()
+        {
+            Assert.True(UserId.MaybeParse("-5").HasNoValue);
+            Assert.True(DatabaseId.MaybeParse("-5").HasNoValue);
+            Assert.True(StatementId.MaybeParse("-5").HasNoValue);
+        }
+
+        [Fact]
         public void Route_values_that_are_neither_form_are_refused()
         {
             var converter = TypeDescriptor.GetConverter(typeof(Identifier<DatabaseId, DatabaseGuid>));
