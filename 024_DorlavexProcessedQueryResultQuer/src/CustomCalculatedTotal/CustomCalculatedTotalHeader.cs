@@ -75,6 +75,13 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.CustomCalculatedTo
                 {
                     customCalculatedTotal.Calculator = new CalculateSumTotal();
                 }
+                // A merged column has no cell of its own in the DataRow, so it gets empty entries.
+                if (dataIndex == -1)
+                {
+                    customTotalHeaderRow.RawValues.Add(column.ID, "");
+                    customTotalHeaderRow.Values.Add(column.ID, "");
+                    continue;
+                }
                 columnTotals.Add(customCalculatedTotal);
             }
 

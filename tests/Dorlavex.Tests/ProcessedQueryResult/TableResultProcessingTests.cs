@@ -153,6 +153,25 @@ namespace Dorlavex.Tests.ProcessedQueryResult
             Assert.Equal(expected, row.Values["Sales"]);
         }
 
+        [Fact]
+        public void A_merged_column_gets_an_empty_custom_total()
+        {
+            var raw = RawResult();
+            var result = TableResult.FromDataTable(raw, new TableRequest(), "Name");
+            foreach (var column in result.Columns)
+            {
+                column.DataType = column.ID == "Name" ? "Text" : "Number";
+                column.CustomCalculatedTotal = ColumnTotalOption.Sum;
+            }
+            result.Columns.Single(c => c.ID == "Cost").MergeWithColumn(result.Columns.Single(c => c.ID == "Sales"));
+
+            new CustomCalculatedTotalHeader().Handle(new CustomTotalHeaderCommand { Columns = result.Columns, HeaderRows = result.HeaderRows, HeaderLabel = "Total", DataRows = raw.AsEnumerable() });
+
+            var row = Assert.Single(result.HeaderRows);
+            Assert.Equal("240.5", row.Values["Sales"]);
+            Assert.Equal("", row.Values["Cost"]);
+        }
+
         [Theory]
         [InlineData("Number", "0.0", 1234.56, "1234.6")]
         [InlineData("Number", null, 1234.56, null)]
