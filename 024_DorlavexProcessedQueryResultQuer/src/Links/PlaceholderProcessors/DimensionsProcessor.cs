@@ -48,11 +48,10 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.Links.PlaceholderP
                 var replaceSeparator = separator + dimension.Name + "|";
                 while (processedUrl.Contains(replaceSeparator))
                 {
-                    // The search matches the first "Dim|" anywhere in the URL, not only right
-                    // after the separator, so an earlier occurrence of the same text picks the
-                    // wrong place.
-                    var propertyStartIndex = processedUrl.IndexOf(dimension.Name + "|", System.StringComparison.InvariantCulture);
-                    var propertyEndIndex = processedUrl.IndexOf("%%", processedUrl.IndexOf(dimension.Name + "|", System.StringComparison.InvariantCulture) + dimension.Name.Length, System.StringComparison.InvariantCulture);
+                    // The search matches "Dim|" only right after the separator of this
+                    // dimension's placeholder.
+                    var propertyStartIndex = processedUrl.IndexOf(replaceSeparator, System.StringComparison.InvariantCulture) + separator.Length;
+                    var propertyEndIndex = processedUrl.IndexOf("%%", propertyStartIndex + dimension.Name.Length, System.StringComparison.InvariantCulture);
                     // The length includes the closing "%%"; for example "Acc|Name%%" gives a start
                     // at "A" and a length of 10.
                     var length = propertyEndIndex - propertyStartIndex + 2;
