@@ -7,6 +7,7 @@ using Dorlavex.ProcessedQueryResult.QueryResultProcessing.CustomCalculatedTotal;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow.AvgHeader;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.HeaderRow.SumHeader;
+using Dorlavex.ProcessedQueryResult.QueryResultProcessing.QueryResult.PropertyConcatenation;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ConditionalFormatting;
 using Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.ValueFormatting;
 using Dorlavex.ProcessedQueryResult.ResultModels.StandardResult;
@@ -170,6 +171,27 @@ namespace Dorlavex.Tests.ProcessedQueryResult
             var row = Assert.Single(result.HeaderRows);
             Assert.Equal("240.5", row.Values["Sales"]);
             Assert.Equal("", row.Values["Cost"]);
+        }
+
+        [Fact]
+        public void Concatenated_properties_keep_an_empty_part_for_an_empty_number()
+        {
+            var raw = new DataTable();
+            raw.Columns.Add("Code", typeof(string));
+            raw.Columns.Add("Size", typeof(decimal));
+            raw.Columns.Add("Sales", typeof(decimal));
+            raw.Rows.Add("C1", 2.50m, 10m);
+            raw.Rows.Add("C2", DBNull.Value, 20m);
+            var metadata = new Dorlavex.Database.Metadata.DatabaseMetadata();
+            metadata.Dimensions.Add(new Dorlavex.Database.Metadata.Dimension { Name = "Customer" });
+
+            var table = new CreateDataTableWithConcatenatedPropertyColumns().Handle(new CreateDataTableWithConcatenatedPropertyColumnsQuery
+            {
+                OriginalResult = raw, DatabaseMetadata = metadata,
+                Query = new QueryXmlBuilder().WithDimension("Customer").WithPropertiesForOneDimensionOnly("Customer", true, "Size")
+            });
+
+            Assert.Equal(new[] { "C1|2.5", "C2|" }, table.AsEnumerable().Select(r => r["Code"]));
         }
 
         [Theory]

@@ -56,7 +56,7 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.QueryResult.Proper
                         {
                             // Numbers are normalised through double and invariant formatting, so
                             // "3.50" becomes "3.5".
-                            concatenatedValues.Add(value.ToString().ToDouble().ToString(CultureInfo.InvariantCulture));
+                            concatenatedValues.Add(value == DBNull.Value ? "" : value.ToString().ToDouble().ToString(CultureInfo.InvariantCulture));
                         }
                         else
                         {
