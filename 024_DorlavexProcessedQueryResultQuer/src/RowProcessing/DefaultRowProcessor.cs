@@ -55,11 +55,11 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing
                         // same key whatever the thread culture. For example, "1.50" becomes "1.5".
                         if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Query.Constants.DbDataTypeCategories.DATE_TYPES))
                         {
-                            keyBuilder.Add(((DateTime)dataRow[property]).ToDorlavexDateString());
+                            keyBuilder.Add(dataRow.IsNull(property) ? string.Empty : ((DateTime)dataRow[property]).ToDorlavexDateString());
                         }
                         else if (queryResult.Main.Columns[property].DataType.Name.EqualsOneOf(Query.Constants.DbDataTypeCategories.NUMBER_TYPES))
                         {
-                            keyBuilder.Add(dataRow[property].ToString().ToDouble().ToString(System.Globalization.CultureInfo.InvariantCulture));
+                            keyBuilder.Add(dataRow.IsNull(property) ? string.Empty : dataRow[property].ToString().ToDouble().ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {

@@ -55,5 +55,37 @@ namespace Dorlavex.Tests.ProcessedQueryResult
             Assert.Equal(200, result.Rows[0].Styles["Sales"].ConditionalFormatting.Red);
             Assert.Empty(result.Rows[1].Styles);
         }
+
+        [Fact]
+        public void Empty_date_and_number_key_properties_give_empty_key_parts()
+        {
+            QueryXml queryXml = new QueryXmlBuilder().WithMode("Total").WithKind("Grid").WithDimension("Customer").WithPropertiesForOneDimensionOnly("Customer", false, "Opened", "Size").WithMeasures("Sales");
+            var metadata = new DatabaseMetadata { DatabaseName = "Cube1" };
+            metadata.Dimensions.Add(new Dimension { ID = 3, Name = "Customer", ParentID = -1, Properties = new List<Property> { new Property("Opened", "Date", 1), new Property("Size", "Number", 2) } });
+            var main = new DataTable();
+            main.Columns.Add("Opened", typeof(System.DateTime));
+            main.Columns.Add("Size", typeof(decimal));
+            main.Columns.Add("Sales", typeof(decimal));
+            main.Rows.Add(new System.DateTime(2024, 3, 5), 2.50m, 150m);
+            main.Rows.Add(System.DBNull.Value, System.DBNull.Value, 50m);
+
+            var result = new StandardQueryResultToTableResultConverter().Handle(new StandardQueryResultToTableResultConverterQuery
+            {
+                QueryXml = queryXml,
+                DatabaseMetadata = metadata,
+                QueryResult = new Dorlavex.Query.QueryResult { Main = main, Total = main.Clone(), Formatting = new List<string> { "", "", "" } },
+                TableRequest = new TableRequest(),
+                CancellationToken = global::Shared.Threading.EmptyCancellationToken.GetInstance(),
+                Resources = new StandardQueryResultToTableResultConverterQuery.ResourceDependencies
+                {
+                    PropertyColumnLinksGenerator = new ExternalOnlyLinksGenerator(),
+                    SettingsReader = name => null,
+                    ValueFormatter = new ColumnFormatBasedFormatter(),
+                    ConditionalFormatter = ConditionalFormatterFactory.Create(new ConditionalFormatting(), main.Columns, false, "Grid")
+                }
+            });
+
+            Assert.Equal(new[] { "2024-03-05|2.5", "|" }, result.Rows.Select(r => r.Key));
+        }
     }
 }
