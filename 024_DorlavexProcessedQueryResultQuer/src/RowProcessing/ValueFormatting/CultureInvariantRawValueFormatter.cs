@@ -37,9 +37,9 @@ namespace Dorlavex.ProcessedQueryResult.QueryResultProcessing.RowProcessing.Valu
 
                     break;
                 case "Date":
-                    return ((DateTime)value).ToString("yyyy-MM-dd");
+                    return ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case "DateTime":
-                    return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss");
+                    return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 case "Paragraph":
                     // Counts characters before truncation so the flag reflects the original
                     // length.
