@@ -59,11 +59,10 @@ namespace Dorlavex.Query.Finance.CustomColumns
                             }
 
                             // Otherwise the variance slots come after the group's last column. The
-                            // loop takes count - 1 items from the queue, so Dequeue throws unless
-                            // exactly all but one column in the group were queued.
+                            // loop empties the queue, giving each queued column two slots.
                             if (iteration == count)
                             {
-                                for (var i = 0; i < count - 1; i++)
+                                while (processedColumns.Count > 0)
                                 {
                                     var item = processedColumns.Dequeue();
                                     newColumnList.Add(item);
