@@ -123,7 +123,7 @@ namespace Dorlavex.Query.Finance.CustomColumns
 
             foreach (var rows in groups)
             {
-                foreach (var row in rows)
+                foreach (var row in OrderByReferences(rows, statementColumnName))
                 {
                     // Only calculation rows whose name matches the row's statement value use a
                     // formula. SingleOrDefault throws if two details share that name.
@@ -149,8 +149,8 @@ namespace Dorlavex.Query.Finance.CustomColumns
                             ReplaceIdentifierWithValue(rows, statementColumnName, functionCall.Content, sumDataColumn.ColumnName, formulaForNCalc);
                         }
 
-                        // This reads other rows' sum cells, which may not have been computed yet,
-                        // depending on row order.
+                        // This reads other rows' sum cells, which the row ordering computes before
+                        // this row.
                         row[sumDataColumn] = Convert.ToDouble(formulaForNCalc.Evaluate());
                     }
                     else
@@ -163,6 +163,45 @@ namespace Dorlavex.Query.Finance.CustomColumns
                     }
                 }
             }
+        }
+
+        private List<DataRow> OrderByReferences(IEnumerable<DataRow> rows, string statementColumnName)
+        {
+            var ordered = new List<DataRow>();
+            var visited = new HashSet<DataRow>();
+
+            void Visit(DataRow row)
+            {
+                if (!visited.Add(row))
+                {
+                    return;
+                }
+
+                var detail = _statement.Details.Where(d => d.IsCalculation).SingleOrDefault(d => d.Name == row[statementColumnName].ToString());
+                if (detail is { })
+                {
+                    var identifiers = detail.ParsedExpression.Keywords.Select(k => k.Content)
+                        .Concat(detail.ParsedExpression.FunctionCalls.Select(f => f.Content));
+                    foreach (var identifier in identifiers)
+                    {
+                        var code = _statement.Details.SingleOrDefault(d => d.Identifier == identifier)?.Name ?? identifier;
+                        var referenced = rows.SingleOrDefault(r => r[statementColumnName].ToString() == code);
+                        if (referenced != null)
+                        {
+                            Visit(referenced);
+                        }
+                    }
+                }
+
+                ordered.Add(row);
+            }
+
+            foreach (var row in rows)
+            {
+                Visit(row);
+            }
+
+            return ordered;
         }
 
         private void ReplaceIdentifierWithValue(
