@@ -91,7 +91,10 @@ namespace Dorlavex.Query.Finance.CustomColumns
 
                 // Marks the percentage column so it can be shown with the value column named here;
                 // the name is read after the rename, so it is the final one.
-                appendVarianceDataColumn.ExtendedProperties.Add("AppendTo", varianceDatacolumn.ColumnName);
+                if (varianceDatacolumn != null && appendVarianceDataColumn != null)
+                {
+                    appendVarianceDataColumn.ExtendedProperties.Add("AppendTo", varianceDatacolumn.ColumnName);
+                }
             }else
             {
                 varianceDatacolumn = PopulateVarianceDataColumn(varianceColumn, IsPercentageOnly(varianceColumn), group, comparisonColumn);
@@ -104,8 +107,11 @@ namespace Dorlavex.Query.Finance.CustomColumns
                 var (variance, variancePercentage) = VarianceAndPercentageColumns.CalculateVarianceAndVariancePercentage(comparisonColumnValue, baseColumnValue, resultDataRow, _queryFlags.IsFSInverseVariance, _statementWithDetails);
                 // A value-and-percentage column gets the value here and the percentage in its
                 // appended column below.
-                resultDataRow[varianceDatacolumn] = IsPercentageOnly(varianceColumn) ? variancePercentage : variance;
-                if (IsValueAndPercentage(varianceColumn))
+                if (varianceDatacolumn != null)
+                {
+                    resultDataRow[varianceDatacolumn] = IsPercentageOnly(varianceColumn) ? variancePercentage : variance;
+                }
+                if (IsValueAndPercentage(varianceColumn) && appendVarianceDataColumn != null)
                 {
                     resultDataRow[appendVarianceDataColumn] =  variancePercentage;
                 }                
@@ -117,8 +123,7 @@ namespace Dorlavex.Query.Finance.CustomColumns
             // The custom group maps to a null group when the placeholder name is built, and to the
             // group text otherwise.
             var dataColumn = _queryResultTable.Columns[ResultTables.GetPlaceholderNameForColumn(column, isPercentage, group == "~~Custom~~" ? null: group)];
-            // Returns null when no placeholder exists; the row loop would then fail when writing
-            // to it.
+            // Returns null when no placeholder exists; the row loop then skips writing to it.
             if (dataColumn != null)
             {
                 dataColumn.ColumnName = GetVarianceColumnNameForQueryResultTable(column.Heading, isPercentage, group);
