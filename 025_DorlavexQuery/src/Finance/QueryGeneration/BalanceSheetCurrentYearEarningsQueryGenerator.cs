@@ -86,9 +86,9 @@ namespace Dorlavex.Query.Finance.QueryGeneration
                 DateTime columnEnd = new DateTime(end.Year, end.Month, end.Day);
                 // Each column starts the day after the last year end strictly before its end. For
                 // example, year ends of 2022-06-30 and 2023-06-30 with a column ending 2023-09-30
-                // give a start of 2023-07-01. If year ends exist but none precede the column end,
-                // Max throws. With no year ends at all, the start is the epoch.
-                DateTime dayAfterFinancialYearEndPriorToColumnEnd = financialYearEnds.Any() ? financialYearEnds.Where(d => d < columnEnd).Max().AddDays(1) : MetadataMoment.Epoch;
+                // give a start of 2023-07-01. If no year end precedes the column end, the start
+                // is the epoch.
+                DateTime dayAfterFinancialYearEndPriorToColumnEnd = financialYearEnds.Any(d => d < columnEnd) ? financialYearEnds.Where(d => d < columnEnd).Max().AddDays(1) : MetadataMoment.Epoch;
                 dataPoint.MomentStart = new Moment
                 {
                     IsOffset = false,
