@@ -75,9 +75,9 @@ namespace Dorlavex.Query.Finance.QueryGeneration
                 var columnEnd = new DateTime(momentEnd.Year, momentEnd.Month, momentEnd.Day);
 
                 // Example: year ends 30 Jun 2022 and 30 Jun 2023 with a column ending 31 Mar 2024
-                // give a start of 1 Jul 2023. Max throws if no year end is strictly earlier than
-                // the column end.
-                var startDate = yearEnds.Any() ? yearEnds.Where(d => d < columnEnd).Max().AddDays(1) : Moment.Epoch;
+                // give a start of 1 Jul 2023. If no year end is strictly earlier than the column
+                // end, the start is the epoch.
+                var startDate = yearEnds.Any(d => d < columnEnd) ? yearEnds.Where(d => d < columnEnd).Max().AddDays(1) : Moment.Epoch;
 
                 column.DataPointBase.MomentStart = new QueryXml.Moment
                 {
