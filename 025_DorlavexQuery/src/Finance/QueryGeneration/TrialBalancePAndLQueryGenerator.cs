@@ -63,8 +63,8 @@ namespace Dorlavex.Query.Finance.QueryGeneration
                 var momentEnd = column.DataPointBase.MomentEnd;
 
                 var columnEnd = new DateTime(momentEnd.Year, momentEnd.Month, momentEnd.Day);
-                // Max throws when year ends exist but none falls before this column's end.
-                var startDate = yearEnds.Any() ? yearEnds.Where(d => d < columnEnd).Max().AddDays(1) : Moment.Epoch;
+                // Columns with no year end before their end start at the epoch.
+                var startDate = yearEnds.Any(d => d < columnEnd) ? yearEnds.Where(d => d < columnEnd).Max().AddDays(1) : Moment.Epoch;
 
                 column.DataPointBase.MomentStart = new QueryXml.Moment { IsOffset = false, Day = startDate.Day, Month = startDate.Month, Year = startDate.Year };
             }
