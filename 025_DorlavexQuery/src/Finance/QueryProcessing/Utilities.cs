@@ -243,8 +243,8 @@ namespace Dorlavex.Query.Finance.QueryProcessing
                 }
                 else
                 {
-                    existingKeys.Add(key, otherRow);
                     dataTable.ImportRow(otherRow);
+                    existingKeys.Add(key, dataTable.Rows[dataTable.Rows.Count - 1]);
                 }
             }
         }
