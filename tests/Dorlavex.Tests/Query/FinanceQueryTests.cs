@@ -1,7 +1,11 @@
 using System.Data;
 using System.Linq;
+using Dorlavex.Database.Metadata;
 using Dorlavex.Query.Finance.CustomColumns;
+using Dorlavex.Query.Finance.Utilities;
+using Dorlavex.Query.QueryProcessing;
 using Dorlavex.QueryModels;
+using Shared.CQS;
 using Xunit;
 using FinanceTables = Dorlavex.Query.Finance.QueryProcessing.Utilities;
 
@@ -37,12 +41,39 @@ namespace Dorlavex.Tests.Query
             Assert.Equal(1d, other.Rows[0].Field<double>("Value"));
         }
 
+        [Fact]
+        public void AccountLookupUsesTheAccountTableAlias()
+        {
+            var metadata = new DatabaseMetadata { DatabaseName = "Cube1" };
+            metadata.Dimensions.Add(new Dimension { ID = 4, Name = "Account" });
+            metadata.Dimensions.Add(new Dimension { ID = 7, Name = "Group", Parent = "Account" });
+            var runner = new RecordingRunner();
+
+            EntityUtilities.GetAccountEntityInfo(runner, metadata, new[] { "100" });
+
+            Assert.Contains("ON e4.Grp_7 = e7.ID", runner.Sql);
+            Assert.Contains("WHERE e4.LinkField in ('100')", runner.Sql);
+        }
+
         private static DataTable NewTable()
         {
             var table = new DataTable();
             table.Columns.Add("Code", typeof(string));
             table.Columns.Add("Value", typeof(double));
             return table;
+        }
+
+        private class RecordingRunner : IQueryHandler<QuerySqlRunnerQuery, DataTable>
+        {
+            public string Sql { get; private set; }
+
+            public DataTable Handle(QuerySqlRunnerQuery query)
+            {
+                Sql = query.Sql;
+                var table = new DataTable();
+                table.Columns.Add("LinkField", typeof(string));
+                return table;
+            }
         }
     }
 }

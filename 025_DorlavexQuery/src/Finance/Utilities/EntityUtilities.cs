@@ -49,8 +49,8 @@ namespace Dorlavex.Query.Finance.Utilities
                 $"SELECT " +
                 $"{string.Join(",", new[] { $"e{dimension.ID}.LinkField" }.Concat(properties.Select(t => $"e{dimension.ID}.Cat_{t.ID}")).Concat(childDimensionFields))} " +
                 $"FROM {schema}.[Entity_{dimension.ID}] e{dimension.ID} " +
-                $"{string.Join(" ", childDimensions.Select(d => $"JOIN {schema}.[Entity_{d.ID}] e{d.ID} ON e1.Grp_{d.ID} = e{d.ID}.ID"))} " +
-                $"WHERE e1.LinkField in ({string.Join(", ", codes.Select(code => $"'{code?.Replace("'", "''")}'"))})";
+                $"{string.Join(" ", childDimensions.Select(d => $"JOIN {schema}.[Entity_{d.ID}] e{d.ID} ON e{dimension.ID}.Grp_{d.ID} = e{d.ID}.ID"))} " +
+                $"WHERE e{dimension.ID}.LinkField in ({string.Join(", ", codes.Select(code => $"'{code?.Replace("'", "''")}'"))})";
             var data = sqlRunner.Handle(new QuerySqlRunnerQuery { Sql = query }).AsEnumerable();
             // GroupJoin keeps every requested code, including codes with no matching row. Results
             // therefore follow the order of the codes and never drop any.
