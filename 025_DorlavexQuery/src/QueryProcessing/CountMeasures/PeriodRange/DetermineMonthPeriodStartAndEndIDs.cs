@@ -45,9 +45,9 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange
 
             // Whole months only, so 2001-03-15 gives 2, and any day in March 2001 gives the same
             // ID.
-            var period = Period.Between(epoch, dateTime, PeriodUnits.Months);
+            var months = (dateTime.Year - epoch.Year) * 12 + (dateTime.Month - epoch.Month);
 
-            return period.Months;
+            return months;
         }
 
         private LocalDate GetPeriodEndDate(QueryPeriod queryPeriod, DateTime currentDate)
