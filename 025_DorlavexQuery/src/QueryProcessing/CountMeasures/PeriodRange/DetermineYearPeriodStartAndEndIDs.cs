@@ -36,7 +36,13 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.PeriodRange
             // For example, 2003-06-30 gives 2, and 2000-06-30 gives -1.
             var period = Period.Between(epoch, dateTime, PeriodUnits.Years);
 
-            return period.Years;
+            var years = period.Years;
+            if (epoch.PlusYears(years) > dateTime)
+            {
+                years--;
+            }
+
+            return years;
         }
 
         private LocalDate GetPeriodEndDate(QueryPeriod queryPeriod, DateTime currentDate)
