@@ -219,6 +219,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
 
             // Have to clear formatting in case we've already added formatting for the first row.
             command.Result.Formatting?.Clear();
+            command.Result.Formatting = command.Result.Formatting ?? new System.Collections.Generic.List<string>();
 
             // Each measure adds its own five summary columns to the same single row. Column names
             // from the factory must differ per measure or Add will throw.
