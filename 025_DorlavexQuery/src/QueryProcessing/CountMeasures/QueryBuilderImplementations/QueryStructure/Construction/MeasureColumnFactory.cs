@@ -32,10 +32,10 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
 					// Sources starting with "^" mark scalar references in braces, for example
 					// "{Sales}"; otherwise the bare name is searched for.
 					var scalarName = sourceString.StartsWith("^") ? "{" + m.Name + "}" : m.Name;
-					// The match is made against the full source, not sourceString. A name
-					// contained in another scalar's name also matches, and a duplicate key makes
-					// the Add in CreateAndAddMeasureScalar throw.
-					if (databaseMeasure.Source.Contains(scalarName))
+					// The match is made against sourceString, from which names already matched
+					// are removed. A duplicate key makes the Add in CreateAndAddMeasureScalar
+					// throw.
+					if (sourceString.Contains(scalarName))
 					{
 						CreateAndAddMeasureScalar(column, scalarName, m, request);
 						sourceString = sourceString.Replace(scalarName, string.Empty);
