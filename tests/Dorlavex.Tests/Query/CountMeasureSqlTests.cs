@@ -83,6 +83,20 @@ namespace Dorlavex.Tests.Query
             Assert.Contains("NULLIF", sql.ToUpperInvariant());
         }
 
+        [Fact]
+        public void VarianceOfCalculatedMeasureSubtractsTheWholePreviousFormula()
+        {
+            var scalarType = QueryAssembly.GetType("Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.QueryScalars.Scalar", true);
+            var scalars = (System.Collections.IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), scalarType));
+            scalars.Add("SalesTax", null);
+            scalars.Add("Sales", null);
+            var factory = QueryAssembly.GetType("Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementations.QueryStructure.Construction.VarianceBaseExpressionFactory", true);
+
+            var sql = factory.GetMethod("CreateVarianceBaseExpressionForCalculatedMeasures", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "Sales-SalesTax", scalars });
+
+            Assert.Equal("(Current_Sales-Current_SalesTax)-(Previous_Sales-Previous_SalesTax)", sql);
+        }
+
         // The query builders are internal to Dorlavex.Query (which can't open its internals to the
         // tests: its IsExternalInit would clash with 040's), so they are reached by reflection.
         private static readonly Assembly QueryAssembly = typeof(IQueryFlags).Assembly;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder;
 using Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilder.Fragments;
@@ -29,8 +30,8 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
 
 		internal static string CreateVarianceBaseExpression(string current, string previous)
 		{
-			// No parentheses are added, so compound operands are combined as raw text.
-			return current + "-" + previous;
+			// Each operand is wrapped in parentheses, so compound operands keep their grouping.
+			return "(" + current + ")-(" + previous + ")";
 		}
 
 		internal static string CreatePercentVarianceBaseExpression(string current, string previous)
@@ -52,8 +53,8 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
 			// gives 100.
 			var caseStatement = new StructuredCase()
 				.WithCaseExpression(new IsNull(new StringContent(current), 0))
-				.WithWhenExpression(innerCaseStatement)
-				.WithThenExpression(new StringContent(0))
+				.WithWhenExpression(new StringContent(0))
+				.WithThenExpression(innerCaseStatement)
 				.WithElseExpression(new StringContent(100));
 
 			var fragment = new IsNull(calculationWhenPreviousIsGreaterThanZero, caseStatement);
@@ -84,10 +85,10 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
 				}
 				else
 				{
-					// This is a plain substring replace, so a key that occurs inside another key
-					// or inside a name added earlier gets renamed again.
-					current = current.Replace(scalar.Key ?? "", currentText + "_" + scalar.Key);
-					previous = previous.Replace(scalar.Key ?? "", previousText + "_" + scalar.Key);
+					// Only whole names are replaced, so a key that occurs inside another key
+					// or inside a name added earlier is left alone.
+					current = Regex.Replace(current, @"(?<!\w)" + Regex.Escape(scalar.Key ?? "") + @"(?!\w)", m => currentText + "_" + scalar.Key);
+					previous = Regex.Replace(previous, @"(?<!\w)" + Regex.Escape(scalar.Key ?? "") + @"(?!\w)", m => previousText + "_" + scalar.Key);
 				}
 			}
 
