@@ -108,6 +108,13 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections
             //        DimensionA.PropertyOne.TRUE!(B)
             //--> True of false here counts as one boolean so there's going to be two results, one group where A is true and one where B is true
 
+            //Two notted selections under "or": NOT!(A) or NOT!(B) is NOT!(A and B), so only shared values stay excluded
+            if (matchingSelection.IsNot)
+            {
+                matchingSelection.Selections.IntersectWith(selection.Selections);
+                return;
+            }
+
             //From this point on everything in here is "or"
             //so we're just going to put A and B into the same set and it'll apply to everything at once
 
