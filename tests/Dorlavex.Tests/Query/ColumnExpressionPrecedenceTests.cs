@@ -13,6 +13,7 @@ namespace Dorlavex.Tests.Query
         [InlineData("a*-2", "(a*-2)")]
         [InlineData("a+*b", "a+*b")]
         [InlineData("^a+b", "^a+b")]
+        [InlineData("(a^b)*c", "((a^b)*c)")]
         public void FormulaGetsExplicitBrackets(string expression, string expected)
         {
             var column = new QueryXml.Column { Expression = expression };

@@ -182,6 +182,7 @@ namespace Dorlavex.Query.QueryProcessing.Expressions.Parsers
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("^T", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.PlusMinus, parser => parser.ReduceCalculation()),
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("^T", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.AsteriskSlashPercentage, parser => parser.ReduceCalculation()),
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("^T", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.Circumflex, parser => parser.ReduceCalculation()),
+			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("^T", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.ClosedParen, parser => parser.Shift()),
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("T)", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.PlusMinus, parser => parser.ReduceClosingParenthesis()),
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("T)", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.AsteriskSlashPercentage, parser => parser.ReduceClosingParenthesis()),
 			new Dorlavex.Query.QueryProcessing.Expressions.Parsers.Transition("T)", Dorlavex.Query.QueryProcessing.Expressions.Builders.TokenType.Circumflex, parser => parser.ReduceClosingParenthesis()),
