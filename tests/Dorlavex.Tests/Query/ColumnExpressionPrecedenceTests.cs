@@ -22,5 +22,18 @@ namespace Dorlavex.Tests.Query
 
             Assert.Equal(expected, column.Expression);
         }
+
+        [Fact]
+        public void FailedFormulaDoesNotChangeTheNextOne()
+        {
+            var guard = new ColumnExpressionPrecedenceGuard();
+            var failed = new QueryXml.Column { Expression = "a*-" };
+            var next = new QueryXml.Column { Expression = "b+c" };
+
+            guard.SetParenthesisInExpression(failed);
+            guard.SetParenthesisInExpression(next);
+
+            Assert.Equal("(b+c)", next.Expression);
+        }
     }
 }

@@ -15,8 +15,8 @@ namespace Dorlavex.Query.QueryProcessing.Expressions.Tokenizers
         private IBuilder Builder { get; }
 
         /// <summary>
-        /// State carries across calls and is never reset by Start, so a new expression starts in
-        /// whatever state the previous one ended in.
+        /// State carries across callbacks and is reset by Start, so each new expression starts in
+        /// the initial state.
         /// </summary>
         private TokenizerState State { get; set; }
 
@@ -31,6 +31,7 @@ namespace Dorlavex.Query.QueryProcessing.Expressions.Tokenizers
         public void Start()
         {
             Builder.Reset();
+            State = TokenizerState.Initial;
         }
 
         public void OpenParen()
