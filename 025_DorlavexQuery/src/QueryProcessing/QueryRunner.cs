@@ -246,6 +246,8 @@ namespace Dorlavex.Query.QueryProcessing
                                     Market = Main.Clone();
                                     if (Main.Rows.Count >= 1)
                                     {
+                                        Market.ImportRow(Main.Rows[0]);
+                                        Main.Rows.RemoveAt(0);
                                         RowCount = Main.Rows.Count;
                                     }
                                 }
@@ -692,7 +694,8 @@ namespace Dorlavex.Query.QueryProcessing
                     //right bracket counter
                     var rightBracketCounter = 0;
                     // The depth goes below zero at the ')' that closes the group holding the
-                    // operator. That position is where the denominator ends.
+                    // operator. That position, or a '*', '/', '+', ',' or (after the first term)
+                    // '-' at the operator's own depth, is where the denominator ends.
                     var denominatorEndIndex = queryIdentifierIndex + 1;
 
                     //search for the end of the expression/denominator
@@ -708,7 +711,10 @@ namespace Dorlavex.Query.QueryProcessing
                         }
 
                         //if the all the opening brackets are closed that means we have reached the end of the denominator 
-                        if (rightBracketCounter < 0)
+                        if (rightBracketCounter < 0
+                            || (rightBracketCounter == 0
+                                && (queryBuilder[denominatorEndIndex] == '*' || queryBuilder[denominatorEndIndex] == '/' || queryBuilder[denominatorEndIndex] == '+' || queryBuilder[denominatorEndIndex] == ','
+                                    || (queryBuilder[denominatorEndIndex] == '-' && queryBuilder.ToString(queryIdentifierIndex + 1, denominatorEndIndex - queryIdentifierIndex - 1).Trim().Length > 0))))
                         {
                             break;
                         }

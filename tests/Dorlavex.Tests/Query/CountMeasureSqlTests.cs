@@ -5,6 +5,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Dorlavex.Database.Metadata;
 using Dorlavex.Query;
+using Dorlavex.Query.QueryProcessing;
 using Dorlavex.QueryModels;
 using Shared.Sql.Connection;
 using Xunit;
@@ -81,6 +82,17 @@ namespace Dorlavex.Tests.Query
             Assert.DoesNotContain("QTY", sql);
             Assert.DoesNotContain("{PERIOD_COUNT}", sql);
             Assert.Contains("NULLIF", sql.ToUpperInvariant());
+        }
+
+        [Theory]
+        [InlineData("a/b*c", "a/(nullif(b,0))*c")]
+        [InlineData("a/b-c", "a/(nullif(b,0))-c")]
+        [InlineData("a/-b+c", "a/(nullif(-b,0))+c")]
+        [InlineData("a/b/c", "a/(nullif(b,0))/(nullif(c,0))")]
+        [InlineData("isnull(a/b,0)", "isnull(a/(nullif(b,0)),0)")]
+        public void OnlyTheDenominatorIsGuarded(string sql, string expected)
+        {
+            Assert.Equal(expected, SQLUtilities.EscapeDivideByZero(sql));
         }
 
         [Fact]
