@@ -61,16 +61,15 @@ namespace Dorlavex.Query.QueryProcessing.SortColumn.ColumnDescriptions.Descripto
                     //Find the index where an above level has this column
                     //(we do this because properties for level 1 might not be selected in the query,
                     // but if there is another level then it might be GROUP BY'ed on)
-                    var indexOfExistingProperty = columns.FindIndex(columnDescription => columnDescription.Name == propertyName);
+                    var indexOfExistingProperty = columns.FindLastIndex(columnDescription => columnDescription.Name == propertyName);
 
                     // If there is an above level containing the column then insert the current property after it,
                     // otherwise just add it to the end of the list.
                     if (indexOfExistingProperty != -1)
                     {
 
-                        // FindIndex returns the first column with that name, so a third-level
-                        // duplicate goes straight after the first one, ahead of any level 2 copy
-                        // already inserted.
+                        // FindLastIndex returns the last column with that name, so a third-level
+                        // duplicate goes after any level 2 copy already inserted.
                         columns.Insert(indexOfExistingProperty + 1,
                             propertyColumn);
 
