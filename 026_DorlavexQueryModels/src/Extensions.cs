@@ -195,7 +195,12 @@ namespace Dorlavex.QueryModels
 				if ((s_implicitCasts.ContainsKey(prop.PropertyType) && s_implicitCasts[prop.PropertyType].Contains(targetProp.PropertyType))
 					|| targetProp.PropertyType.IsAssignableFrom(prop.PropertyType))
 				{
-					targetProp.SetValue(target, prop.GetValue(source, null/*indexers*/));
+					var value = prop.GetValue(source, null/*indexers*/);
+					if (targetProp.PropertyType == typeof(decimal) && s_implicitCasts.ContainsKey(prop.PropertyType))
+					{
+						value = Convert.ToDecimal(value is char ? (object)(int)(char)value : value);
+					}
+					targetProp.SetValue(target, value);
 				}
 			}
 		}
