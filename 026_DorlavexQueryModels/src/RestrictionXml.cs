@@ -104,10 +104,10 @@ namespace Dorlavex.QueryModels
             public List<EntityCriteria> EntityCriteria { get; set; }
             
             /// <summary>
-            /// The hash combines the list reference, while Equals compares list contents, so two
-            /// equal instances with distinct lists can hash differently.
+            /// The hash combines the list count, while Equals compares list contents, so two
+            /// equal instances with distinct lists hash the same.
             /// </summary>
-            public override int GetHashCode() => HashCode.Combine(Condition, Dimension, EntityCriteria);
+            public override int GetHashCode() => HashCode.Combine(Condition, Dimension, EntityCriteria?.Count);
 
             public override bool Equals(object obj)
             {
@@ -173,9 +173,9 @@ namespace Dorlavex.QueryModels
             public int PropertyID { get; set; }
             
             /// <summary>
-            /// As with DimensionCriteria, Entity is hashed by reference but compared by sequence.
+            /// As with DimensionCriteria, Entity is hashed by count but compared by sequence.
             /// </summary>
-            public override int GetHashCode() => HashCode.Combine(ApplyFilter, Dimension, Entity, Filter, NotFilter, Property, PropertyID);
+            public override int GetHashCode() => HashCode.Combine(ApplyFilter, Dimension, Entity?.Count, Filter, NotFilter, Property, PropertyID);
 
 
             public override bool Equals(object obj)
