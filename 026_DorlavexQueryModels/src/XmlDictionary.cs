@@ -41,6 +41,7 @@ namespace Dorlavex.QueryModels
             var serializer = new XmlSerializer(typeof(Entry));
             if (reader.IsEmptyElement)
             {
+                reader.Read();
                 return;
             }
             // The wrapper element name is fixed as "Options", so this type reads back only under
