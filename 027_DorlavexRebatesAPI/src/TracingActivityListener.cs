@@ -3,6 +3,7 @@ using NLog;
 using GraphQL.Execution;
 
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 using Dorlavex.Rebates.CoreServices;
@@ -16,13 +17,15 @@ namespace Dorlavex.Rebates.API
   {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-    private static Activity _activity;
+    private static readonly ConditionalWeakTable<IExecutionContext, Activity> _activities =
+      new ConditionalWeakTable<IExecutionContext, Activity>();
 
     /// <inheritdoc/>
     public override Task BeforeExecutionAsync(IExecutionContext context)
     {
-      // The field is static, so a second start while one is open only logs and keeps the first.
-      if (_activity != null)
+      // Activities are kept per execution context; a second start for the same context only logs
+      // and keeps the first.
+      if (_activities.TryGetValue(context, out _))
       {
         Logger.Error("Unexpected additional call to BeforeExecutionAsync");
         return Task.CompletedTask;
@@ -35,9 +38,10 @@ namespace Dorlavex.Rebates.API
 
       // StartActivity returns null when nothing listens to the source, hence the null-conditional
       // below.
-      _activity = Tracing.ActivitySource.StartActivity(activityName);
+      var activity = Tracing.ActivitySource.StartActivity(activityName);
+      _activities.Add(context, activity);
 
-      _activity?
+      activity?
         .SetTag("graphql.operation.type", operationType)
         .SetTag("graphql.operation.name", operationName)
         .SetTag("graphql.document", context.Document.Source.ToString());
@@ -49,10 +53,13 @@ namespace Dorlavex.Rebates.API
     /// <inheritdoc/>
     public override Task AfterExecutionAsync(IExecutionContext context)
     {
-      // Disposing ends the activity and records its duration; clearing lets the next operation
-      // start one.
-      _activity?.Dispose();
-      _activity = null;
+      // Disposing ends the activity and records its duration; removing it releases the entry for
+      // this context.
+      if (_activities.TryGetValue(context, out var activity))
+      {
+        activity?.Dispose();
+        _activities.Remove(context);
+      }
       return Task.CompletedTask;
     }
   }
