@@ -39,7 +39,7 @@ namespace Dorlavex.Sync.Client.ColumnInfoDetection.DbColumnResolution
             // Error rows are kept even when hidden so that failures are reported.
             query = $@"select name, system_type_name, scale, precision, error_state, error_message
 from sys.dm_exec_describe_first_result_set('{query.DoubleSingleQuotes()}', null, 1)
-where is_hidden <> 1 or error_state = 1";
+where is_hidden <> 1 or error_state is not null";
 
             try
             {
