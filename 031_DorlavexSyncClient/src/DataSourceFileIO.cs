@@ -125,6 +125,10 @@ namespace Dorlavex.Sync.Client
             // The file is reloaded so that only the high-water-mark column names change and other
             // edits on disk are kept.
             var dataSourceFromFile = LoadFromXmlFile(dataSource.FilePath);
+            if (dataSourceFromFile == null)
+            {
+                return;
+            }
             
             foreach (var item in itemsThatCanBeRealTime)
             {
