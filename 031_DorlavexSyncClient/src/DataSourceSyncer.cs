@@ -216,7 +216,7 @@ namespace Dorlavex.Sync.Client
         private void PopulateIterationsToRun()
         {
             int idx = 0;
-            this.DataSource.Iterations.ForEach(itr =>
+            this.DataSource.Iterations?.ForEach(itr =>
             {
                 itr.Sequence = idx++;
             });
