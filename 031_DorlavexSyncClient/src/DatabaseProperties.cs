@@ -167,6 +167,10 @@ namespace Dorlavex.Sync.Client
             }
             // Replace acts on every occurrence of the value inside the snippet, and on every copy
             // of the snippet in the string.
+            if (string.IsNullOrEmpty(passwordValue))
+            {
+                return unmaskedString;
+            }
             return unmaskedString.Replace(passwordSnippet, passwordSnippet.Replace(passwordValue, "*******"));
         }
 
