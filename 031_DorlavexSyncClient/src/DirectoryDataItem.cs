@@ -122,10 +122,9 @@ namespace Dorlavex.Sync.Client
         }
 
         /// <summary>
-        /// Compares against the raw Path, not the parameterised one, so a folder path that holds
-        /// parameters may not match its children.
+        /// Compares against the parameterised Path, the one children are created under.
         /// </summary>
-        private bool FilePathContainsDirectoryPath(DataItem dataItem) => GetDataItemFilePath(dataItem).ToLower().StartsWith(Path.AsPathWithTrailingSlash().ToLower(), StringComparison.Ordinal);
+        private bool FilePathContainsDirectoryPath(DataItem dataItem, IParametersProvider parametersProvider) => GetDataItemFilePath(dataItem).ToLower().StartsWith(GetPathUsingParameters(parametersProvider).AsPathWithTrailingSlash().ToLower(), StringComparison.Ordinal);
 
         private List<string> GetChildPaths()
         {
@@ -146,7 +145,7 @@ namespace Dorlavex.Sync.Client
             foreach (var dataItem in Children.ToList())
             {
                 // The non-short-circuit & runs every check even after one has failed.
-                var isValid = dataItem.Validate(parametersProvider).isValid & FilePathExists(dataItem) & FilePathContainsDirectoryPath(dataItem) & FileExtensionIsSupported(dataItem);
+                var isValid = dataItem.Validate(parametersProvider).isValid & FilePathExists(dataItem) & FilePathContainsDirectoryPath(dataItem, parametersProvider) & FileExtensionIsSupported(dataItem);
                 if (!isValid)
                 {
                     Children.Remove(dataItem);
