@@ -120,7 +120,7 @@ namespace Dorlavex.Sync.Client
             IsFromDirectory = IsFromDirectory,
         };
 
-        public override List<string> GetColumnDefaultTypes(ILogger logger, IParametersProvider parametersProvider) => Enumerable.Repeat("U", GetHeaderRow(logger, parametersProvider).Count).ToList();
+        public override List<string> GetColumnDefaultTypes(ILogger logger, IParametersProvider parametersProvider) => Enumerable.Repeat("U", GetHeaderRow(logger, parametersProvider)?.Count ?? 0).ToList();
         
         public string GetDelimiter(ILogger logger, IParametersProvider parametersProvider)
         {
