@@ -104,7 +104,7 @@ namespace Dorlavex.Sync.Client
                 // run.
                 if (!DataItem.HasEditColumns)
                 {
-                    DataItem.Columns = DataItem.GetAutomaticColumns(Logger, ParametersProvider);
+                    DataItem.Columns = DataItem.GetAutomaticColumns(Logger, ParametersProvider) ?? new List<Column>();
                     if (DataItem.Columns != null)
                         DataItem.FixColumns(LogWarning, ParametersProvider);
                 }
@@ -114,7 +114,7 @@ namespace Dorlavex.Sync.Client
 
                 // Caps each part at about a million cells. For example, 8 columns give 125000 rows
                 // per part and 3 columns give 333333.
-                int maxNumberOfRows = 1000000 / DataItem.Columns.Count;
+                int maxNumberOfRows = 1000000 / Math.Max(1, DataItem.Columns.Count);
 
                 using (var invalidFileLog = CreateLogFileWriter())
                 {
