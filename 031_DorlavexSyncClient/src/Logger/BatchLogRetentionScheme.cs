@@ -19,13 +19,13 @@ namespace Dorlavex.Sync.Client.Logger
         private string LogFolderPath { get; }
 
         /// <summary>
-        /// Each run starts a timestamped file; older ones are archived on startup and pruned.
+        /// Each run starts a fresh file; older ones are archived with a timestamp on startup and pruned.
         /// </summary>
         public void ApplyLogRetentionScheme(FileTarget fileTarget)
         {
             fileTarget.FileName = Path.Combine(
               LogFolderPath,
-              $"{LoggerName}-{DateTime.Now:yyyyMMdd-HHmmss}.log");
+              $"{LoggerName}.log");
 
             fileTarget.ArchiveFileName = Path.Combine(
                 LogFolderPath,
