@@ -104,7 +104,7 @@ namespace Dorlavex.Sync.Client.Logger
 
             // Zero or negative retention deletes earlier batch logs for this logger name before
             // configuring.
-            if (LogRetentionInDays <= 0)
+            if (LogRetentionInDays <= 0 && System.IO.Directory.Exists(LogFolderPath))
             {
                 DeleteLogFiles();
             }
