@@ -250,10 +250,9 @@ namespace Dorlavex.Sync.Client
                 foreach (var table in databaseObjects.ToList())
                 {
                     var resultingName = table;
-                    // If a name contains no underscore, IndexOf returns -1 and Substring throws.
-                    // The exception is wrapped below and aborts the whole refresh. For example,
+                    // A name that contains no underscore is checked as it is. For example,
                     // "vw_<prefix>X" is checked as "<prefix>X".
-                    if (IgnoredObjectPrefixes.Contains(table.ToLower().Substring(0, table.IndexOf('_'))))
+                    if (table.IndexOf('_') >= 0 && IgnoredObjectPrefixes.Contains(table.ToLower().Substring(0, table.IndexOf('_'))))
                     {
                         resultingName = table.Substring(table.IndexOf('_') + 1);
                     }
