@@ -423,6 +423,10 @@ namespace Dorlavex.Sync.Client
                 // If the dialect wrapper fails, for example because the query has ORDER BY or is
                 // not a plain SELECT, the code falls back to the unwrapped query and stops reading
                 // after maxRows.
+                if (DBType != DatabaseTypes.SQLServer && DBType != DatabaseTypes.MySQL && DBType != DatabaseTypes.Oracle)
+                {
+                    return databaseConnection.RowLimitedDataTable(wrappedInTopQuery, maxRows: maxRows);
+                }
                 return databaseConnection.DataTable(wrappedInTopQuery);
             }
             catch (Exception)
