@@ -158,7 +158,7 @@ namespace Dorlavex.Sync.Client
         public override List<string> GetColumnDefaultTypes(ILogger logger, IParametersProvider parametersProvider)
         {
             // Every column defaults to "U", one entry per header cell.
-            return Enumerable.Repeat("U", GetHeaderRow(logger, parametersProvider).Count).ToList();
+            return Enumerable.Repeat("U", GetHeaderRow(logger, parametersProvider)?.Count ?? 0).ToList();
         }
 
         public override List<List<string>> GetFirstRows(int numRows, ILogger logger, IParametersProvider parametersProvider)
