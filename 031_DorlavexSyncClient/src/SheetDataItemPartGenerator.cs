@@ -76,7 +76,7 @@ namespace Dorlavex.Sync.Client
 
                 // Columns are always rebuilt from the sheet. Unlike file items, edited columns are
                 // never kept.
-                DataItem.Columns = DataItem.GetAutomaticColumns(Logger, ParametersProvider, SpreadsheetNumberColumnHandling);
+                DataItem.Columns = DataItem.GetAutomaticColumns(Logger, ParametersProvider, SpreadsheetNumberColumnHandling) ?? new List<Column>();
                 if (DataItem.Columns != null)
                     DataItem.FixColumns(LogWarning, ParametersProvider);
 
@@ -84,7 +84,7 @@ namespace Dorlavex.Sync.Client
 
                 // Caps each part at about a million cells. For example, 4 columns give 250000 rows
                 // per part.
-                int maxNumberOfRows = 1000000 / DataItem.Columns.Count;
+                int maxNumberOfRows = 1000000 / Math.Max(1, DataItem.Columns.Count);
 
                 using (var invalidFileLog = CreateLogFileWriter())
                 {

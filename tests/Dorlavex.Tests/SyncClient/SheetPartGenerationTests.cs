@@ -47,6 +47,28 @@ namespace Dorlavex.Tests.SyncClient
             }
         }
 
+        [Fact]
+        public void An_empty_sheet_gives_no_columns_and_no_parts()
+        {
+            using (var folder = new TempFolder())
+            using (var logProvider = new InvalidValuesLogFileStreamWriterProvider(null))
+            {
+                var path = folder.File("empty.xlsx");
+                using (var workbook = new XLWorkbook())
+                {
+                    workbook.AddWorksheet("Empty");
+                    workbook.SaveAs(path);
+                }
+                var item = new SheetDataItem(path, 0, true, "empty.xlsx");
+
+                var parts = Parts.Generate(new SheetDataItemPartGenerator(item, new WarningsLogger(), new NoOpParametersProvider(),
+                    folder.File("invalid.txt"), SpreadsheetNumberColumnHandling.Decimal, logProvider, new EventBus()));
+
+                Assert.Empty(item.Columns);
+                Assert.Empty(parts);
+            }
+        }
+
         [Theory]
         [InlineData(SpreadsheetNumberColumnHandling.Decimal, "N6")]
         [InlineData(SpreadsheetNumberColumnHandling.Float, "F")]
