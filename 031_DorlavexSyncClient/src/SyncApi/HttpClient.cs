@@ -36,7 +36,7 @@ namespace Dorlavex.Sync.Client.SyncApi.Api
             {
                 return await SendAsync(requestUri, HttpMethod.Get, null, cancellationToken);
             }
-            catch (TaskCanceledException e)
+            catch (TaskCanceledException e) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new System.Exception("Request timed out.", e);
             }
