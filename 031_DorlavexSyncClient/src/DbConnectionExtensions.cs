@@ -59,7 +59,10 @@ namespace Dorlavex.Sync.Client
                 var table = new DataTable();
                 for (var i = 0; i < reader.FieldCount; i++)
                 {
-                    table.Columns.Add(reader.GetName(i), reader.GetFieldType(i) ?? typeof(object));
+                    // A repeated name gets a number, as DataTable.Load names it.
+                    var name = reader.GetName(i);
+                    for (var n = 1; table.Columns.Contains(name); n++) name = reader.GetName(i) + n;
+                    table.Columns.Add(name, reader.GetFieldType(i) ?? typeof(object));
                 }
 
                 var values = new object[reader.FieldCount];
