@@ -108,7 +108,9 @@ namespace Dorlavex.Sync.Client
 
             public int GetHashCode((T1, T2) obj)
             {
-                return obj.GetHashCode();
+                var h1 = obj.Item1 == null ? 0 : this._comp1.GetHashCode(obj.Item1);
+                var h2 = obj.Item2 == null ? 0 : this._comp2.GetHashCode(obj.Item2);
+                return (h1, h2).GetHashCode();
             }
         }
 
