@@ -53,6 +53,7 @@ namespace Dorlavex.Sync.DataLoad
                 {
                     Logger.Warn(ex, "ThreadAbortException thrown by SqlBulkCopy.");
                     System.Threading.Thread.ResetAbort();
+                    throw;
                 }
             }
         }
