@@ -16,8 +16,8 @@ namespace Dorlavex.Sync.DataLoad.Tables
 
         /// <summary>
         /// True when the key columns hold fewer distinct combinations than the table has rows.
-        /// COUNT on the first key column skips NULLs, so rows with a NULL there are not counted.
-        /// First() throws if no key columns are given.
+        /// All rows are counted, including rows with NULL key values.
+        /// The distinct query fails if no key columns are given.
         /// </summary>
         public static bool TableHasDuplicateValuesByKey(IWrappedDBConnection dbConnection, string quotedTableName, IEnumerable<string> incrementalColumnNames)
         {
@@ -26,7 +26,7 @@ namespace Dorlavex.Sync.DataLoad.Tables
     FROM {quotedTableName}
 ) AS [UniqueValues]";
 
-            var selectTableCountQuery = $@"SELECT COUNT({incrementalColumnNames.First().QuoteIdentifier()}) FROM {quotedTableName}";
+            var selectTableCountQuery = $@"SELECT COUNT(*) FROM {quotedTableName}";
 
             var countDistinct = dbConnection.Integer(selectUniqueValuesCountQuery, Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
             var countTable = dbConnection.Integer(selectTableCountQuery, Dorlavex.Constants.Sync.Constants.GetSyncSqlTimeout());
