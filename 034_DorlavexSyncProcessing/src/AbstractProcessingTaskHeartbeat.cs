@@ -84,6 +84,7 @@ namespace Dorlavex.Sync.Processing
 
 			// Clearing the task lets Start be called again after Stop.
 			_heartbeatTask = null;
+			_cancellationTokenSource = null;
 		}
 
 		protected abstract int UpdateHeartbeat(DateTime timestamp);
