@@ -22,12 +22,19 @@ namespace Dorlavex.Sync.Processing.Consumers.Infrastructure
         public async Task Send(ReceiveContext context, IPipe<ReceiveContext> next)
         {
             // Reads the raw body as a JSON envelope to get its ids; a body that is not such JSON
-            // fails here before the message is passed on.
-            MessageEnvelope envelope = JsonConvert.DeserializeObject<MessageEnvelope>(context.Body.GetString());
+            // is logged without ids and still passed on.
+            MessageEnvelope envelope = null;
+            try
+            {
+                envelope = JsonConvert.DeserializeObject<MessageEnvelope>(context.Body.GetString());
+            }
+            catch (JsonException)
+            {
+            }
             var properties = new List<KeyValuePair<string, object>>
             {
-                new KeyValuePair<string, object>("messageId", envelope.MessageId),
-                new KeyValuePair<string, object>("correlationId", envelope.CorrelationId)
+                new KeyValuePair<string, object>("messageId", envelope?.MessageId),
+                new KeyValuePair<string, object>("correlationId", envelope?.CorrelationId)
             };
             // The scope covers only the warning, so the ids are attached to this one log line.
             using (ScopeContext.PushProperties(properties.AsReadOnly()))
