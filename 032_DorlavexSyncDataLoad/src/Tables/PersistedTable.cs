@@ -30,7 +30,7 @@ namespace Dorlavex.Sync.DataLoad.Tables
         private IReadOnlyList<IColumnContract> SessionColumns { get; }
 
         /// <summary>
-        /// A user-defined type, when present, replaces the item column's own type.
+        /// A non-blank user-defined type replaces the item column's own type.
         /// </summary>
         public override List<(string ColumnName, string DbDataType)> DataColumns => GetDataColumns(Item.Columns.Select(ApplyUserDefinedTypeToColumn));
 
@@ -39,7 +39,7 @@ namespace Dorlavex.Sync.DataLoad.Tables
             return new ColumnDto
             {
                 Name = columnDefinition.Name,
-                Type = columnDefinition.UserDefinedType ?? columnDefinition.Type
+                Type = string.IsNullOrWhiteSpace(columnDefinition.UserDefinedType) ? columnDefinition.Type : columnDefinition.UserDefinedType
             };
         }
 

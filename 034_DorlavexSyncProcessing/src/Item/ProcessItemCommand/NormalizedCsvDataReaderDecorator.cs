@@ -37,8 +37,8 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
             // reader's columns and at least as long.
             var type = ColumnMappings[i].UserDefinedType;
 
-            // A column with no user-defined type is returned unchanged.
-            if (type == null)
+            // A column with no (or an empty) user-defined type is returned unchanged.
+            if (string.IsNullOrEmpty(type))
                 return rawValue;
 
             var normalizer = DataNormalizerFactory.GetNormalizerForDataType(type);

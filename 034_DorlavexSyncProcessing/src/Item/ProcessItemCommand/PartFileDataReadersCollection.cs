@@ -162,7 +162,7 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
                 _userDefinedTypeColumnDefinitions.Add(new ColumnMapping { Name = columnDefinition.Name, UserDefinedType = entityColumn?.UserDefinedType });
                 // The user-defined type wins over the incoming type; for example a column typed
                 // "N" with user-defined type "UI" is treated as a Guid column.
-                _mergedColumnDefinitions.Add(new ColumnDto { Name = columnDefinition.Name, Type = entityColumn?.UserDefinedType ?? columnDefinition.Type });
+                _mergedColumnDefinitions.Add(new ColumnDto { Name = columnDefinition.Name, Type = string.IsNullOrEmpty(entityColumn?.UserDefinedType) ? columnDefinition.Type : entityColumn.UserDefinedType });
             }
 
             // Set last, so an exception while building leaves the lists to be rebuilt on the next
