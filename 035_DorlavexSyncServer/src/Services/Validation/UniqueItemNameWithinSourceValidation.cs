@@ -27,7 +27,7 @@ namespace Dorlavex.Sync.Server.Services.Validation
             // Excluding the item's own ID lets an item keep its current name on update.
             if (this.ItemsDbSet.Any(i => i.ID != this.InboundItemModel.ID &&
                                          i.SourceID == this.InboundItemModel.SourceID &&
-                                         i.Name.Equals(this.InboundItemModel.Name, System.StringComparison.OrdinalIgnoreCase)
+                                         i.Name.ToLower() == this.InboundItemModel.Name.ToLower()
                 ))
             {
                 yield return new Message("Name", "NOT_UNIQUE");
