@@ -276,7 +276,7 @@ namespace Dorlavex.CRM
                 item.CreatedByID = superUserID;
             }
 
-            foreach (var item in Entities.EFContacts.Where(c => c.ModifiedByID == deletedUserID).ToList())
+            foreach (var item in Entities.EFContacts.Where(c => c.ModifiedByID == deletedUserID).ToList().Where(c => c.ModifiedByID == deletedUserID))
             {
                 item.ModifiedByID = superUserID;
             }
@@ -308,7 +308,7 @@ namespace Dorlavex.CRM
                 item.CreatedByID = superUserID;
             }
 
-            foreach (var item in Entities.EFCampaigns.Where(c => c.ModifiedByID == deletedUserID).ToList())
+            foreach (var item in Entities.EFCampaigns.Where(c => c.ModifiedByID == deletedUserID).ToList().Where(c => c.ModifiedByID == deletedUserID))
             {
                 item.ModifiedByID = superUserID;
             }
