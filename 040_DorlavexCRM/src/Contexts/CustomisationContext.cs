@@ -205,6 +205,12 @@ namespace Dorlavex.CRM.Contexts
         {
             var customisation = GetEntityByID(customisationID);
             AuthoriseUpdateEntity(customisation.RelatedEntity, relatedEntityID);
+            //ensure the row belongs to the related entity the user may update
+            var rowRelatedEntityID = GetRelatedEntityIDForCustomTableRow(customisation, customRowID);
+            if (rowRelatedEntityID != relatedEntityID)
+            {
+                throw new Exception("Custom row does not belong to the related entity.");
+            }
             CustomisationUtilities.UpdateCustomTableRow(CRM, customisation, customRowID, fieldValues);
         }
 
