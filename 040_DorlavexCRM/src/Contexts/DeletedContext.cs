@@ -52,6 +52,8 @@ namespace Dorlavex.CRM.Contexts
 
         public PageResponse<Deleted> GetAll(PageRequest request, string type)
         {
+            AuthoriseAdminister();
+
             var query = CRM.Entities.EFContacts.Where(c => c.IsDeleted);
 
             if (!string.IsNullOrWhiteSpace(type))

@@ -1,5 +1,6 @@
 using Dorlavex.CRM.Models;
 using Shared.Exceptions;
+using Shared.Helpers;
 using Xunit;
 
 namespace Dorlavex.Tests.CRM
@@ -32,6 +33,14 @@ namespace Dorlavex.Tests.CRM
 
             crm.AuthoriseAdministrator();
             Assert.Throws<NotAuthorisedException>(() => crm.AuthoriseAccess());
+        }
+
+        [Fact]
+        public void Only_CRM_administrators_may_list_the_deleted_records()
+        {
+            var crm = CRMTestUsers.Context(CRMTestUsers.User(settings: new[] { "DorlavexCRM" }));
+
+            Assert.Throws<NotAuthorisedException>(() => crm.Deleted.GetAll(new PageRequest(), null));
         }
     }
 }
