@@ -198,6 +198,7 @@ namespace Dorlavex.CRM.Contexts
         /// <param name="propertyMappings">The property mappings to update.</param>
         public void Update(MappedItem model, IEnumerable<PropertyMapping> propertyMappings)
         {
+            CRM.AuthoriseAdministrator();
             Validate(model, propertyMappings);
 
             var entity = GetEntityByID(model.ID);
