@@ -171,17 +171,10 @@ namespace Dorlavex.Exports.Workbooks
 				AddHeadingToNameColumn(row, levelsCount);
 				return;
 			}
-			if (row.HeaderRowType != HeaderRowType.TotalGroup)
+			// Rows keep their name; a group total with an empty name uses the row key.
+			if (row.HeaderRowType == HeaderRowType.TotalGroup && row.Values[nameKey] == "")
 			{
-				// Rows that are not group totals keep their name. Group
-				// totals keep their name, or use the row key if the name is empty.
-			}
-			else
-			{
-				if (row.Values[nameKey] == "")
-				{
-					row.Values[nameKey] = row.Key;
-				}
+				row.Values[nameKey] = row.Key;
 			}
 		}
 
