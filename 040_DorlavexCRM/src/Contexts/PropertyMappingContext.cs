@@ -104,6 +104,7 @@ namespace Dorlavex.CRM.Contexts
             foreach (var group in propertyMappings.GroupBy(p => p.MappedItemID))
             {
                 var duplicateTargetPropertyGroups = group
+                    .Where(i => !string.IsNullOrEmpty(i.TargetProperty))
                     .GroupBy(i => i.TargetProperty)
                     .Where(g => g.Count() > 1);
 
