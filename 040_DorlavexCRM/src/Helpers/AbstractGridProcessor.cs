@@ -272,6 +272,7 @@ FROM {MainTableName} {MainTableAlias}
             }
 
             if (filter.Type == "Equals") return $"{column} = {ParameterQuery(filter.Value1)}";
+            if (filter.Type == "NotEquals") return $"{column} <> {ParameterQuery(filter.Value1)}";
             if (filter.Type == "GreaterThan") return $"{column} > {ParameterQuery(filter.Value1)}";
             if (filter.Type == "GreaterThanOrEqualTo") return $"{column} >= {ParameterQuery(filter.Value1)}";
             if (filter.Type == "LessThan") return $"{column} < {ParameterQuery(filter.Value1)}";
