@@ -414,7 +414,7 @@ namespace Dorlavex.CRM.Helpers
             {
                 // Invalid scenario if filter type is Equals and newValue is empty
                 // Empty string placed inside a collection is OK as the removal of placeholders above is sufficient
-                return filter.Type == "Equals" && string.IsNullOrWhiteSpace(substitutedValue);
+                return string.Equals(filter.Type, "Equals", StringComparison.InvariantCultureIgnoreCase) && string.IsNullOrWhiteSpace(substitutedValue);
             }
 
             bool TryGetPlaceholdersReplacement(object value, out string replacement)
