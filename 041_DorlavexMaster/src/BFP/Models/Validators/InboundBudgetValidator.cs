@@ -57,7 +57,7 @@ namespace Dorlavex.Master.BFP.Models.Validators
 
             // Null entries are skipped here because the per-item required rules already report
             // them; any name used by both a dimension and a measure fails.
-            RuleFor(budget => budget).Must(budget => budget.Dimensions
+            RuleFor(budget => budget).Must(budget => budget.Dimensions == null || budget.Measures == null || budget.Dimensions
                 .Where(d => d != null)
                 .Select(d => d.Name).Intersect(budget.Measures
                     .Where(m => m != null)
@@ -73,7 +73,7 @@ namespace Dorlavex.Master.BFP.Models.Validators
             // Compares the distinct name count with the non-null count; e.g. names A, B, A give 2
             // against 3 and fail.
             RuleFor(budget => budget).Must(budget =>
-                budget.Dimensions
+                budget.Dimensions == null || budget.Dimensions
                     .Where(d => d != null)
                     .Select(d => d.Name).Distinct().Count() == budget.Dimensions.Where(d => d != null).Count())
                 .WithMessage("DIMENSION_NAMES_MUST_BE_UNIQUE");
@@ -87,7 +87,7 @@ namespace Dorlavex.Master.BFP.Models.Validators
             // Same uniqueness check as for dimensions; null entries are left to the per-item
             // required rule.
             RuleFor(budget => budget).Must(budget =>
-                budget.Measures
+                budget.Measures == null || budget.Measures
                     .Where(m => m != null)
                     .Select(m => m.Name).Distinct().Count() == budget.Measures.Where(m => m != null).Count())
                 .WithMessage("MEASURE_NAMES_MUST_BE_UNIQUE");
