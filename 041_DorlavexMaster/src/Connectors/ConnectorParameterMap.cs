@@ -138,9 +138,9 @@ namespace Dorlavex.Master.Connectors
 
         public static void UpdateDTO(this ConnectorParameter parameter, ConnectorId connectorId, int sequence, EFConnectorParameter dto)
         {
-            // A secret with a null value leaves the stored value untouched, so a blanked secret
-            // coming back does not wipe it. An empty string is not null and still overwrites it.
-            var shouldUpdateValue = parameter.Type != ConnectorParameterType.Secret || parameter.Value != null;
+            // A secret with a null or empty value leaves a stored value untouched, so a blanked
+            // secret coming back does not wipe it; a new record takes the value as given.
+            var shouldUpdateValue = parameter.Type != ConnectorParameterType.Secret || !string.IsNullOrEmpty(parameter.Value) || dto.ID == 0;
 
             dto.ConnectorID = connectorId.Value;
             dto.Sequence = sequence;
