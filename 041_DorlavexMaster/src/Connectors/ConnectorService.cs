@@ -76,7 +76,8 @@ namespace Dorlavex.Master.Connectors
 			{
 				forConfiguration.Bind(c => _repository.GetForEditing(c.ID))
 					.Tap(c => c.Parameters = ConnectorParameterMap.ToModel(bundle.DefaultParameters).Value)
-					.Bind(c => _repository.Save(c));
+					.Bind(c => _repository.Save(c))
+					.TapError(error => { throw new BadRequestException(error); });
 			}
 
 			return result;
