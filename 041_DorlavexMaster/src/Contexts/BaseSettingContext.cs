@@ -32,9 +32,17 @@ namespace Dorlavex.Master.Contexts
 
         public string GetDatabaseSettingValueOrDefault(string name, int databaseID)
         {
-            // Returns the stored Value as is, without decrypting, even when the row is flagged
-            // encrypted. SingleOrDefault throws if two rows differ only by name casing.
-            return MasterEntities.EFSettings.SingleOrDefault(s => s.Name.ToLower() == name.ToLower() && s.DatabaseID == databaseID && s.UserID == null)?.Value;
+            // Returns the stored Value, decrypted when the row is flagged encrypted.
+            // SingleOrDefault throws if two rows differ only by name casing.
+            var setting = MasterEntities.EFSettings.SingleOrDefault(s => s.Name.ToLower() == name.ToLower() && s.DatabaseID == databaseID && s.UserID == null);
+            if (setting == null)
+            {
+                return null;
+            }
+
+            return setting.IsEncrypted
+                        ? RijndaelDecryptionCache.Instance().GetOrDecryptSetting(setting.Name, setting.Value, setting.Salt)
+                        : setting.Value;
         }
 
         public T GetDatabaseSettingValueOrDefault<T>(string name, int databaseID)
@@ -167,7 +175,15 @@ namespace Dorlavex.Master.Contexts
         #region Setting value methods
         public string FindUserValue(string name, int userID)
         {
-            return MasterEntities.EFSettings.SingleOrDefault(s => s.UserID == userID && s.DatabaseID == null && s.Name.ToLower() == name.ToLower())?.Value;
+            var setting = MasterEntities.EFSettings.SingleOrDefault(s => s.UserID == userID && s.DatabaseID == null && s.Name.ToLower() == name.ToLower());
+            if (setting == null)
+            {
+                return null;
+            }
+
+            return setting.IsEncrypted
+                        ? RijndaelDecryptionCache.Instance().GetOrDecryptSetting(setting.Name, setting.Value, setting.Salt)
+                        : setting.Value;
         }
 
         public int? FindUserIDBySettingValue(string name, string settingValue)
