@@ -240,7 +240,7 @@ namespace Dorlavex.Master.Contexts
             {
                 // Matches name or description case-insensitively as a substring.
                 dbQuery = dbQuery.Where(e => e.Name.ToLower().Contains(search.ToLower())
-                || e.Description.ToLower().Contains(search.ToLower()));
+                || (e.Description != null && e.Description.ToLower().Contains(search.ToLower())));
             }
             if (!string.IsNullOrWhiteSpace(type))
             {
