@@ -21,7 +21,7 @@ namespace Dorlavex.Master.Contexts.CustomPeriodTypes
         public int? Handle(GetCustomPeriodIDInDatabaseQuery query)
         {
             // return null when the custom period doesn't exist in the database
-            if (!query.Periods.Any(p => p.id == query.CustomPeriodType || p.name == query.CustomPeriodName))
+            if (!query.Periods.Any(p => IsCustomPeriodType.CheckPeriodType(p.id) && (p.id == query.CustomPeriodType || p.name == query.CustomPeriodName)))
                 return null;
 
             // Returns the index of the CustomPeriod that has the given type ID or the given name

@@ -51,7 +51,7 @@ namespace Dorlavex.Master.Contexts.CustomPeriodTypes
                             Periods = project.Periods
                         });
 
-                    // Only a non-null index is recorded; -1 from the index search is still stored.
+                    // Only a non-null index is recorded.
                     if (customPeriodID != null)
                         result[database.ID] = customPeriodID.Value;
                 }
