@@ -10,7 +10,7 @@ using CustomView = Dorlavex.Master.Models.CustomView;
 namespace Dorlavex.Master.Contexts;
 
 /// <summary>
-/// Stores saved custom views. Names must be unique per owner, but that is enforced on Update only.
+/// Stores saved custom views. Names must be unique per owner, which is enforced on Create and Update.
 /// </summary>
 public class CustomViewContext : EntityContext<CustomView, Entities.CustomView>, ICustomViewContext
 {
@@ -23,11 +23,12 @@ public class CustomViewContext : EntityContext<CustomView, Entities.CustomView>,
     private IMasterEntities MasterEntities { get; }
 
     /// <summary>
-    /// Create calls no Validate, so a new view can share a name with another view of the same
+    /// Create calls Validate, so a new view cannot share a name with another view of the same
     /// owner.
     /// </summary>
     public void Create(CustomView model)
     {
+        Validate(model);
         var entity = new Entities.CustomView();
         MapModelToEntity(model, entity);
 
