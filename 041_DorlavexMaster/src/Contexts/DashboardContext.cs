@@ -162,7 +162,7 @@ namespace Dorlavex.Master.Contexts
                 return;
             }
 
-            if (AuthorisationRequestor.IsAuthorised("ExternalLinks") && model.OwnerID == AuthorisationRequestor.ID)
+            if (AuthorisationRequestor.IsAuthorised("ExternalLinks") && (currentModel != null ? currentModel.OwnerID : model.OwnerID) == AuthorisationRequestor.ID)
             {
                 //if you have the right to manage external links
                 //and you are the owner of the dashboard you can can also set external links
@@ -520,6 +520,7 @@ namespace Dorlavex.Master.Contexts
         public void Update(Dashboard model)
         {
             AuthoriseUpdate(model.ID);
+            AuthoriseSetOwner(model);
             AuthoriseSetExternalID(model);
 
             MasterDbContextTransactionManager.StartMasterDbContextTransaction();
@@ -571,6 +572,11 @@ namespace Dorlavex.Master.Contexts
 
             if (model.ExternalID != dashboard.ExternalID || model.ExternalIDExpiresOn != dashboard.ExternalIDExpiresOn)
             {
+                var validationModel = CreateModelFromEntity(dashboard);
+                validationModel.ExternalID = model.ExternalID;
+                validationModel.ExternalIDExpiresOn = model.ExternalIDExpiresOn;
+                Validate(validationModel);
+
                 var oldExternalID = dashboard.ExternalID;
                 var oldExternalIDExpiresOn = dashboard.ExternalIDExpiresOn;
 
