@@ -46,12 +46,12 @@ namespace Dorlavex.Master.Contexts.DatabaseAction
                 return false;
             }
 
-            if (sleepFrom.HasValue == false && sleepTo.HasValue == false)
+            if (sleepFrom.HasValue == false || sleepTo.HasValue == false)
             {
                 return true;
             }
 
-            // If only one bound is set, .Value throws InvalidOperationException.
+            // Both bounds are set at this point.
             if (IsOutsideSleepTime(currentTime, sleepFrom.Value, sleepTo.Value))
             {
                 return true;
