@@ -886,9 +886,8 @@ namespace Dorlavex.Master.Contexts
                 proj.Options.Add(syn.Key + "Synonym", syn.Value);
             }
 
-            // The new version takes the current highest number, or 1 when none exists, without
-            // incrementing it, so it uses the same number as the latest existing version.
-            var version = MasterEntities.EFVersions.Where(v => v.DatabaseID == id).Max(v => (int?)v.Number) ?? 1;
+            // The new version takes the current highest number plus one, or 1 when none exists.
+            var version = (MasterEntities.EFVersions.Where(v => v.DatabaseID == id).Max(v => (int?)v.Number) ?? 0) + 1;
 
             MasterEntities.EFVersions.Add(new EFVersion { DatabaseID = id, Number = version, Project = proj.ToString(), ModifiedOn = DateTime.UtcNow });
             MasterEntities.SaveChanges();
@@ -1216,7 +1215,7 @@ namespace Dorlavex.Master.Contexts
             {
                 User = userEntity,
                 Database = databaseEntity,
-                Sequence = userEntity.UserDatabases.Max(ub => ub.Sequence) + 1,
+                Sequence = (userEntity.UserDatabases.Max(ub => (int?)ub.Sequence) ?? 0) + 1,
                 DefaultPeriod = definedPeriodEntity,
                 ModifiedOn = asOfTimestamp.HasValue && asOfTimestamp.Value != default
                     ? asOfTimestamp.Value

@@ -203,7 +203,7 @@ namespace Dorlavex.Models.Master
                 User = user,
                 Database = this,
                 DefaultPeriod = definedPeriod,
-                Sequence = user.UserDatabases.Max(ub => ub.Sequence) + 1,
+                Sequence = (user.UserDatabases.Max(ub => ub.Sequence) ?? 0) + 1,
             };
 
             // Only adds to the context; the caller has to save the changes.

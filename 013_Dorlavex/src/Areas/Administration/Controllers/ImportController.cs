@@ -207,7 +207,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                                         UserID = user.ID,
                                         DatabaseID = db.Key,
                                         DefaultPeriodID = db.Value,
-                                        Sequence = user.UserDatabases.Max(ub => ub.Sequence) + 1,
+                                        Sequence = (user.UserDatabases.Max(ub => ub.Sequence) ?? 0) + 1,
                                         Split = ""
                                     };
                                     master.UserDatabases.Add(ud);
@@ -341,7 +341,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                                         UserID = user.ID,
                                         DatabaseID = db.Key,
                                         DefaultPeriodID = db.Value,
-                                        Sequence = user.UserDatabases.Max(ub => ub.Sequence) + 1,
+                                        Sequence = (user.UserDatabases.Max(ub => ub.Sequence) ?? 0) + 1,
                                         Split = ""
                                     };
                                     master.UserDatabases.Add(ud);
