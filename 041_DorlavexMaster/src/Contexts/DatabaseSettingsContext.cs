@@ -58,12 +58,12 @@ namespace Dorlavex.Master.Contexts
 
         /// <summary>
         /// Skips authorisation, so callers must have checked access already. SingleOrDefault throws
-        /// if more than one setting shares the database and name.
+        /// if more than one database-wide setting shares the database and name.
         /// </summary>
         public Models.Setting WithoutAuth_GetByDatabaseAndName(int databaseID, string settingName)
         {
             var setting = MasterEntities.EFSettings.SingleOrDefault(
-                s => s.DatabaseID == databaseID && s.Name == settingName);
+                s => s.UserID == null && s.DatabaseID == databaseID && s.Name == settingName);
             return setting == null ? null : CreateModelFromEntity(setting);
         }
 
