@@ -159,7 +159,7 @@ namespace Dorlavex.Master.Contexts
         private static int DorlavexBranchComparer(DorlavexConnectBranch a, DorlavexConnectBranch b)
         {
             if (a.Name == DEFAULT_BRANCH_NAME)
-                return -1;
+                return b.Name == DEFAULT_BRANCH_NAME ? 0 : -1;
             if (b.Name == DEFAULT_BRANCH_NAME)
                 return 1;
             return string.CompareOrdinal(a.Name, b.Name);
