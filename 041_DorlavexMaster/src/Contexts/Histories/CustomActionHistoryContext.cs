@@ -111,6 +111,8 @@ namespace Dorlavex.Master.Contexts.Histories
 
 		public void PatchCustomActionHistoryComment(int historyID, string comment)
 		{
+			AuthorisationRequestor.AuthoriseSuperuser();
+
 			var history = GetEntityByID(historyID);
 
 			history.Comment = comment;
