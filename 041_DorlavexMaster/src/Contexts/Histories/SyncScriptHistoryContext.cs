@@ -127,6 +127,7 @@ namespace Dorlavex.Master.Contexts.Histories
 
         public void PatchScriptHistoryComment(int historyID, string comment)
         {
+            AuthorisationRequestor.AuthoriseSuperuser();
             var syncScriptHistoryToUpdate = GetEntityByID(historyID);
             syncScriptHistoryToUpdate.Comment = comment;
             SyncEntities.SaveChanges();
