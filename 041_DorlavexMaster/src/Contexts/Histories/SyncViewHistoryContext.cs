@@ -128,6 +128,8 @@ namespace Dorlavex.Master.Contexts.Histories
 
         public void PatchViewHistoryComment(int historyID, string comment)
         {
+            Authorise();
+
             var syncViewHistoryToUpdate = GetEntityByID(historyID);
             syncViewHistoryToUpdate.Comment = comment;
             SyncEntities.SaveChanges();
