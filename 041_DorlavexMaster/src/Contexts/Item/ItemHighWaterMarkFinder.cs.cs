@@ -126,7 +126,9 @@ public class ItemHighWaterMarkFinder : IItemHighWaterMarkFinder
                 GetHighWaterMark(itemEntity.Source.Name, itemEntity.Name, itemEntity.HwmColumn, hwmFilters, false) :
                 GetHighWaterMark(itemEntity.Source.Name, itemEntity.Name, itemEntity.HwmColumn, false);
 
-        return QueryRowCountAtMaxHwm(itemEntity, hwmValue);
+        return hwmFilters != null ?
+            QueryRowCountAtMaxHwmFiltered(itemEntity, hwmValue, hwmFilters) :
+            QueryRowCountAtMaxHwm(itemEntity, hwmValue);
     }
 
     /// <summary>
@@ -186,6 +188,25 @@ public class ItemHighWaterMarkFinder : IItemHighWaterMarkFinder
         var queryString = "SELECT COUNT(*) FROM sync." + objectName + " WHERE " + hwmColumn + " = @HwmValue";
 
         return SyncSqlConnectionCache.WrappedSqlConnection.Integer(queryString, new SqlParameter("@HwmValue", hwmValue));
+    }
+
+    private int QueryRowCountAtMaxHwmFiltered(EFItem item, string hwmValue, List<HwmFilterDto> hwmFilters)
+    {
+        var objectName = item.ObjectName.QuoteIdentifier();
+        var hwmColumn = item.HwmColumn.QuoteIdentifier();
+        var queryString = "SELECT COUNT(*) FROM sync." + objectName + " WHERE " + hwmColumn + " = @HwmValue";
+        var sqlParameters = new List<SqlParameter> { new SqlParameter("@HwmValue", hwmValue) };
+
+        // Null filters are skipped, as in the high water mark query.
+        for (var i = 0; i < hwmFilters.Count; i++)
+        {
+            if (hwmFilters[i] == null)
+                continue;
+            queryString += " AND " + hwmFilters[i].SelectedHwmFilter.QuoteIdentifier() + " = @hwmFilter" + i;
+            sqlParameters.Add(new SqlParameter("@hwmFilter" + i, hwmFilters[i].HwmFilterValue));
+        }
+
+        return SyncSqlConnectionCache.WrappedSqlConnection.Integer(queryString, sqlParameters.ToArray());
     }
 
     private Column? GetHwmColumn(string sourceName, string itemName, string hwmColumnName)
