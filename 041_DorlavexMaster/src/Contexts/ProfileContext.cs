@@ -66,7 +66,8 @@ namespace Dorlavex.Master.Contexts
             }
 
             //the user link is optional
-            foreach (var user in entity.Users)
+            var users = entity.Users.ToList();
+            foreach (var user in users)
             {
                 // Detaching every user first means deleting a profile leaves its users without a
                 // profile instead of pointing at a removed row.
@@ -74,7 +75,20 @@ namespace Dorlavex.Master.Contexts
             }
 
             Master.MasterEntities.Profiles.Remove(entity);
-            Master.MasterEntities.SaveChanges();
+            try
+            {
+                Master.MasterEntities.SaveChanges();
+            }
+            catch
+            {
+                // Put the tracked profile and its users back so later saves on this context are not affected.
+                Master.MasterEntities.WrappedEntry(entity).Reload();
+                foreach (var user in users)
+                {
+                    Master.MasterEntities.WrappedEntry(user).Reload();
+                }
+                throw;
+            }
         }
 
         /// <summary>
