@@ -301,7 +301,7 @@ namespace Dorlavex.Master.Contexts
                             addOuts.Add(queryRow[column].ToString());
                             // An empty country cell does not count, so the default country is
                             // still appended.
-                            countryAdded |= column.ColumnName.ToLower() == "country" && queryRow[column].ToString().Length > 0;
+                            countryAdded |= (column.ColumnName.ToLower() == "country" || column.ColumnName.ToLower() == "pays") && queryRow[column].ToString().Length > 0;
                         }
                         else if (column.ColumnName.ToLower() == "latitude")
                         {
