@@ -60,10 +60,10 @@ namespace Dorlavex.Master.Contexts
                 switch (persistedQuery.View.Mode)
                 {
                     case "PeriodVariance":
-                        match = incomingQuery.View.Mode == "Variance";
+                        match = incomingQuery.View.Mode == "Variance" || incomingQuery.View.Mode == "PeriodVariance";
                         break;
                     case "PeriodStream":
-                        match = incomingQuery.View.Mode == "Stream";
+                        match = incomingQuery.View.Mode == "Stream" || incomingQuery.View.Mode == "PeriodStream";
                         break;
                     default:
                         match = incomingQuery.View.Mode == persistedQuery.View.Mode;
