@@ -160,6 +160,7 @@ internal class SessionContext : EntityContext<Session, Dorlavex.Master.Entities.
     {
         var session = CreateOrFetchExistingSession(sessionID, userID);
         session.SessionStart = DateTime.UtcNow;
+        session.SessionEnd = null;
         session.Application = SessionApplication;
         session.Principal = principal?.ToJsonString();
  
