@@ -145,7 +145,7 @@ public class SettingContext : EntityContext<Setting, EFSetting>, IInternalSettin
     {
         var userID = CurrentUserProvider.UserIdentifier.ID;
 
-        // The lookup goes through GetAll, which loads every setting before filtering in memory.
+        // The lookup goes through GetSettings, which loads every setting before filtering in memory.
         var setting = GetSettings().FirstOrDefault(setting => setting.ID == settingId);
 
         if (setting is null)
@@ -238,6 +238,7 @@ public class SettingContext : EntityContext<Setting, EFSetting>, IInternalSettin
     // Super user auth
     public IEnumerable<Setting> GetAll()
     {
+        SettingsAuthoriser.Authorise();
         var entities = MasterEntities.EFSettings;
         var models = CreateModelsFromEntities(entities);
 
@@ -349,7 +350,7 @@ public class SettingContext : EntityContext<Setting, EFSetting>, IInternalSettin
 
     public ICollection<Setting> GetSettings()
     {
-        var userSettings = GetAll().ToList();
+        var userSettings = CreateModelsFromEntities(MasterEntities.EFSettings).ToList();
         return userSettings;
     }
 
