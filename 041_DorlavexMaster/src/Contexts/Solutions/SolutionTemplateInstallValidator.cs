@@ -30,7 +30,7 @@ namespace Dorlavex.Master.Contexts.Solutions
             if (validationMessages.Any())
             {
                 throw new NotValidException(
-                    new Report("Solution", solutionToInstall.Name.ToString(), validationMessages));
+                    new Report("Solution", solutionToInstall.Name?.ToString(), validationMessages));
             }
         }
     }
