@@ -87,7 +87,8 @@ namespace Dorlavex.Master.Contexts.Subscription
                 timeToRun = timeOnDayNow.AddDays(diff);
             }
 
-            return TimeZoneInfo.ConvertTimeToUtc(timeToRun.Value, timezone);
+            // Without a zone, "now" above is UTC (GetDateTimeNowAtTimezone), so the run time is too.
+            return TimeZoneInfo.ConvertTimeToUtc(timeToRun.Value, timezone ?? TimeZoneInfo.Utc);
         }
     }
 }
