@@ -634,8 +634,9 @@ namespace Dorlavex.Master.Contexts
             try
             {
                 var entity = UnauthenticatedUserContext.GetUserByUsername(userName);
-                content = GetProfilePicture(entity.ID);
-                mimeType = "image/png";
+                content = LoadProfilePicture(entity.ID);
+                mimeType = content != null ? "image/png" : "image/svg+xml";
+                content = content ?? GenerateUserInitialsImage.AsSvg(entity.Name);
             }
             catch (NotFoundException)
             {
@@ -997,6 +998,7 @@ namespace Dorlavex.Master.Contexts
         {
             var user = new User();
             user.CopyProperties(sourceUserModel);
+            user.ID = 0;
 
             user.Username = cloneOptions.Username;
             user.Password = cloneOptions.Password;
@@ -1073,6 +1075,12 @@ namespace Dorlavex.Master.Contexts
 
             MasterEntities.EFUsers.Add(entity);
 
+            // The transaction opens after the entity is added but before the first SaveChanges.
+            // That save must run inside it, because it assigns entity.ID, and the clone steps
+            // below need that ID. If any clone step throws, the new user row and everything copied
+            // so far are not committed.
+            MasterDbContextTransactionManager.StartMasterDbContextTransaction();
+
             if (!entity.IsLDAPAuthenticated)
             {
                 if (!String.IsNullOrEmpty(clonedUserModel.Password))
@@ -1085,12 +1093,6 @@ namespace Dorlavex.Master.Contexts
                     ExpirePassword(entity);
                 }
             }
-
-            // The transaction opens after the entity is added but before the first SaveChanges.
-            // That save must run inside it, because it assigns entity.ID, and the clone steps
-            // below need that ID. If any clone step throws, the new user row and everything copied
-            // so far are not committed.
-            MasterDbContextTransactionManager.StartMasterDbContextTransaction();
 
             AuditLogger.LogUserCreated(entity);
 
