@@ -50,7 +50,7 @@ public class DependencyGraphMermaidRenderer : IDependencyGraphRenderer<string>
 
 		// finally, render all relations/edges.
 		foreach (var relation in graph.Edges)
-			b.AppendLine($"	node-{relation.Key} --> node-{relation.Value}");
+			b.AppendLine($"	{NodeId(relation.Key)} --> {NodeId(relation.Value)}");
 
 		return b.ToString();
 	}
@@ -60,7 +60,13 @@ public class DependencyGraphMermaidRenderer : IDependencyGraphRenderer<string>
 		var (left, right) = GetNodeShape(node.Value.NodeType);
 		// Nodes are keyed by the graph key, which is also what edges refer to, so both must use
 		// the same key.
-		return $"	node-{node.Key}{left}{EscapeName(GetNodeName(node.Value))}{right}";
+		return $"	{NodeId(node.Key)}{left}{EscapeName(GetNodeName(node.Value))}{right}";
+	}
+
+	private static string NodeId(int key)
+	{
+		// A negative key would put two dashes in a row, so its sign is written as a letter.
+		return key < 0 ? $"node-n{-(long)key}" : $"node-{key}";
 	}
 
 	private static string GetNodeName(Dependency node)
