@@ -269,7 +269,8 @@ namespace Dorlavex.Master.DataProvenance
 					continue;
 
 				// Views count as SyncView requests; the Undefined type is also routed here.
-				if (child.NodeType == DependencyNodeType.SyncItem || child.NodeType == DependencyNodeType.Undefined)
+				if (child.NodeType == DependencyNodeType.SyncItem || child.NodeType == DependencyNodeType.Undefined
+					|| item.IsView || item.IsSplitView)
 				{
 					context.Graph.Append(WhereIsSyncItemOrViewUsed(child.ID,
 						child.NodeType == DependencyNodeType.SyncItem
