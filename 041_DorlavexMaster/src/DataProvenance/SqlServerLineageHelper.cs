@@ -33,6 +33,18 @@ namespace Dorlavex.Master.DataProvenance
             {
                 try
                 {
+                    // Switches database only when the object names one that differs from the
+                    // connection's current database; an empty name queries the current one.
+                    if (!string.IsNullOrEmpty(sqlObject.Database) && sqlObject.Database != dbConn.DatabaseName)
+                        dbConn.ChangeDatabaseAndOpen(sqlObject.Database);
+                }
+                catch (SqlException e)
+                {
+                    return new SqlError(e.Number, e.Message);
+                }
+
+                try
+                {
                     // Captured before the query so each returned row can be tagged with the
                     // database it was found in; these rows carry no database column.
                     queryDatabaseName = dbConn.DatabaseName;
