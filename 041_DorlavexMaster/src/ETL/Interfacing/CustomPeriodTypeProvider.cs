@@ -27,6 +27,7 @@ internal class CustomPeriodTypeProvider : ICustomPeriodTypeProvider
         // enumerate against the context.
         return MasterEntities.CustomPeriodTypes
             .Include(nameof(CustomPeriodType.CustomPeriods))
+            .AsEnumerable()
             .Select(customPeriodType => new CustomPeriodType
             {
                 ID = customPeriodType.ID,
