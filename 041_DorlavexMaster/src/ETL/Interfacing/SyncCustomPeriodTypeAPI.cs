@@ -170,9 +170,22 @@ namespace Dorlavex.Master.ETL.Interfacing
 						}
 
 						// replace content
-						MasterEntities.CustomPeriods.RemoveRange(loadedCustomPeriods);
-						MasterEntities.CustomPeriods.AddRange(customPeriodsFromDataSource);
-						MasterEntities.SaveChanges();
+						try
+						{
+							MasterEntities.CustomPeriods.RemoveRange(loadedCustomPeriods);
+							MasterEntities.CustomPeriods.AddRange(customPeriodsFromDataSource);
+							MasterEntities.SaveChanges();
+						}
+						catch
+						{
+							// Return the shared context to its state before this type's changes.
+							MasterEntities.CustomPeriods.RemoveRange(customPeriodsFromDataSource);
+							foreach (var customPeriod in loadedCustomPeriods)
+							{
+								MasterEntities.CustomPeriods.Attach(customPeriod);
+							}
+							throw;
+						}
 
 						syncRef.Complete();
 					}
