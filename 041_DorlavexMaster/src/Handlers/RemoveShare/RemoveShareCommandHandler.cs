@@ -60,10 +60,10 @@ namespace Dorlavex.Master.Handlers.RemoveShare
 
 		private void RemoveDefaultViewSettingsThatReferenceFavourite(RemoveShareCommand command)
 		{
-			// Default-view settings are matched by name and the favourite ID as text, with no user
-			// filter.
+			// Default-view settings are matched by name and the favourite ID as text, for the current
+			// user only.
 			IQueryable<EFSetting> settingsQuery = from setting in DbSettings
-												  where setting.Name == "UserDefaultView" && setting.Value == command.FavouriteID.ToString()
+												  where setting.Name == "UserDefaultView" && setting.Value == command.FavouriteID.ToString() && setting.UserID == User.ID
 												  select setting;
 
 			DbSettings.RemoveRange(settingsQuery);
