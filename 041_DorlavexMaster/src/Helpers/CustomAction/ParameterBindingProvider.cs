@@ -142,10 +142,10 @@ namespace Dorlavex.Master.Helpers.CustomAction
 								case "@DatabaseID":
 									// A missing or non-numeric value binds null rather than
 									// failing.
-									value = int.TryParse(EffectiveValues[parameter.Name], out int databaseId) ? databaseId : default(int?);
+									value = int.TryParse(EffectiveValues.ValueOrDefault(parameter.Name), out int databaseId) ? databaseId : default(int?);
 									break;
 								case "@ProjectID":
-									value = int.TryParse(EffectiveValues[parameter.Name], out int projectId) ? projectId : default(int?);
+									value = int.TryParse(EffectiveValues.ValueOrDefault(parameter.Name), out int projectId) ? projectId : default(int?);
 									break;
 								default:
 									value = parameter.Value;
