@@ -247,6 +247,12 @@ namespace Dorlavex.Master.Helpers.CustomAction
             try
             {
                 var item = InterimItemRepository.GetBySourceNameAndItemName(sourceName, itemName);
+                var separateWrappedConnection = GetSeparateWrappedConnectionWithTransactionIfExists(item.ID);
+                if (separateWrappedConnection != null)
+                {
+                    CleanUpSeparateWrappedConnection(separateWrappedConnection);
+                    ItemIDToSeparateWrappedConnectionWithTransaction.Remove(item.ID);
+                }
                 Sync.MasterContext.InternalItems.Sync_Fail_CustomActions(item.ID, message);
             }
             catch (OpenSessionNotFoundException e)
