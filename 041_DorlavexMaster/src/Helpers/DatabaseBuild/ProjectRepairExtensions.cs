@@ -37,11 +37,15 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild
                 .UpdateFromSyncToProject((pi, si) => pi.sourceID = si.SourceID)
                 .Any();
 
-            // Detection compares tableName but the update writes name, so tableName itself is left
-            // unchanged.
+            // tableName is sourceName + "_" + name, as a sync item's ObjectName is its source's and
+            // its own name, so both are taken and a repaired item matches on the next run.
             var repairedProjectItemNames = itemPairWithoutIdMatch
                 .Where(match => match.ProjectDataItem.tableName != match.SyncItem.ObjectName)
-                .UpdateFromSyncToProject((pi, si) => pi.name = si.ItemName)
+                .UpdateFromSyncToProject((pi, si) =>
+                {
+                    pi.sourceName = si.SourceName;
+                    pi.name = si.ItemName;
+                })
                 .Any();
 
 
