@@ -126,6 +126,21 @@ namespace Dorlavex.Tests.Master.DatabaseBuild
         }
 
         [Fact]
+        public void Cash_flow_stream_takes_the_balance_sheet_items_when_there_is_no_profit_and_loss_stream()
+        {
+            var project = new Dorlavex.Master.Models.Project.Project();
+            var item = new Dorlavex.Master.Models.Project.DataItems();
+            project.Streams.AddAndGetNewStream("Balance Sheet", true).DataItems.Add(item);
+            var command = Create("Dorlavex.Master.Helpers.DatabaseBuild.Steps.FinancialStatements.AddCashFlowStreamCommand");
+            command.GetType().GetProperty("Project", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(command, project);
+            command.GetType().GetProperty("FinancialStatementsLicence", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(command, true);
+
+            Run(Create("Dorlavex.Master.Helpers.DatabaseBuild.Steps.FinancialStatements.AddCashFlowStream"), "Handle", command);
+
+            Assert.Equal(new[] { item }, project.Streams.Single(s => s.Title == "Cash Flow").DataItems);
+        }
+
+        [Fact]
         public void Stream_statistics_fail_for_a_stream_missing_from_the_database()
         {
             var sql = new FakeSqlConnection { Answer = (m, a) => m == "DataTable" ? new DataTable { Columns = { "MinDate", "MaxDate" } } : null };

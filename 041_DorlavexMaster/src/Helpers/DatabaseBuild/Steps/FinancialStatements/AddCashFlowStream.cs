@@ -46,9 +46,12 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Steps.FinancialStatements
                     {
                         newStream.DataItems.Add(dataItem);
                     }
-                    foreach (var dataItem in profitAndLossForReference.DataItems)
+                    if (profitAndLossForReference != null)
                     {
-                        newStream.DataItems.Add(dataItem);
+                        foreach (var dataItem in profitAndLossForReference.DataItems)
+                        {
+                            newStream.DataItems.Add(dataItem);
+                        }
                     }
                 }
             }
