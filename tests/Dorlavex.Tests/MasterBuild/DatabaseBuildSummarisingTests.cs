@@ -109,6 +109,17 @@ namespace Dorlavex.Tests.MasterBuild
         }
 
         [Fact]
+        public void Month_to_date_views_leave_out_QuantaB_when_the_views_do()
+        {
+            var executed = new List<string>();
+            new PeriodSummaryAllViewsCreator(SummaryType.Transaction, new MTDTimes(new DateTimeOffset(2024, 3, 15, 13, 0, 0, TimeSpan.Zero)), executed.Add,
+                "[Branch_3]", "sum([Scalar_1]) as [Scalar_1]", false, "[Scalar_1]").Create(new SummaryPeriodType(-2, "Month", 0));
+
+            Assert.Contains(executed, sql => sql.StartsWith("create view [Summary_Month_ALL_MTD]"));
+            Assert.All(executed, sql => Assert.DoesNotContain("QuantaB", sql));
+        }
+
+        [Fact]
         public void A_data_item_sub_select_is_a_derived_table_the_insert_reads_as_item()
         {
             var subSelect = new SubSelectStatement(new[] { "[Amount] as [Amount]", " " }, "[sync].[Sales_Orders]", Maybe<string>.From("[Date] between '2001-01-01' and '2090-09-18'"));

@@ -72,9 +72,9 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
                 }
                 else
                 {
-                    // The MTD branch of GetUnionQuantaB is always included here, whatever
-                    // IncludeQuantaBInViews says.
-                    sql = $"{selectAllPeriod} {GetUnionQuantaB(period, true)}";
+                    // The MTD branch of GetUnionQuantaB is included here only when
+                    // IncludeQuantaBInViews is set.
+                    sql = $"{selectAllPeriod} {(IncludeQuantaBInViews ? GetUnionQuantaB(period, true) : string.Empty)}";
                     // The Replace redirects the source table to its _ALL_MTD form. It rewrites
                     // every "_ALL" occurrence, including any inside column titles.
                     SqlExecutor?.Invoke("create view [Summary_" + period.NameOrID + "_ALL_MTD] as " + sql.Replace("_ALL", "_ALL_MTD"));
