@@ -433,10 +433,10 @@ namespace Dorlavex.Master.Helpers
             {
                 if (dimensionItem.DataItems != null)
                 {
-                    // Positions are renumbered from 1 only when every item in the dimension has
+                    // Positions are renumbered from 1 only when the dimension has items and all have
                     // position 0. A partly numbered dimension is left alone, and the method
                     // returns after the first dimension it fixes.
-                    if (dimensionItem.DataItems.All(d => d.position == 0))
+                    if (dimensionItem.DataItems.Any() && dimensionItem.DataItems.All(d => d.position == 0))
                     {
                         int position = 1;
                         foreach (var itemDimension in dimensionItem.DataItems)
