@@ -93,7 +93,7 @@ namespace Dorlavex.Master.Models
 		{
 			// The first call sets the value and later calls add to it. For example, 3s then 4s
 			// gives 7s.
-			_materialisationTime = _materialisationTime.HasValue ? _materialisationTime.Add(timeSpan) : timeSpan;
+			_materialisationTime = _materialisationTime.HasValue ? _materialisationTime.GetValueOrThrow().Add(timeSpan) : timeSpan;
 		}
 
 		public Maybe<TimeSpan> SummarisationTime => _summarisationTime.Bind(time => time.Span);
