@@ -13,12 +13,12 @@ namespace Dorlavex.Master.Models
     public static class DorlavexConnectRunStatusExtensions
     {
         /// <summary>
-        /// None, Queued and Started count as unfinished; every other status, including any added
+        /// Submitted, Queued and Started count as unfinished; every other status, including any added
         /// later, counts as completed.
         /// </summary>
         public static bool HasNotCompleted(this DorlavexConnectRunStatus self)
         {
-            return self == DorlavexConnectRunStatus.None
+            return self == DorlavexConnectRunStatus.Submitted
                 || self == DorlavexConnectRunStatus.Queued
                 || self == DorlavexConnectRunStatus.Started;
         }
