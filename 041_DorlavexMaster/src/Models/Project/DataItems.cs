@@ -98,7 +98,7 @@ namespace Dorlavex.Master.Models.Project
                             return bool.Parse(s); 
                     }),
                     "date" or "datetime" => s => DateTime.Parse(s, System.Globalization.CultureInfo.InvariantCulture),
-                    "number" => s => double.Parse(s),
+                    "number" => s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture),
                     _ => s => s
                 };
 
