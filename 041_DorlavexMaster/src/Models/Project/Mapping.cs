@@ -70,6 +70,8 @@ namespace Dorlavex.Master.Models.Project
 			var mapping = new Mapping
 			{
 				Column = Column,
+				DateFormatCode = DateFormatCode,
+				SourceDataType = SourceDataType,
 				IsTransformedColumn = IsTransformedColumn,
 				LinkID = property.ID,
 				Name = Name,
