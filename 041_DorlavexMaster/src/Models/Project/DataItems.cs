@@ -225,10 +225,12 @@ namespace Dorlavex.Master.Models.Project
 
         public List<Mapping> mappings { get; set; } = new List<Mapping>();
         [JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
         public List<Conversion> ConversionModels { get; internal set; } = new List<Conversion>();
 
         public List<TransformedColumn> transformedColumns { get; set; } = new List<TransformedColumn>();
         [JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
         public Maybe<OutOfRangeDateFieldFilter> OutOfRangeDateFieldFilter { get; internal set; } = Maybe.None; 
 
         /// <summary>

@@ -40,6 +40,7 @@ namespace Dorlavex.Master.Models.Project
         public List<Measure> Measures { get; set; }
 
         [JsonProperty("options")]
+        [XmlIgnore]
         public Dictionary<string, string> Options { get; set; }
 
         [JsonProperty("periods")]

@@ -41,6 +41,7 @@ namespace Dorlavex.Master.Models.Project
         public List<Mapping> Mappings { get; private set; } = new List<Mapping>();
 
         [JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
         public Property.ReferenceProperty BasedOnProperty { get; set; }
 
         [JsonIgnore]

@@ -12,6 +12,7 @@ public class TransformedColumn {
     /// Ignored in JSON because it is derived from title rather than stored.
     /// </summary>
     [Newtonsoft.Json.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
     public FluentSql.Expression.Identifier ColumnName { get; private set; } = default!;
 
     public List<CaseLine> caseLines { get; set; }
