@@ -99,7 +99,12 @@ internal class RealTimeStreamItemLoadStrategyBFStreamDecorator : AbstractRealTim
         EnumerableRowCollection<DataRow> deletions = dbConnection.DataTable($"select min([PeriodStartDate]) as periodstartdate, max([PeriodEndDate]) as periodenddate from {fullyQualifiedSource} as item where {SequencePredicate}").AsEnumerable();
 
         // Single() expects the one aggregate row; a null minimum or maximum (no matching rows)
-        // fails the cast to DateTime.
+        // means there is nothing to replace, so only the empty sequence range is loaded.
+        DataRow range = deletions.Single();
+        if (range["PeriodStartDate"] is DBNull || range["PeriodEndDate"] is DBNull) {
+            AdditionalWhereClause = new AndFilterClauses(SequencePredicate);
+            return;
+        }
         DateTime earliestPeriodStart = deletions.Select(deletion => (DateTime)deletion["PeriodStartDate"]).Single();
         DateTime latestPeriodEnded = deletions.Select(deletion => (DateTime)deletion["PeriodEndDate"]).Single();
 
