@@ -47,8 +47,9 @@ namespace Dorlavex.Master.Models.Solutions
                 newSyncItem.Source = source;
                 newSyncItem.Type = "View";
                 syncEntities.EFItems.Add(newSyncItem);
-                // A new item has no database ID until it is saved, so the view is built before
-                // SaveChanges.
+                // A new item has no database ID until it is saved, so it is saved before the view
+                // is built.
+                syncEntities.SaveChanges();
                 TryCreateSyncItemView(newSyncItem, syncItemDatabaseObjectRepository, databaseBuildFlagManager);
             }
             else
