@@ -62,11 +62,12 @@ namespace Dorlavex.Master.PostSyncActions
         #endregion
 
         /// <summary>
-        /// The action's own ID is excluded so it can keep its current template on update; actions
-        /// without a template never conflict.
+        /// A saved action's own ID is excluded so it can keep its current template on update; an
+        /// unsaved action (ID None) is checked against every action. Actions without a template
+        /// never conflict.
         /// </summary>
         public bool TemplateCanBeAdded(PostSyncActionId postSyncActionId, StagingItemTemplates.StagingItemTemplate template)
-            => _items.Where(item => item.ID != postSyncActionId)
+            => _items.Where(item => postSyncActionId == PostSyncActionId.None || item.ID != postSyncActionId)
                 .Select(a => a.StagingItemTemplate).Where(t => t.HasValue)
                 .All(t => !PostSyncActionMap.TargetsSameItemAndSource(t.Value, template));
     }

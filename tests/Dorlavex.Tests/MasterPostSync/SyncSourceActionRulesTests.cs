@@ -53,6 +53,15 @@ namespace Dorlavex.Tests.MasterPostSync
         }
 
         [Fact]
+        public void Two_unsaved_actions_cannot_load_into_the_same_staging_item()
+        {
+            var source = Build.Source(1, "Sales", SyncSourceType.Standard, Staging(0, "First", "Orders"));
+
+            Assert.Equal(new[] { "TargetSourceName", "TargetItemName" },
+                source.AddAction(Staging(0, "Second", "Orders")).Error.Messages.Select(m => m.Property));
+        }
+
+        [Fact]
         public void Removing_an_action_takes_it_out_of_the_source()
         {
             var action = Build.Action(1, "Tidy");
