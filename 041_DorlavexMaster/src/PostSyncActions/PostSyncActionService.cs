@@ -105,10 +105,14 @@ namespace Dorlavex.Master.PostSyncActions
                 }
 
                 result = parentSource.RemoveAction(((NamedModelCollection<PostSyncAction>)parentSource.Actions)[index]);
+                if (result.IsFailure)
+                {
+                    break;
+                }
             }
 
-            // Only the Result from the last RemoveAction call is carried into the update and save,
-            // so parentSource is the object that holds every removal.
+            // A failed removal stops the loop, so its failure is carried on and nothing is saved;
+            // otherwise the last Result holds parentSource with every removal.
             result = result.Bind(source => syncSources.UpdateSource(source))
                 .Bind(sources => _syncSourceRepository.Save(sources[parentSource.ID]));
 
