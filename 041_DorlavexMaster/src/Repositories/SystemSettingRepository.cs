@@ -509,7 +509,7 @@ namespace Dorlavex.Master.Repositories
         public string QuerySqlUser_Password
         {
             get { return BaseSettingContext.GetGlobalSettingValueOrDefault("QuerySqlUserPassword"); }
-            set { BaseSettingContext.SetGlobalValue("QuerySqlUserPassword", value); }
+            set { BaseSettingContext.SetGlobalValue("QuerySqlUserPassword", value, encrypted: true); }
         }
 
         public string QuerySqlUser_Username
