@@ -92,7 +92,7 @@ public static class SyncSourceMap
                             updatedSqlActionsTemp.Add(action);
                         }
 
-                        PostSyncActions.PostSyncActionMap.UpdateDTO(action, ssEntity, sequence, out deletedTemplate);
+                        results.Add(PostSyncActions.PostSyncActionMap.UpdateDTO(action, ssEntity, sequence, out deletedTemplate));
                     },
                     ex => $"Database error reading Post Sync Action with ID {action.ID} on Source with ID {sourceDto.ID}."));
             }
