@@ -143,7 +143,6 @@ namespace Dorlavex.Rebates.Contexts
         {
             var userDatabaseIds = GetUserDatabaseIds(userID);
             var query = Rebates.Entities.RBTSetups.Where(s => userDatabaseIds.Contains(s.DatabaseId.Value));
-            query = Query(out int totalRecords, query, request);
             switch (view)
             {
                 case ActiveView.Active:
@@ -158,6 +157,7 @@ namespace Dorlavex.Rebates.Contexts
                 query = query.Where(e => e.Name.ToLower().Contains(search.ToLower())
                     || e.Description.ToLower().Contains(search.ToLower()));
             }
+            query = Query(out int totalRecords, query, request);
             var response = new PageResponse<Models.Project>(
                 CreateModelsFromEntities(query).Select(AddRuleCountsToProject),
                 totalRecords);
@@ -178,13 +178,13 @@ namespace Dorlavex.Rebates.Contexts
 
         public void Update(Models.Project model, bool logChanges = true, bool setModified = true)
         {
-            CheckUserDatabaseAccess(model.DatabaseId);
+            var existingSetupEntity = GetEntityByID(model.ID);
+            CheckUserDatabaseAccess(existingSetupEntity.DatabaseId);
             if (setModified)
             {
                 SetModifiedDateAndUser(model);
             }
             Validate(model);
-            var existingSetupEntity = GetEntityByID(model.ID);
             if ((existingSetupEntity.Payable && !model.PayableEnabled)
                 || (existingSetupEntity.Receivable && !model.ReceivableEnabled))
             {
