@@ -633,13 +633,12 @@ namespace Dorlavex.Rebates.Contexts
                     CloneGroups(id, model.ID);
 
                     transaction.Commit();
-                    // A clone within the same project is mapped back from the source entity, which
-                    // overwrites the new ID, the unique name and the IsNew flag on the returned
-                    // model with the source's values. Cross-project clones keep the new values,
-                    // which CloneAllForProject relies on.
+                    // A clone within the same project is mapped back from the newly created
+                    // entity, so the returned model carries the clone's stored values. Cross-project
+                    // clones keep the new values, which CloneAllForProject relies on.
                     if (!clonedProjectID.HasValue)
                     {
-                        MapEntityToModel(entity, model);
+                        MapEntityToModel(GetEntityByID(model.ID), model);
                     }
 
                     return model;
