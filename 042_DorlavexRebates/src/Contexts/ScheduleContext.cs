@@ -35,9 +35,9 @@ namespace Dorlavex.Rebates.Contexts
 
             Rebates.Entities.RBTSchedules.Add(entity);
 
-            // entity.ID has no store value until SaveChanges runs, so this relies on Entity
-            // Framework fixing up the key when the insert completes.
-            project.ScheduleID = entity.ID;
+            // entity.ID has no store value until SaveChanges runs, so the project is linked through
+            // the navigation property and Entity Framework sets the key when the insert completes.
+            project.RBTSchedule = entity;
 
             Rebates.Entities.SaveChanges(true);
 
