@@ -89,7 +89,7 @@ namespace Dorlavex.Rebates.Contexts
             // After the check above, the second condition is always true here, so only the
             // attached count decides.
             if (CountOfAttachedRebates(id) > 0 && !IsCalendarAttachedToPostedTransactions(id)) {
-                var existingRebateIDs = Rebates.Entities.RBTBracketHeaders.Where(b => b.SeasonalCalendarID == id).Select(b => b.MasterDetailID).ToList();
+                var existingRebateIDs = Rebates.Entities.RBTBracketHeaders.Where(b => b.SeasonalCalendarID == id).Select(b => b.RBTMasterDetail.RBTMasterHeader.ID).Distinct().ToList();
                 foreach (var rebateID in existingRebateIDs)
                 {
                     //Find unposted calculation
