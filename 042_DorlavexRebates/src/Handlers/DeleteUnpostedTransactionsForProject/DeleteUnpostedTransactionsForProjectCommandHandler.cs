@@ -47,9 +47,9 @@ namespace Dorlavex.Rebates.Handlers.DeleteUnpostedTransactionsForProject
         /// </summary>
         private void RemoveCalculations()
         {
-            // The query is evaluated before the loop; the headers marked in the previous step
-            // count only if the query provider sees them as deleted at that point.
-            foreach (var calculation in DbCalculations.Where(calc => calc.DeletedDate == null && calc.RBTCalculationMasterHeaders.All(cmh => cmh.DeletedDate != null)))
+            // The header test runs in memory on the tracked entities, so the headers marked in
+            // the previous step count as deleted even though they are not yet saved.
+            foreach (var calculation in DbCalculations.Include(calc => calc.RBTCalculationMasterHeaders).Where(calc => calc.DeletedDate == null).ToList().Where(calc => calc.RBTCalculationMasterHeaders.All(cmh => cmh.DeletedDate != null)))
             {
                 calculation.DeletedDate = DateTime.UtcNow;
                 calculation.DeletedBy = User.Username;
