@@ -33,8 +33,8 @@ namespace Dorlavex.Rebates.Handlers
                     totalsByMonth[monthKey] += transaction.GetMeasure(query.BracketBasis);
                 });
 
-                // A null From becomes -1, so the first month qualifies as soon as its running sum
-                // is at least -1.
+                // A null From becomes -1, so the first month with a non-zero total qualifies as soon
+                // as its running sum is at least -1.
                 var firstMonthToHitTarget = FindFirstMonthToExceedTarget(totalsByMonth, query.Bracket.From ?? -1);
                 // in a bracket calc in fixed value mode, there is only ever a "first bracket", so the entire
                 // bracket is in one aggregate bracket result
@@ -88,7 +88,7 @@ namespace Dorlavex.Rebates.Handlers
             {
                 // add total to running sum
                 runningSum += totalsByMonth[monthKey];
-                if (runningSum >= target)
+                if (runningSum >= target && totalsByMonth[monthKey] != 0)
                 {
                     return monthKey;
                 }

@@ -98,6 +98,22 @@ namespace Dorlavex.Tests.Rebates
         }
 
         [Fact]
+        public void A_fixed_value_is_not_paid_in_a_month_whose_bracket_basis_nets_to_zero()
+        {
+            var result = new GetCalculationResultForFixedValueQueryHandler().Handle(new GetCalculationResultForFixedValueQuery
+            {
+                Bracket = new CalculationBracket { ID = 1, FixedAmount = 50 },
+                Periods = OnePeriod((5, 100), (6, -100)),
+                BracketBasis = "Value",
+                ValueMeasure = "Value",
+                QuantityMeasure = "Qty",
+                CalculationPrecision = 2,
+            }).Single().Value;
+
+            Assert.Equal(0m, result.BracketResults.Single().FixedAmount);
+        }
+
+        [Fact]
         public void A_retrospective_rebate_tops_up_the_lower_bracket_to_the_final_bracket_rate()
         {
             var result = Calculate(true, (5, 600), (10, 600));
