@@ -255,16 +255,16 @@ namespace Dorlavex.Rebates.Handlers
             partialPreviousPeriodTransactions
                 .IterateByMonthDescending(month =>
                 {
-                    // The lookup throws when a partial month has no parent entry in the grouped
-                    // months.
-                    lastBracketBeforeCurrent ??= bracketsByMonth[month.Key];
+                    // A partial month with no parent entry in the grouped months is treated as
+                    // graded at null.
+                    lastBracketBeforeCurrent ??= bracketsByMonth.ContainsKey(month.Key) ? bracketsByMonth[month.Key] : null;
 
                     if (lastBracketBeforeCurrent != finalBracket)
                     {
                         AddDifferenceToRetro(
                             month,
                             retro,
-                            lastBracketBeforeCurrent,
+                            lastBracketBeforeCurrent!,
                             finalBracket,
                             query);
                     }
