@@ -214,7 +214,7 @@ namespace Dorlavex.Rebates.Handlers
 			brackets.First(bracket => bracket.CoversCumulativeAmount(partialPreviousPeriodTotal ?? 0, false));
 
 		private static decimal? GetPartialPreviousPeriodTotal(GetCalculationResultsQuery query, CumulativePeriodTransactions partialPreviousPeriod) =>
-			partialPreviousPeriod?.GetCalculatedTotal(query.BracketBasis).Value;
+			partialPreviousPeriod?.GetCalculatedTotal(query.BracketBasis)?.Value;
 
 		private static decimal GetCurrentPeriodTotal(CumulativePeriodTransactions transactions, string bracketBasis) =>
 			transactions.GetCalculatedTotal(bracketBasis)?.Value ?? 0;

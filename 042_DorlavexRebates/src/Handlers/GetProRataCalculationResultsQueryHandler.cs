@@ -24,7 +24,7 @@ namespace Dorlavex.Rebates.Handlers
             // A parent's partial previous period takes precedence over this rule's own when
             // choosing the carried-in total.
             CumulativePeriodTransactions prevCumulativeTransactions = parentPrevPeriodTransactions ?? prevPeriodTransactions;
-            decimal cumulativeTotal = prevCumulativeTransactions?.GetCalculatedTotal(query.BracketBasis).Value ?? 0M;
+            decimal cumulativeTotal = prevCumulativeTransactions?.GetCalculatedTotal(query.BracketBasis)?.Value ?? 0M;
 
             var allPeriodTransactions = query.Periods.Where(period => !period.Key.IsPartialPreviousPeriod).ToList();
             var allParentPeriodTransactions = query.ParentPeriods?.Where(period => !period.Key.IsPartialPreviousPeriod).ToList();
@@ -66,11 +66,13 @@ namespace Dorlavex.Rebates.Handlers
                 // and old bracket amounts.
                 if (proRataPartialPreviousPeriodBracket != proRataCurrentPeriodBracket && prevPeriod != null)
                 {
+                    decimal prevPeriodCumulative = 0M;
+
                     foreach (var transaction in prevPeriodTransactions.TransactionDetails)
                     {
                         decimal transactionBasis = transaction.BracketBasis(query.BracketBasis);
 
-                        foreach (decimal splitRatio in YieldSplitRatios.CalculateYieldSplitRatios(cumulativeTotal, transactionBasis, retrospectiveThreshold))
+                        foreach (decimal splitRatio in YieldSplitRatios.CalculateYieldSplitRatios(prevPeriodCumulative, transactionBasis, retrospectiveThreshold))
                         {
                             CalculationResultTransaction splitResultTransaction = transaction.CreateResultTransaction(proRataPartialPreviousPeriodBracket, splitRatio, query.CalculationMethod,
                                                                                                                         query.ValueMeasure, query.QuantityMeasure, query.Scalars, query.CalculationPrecision);
@@ -94,6 +96,8 @@ namespace Dorlavex.Rebates.Handlers
                             proRataBracketResult.PercentageAmount += proRataTransaction.PercentageRebateAmount ?? 0M;
                             proRataBracketResult.TransactionDetails.Add(proRataTransaction);
                         }
+
+                        prevPeriodCumulative += transactionBasis;
                     }
                 }
 

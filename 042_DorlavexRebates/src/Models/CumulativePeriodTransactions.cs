@@ -32,7 +32,7 @@ namespace Dorlavex.Rebates.Models
             CalculatedTotal = ct;
         }
 
-        internal CalculatedTotal GetCalculatedTotal(string measure)
+        internal CalculatedTotal? GetCalculatedTotal(string measure)
         {
             // This is the second case - where the queries are expeded to be run one after another
             // Note since this is in the C# Application (not SQL Code)
@@ -44,12 +44,17 @@ namespace Dorlavex.Rebates.Models
                 return CalculatedTotal;
             }
 
-            // Otherwise the total is summed from the rows, so TransactionDetails must have been
-            // set by this point.
+            // Otherwise the total is summed from the rows. A period without rows, such as the
+            // placeholder partial period that aligns a parent with its child, has no total.
+            if (TransactionDetails is null)
+            {
+                return null;
+            }
+
             return new CalculatedTotal
             {
                 Measure = measure,
-                Value = TransactionDetails!.Sum(t => t.BracketBasis(measure)),
+                Value = TransactionDetails.Sum(t => t.BracketBasis(measure)),
             };
         }
     }

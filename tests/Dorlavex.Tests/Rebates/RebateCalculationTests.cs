@@ -45,7 +45,10 @@ namespace Dorlavex.Tests.Rebates
         }
 
         // Transactions reach a period as the query's result table does (Date, Value, Qty columns).
-        private static Dictionary<CumulativePeriod, CumulativePeriodTransactions> OnePeriod(params (int day, decimal value)[] rows)
+        private static Dictionary<CumulativePeriod, CumulativePeriodTransactions> OnePeriod(params (int day, decimal value)[] rows) =>
+            new Dictionary<CumulativePeriod, CumulativePeriodTransactions> { [new CumulativePeriod()] = Rows(rows) };
+
+        private static CumulativePeriodTransactions Rows(params (int day, decimal value)[] rows)
         {
             var table = new DataTable();
             table.Columns.Add("Date", typeof(DateTime));
@@ -58,7 +61,18 @@ namespace Dorlavex.Tests.Rebates
             var transactions = new CumulativePeriodTransactions();
             typeof(CumulativePeriodTransactions).GetMethod("AddCalculatedTotalAndTransactions", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(transactions, new object[] { null, table });
-            return new Dictionary<CumulativePeriod, CumulativePeriodTransactions> { [new CumulativePeriod()] = transactions };
+            return transactions;
+        }
+
+        // A period of 2026 whose dates and partial flag are set as the calculation sets them.
+        private static CumulativePeriod Period(int month, bool partial = false)
+        {
+            var period = new CumulativePeriod();
+            void Set(string name, object value) => typeof(CumulativePeriod).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(period, value);
+            Set("Start", new DateTime(2026, month, 1));
+            Set("End", new DateTime(2026, month, 28));
+            Set("IsPartialPreviousPeriod", partial);
+            return period;
         }
 
         private static CalculationPeriodResult Calculate(bool retrospective, params (int day, decimal value)[] rows) =>
@@ -188,6 +202,26 @@ namespace Dorlavex.Tests.Rebates
             Assert.Contains(brackets, b => b.IsGenerated && b.From == 900 && b.To == null);
             Assert.Single(brackets, b => b.CoversCumulativeAmount(500));
             Assert.Single(brackets, b => b.CoversCumulativeAmount(500, negative: true));
+        }
+
+        [Fact]
+        public void A_pro_rata_child_is_calculated_when_only_its_parent_lacks_the_partial_previous_period()
+        {
+            // The parent's partial previous period is the empty placeholder that aligns it with the child's.
+            var result = new GetProRataCalculationResultsQueryHandler().Handle(new GetProRataCalculationResultsQuery
+            {
+                Periods = new Dictionary<CumulativePeriod, CumulativePeriodTransactions> { [Period(1, partial: true)] = Rows((5, 300)), [Period(2)] = Rows((5, 600)) },
+                ParentPeriods = new Dictionary<CumulativePeriod, CumulativePeriodTransactions> { [Period(1, partial: true)] = new CumulativePeriodTransactions(), [Period(2)] = Rows((5, 900)) },
+                BracketBasis = "Value",
+                ValueMeasure = "Value",
+                QuantityMeasure = "Qty",
+                CalculationMethod = BracketCalculationMethod.Percentage,
+                Brackets = new[] { new CalculationBracket { ID = 1, From = 0, To = 1000, Percentage = 2 }, new CalculationBracket { ID = 2, From = 1000, Percentage = 5 } },
+                Scalars = new HashSet<string> { "Value", "Qty" },
+                CalculationPrecision = 2,
+            });
+
+            Assert.Equal(2, result.Single().Value.FinalBracket.ID);
         }
     }
 }
