@@ -35,8 +35,8 @@ namespace Dorlavex.Rebates.Helpers
       {
          // Starts one year before the anchor month/day in date's year so the loop always begins at
          // or before date. Example: date 2021-05-10, anchor 01-01, 3 months gives 2020-01-01, then
-         // steps to 2021-04-01. A 29 Feb anchor throws in a non-leap year.
-         var periodBegin = new DateTime(date.Year, periodStart.Month, periodStart.Day).AddYears(-1);
+         // steps to 2021-04-01. A 29 Feb anchor falls on 28 Feb in a non-leap year.
+         var periodBegin = periodStart.Date.AddYears(date.Year - 1 - periodStart.Year);
          var periodBeginOfNextPeriod = periodBegin.AddMonths(numberOfMonthsInPeriod);
          // Advances whole periods while the next one has begun, so the result is the latest period
          // start on or before date.

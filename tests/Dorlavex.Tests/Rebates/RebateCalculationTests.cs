@@ -6,6 +6,7 @@ using System.Reflection;
 using Dorlavex.Rebates;
 using Dorlavex.Rebates.Domain.Entities;
 using Dorlavex.Rebates.Handlers;
+using Dorlavex.Rebates.Helpers;
 using Dorlavex.Rebates.Entities;
 using Dorlavex.Rebates.Models;
 using Xunit;
@@ -141,6 +142,12 @@ namespace Dorlavex.Tests.Rebates
         public void Growth_brackets_without_a_previous_period_total_are_refused()
         {
             Assert.Throws<ArgumentException>(() => Header(BracketCalculationType.RelativeOffset).GetBracketCoveringCumulativeAmount(null, 10));
+        }
+
+        [Fact]
+        public void A_period_anchored_on_29_February_starts_on_28_February_in_a_non_leap_year()
+        {
+            Assert.Equal(new DateTime(2023, 2, 28), DateFunctions.GetStartOfPeriod(new DateTime(2023, 5, 10), new DateTime(2020, 2, 29), 12));
         }
 
         [Theory]
