@@ -130,9 +130,8 @@ namespace Dorlavex.Rebates.Helpers
 
             if (periods == null)
             {
-              // A null period list ends the whole rule loop, not just this rule. Later rules are
-              // skipped, and the status still ends up as Success unless an earlier rule failed.
-              break;
+              // A null period list skips this rule only, and the remaining rules still run.
+              continue;
             }
 
             var partialPeriod = new List<CumulativePeriod>
@@ -160,15 +159,24 @@ namespace Dorlavex.Rebates.Helpers
                 AppVersion = calc.AppVersion
               };
 
-              // ProRata is switched off on the shared bracket header for the near-miss pass only.
-              // If the pass throws, the catch below does not restore it, so the flag stays false
-              // on the tracked entity until something resets it.
+              // ProRata is switched off on the shared bracket header for the near-miss pass only,
+              // and is restored afterwards even if the pass throws.
               var originalBracketHeaderProRata = bracketHeader.ProRata;
               bracketHeader.ProRata = false;
-              var nearMissFirstPeriodCalc = Calculate(masterHeader, parentMasterHeader, partialPeriod, parentPartialPeriod, masterSetup, bracketHeader,
-                toDateCalculation, startDate,
-                partialPeriod.Last().End, //Change the calculation period to Partial + First Period
-                databaseID, metaData, cancellationTokenSource, null, true);
+              IList<CalculationMasterHeader> nearMissFirstPeriodCalc;
+              try
+              {
+                nearMissFirstPeriodCalc = Calculate(masterHeader, parentMasterHeader, partialPeriod, parentPartialPeriod, masterSetup, bracketHeader,
+                  toDateCalculation, startDate,
+                  partialPeriod.Last().End, //Change the calculation period to Partial + First Period
+                  databaseID, metaData, cancellationTokenSource, null, true);
+              }
+              finally
+              {
+                // This must happen before the full calculation so that the main pass sees the rule's
+                // configured pro rata setting.
+                bracketHeader.ProRata = originalBracketHeaderProRata; //set the original back for the full period
+              }
 
 
               if (nearMissFirstPeriodCalc.Any())
@@ -178,10 +186,6 @@ namespace Dorlavex.Rebates.Helpers
                     current,
                     result) => current + result.TotalAmount);
               }
-
-              // This must happen before the full calculation so that the main pass sees the rule's
-              // configured pro rata setting.
-              bracketHeader.ProRata = originalBracketHeaderProRata; //set the original back for the full period
             }
 
             Calculate(masterHeader, parentMasterHeader, periods, parentPeriods, masterSetup, bracketHeader, calc,
