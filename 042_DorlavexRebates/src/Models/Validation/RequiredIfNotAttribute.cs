@@ -40,10 +40,10 @@ namespace Dorlavex.Rebates.Models.Validation
         {
             // Read by reflection on each validation; an unknown property name throws.
             var comparedValue = validationContext.ObjectType.GetProperty(PropertyName).GetValue(validationContext.ObjectInstance);
-            // Equals is called on the compared value, so a null value throws instead of making the
-            // field required. With no listed values, Any is false and the field is always
+            // A null compared value matches only a listed null; otherwise the
+            // field is required. With no listed values, Any is false and the field is always
             // required.
-            if (this.ApplicablePropertyValues.Any(x => comparedValue.Equals(x)))
+            if (this.ApplicablePropertyValues.Any(x => object.Equals(comparedValue, x)))
             {
                 return ValidationResult.Success;
             }
