@@ -325,7 +325,7 @@ WriteLiteral(" type=\"text\"");
 
 WriteLiteral(" style=\"border: solid\"");
 
-WriteLiteral("/>\r\n    </div>\r\n</div>");
+WriteLiteral("/>\r\n            </div>\r\n        </div>\r\n    </div>\r\n</div>");
 
 WriteLiteral("    \r\n");
 
