@@ -104,8 +104,8 @@ WriteLiteral(">\r\n(function (requestObject) {\r\n\r\n    requestObject.prototyp
 WriteLiteral("\"]\');\r\n\r\n        if (tokenElement === null || tokenElement.value.length === " +
 "0) {\r\n            return;\r\n        }\r\n\r\n        const tokenValue = tokenEleme" +
 "nt.value;\r\n\r\n        const requestedUrl = arguments[1];\r\n        const isAbsolut" +
-"e = requestedUrl.match(/^https?:\\/\\//i);\r\n\r\n        if (isAbsolute) {\r\n       " +
-"     const parsedUrl = new URL(requestedUrl);\r\n\r\n            if (parsedUrl.host" +
+"e = requestedUrl.match(/^(https?:)?\\/\\//i);\r\n\r\n        if (isAbsolute) {\r\n       " +
+"     const parsedUrl = new URL(requestedUrl, location.href);\r\n\r\n            if (parsedUrl.host" +
 "name !== location.hostname) {\r\n                return;\r\n            }\r\n        " +
 "}\r\n\r\n        this.setRequestHeader(\'");
 
