@@ -65,7 +65,7 @@ WriteLiteral("\r\n");
     if (appContext.IsOnCloud && !string.IsNullOrWhiteSpace(appContext.HeapAnalyticsId) && !HeapUtils.IsAnonymousUser(appContext.Master.User) && HeapUtils.IsMonitoredUrl(appContext.ApplicationUrl))
     {
         var heapIdentifier = HeapUtils.GetHeapIdentifier(appContext.Master.User, appContext.Organisation);
-        var heapProperties = JsonConvert.SerializeObject(HeapUtils.GetHeapProperties(appContext, appContext.Master.User, appContext.Organisation, appContext.Master.AuthorisationRequestor));
+        var heapProperties = JsonConvert.SerializeObject(HeapUtils.GetHeapProperties(appContext, appContext.Master.User, appContext.Organisation, appContext.Master.AuthorisationRequestor), new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeHtml });
 
 
             
