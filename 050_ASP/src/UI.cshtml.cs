@@ -385,7 +385,9 @@ namespace ASP
                                 WriteAttributeValue(writer, "value", parameter.Value);
                                 WriteLiteralTo(writer, " ");
                                 WriteTo(writer, required);
-                                WriteLiteralTo(writer, "></textarea>\r\n                        </div>\r\n");
+                                WriteLiteralTo(writer, ">");
+                                WriteTo(writer, parameter.Value);
+                                WriteLiteralTo(writer, "</textarea>\r\n                        </div>\r\n");
                                 break;
                             case "Date":
                                 WriteLiteralTo(writer, "                        <div class=\"form-group\">\r\n                            <input type=\"text\" class=\"form-control date-input\"");
@@ -404,6 +406,8 @@ namespace ASP
                                 // change with the server culture.
                                 if (!parameter.IsRequired)
                                 {
+                                    DateTime storedValue;
+                                    var hasStoredValue = DateTime.TryParse(parameter.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out storedValue);
                                     WriteLiteralTo(writer, "                            <div class=\"form-group\">\r\n                                <input type=\"text\" class=\"form-control date-input half\"");
                                     // The one logical parameter is posted as two fields, with the
                                     // suffixes _Date and _Time. Whatever reads the form has to
@@ -411,14 +415,14 @@ namespace ASP
                                     WriteAttributeValue(writer, "name", parameter.Name + "_Date");
                                     WriteAttributeValue(writer, "placeholder", LanguageResources.Language.Date);
                                     WriteLiteralTo(writer, " data-date-format=\"yyyy-mm-dd\"");
-                                    WriteAttributeValue(writer, "value", parameter.Value);
+                                    WriteAttributeValue(writer, "value", hasStoredValue ? storedValue.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) : parameter.Value);
                                     WriteLiteralTo(writer, " ");
                                     WriteTo(writer, required);
                                     WriteLiteralTo(writer, " />\r\n                            </div>\r\n");
                                     WriteLiteralTo(writer, "                            <div class=\"form-group\">\r\n                                <input type=\"time\" class=\"form-control half\"");
                                     WriteAttributeValue(writer, "name", parameter.Name + "_Time");
                                     WriteLiteralTo(writer, " placeholder=\"hh:mm\"");
-                                    WriteAttributeValue(writer, "value", parameter.Value);
+                                    WriteAttributeValue(writer, "value", hasStoredValue ? storedValue.ToString("HH:mm:ss", CultureInfo.InvariantCulture) : parameter.Value);
                                     WriteLiteralTo(writer, " ");
                                     WriteTo(writer, required);
                                     WriteLiteralTo(writer, ">\r\n                            </div>\r\n");
