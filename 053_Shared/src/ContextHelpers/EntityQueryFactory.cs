@@ -109,7 +109,7 @@ namespace Shared.ContextHelpers
                 return Expression.Call(sourceToLowerCallExpression, containsMi, targetExpression);
             }
             Expression sourceExpression = Expression.PropertyOrField(sourceParameterExpression, sourcePropertyName);
-            Expression prospectiveExpression = targetExpression;
+            Expression prospectiveExpression = targetExpression.Type == sourceExpression.Type ? (Expression)targetExpression : Expression.Convert(targetExpression, sourceExpression.Type);
 
             return Expression.Equal(sourceExpression, prospectiveExpression);
         }
