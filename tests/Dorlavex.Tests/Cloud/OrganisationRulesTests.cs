@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using System.Reflection;
 using Dorlavex.Cloud.Entities;
@@ -52,6 +53,25 @@ namespace Dorlavex.Tests.Cloud
             Assert.True(Validator(hubSpotEnabled: false).Validate(organisation).IsValid);
             var result = Validator(hubSpotEnabled: true).Validate(organisation);
             Assert.Contains(result.Errors, e => e.PropertyName == nameof(Organisation.HubSpotID));
+        }
+
+        // The stored organisations as a DbSet over a list, read in memory.
+        private sealed class StoredOrganisations : DbSet<Dorlavex.Cloud.Entities.Organisation>, IEnumerable<Dorlavex.Cloud.Entities.Organisation>
+        {
+            public List<Dorlavex.Cloud.Entities.Organisation> Rows { get; } = new List<Dorlavex.Cloud.Entities.Organisation>();
+            IEnumerator<Dorlavex.Cloud.Entities.Organisation> IEnumerable<Dorlavex.Cloud.Entities.Organisation>.GetEnumerator() => Rows.GetEnumerator();
+        }
+
+        [Fact]
+        public void An_organisation_keeps_its_own_name_and_subdomain_but_may_not_take_another_ones()
+        {
+            var stored = new StoredOrganisations();
+            stored.Rows.Add(new Dorlavex.Cloud.Entities.Organisation { ID = 1, Name = "Acme", Subdomain = "acme" });
+            stored.Rows.Add(new Dorlavex.Cloud.Entities.Organisation { ID = 2, Name = "Other", Subdomain = "other" });
+            var validator = Create<IValidator<Organisation>>("Dorlavex.Cloud.Models.Organisations.UniqueOrganisationValidator", stored);
+
+            Assert.True(validator.Validate(new Organisation { ID = 1, Name = "Acme", Subdomain = "acme" }).IsValid);
+            Assert.Equal(new[] { nameof(Organisation.Name) }, validator.Validate(new Organisation { ID = 1, Name = "Other", Subdomain = "acme" }).Errors.Select(e => e.PropertyName));
         }
 
         private sealed class Membership : ICloudUserMembership, ICloudUserProfileAndGroupsCache

@@ -14,10 +14,10 @@ namespace Shared.Extensions.Validation
         {
             return builder.Must((o, value, context) =>
                 {
-                    // Stored records equal to the validated object are skipped. The rule passes
+                    // The stored record with the validated object's ID is skipped. The rule passes
                     // only when no remaining record's value equals the given one. On failure the
                     // message key is "NOT_UNIQUE".
-                    var query = currentList.Where(i => !Equals(i, o));
+                    var query = currentList.AsEnumerable().Where(i => i.ID != o.ID);
                     var valueFunc = valueGetter.Compile();
                     return query.All(i => !Equals(valueFunc(i), value));
                 })
