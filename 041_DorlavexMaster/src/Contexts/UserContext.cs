@@ -804,8 +804,8 @@ namespace Dorlavex.Master.Contexts
 
             var entity = GetEntityByID(model.ID);
             var originalUserProfile = entity.Profile;
-            var originalEmaiL = entity.Email;
-            var elationEmailAddress = model.Email;
+            var originalEmail = entity.Email;
+            var newEmailAddress = model.Email;
             entity.ModifiedOn = DateTime.UtcNow;
 
             // The global ID is copied from the entity so that mapping cannot overwrite it with the
@@ -828,7 +828,7 @@ namespace Dorlavex.Master.Contexts
             var userLanguage = GetLanguageSetting(entity);
             // The email change is detected using the address captured before mapping. Reading it
             // from the entity at this point would already return the new value.
-            HandleUserEmailChange(model, originalEmaiL, elationEmailAddress, userLanguage?.Value);
+            HandleUserEmailChange(model, originalEmail, newEmailAddress, userLanguage?.Value);
 
             MasterEntities.SaveChanges();
         }
@@ -838,7 +838,7 @@ namespace Dorlavex.Master.Contexts
             UserAuthoriser.AuthoriseCanAdministerUserOrIsCurrentUser(userID);
 
             var entity = FindEntityByID(userID.Value);
-            var originalEf = entity.Email;
+            var originalEmail = entity.Email;
 
             PrepareModel((IUserCommunication) settings);
 
@@ -868,7 +868,7 @@ namespace Dorlavex.Master.Contexts
 
             MasterLogger.LogUsers(model, OrganisationProvider.Organisation.ID, Master.Profiles.FindEntityById(model?.ProfileID)?.Name);
 
-            HandleUserEmailChange(model, originalEf, model.Email, settings.Language);
+            HandleUserEmailChange(model, originalEmail, model.Email, settings.Language);
 
             MasterEntities.SaveChanges();
         }
