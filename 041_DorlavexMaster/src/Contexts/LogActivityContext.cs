@@ -9,7 +9,7 @@ using Dorlavex.Branding;
 using Dorlavex.Identity;
 using Dorlavex.InternalAnalytics.Logs;
 using Dorlavex.Master.Loggers;
-using engma = Dorlavex.Master.Entities;
+using Entities = Dorlavex.Master.Entities;
 using Newtonsoft.Json;
 using Dorlavex.Master.Models;
 using Dorlavex.SharedModels;
@@ -23,7 +23,7 @@ namespace Dorlavex.Master.Contexts
     /// <summary>
     /// LogActivity context.
     /// </summary>
-    public class LogActivityContext : MasterEntityContext<LogActivity, engma.LogActivity>
+    public class LogActivityContext : MasterEntityContext<LogActivity, Entities.LogActivity>
     {
         private IOrganisationProvider OrganisationProvider { get; }
         private IApplicationErrorLogger ApplicationErrorLogger { get; }
@@ -50,7 +50,7 @@ namespace Dorlavex.Master.Contexts
         {
             Validate(model);
 
-            var entity = new engma.LogActivity();
+            var entity = new Entities.LogActivity();
 
             MapModelToEntity(model, entity);
 
@@ -137,7 +137,7 @@ namespace Dorlavex.Master.Contexts
 
                 if (existing == null)
                 {
-                    Master.MasterEntities.LogActivities.Add(new engma.LogActivity { Date = date, User = logWithUser ? Master.UserEntity : null, DashboardID = dashboardID, Count = 1 });
+                    Master.MasterEntities.LogActivities.Add(new Entities.LogActivity { Date = date, User = logWithUser ? Master.UserEntity : null, DashboardID = dashboardID, Count = 1 });
                 }
                 else
                 {
@@ -198,7 +198,7 @@ namespace Dorlavex.Master.Contexts
                     
                     if (existing == null)
                     {
-                        Master.MasterEntities.LogActivities.Add(new engma.LogActivity { Date = date, UserID = Master.User.ID, DatabaseID = databaseID, Count = 1 });
+                        Master.MasterEntities.LogActivities.Add(new Entities.LogActivity { Date = date, UserID = Master.User.ID, DatabaseID = databaseID, Count = 1 });
                     }
                     else
                     {
@@ -263,7 +263,7 @@ namespace Dorlavex.Master.Contexts
                 {
                     // A new row starts with one map view and this request's geocode count. Count
                     // is left unset, so a later database log sees null and sets it to 1.
-                    var entity = new engma.LogActivity { DatabaseID = databaseID, Date = date, GeocodeCount = geocodeRequestCount, MapCount = 1, UserID = userID };
+                    var entity = new Entities.LogActivity { DatabaseID = databaseID, Date = date, GeocodeCount = geocodeRequestCount, MapCount = 1, UserID = userID };
                     Master.MasterEntities.LogActivities.Add(entity);
                 }
                 else
