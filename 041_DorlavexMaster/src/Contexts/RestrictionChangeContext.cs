@@ -145,7 +145,7 @@ namespace Dorlavex.Master.Contexts
                     }
                 }
 
-                void UpdatexRestriction(ItemVisibilityChange itemChange, RestrictionXml xml)
+                void UpdateVisibility(ItemVisibilityChange itemChange, RestrictionXml xml)
                 {
                     itemChange.Match(
                         dimension =>
@@ -241,7 +241,7 @@ namespace Dorlavex.Master.Contexts
                         // dropped and the column is not rewritten.
                         if (restrictionXml != null)
                         {
-                            update.ItemVisibilityChanges.ForEach(vis => UpdatexRestriction(vis, restrictionXml));
+                            update.ItemVisibilityChanges.ForEach(vis => UpdateVisibility(vis, restrictionXml));
                             update.DimensionFilterChanges.ForEach(filter => UpdateFilter(filter, restrictionXml));
 
                             UpdateUserDatabaseRestrictionXmlColumn(restrictionXml);
