@@ -1522,9 +1522,9 @@ namespace Dorlavex.Master.Contexts
 
             // This cast assumes the storage factory returns file-system storage; any other storage
             // type throws InvalidCastException here.
-            var socketItemStorage = (FSItemSessionPartStorage)Master.ItemStorageFactory.CreateSessionPartStorage(itemSource);
+            var fileSystemItemStorage = (FSItemSessionPartStorage)Master.ItemStorageFactory.CreateSessionPartStorage(itemSource);
 
-            var directory = socketItemStorage.GetCurrentDirectoryPath(itemSource.Source.Name);
+            var directory = fileSystemItemStorage.GetCurrentDirectoryPath(itemSource.Source.Name);
 
             // Part files are named item name, dot, index, ".psv", so item "Orders" part 3 is
             // "Orders.3.psv".
