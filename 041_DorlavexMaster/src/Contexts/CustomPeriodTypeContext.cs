@@ -42,9 +42,7 @@ public class CustomPeriodTypeContext : EntityContext<CustomPeriodType, Entities.
     {
         // ToArray loads every row before mapping, so models are built in memory rather than inside
         // the query.
-        var entities = MasterEntities.CustomPeriodTypes.ToArray().Select(CreateModelFromEntity);
-
-        return entities;
+        return MasterEntities.CustomPeriodTypes.ToArray().Select(CreateModelFromEntity);
     }
 
     public CustomPeriodType GetByID(int id)
