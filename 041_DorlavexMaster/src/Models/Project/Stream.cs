@@ -214,7 +214,7 @@ namespace Dorlavex.Master.Models.Project
                     insertValues.Add($"convert(datetime, {(canUseItemPrefix ? "item." : "")}{specifiedDate}, {dateFormat})");
                 }
 
-                // Static date check prior to period checks to avoid period check conversion errors (BLENT-21387)
+                // Static date check prior to period checks to avoid period check conversion errors
                 var checkDateQuery = $"select top 1 1 from {sourceTable} as a";
                 // The conversion test runs only when the source has at least one row. An empty
                 // source skips it and loads nothing.
