@@ -192,7 +192,7 @@ namespace Dorlavex.Master.Models.Project
                 var canUseItemPrefix = true;
                 string specifiedDate = "";
 
-                int? dateFormat = 103;
+                int? dateFormat = Conversion.DEFAULT_DATE_FORMAT_CODE;
                 //setup date of build
                 if (customDateFormatCodeTruthyExpression.Count() == 0)
                 {
