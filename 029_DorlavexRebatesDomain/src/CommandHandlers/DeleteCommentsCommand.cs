@@ -17,7 +17,7 @@ public class DeleteCommentsCommand(IList<int> commentIds)
 public sealed record DeleteCommentsResult(bool Success, IList<IList<Error>> Errors);
 
 #if DELETE_COMMENTS_SINGLE_CALL
-// Older version of DeleteComments, left out of the build: DeleteComments.2.cs holds the version
+// Older version of DeleteComments, left out of the build: DeleteComments.cs holds the version
 // that checks each comment exists and belongs to the current user, and the comment repository
 // offers no DeleteMultiAsync for this one.
 /// <summary>
