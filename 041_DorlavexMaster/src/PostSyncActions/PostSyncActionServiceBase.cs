@@ -16,7 +16,7 @@ namespace Dorlavex.Master.PostSyncActions
     public abstract partial class PostSyncActionServiceBase
     {
         // The fields, the constructor, GuardAuthorisation, GuardIds, GetSyncSources, GetParentSource and
-        // GetExistingAction stand in PostSyncActionServiceBase.2.cs, whose versions the services call.
+        // GetExistingAction stand in PostSyncActionServiceBase.CreateAndUpdate.cs, whose versions the services call.
 
         protected void GuardValidation(MessageCollection validationResult)
         {
