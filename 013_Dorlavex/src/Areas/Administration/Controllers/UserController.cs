@@ -440,8 +440,8 @@ namespace Dorlavex.Areas.Administration.Controllers
                     }
                     Presentations.TransferModifiedBy(userID, UserId.From(master.User.ID));
 
-                    var daveyashboards = user.Dashboards.ToArray();
-                    foreach (var dashboard in daveyashboards)
+                    var ownedDashboards = user.Dashboards.ToArray();
+                    foreach (var dashboard in ownedDashboards)
                     {
                         // Same rule as favourites: private dashboards are deleted, and shared ones
                         // are kept and reassigned to the caller as modifier.
