@@ -208,11 +208,11 @@ namespace Dorlavex.Models
                 {
                     var favourite = master.Favourites.Find(queryXml.Fave.ID);
 
-                    var logGecent = favourite.GetLogRecentEntry(master.User);
+                    var logRecent = favourite.GetLogRecentEntry(master.User);
 
-                    if (logGecent != null)
+                    if (logRecent != null)
                     {
-                        LastOpened = logGecent.LastOpened;
+                        LastOpened = logRecent.LastOpened;
                     }
 
                     // Favourites that belong to a solution cannot be saved over from this screen.
