@@ -1,6 +1,6 @@
 using AutoMapper;
 using Dorlavex.Identity;
-using MellaLin = Dorlavex.Models.WebApi;
+using WebApiModels = Dorlavex.Models.WebApi;
 using MasterModels = Dorlavex.Master.Entities;
 using Shared.Extensions;
 using System.Collections.Generic;
@@ -14,9 +14,9 @@ namespace Dorlavex.Models.Mappers
 	/// </summary>
 	public static class DefinedPeriodMapper
 	{
-		public static MellaLin.DefinedPeriod MasterToWebApi(MasterModels.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
+		public static WebApiModels.DefinedPeriod MasterToWebApi(MasterModels.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
 		{
-            var output = new MellaLin.DefinedPeriod();
+            var output = new WebApiModels.DefinedPeriod();
 
             // Map static parts.
             output.CopyProperties(definedPeriod);
@@ -27,14 +27,14 @@ namespace Dorlavex.Models.Mappers
             return output;
         }
 
-		public static IEnumerable<MellaLin.DefinedPeriod> MasterToWebApiMany(IEnumerable<MasterModels.DefinedPeriod> definedPeriods, IGlobalIdentifierLookup globalIdentifierLookup)
+		public static IEnumerable<WebApiModels.DefinedPeriod> MasterToWebApiMany(IEnumerable<MasterModels.DefinedPeriod> definedPeriods, IGlobalIdentifierLookup globalIdentifierLookup)
 		{
             // The source is materialised once with ToList, but the Select stays lazy, so each
             // enumeration of the result maps every period again.
             return definedPeriods.ToList().Select(dp => MasterToWebApi(dp, globalIdentifierLookup));
         }
 
-		public static MasterModels.DefinedPeriod WebApiToMaster(MellaLin.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
+		public static MasterModels.DefinedPeriod WebApiToMaster(WebApiModels.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
 		{
             var output = new MasterModels.DefinedPeriod();
             // Map static parts.
@@ -46,7 +46,7 @@ namespace Dorlavex.Models.Mappers
             return output;
 		}
 
-		public static Dorlavex.Master.Models.DefinedPeriod WebApiToModel(MellaLin.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
+		public static Dorlavex.Master.Models.DefinedPeriod WebApiToModel(WebApiModels.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
 		{
             var output = new Dorlavex.Master.Models.DefinedPeriod();
             // Map static parts.
@@ -61,9 +61,9 @@ namespace Dorlavex.Models.Mappers
             return output;
         }
 
-        public static MellaLin.DefinedPeriod ModelToWebApi(Dorlavex.Master.Models.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
+        public static WebApiModels.DefinedPeriod ModelToWebApi(Dorlavex.Master.Models.DefinedPeriod definedPeriod, IGlobalIdentifierLookup globalIdentifierLookup)
         {
-            var output = new MellaLin.DefinedPeriod();
+            var output = new WebApiModels.DefinedPeriod();
 
             // Map static parts.
             output.CopyProperties(definedPeriod);
@@ -77,7 +77,7 @@ namespace Dorlavex.Models.Mappers
             return output;
         }
 
-        public static IEnumerable<MellaLin.DefinedPeriod> ModelToWebApiMany(IEnumerable<Dorlavex.Master.Models.DefinedPeriod> definedPeriods, IGlobalIdentifierLookup globalIdentifierLookup)
+        public static IEnumerable<WebApiModels.DefinedPeriod> ModelToWebApiMany(IEnumerable<Dorlavex.Master.Models.DefinedPeriod> definedPeriods, IGlobalIdentifierLookup globalIdentifierLookup)
         {
             return definedPeriods.ToList().Select(dp => ModelToWebApi(dp, globalIdentifierLookup));
         }
