@@ -6,7 +6,6 @@ using System.Security.Principal;
 using System.Web;
 using System.Web.Helpers;
 using System.Web.Mvc;
-using SM = System.Web.HttpRequestBase;
 
 namespace Dorlavex.Security.AntiForgery
 {
@@ -62,7 +61,7 @@ namespace Dorlavex.Security.AntiForgery
             }
         }
 
-        private bool IsRequestUsingValidBasicAuth(SM httpRequest, IMasterContext masterContext)
+        private bool IsRequestUsingValidBasicAuth(HttpRequestBase httpRequest, IMasterContext masterContext)
         {
             if (!httpRequest.TryGetBasicAuthentication(out var basicAuthentication))
             {
@@ -72,12 +71,12 @@ namespace Dorlavex.Security.AntiForgery
             return masterContext.IsValidCredentials(basicAuthentication.Item1, basicAuthentication.Item2);
         }
 
-        private string GetRequestTokenFromHeaders(SM httpRequest)
+        private string GetRequestTokenFromHeaders(HttpRequestBase httpRequest)
         {
             return httpRequest.Headers[RequestVerificationHeaderName];
         }
 
-        private string GetCookieToken(SM httpRequest)
+        private string GetCookieToken(HttpRequestBase httpRequest)
         {
             return httpRequest.Cookies[AntiForgeryConfig.CookieName]?.Value;
         }
