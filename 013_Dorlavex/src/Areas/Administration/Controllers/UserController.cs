@@ -34,7 +34,7 @@ using System.Web.Configuration;
 using System.Web.Mvc;
 using Favourite = Dorlavex.Models.Master.Favourite;
 using System.Web.Mvc.Filters;
-using HtmlEncode = System.Web.HttpUtility;
+using HttpUtility = System.Web.HttpUtility;
 using System.Data;
 using Dorlavex.Master.Contexts.Users;
 using Shared.ContextHelpers;
@@ -952,7 +952,7 @@ namespace Dorlavex.Areas.Administration.Controllers
                 {
                     res = (string)row["Name"] + " (" + LanguageResources.Unavailable + ")";
                 }
-                return HtmlEncode.HtmlEncode(res);
+                return HttpUtility.HtmlEncode(res);
             };
             table.Columns.Single(c => c.Name == "Sequence").IsVisible = false;
             table.Columns.Single(c => c.Name == "Is Available").IsVisible = false;
@@ -1271,13 +1271,13 @@ namespace Dorlavex.Areas.Administration.Controllers
                 // its frequency and type.
                 if (row["SubscriptionID"] == DBNull.Value)
                 {
-                    return $"<i class='ico-subscribe option' title='{LanguageResources.Subscribe}' data-name='{HtmlEncode.HtmlEncode(favourite.Name)}' data-user-id='{userID}' data-favourite-id='{favouriteID}' data-is-alert='{isAlert}' data-is-financial-mode-query='{isFinancialModeQuery}'></i>";
+                    return $"<i class='ico-subscribe option' title='{LanguageResources.Subscribe}' data-name='{HttpUtility.HtmlEncode(favourite.Name)}' data-user-id='{userID}' data-favourite-id='{favouriteID}' data-is-alert='{isAlert}' data-is-financial-mode-query='{isFinancialModeQuery}'></i>";
                 }
                 var subscription = master.Subscribes.Find(row["SubscriptionID"]);
                 var schedule = subscription.Schedule;
                 var frequencyText = SubscriptionFrequencyShortTextGenerator.Generate(subscription);
 
-                return $"<i class='ico-subscribe option subscribed' data-subscribe-id='{subscription.ID}' title='{LanguageResources.Subscribe}' data-name='{HtmlEncode.HtmlEncode(subscription.Favourite.Name)}' data-user-id='{userID}' data-favourite-id='{subscription.FavouriteID}' data-is-alert='{isAlert}' data-is-financial-mode-query='{isFinancialModeQuery}'></i> {frequencyText} ({subscription.Type})";
+                return $"<i class='ico-subscribe option subscribed' data-subscribe-id='{subscription.ID}' title='{LanguageResources.Subscribe}' data-name='{HttpUtility.HtmlEncode(subscription.Favourite.Name)}' data-user-id='{userID}' data-favourite-id='{subscription.FavouriteID}' data-is-alert='{isAlert}' data-is-financial-mode-query='{isFinancialModeQuery}'></i> {frequencyText} ({subscription.Type})";
             };
             table.Columns.Single(c => c.Name == "Name").Title = LanguageResources.Name;
             table.Columns.Single(c => c.Name == "Description").Title = LanguageResources.Description;
