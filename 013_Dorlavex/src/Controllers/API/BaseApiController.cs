@@ -65,8 +65,8 @@ namespace Dorlavex.Controllers.API
             // AppContext must be set first, because the serializer settings on the next line need
             // its GlobalIdentifierLookup.
             AppContext = AppContext.GetOrCreateFromCurrentHttpContext();
-            ((JsonMediaTypeFormatter)controllerContext.Configuration.Formatters.JsonFormatter).SerializerSettings = GlobalIdentifierConverter.AsSerializerSettings(AppContext.GlobalIdentifierLookup, StandardJsonSerializerSettings.Settings);
-            JsonSerializerSettings = ((JsonMediaTypeFormatter)controllerContext.Configuration.Formatters.JsonFormatter).SerializerSettings;
+            controllerContext.Configuration.Formatters.JsonFormatter.SerializerSettings = GlobalIdentifierConverter.AsSerializerSettings(AppContext.GlobalIdentifierLookup, StandardJsonSerializerSettings.Settings);
+            JsonSerializerSettings = controllerContext.Configuration.Formatters.JsonFormatter.SerializerSettings;
             base.Initialize(controllerContext);
         }
 

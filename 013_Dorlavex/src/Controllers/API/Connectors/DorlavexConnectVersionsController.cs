@@ -200,7 +200,7 @@ namespace Dorlavex.Controllers.API.Connectors
 
         protected override void Initialize(HttpControllerContext controllerContext)
         {
-            var jsonFormatter = (JsonMediaTypeFormatter)controllerContext.Configuration.Formatters.JsonFormatter;
+            var jsonFormatter = controllerContext.Configuration.Formatters.JsonFormatter;
             jsonFormatter.SerializerSettings = GlobalIdentifierConverter.AsSerializerSettings(GlobalIdentifierLookup, StandardJsonSerializerSettings.Settings);
 
             base.Initialize(controllerContext);
