@@ -816,7 +816,7 @@ namespace Dorlavex.Controllers.API
                 }
 
                 var oldEmail = user.Email;
-                var newEmail = (string) userModel.Email;
+                var newEmail = userModel.Email;
 
                 MapModelToUserEntity.Map(master, userModel, user, isNewUser, LicenceSettings.IsCRMEnabled);
 
