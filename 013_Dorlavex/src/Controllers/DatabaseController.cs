@@ -61,7 +61,7 @@ namespace Dorlavex.Controllers
 
                 return Json(new
                 {
-                    id = (int)database.ID,
+                    id = database.ID,
                     name = database.DisplayName,
                     period = userDatabase.DefaultPeriod.Name,
                     periods = database.DefinedPeriods
