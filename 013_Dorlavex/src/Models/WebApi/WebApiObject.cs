@@ -51,7 +51,7 @@ namespace Dorlavex.Models.WebApi
             var keyPropertyType = keyProperty.PropertyType;
             // Value types are compared with a boxed default, e.g. 0 for int; reference types with
             // null.
-            var defaultKeyValue = keyPropertyType.IsValueType ? Activator.CreateInstance(keyPropertyType) as object : null;
+            var defaultKeyValue = keyPropertyType.IsValueType ? Activator.CreateInstance(keyPropertyType) : null;
             var keyPropertyValue = keyProperty.GetValue(this);
 
             if ((keyPropertyType.IsValueType && !keyPropertyValue.Equals(defaultKeyValue)) || (!keyPropertyType.IsValueType && keyPropertyValue != defaultKeyValue))
@@ -65,7 +65,7 @@ namespace Dorlavex.Models.WebApi
 
             // Assumes the alternate name exists on this type; a missing property would throw here.
             var alternateKeyPropertyType = alternateKeyProperty.PropertyType;
-            var defaultAlternateKeyValue = alternateKeyPropertyType.IsValueType ? Activator.CreateInstance(alternateKeyPropertyType) as object : null;
+            var defaultAlternateKeyValue = alternateKeyPropertyType.IsValueType ? Activator.CreateInstance(alternateKeyPropertyType) : null;
             var alternateKeyPropertyValue = alternateKeyProperty.GetValue(this);
 
             if ((alternateKeyPropertyType.IsValueType && !alternateKeyPropertyValue.Equals(defaultAlternateKeyValue)) || (!alternateKeyPropertyType.IsValueType && alternateKeyPropertyValue != defaultAlternateKeyValue))
