@@ -67,7 +67,7 @@ namespace Shared.Web.Security
         {
             this.ServiceProvider.ConfigureOptionsForRequest();
 
-            ((IDictionary<string, object>) this.owinContext.Environment)[AuthServicesOptionsManager.ENVIRONMENT_CONFIG_ID_KEY] = ServiceProvider.OrganisationConfigurationIdentifier; // single-use: choose the connection to do authentication against!
+            this.owinContext.Environment[AuthServicesOptionsManager.ENVIRONMENT_CONFIG_ID_KEY] = ServiceProvider.OrganisationConfigurationIdentifier; // single-use: choose the connection to do authentication against!
 
             if (this.IdentityProvider.IsConfigured == false)
             {
@@ -79,7 +79,7 @@ namespace Shared.Web.Security
             var singleSignOnServiceURI = new Uri(this.IdentityProvider.SSOServiceUrl);
             var x509Cert = string.IsNullOrEmpty(this.IdentityProvider.X509Cert) ? null : new PEMEncodedX509Cert(this.IdentityProvider.X509Cert).X509Cert;
 
-            ((IDictionary<string, object>) this.owinContext.Environment)[
+            this.owinContext.Environment[
                 AuthServicesOptionsManager.ENVIRONMENT_IDP_KEY] = entityID; // environment input to sign in call
             AuthServicesOptionsManager.Instance.AddOrReplaceIdentityProvider(this.ServiceProvider.OrganisationConfigurationIdentifier, entityID, singleSignOnServiceURI, x509Cert);
         }
