@@ -716,7 +716,7 @@ namespace Dorlavex.Controllers
                         return printResult;
 
                     case "XLSX":
-                        if (queryResult.Main.Columns.Count > 16384)
+                        if (queryResult.Main.Columns.Count > Dorlavex.Constants.ExportConstants.MaxXlsxColumns)
                         {
                             throw new Exception(Language.YouCannotExportToXLSXWithMoreThan16384Columns);
                         }
