@@ -722,13 +722,13 @@ namespace Dorlavex.Controllers
                         }
                         // Create the Excel spreadsheet content
                         var excelResult = CreateWorkbookExporter(queryResult, queryXml, databaseID, database, cachedDatabaseMetadata, timeoutChecker, WorkbookExportFileType.XLSX).Run().GetOutput();
-                        var result2 = File(excelResult, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName + ".xlsx");
+                        var xlsxResult = File(excelResult, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName + ".xlsx");
 
                         metric
-                            .WithFile(result2.FileContents)
+                            .WithFile(xlsxResult.FileContents)
                             .SendSuccess(AppContext);
 
-                        return result2;
+                        return xlsxResult;
 
                     default:
                         throw new ArgumentException(Language.UnsupportedFileType, nameof(type));
