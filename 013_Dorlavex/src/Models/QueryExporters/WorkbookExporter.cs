@@ -688,8 +688,8 @@ namespace Dorlavex.Models.QueryExporters
 
         protected void SpirePDF()
         {
-            Spire.Pdf.FileFormat test = Spire.Pdf.FileFormat.PDF;
-            var test2 = test.ToString();
+            Spire.Pdf.FileFormat pdfFormat = Spire.Pdf.FileFormat.PDF;
+            var pdfFormatName = pdfFormat.ToString();
         }
 
         protected IList<TableResult.Column> VisibleColumnsExcludingMerged()
