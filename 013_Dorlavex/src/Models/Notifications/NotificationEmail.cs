@@ -30,8 +30,7 @@ namespace Dorlavex.Models.Notifications {
                 Language = Language.AsDictionary()
             };
 
-            var ret = Handlebars.Compile(Template)(model);
-            return ret;
+            return Handlebars.Compile(Template)(model);
         }
     }
 }
