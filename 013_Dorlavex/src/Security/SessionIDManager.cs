@@ -14,9 +14,7 @@ namespace Dorlavex.Security
     /// </summary>
     public override string CreateSessionID(HttpContext context)
     {
-      var guid = System.Guid.NewGuid().ToString();
-
-      return guid;
+      return System.Guid.NewGuid().ToString();
     }
 
     /// <summary>
