@@ -16,8 +16,7 @@ namespace Dorlavex.Models.Hangfire.Context
             var organisation = (Dorlavex.Identity.IOrganisation)null;
             var masterEntities = (Dorlavex.Master.Entities.IMasterEntities)null;
             var syncEntities = (Dorlavex.Sync.Entities.ISyncEntities)null;
-            var appContext = new AppContext(currentSession, connectionStringProvider, organisation, masterEntities, syncEntities);
-            return appContext;
+            return new AppContext(currentSession, connectionStringProvider, organisation, masterEntities, syncEntities);
         }
     }
 }
