@@ -631,7 +631,7 @@ namespace Dorlavex.Controllers
 
                     if (!geoCacheLimit.HasValue)
                     {
-                        geoCacheLimit = 100;
+                        geoCacheLimit = Dorlavex.Constants.Mapping.DEFAULT_PER_QUERY_GEOCODE_REQUEST_LIMIT;
                     }
 
                     geoResult = AppContext.Master.Query.Geocode(queryXml, database.ID, geoCacheLimit.Value, false, null, cachedDatabaseMetadata);

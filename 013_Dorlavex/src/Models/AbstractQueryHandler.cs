@@ -339,7 +339,7 @@ namespace Dorlavex.Models
                     : int.Parse(DorlavexMaster["geoCacheLimit"]);
 
                 if (!geoCacheLimit.HasValue)
-                    geoCacheLimit = 100;
+                    geoCacheLimit = Dorlavex.Constants.Mapping.DEFAULT_PER_QUERY_GEOCODE_REQUEST_LIMIT;
 
                 var geocodeResult =
                             AppContext.Master.Query.Geocode(
