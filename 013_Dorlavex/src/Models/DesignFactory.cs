@@ -50,7 +50,7 @@ namespace Dorlavex.Models
         private static void SetDefaultRollingHistory(Project project)
         {
             // Three months of rolling history.
-            project.RollingHistoryConfiguration.Duration = 3;
+            project.RollingHistoryConfiguration.Duration = Dorlavex.Constants.RollingHistory.DEFAULT_DURATION;
             project.RollingHistoryConfiguration.Type = RollingHistoryTypes.Month;
         }
 
