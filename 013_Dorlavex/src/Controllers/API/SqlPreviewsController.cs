@@ -28,7 +28,7 @@ namespace Dorlavex.Controllers.API
 		[PascalCasing]
 		[Route("api/sqlPreviews/{previewID}")]
 		[LegacyExceptionFilter]
-		public IHttpActionResult GetPreview(string previewID, int skip = 0, int take = 100)
+		public IHttpActionResult GetPreview(string previewID, int skip = 0, int take = Dorlavex.Constants.SqlPreviews.DEFAULT_PAGE_SIZE)
 		{
 			this.SetRequestConfigurationToIncludeErrorDetail();
 
@@ -65,7 +65,7 @@ namespace Dorlavex.Controllers.API
 				return new PostResponseModel
 				{
 					ID = preview.ViewName,
-					FirstPage = preview.GetPage(0, 100)
+					FirstPage = preview.GetPage(0, Dorlavex.Constants.SqlPreviews.DEFAULT_PAGE_SIZE)
 				};
 			}
 			catch (SqlPreviewSetupException ex)
