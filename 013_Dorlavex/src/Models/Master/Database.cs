@@ -380,7 +380,7 @@ namespace Dorlavex.Models.Master
                 case "Year":
                     // The negative TypeIDs stand for the built-in Year, Month and Day types.
                     // Positive IDs come from the custom types in the metadata.
-                    TypeID = -3;
+                    TypeID = (int)DefaultPeriodType.Year;
                     // DateTime.Parse uses the current culture, but the ISO form year-month-day
                     // parses the same way in common cultures.
                     currentStart = DateTime.Parse($"{current.StartYear}-01-01");
@@ -389,7 +389,7 @@ namespace Dorlavex.Models.Master
                     previousEnd = DateTime.Parse($"{variance.EndYear}-12-31");
                     break;
                 case "Month":
-                    TypeID = -2;
+                    TypeID = (int)DefaultPeriodType.Month;
                     // The end is the last day of the end month: 2020-02 gives the first of March
                     // 2020, minus one day, which is 29 February.
                     currentStart = DateTime.Parse($"{current.StartYear}-{current.StartMonth}-01");
@@ -402,7 +402,7 @@ namespace Dorlavex.Models.Master
                     previousEnd = previousTemp.AddDays(-1);
                     break;
                 case "Day":
-                    TypeID = -1;
+                    TypeID = (int)DefaultPeriodType.Day;
                     currentStart = DateTime.Parse($"{current.StartYear}-{current.StartMonth}-{current.StartDay}");
                     currentEnd = DateTime.Parse($"{current.EndYear}-{current.EndMonth}-{current.EndDay}");
                     previousStart = DateTime.Parse($"{variance.StartYear}-{variance.StartMonth}-{variance.StartDay}");
