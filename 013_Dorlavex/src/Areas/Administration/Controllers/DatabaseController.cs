@@ -882,15 +882,15 @@ namespace Dorlavex.Areas.Administration.Controllers
 
                 if (databaseMetadata.PeriodTypes.Any(p => p.Name == "Month"))
                 {
-                    definedPeriod.PeriodTypeID = -2;
+                    definedPeriod.PeriodTypeID = (int)Dorlavex.Query.DefaultPeriodType.Month;
                 }
                 else if (databaseMetadata.PeriodTypes.Any(p => p.Name == "Year"))
                 {
-                    definedPeriod.PeriodTypeID = -3;
+                    definedPeriod.PeriodTypeID = (int)Dorlavex.Query.DefaultPeriodType.Year;
                 }
                 else if (databaseMetadata.PeriodTypes.Any(p => p.Name == "Day"))
                 {
-                    definedPeriod.PeriodTypeID = -1;
+                    definedPeriod.PeriodTypeID = (int)Dorlavex.Query.DefaultPeriodType.Day;
                 }
                 else
                 {
