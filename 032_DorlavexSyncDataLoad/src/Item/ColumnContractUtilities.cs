@@ -24,7 +24,7 @@ public static class ColumnContractUtilities
             case "T":
             case "P":
             case "C":
-                return $"VARCHAR({8000})";
+                return $"VARCHAR({Dorlavex.Constants.Sync.Constants.MAX_TEXT_LENGTH})";
             case "X":
                 return SQL_TYPE_FOR_INVALID_CONTRACT_TYPE;
             case "F":
@@ -37,7 +37,7 @@ public static class ColumnContractUtilities
             case "NB":
                 return "BIGINT";
             case "U":
-                return $"NVARCHAR({4000})";
+                return $"NVARCHAR({Dorlavex.Constants.Sync.Constants.MAX_UNICODE_TEXT_LENGTH})";
             case "UI":
                 return "UNIQUEIDENTIFIER";
             default:
