@@ -108,7 +108,7 @@ public readonly partial struct RequeueReason
            _ => Validation.Ok,
        };
 
-    private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(127);
+    private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(EFItemProcessingTask.REQUEUE_REASON_MAX_LENGTH);
 }
 
 [ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
@@ -127,7 +127,7 @@ public readonly partial struct IssueDetail
     /// the empty check. RequeueReason uses 127, so the two limits are separate and not
     /// interchangeable.
     /// </summary>
-    private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(128);
+    private static string NormalizeInput(string input) => input.FriendlyTruncateIfOverLimit(EFUploadSessionIssue.DETAIL_MAX_LENGTH);
 }
 
 [ValueObject(typeof(string), conversions: Conversions.SystemTextJson | Conversions.TypeConverter)]
