@@ -35,9 +35,9 @@ namespace Dorlavex.Sync.Entities
         public DateTime? LastRequeueTime { get; set; }
 
         /// <summary>
-        /// Same limit as EFItemProcessingTask.REQUEUE_REASON_MAX_LENGTH, written here as a literal.
+        /// The same limit as EFItemProcessingTask's LastRequeueReason.
         /// </summary>
-        [StringLength(127)]
+        [StringLength(EFItemProcessingTask.REQUEUE_REASON_MAX_LENGTH)]
         public string LastRequeueReason { get; set; }
 
         public DateTime? LastHeartbeat { get; set; }
