@@ -24,7 +24,7 @@ namespace Dorlavex.Rebates.Data.Repositories
         {
             await _unitOfWork.InvokeInSessionAsync(() => _unitOfWork.ExecuteAsync(
                     @"DELETE FROM RBTMasterAttachment WHERE MasterHeaderID = @ruleId AND AttachmentType = @attachmentType",
-                    new { ruleId, attachmentType = 2 }
+                    new { ruleId, attachmentType = (int)AttachmentType.Attachment }
                 )
             );
         }
@@ -46,7 +46,7 @@ namespace Dorlavex.Rebates.Data.Repositories
                     INNER JOIN RBTMasterHeader mh ON mh.ID = a.MasterHeaderID
                     WHERE mh.ID = @ruleId
                     AND a.AttachmentType = @attachmentType",
-                    new { ruleId, attachmentType = 2 }
+                    new { ruleId, attachmentType = (int)AttachmentType.Attachment }
                 )
             );
         }
