@@ -3,6 +3,7 @@ using Dorlavex.Rebates.Data.EnumTypes;
 using Dorlavex.Rebates.Domain.Entities;
 using Dorlavex.Rebates.Domain.Entities.Audit;
 using Dorlavex.Rebates.Entities;
+using Dorlavex.Rebates.Models;
 using System;
 using System.Linq;
 
@@ -61,12 +62,12 @@ namespace Dorlavex.Rebates.Helpers
 				PaymentFrequency = rebate.PaymentFrequency == null ? null : Enum.GetName(typeof(RebatePaymentFrequencyType), rebate.PaymentFrequency),
 				PaymentDimension = rebate.RBTMasterDetail.BasedOn?.MappedToName,
 				PaymentEntity = rebate.RBTMasterDetail.BasedOnLinkField,
-				Attachments = rebate.RBTMasterAttachments.Where(ra => ra.AttachmentType == 2).OrderBy(ra => ra.AttachmentName).Select(ra => new AuditAttachment
+				Attachments = rebate.RBTMasterAttachments.Where(ra => ra.AttachmentType == RebateAttachmentType.Attachment).OrderBy(ra => ra.AttachmentName).Select(ra => new AuditAttachment
 				{
 					AttachmentFilename = ra.AttachmentName,
 					Note = ra.Note
 				}),
-				Comments = rebate.RBTMasterAttachments.Where(ra => ra.AttachmentType == 1).OrderBy(ra => ra.DateAdded).Select(ra => new AuditComment
+				Comments = rebate.RBTMasterAttachments.Where(ra => ra.AttachmentType == RebateAttachmentType.Comment).OrderBy(ra => ra.DateAdded).Select(ra => new AuditComment
 				{
 					Note = ra.Note
 				}),
