@@ -313,7 +313,7 @@ namespace Dorlavex.Rebates.Helpers
 
       // Bracket period ID 1 means the brackets use the same periods as the calculation. Any other
       // value needs the parent and child periods realigned.
-      if (bracketHeader.BracketPeriodID != 1) //not the same calc period
+      if (bracketHeader.BracketPeriodID != (byte)CumulativePeriodType.CalculationPeriod) //not the same calc period
       {
         (periodsWithTransactions, parentPeriodsWithTransactions) = DateFunctions.AdjustParentChildPeriods(periodsWithTransactions, parentPeriodsWithTransactions);
       }
