@@ -29,7 +29,7 @@ namespace Dorlavex.Sync.DataLoad
                     {
                         // Any status other than "Syncing", including a missing row, counts as
                         // tripped.
-                        return sqlConnection.SingleStringValue($"select Status from {"[sync]"}.[ItemLog] where ID = {maybeItemLogID}") != "Syncing";
+                        return sqlConnection.SingleStringValue($"select Status from {Dorlavex.Constants.Sync.Constants.DEFAULT_SYNC_SCHEMA_ESCAPED}.[ItemLog] where ID = {maybeItemLogID}") != "Syncing";
                     }
                 })
                 .GetValueOrDefault(false);

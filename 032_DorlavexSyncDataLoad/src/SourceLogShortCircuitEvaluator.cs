@@ -29,7 +29,7 @@ namespace Dorlavex.Sync.DataLoad
                             // A status other than "Syncing", including a missing row or null
                             // status, trips the evaluator. Each check opens and disposes its own
                             // connection.
-                            return sqlConnection.SingleStringValue($"select Status from {"[sync]"}.[SourceLog] where ID = {sourceLogId}") != "Syncing";
+                            return sqlConnection.SingleStringValue($"select Status from {Dorlavex.Constants.Sync.Constants.DEFAULT_SYNC_SCHEMA_ESCAPED}.[SourceLog] where ID = {sourceLogId}") != "Syncing";
                         }
                     })
                 .GetValueOrDefault(false);

@@ -19,7 +19,7 @@ namespace Dorlavex.Sync.Server.ItemData
     /// </summary>
     public override IEnumerable<Column> IntrinsicColumns { get; } = new List<Column>();
 
-    public override string QueryTarget => $"{"[sync]"}.{Identifier.Create(ObjectName).Value}";
+    public override string QueryTarget => $"{Dorlavex.Constants.Sync.Constants.DEFAULT_SYNC_SCHEMA_ESCAPED}.{Identifier.Create(ObjectName).Value}";
 
     public string ObjectName { get; }
 

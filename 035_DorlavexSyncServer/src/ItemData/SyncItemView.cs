@@ -24,7 +24,7 @@ namespace Dorlavex.Sync.Server.ItemData
     /// <summary>
     /// e.g. [sync].[vwDataSourceName]
     /// </summary>
-    public override string QueryTarget => $"{"[sync]"}.{Identifier.Create(ObjectName).Value}";
+    public override string QueryTarget => $"{Dorlavex.Constants.Sync.Constants.DEFAULT_SYNC_SCHEMA_ESCAPED}.{Identifier.Create(ObjectName).Value}";
 
     public string ObjectName { get; }
 
