@@ -64,7 +64,7 @@ namespace Dorlavex.Sync.DataLoad.Item
             // with the default of 0 every row is trimmed.
             if (TableDefinition is IPersistedTable && SyncRowNumHighWaterMark > 0)
             {
-                sql += $" WHERE {"SyncRowNumber"} >= {SyncRowNumHighWaterMark}";
+                sql += $" WHERE {Dorlavex.Constants.Sync.Constants.SYNC_ROW_NUMBER_NAME} >= {SyncRowNumHighWaterMark}";
             }
 
             return sql;

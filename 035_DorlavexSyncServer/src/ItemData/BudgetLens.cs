@@ -72,7 +72,7 @@ namespace Dorlavex.Sync.Server.ItemData
             {
                 // For example, with 12 date columns, source row 2 and index 3 give 1 * 12 + 3 =
                 // 15, which keeps row numbers unique.
-                return new DerivedColumn(columnName, $"([{"SyncRowNumber"}] - 1) * {_pivotShape.Value.RowValues.Count()} + {BUDGET_INDEX_COLUMN_NAME}");
+                return new DerivedColumn(columnName, $"([{Dorlavex.Constants.Sync.Constants.SYNC_ROW_NUMBER_NAME}] - 1) * {_pivotShape.Value.RowValues.Count()} + {BUDGET_INDEX_COLUMN_NAME}");
             }
             // FirstOrDefault gives null for a name missing from the source.
             return SyncItemDataSource.IntrinsicColumns.FirstOrDefault(col => col.Name == columnName);
