@@ -44,7 +44,7 @@ namespace Dorlavex.Sync.DataLoad.InboundData
             // become NULL instead of failing the insert.
             if (column.Type == "X")
             {
-                return $"TRY_CONVERT({"CHAR(1)"}, {Identifier.Create(column.Name)})";
+                return $"TRY_CONVERT({Dorlavex.Sync.DataLoad.Item.ColumnContractUtilities.SQL_TYPE_FOR_INVALID_CONTRACT_TYPE}, {Identifier.Create(column.Name)})";
             }
             return Identifier.Create(column.Name).ToString();
         }
