@@ -241,7 +241,7 @@ namespace Dorlavex.CRM.Contexts
                 if (model.Start.Value > model.End.Value)
                 {
                     var propertyName1 = "End";
-                    var message = $"MUST_BE_AFTER:{"Start"}";
+                    var message = $"MUST_BE_AFTER:{nameof(model.Start)}";
                     messages.Add(new Message(propertyName1, message));
                 }
             }
