@@ -414,7 +414,7 @@ namespace Dorlavex.Rebates.Contexts
                         .Select(
                             @record =>
                                 new Message("rebate",
-                                    $"{"INCORRECT_OR_MISSING_BRACKET_DEFINITION"}:{rebate.ID}:{rebate.Code}")));
+                                    $"INCORRECT_OR_MISSING_BRACKET_DEFINITION:{rebate.ID}:{rebate.Code}")));
             }
 
             switch (ValidateCalculationDate(
@@ -424,33 +424,33 @@ namespace Dorlavex.Rebates.Contexts
             {
                 case CalculationValidationResult.OutsidePeriod:
                     {
-                        messages.Add(new Message("rebate", $"{"OUTSIDE_PERIOD"}:{rebate.ID}:{rebate.Code}"));
+                        messages.Add(new Message("rebate", $"OUTSIDE_PERIOD:{rebate.ID}:{rebate.Code}"));
 
                         break;
                     }
                 case CalculationValidationResult.PeriodTooLong:
                     {
-                        messages.Add(new Message("rebate", $"{"PERIOD_TOO_LONG"}:{rebate.ID}:{rebate.Code}"));
+                        messages.Add(new Message("rebate", $"PERIOD_TOO_LONG:{rebate.ID}:{rebate.Code}"));
                         break;
                     }
                 case CalculationValidationResult.WarningInvalidTransactionStartAndEndDate:
                     {
-                        messages.Add(new Message("rebate", $"{"INVALID_CALCULATION_DATES"}:{rebate.ID}:{rebate.Code}", true));
+                        messages.Add(new Message("rebate", $"INVALID_CALCULATION_DATES:{rebate.ID}:{rebate.Code}", true));
                         break;
                     }
                 case CalculationValidationResult.WarningInvalidTransactionStartDate:
                     {
-                        messages.Add(new Message("rebate", $"{"INVALID_CALCULATION_DATES"}:{rebate.ID}:{rebate.Code}", true));
+                        messages.Add(new Message("rebate", $"INVALID_CALCULATION_DATES:{rebate.ID}:{rebate.Code}", true));
                         break;
                     }
                 case CalculationValidationResult.WarningInvalidTransactionEndDate:
                     {
-                        messages.Add(new Message("rebate", $"{"INVALID_CALCULATION_DATES"}:{rebate.ID}:{rebate.Code}", true));
+                        messages.Add(new Message("rebate", $"INVALID_CALCULATION_DATES:{rebate.ID}:{rebate.Code}", true));
                         break;
                     }
                 case CalculationValidationResult.CalculationPeriodCanNotSpanMoreThan12MonthsIfCumulativePeriodIsYear:
                     {
-                        messages.Add(new Message("rebate", $"{"INVALID_CALCULATION_DATES"}:{rebate.ID}:{rebate.Code}", true));
+                        messages.Add(new Message("rebate", $"INVALID_CALCULATION_DATES:{rebate.ID}:{rebate.Code}", true));
                         break;
                     }
                 case CalculationValidationResult.OK:
