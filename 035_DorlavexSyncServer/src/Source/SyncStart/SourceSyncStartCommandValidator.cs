@@ -1,5 +1,6 @@
 using Dorlavex.Sync.CrossRuntime;
 using Dorlavex.Sync.CrossRuntime.WebApi;
+using Dorlavex.Sync.Entities;
 using Shared.Validation;
 using System.Collections.Generic;
 
@@ -17,9 +18,9 @@ namespace Dorlavex.Sync.Server.Source.SyncStart
 
             // A null ClientVersion passes, since the null-propagated comparison is false; 13 or
             // more characters fail.
-            if (sourceStartRequest.ClientVersion?.Length > 12)
+            if (sourceStartRequest.ClientVersion?.Length > EFSourceLog.MaxClientVersionLength)
             {
-                messages.Add(new Message(nameof(sourceStartRequest.ClientVersion), $"{nameof(sourceStartRequest.ClientVersion)} ({sourceStartRequest.ClientVersion}) exceeds {12} characters."));
+                messages.Add(new Message(nameof(sourceStartRequest.ClientVersion), $"{nameof(sourceStartRequest.ClientVersion)} ({sourceStartRequest.ClientVersion}) exceeds {EFSourceLog.MaxClientVersionLength} characters."));
             }
 
             return messages;
