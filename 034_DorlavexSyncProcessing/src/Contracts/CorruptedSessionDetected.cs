@@ -1,6 +1,7 @@
 namespace Dorlavex.Sync.Processing.Contracts
 {
 using MassTransit;
+using Dorlavex.Sync.Processing.Consumers.Infrastructure;
 using Dorlavex.Sync.Server.Util;
 using System;
 
@@ -20,7 +21,7 @@ public abstract class CorruptedSessionDetected : IMessage, CorrelatedBy<Guid>
         // "ItemOrItemTaskNoLongerExistsDetected", so IssueDetail is never null.
         var detail = issueDetail ?? this.GetType().Name;
         // Capped at 1000 characters to bound message size.
-        detail = detail.FriendlyTruncateIfOverLimit(1000);
+        detail = detail.FriendlyTruncateIfOverLimit(MessageConstraints.STRING_PROPERTY_MAX_LENGTH);
         IssueDetail = detail;
     }
 

@@ -1,3 +1,4 @@
+using Dorlavex.Sync.Processing.Consumers.Infrastructure;
 using Dorlavex.Sync.Server.Util;
 
 namespace Dorlavex.Sync.Processing.Contracts
@@ -20,7 +21,7 @@ namespace Dorlavex.Sync.Processing.Contracts
             CompleteTime = completeTime;
             // Info is capped at 1000 through FriendlyTruncateIfOverLimit, the same limit used for
             // ItemUnableToProcess.ReasonMessage.
-            Info = info.FriendlyTruncateIfOverLimit(1000);
+            Info = info.FriendlyTruncateIfOverLimit(MessageConstraints.STRING_PROPERTY_MAX_LENGTH);
         }
 
         public System.DateTime CompleteTime { get; }

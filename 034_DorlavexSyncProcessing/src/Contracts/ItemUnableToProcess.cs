@@ -1,3 +1,4 @@
+using Dorlavex.Sync.Processing.Consumers.Infrastructure;
 using Dorlavex.Sync.Server.Util;
 
 namespace Dorlavex.Sync.Processing.Contracts
@@ -20,7 +21,7 @@ namespace Dorlavex.Sync.Processing.Contracts
             Reason = reason;
             // Passes the free-text reason through FriendlyTruncateIfOverLimit with a limit of
             // 1000, so a long check message does not make the event unbounded.
-            ReasonMessage = reasonMessage.FriendlyTruncateIfOverLimit(1000);
+            ReasonMessage = reasonMessage.FriendlyTruncateIfOverLimit(MessageConstraints.STRING_PROPERTY_MAX_LENGTH);
         }
 
         public UnableToProcessReason Reason { get; }

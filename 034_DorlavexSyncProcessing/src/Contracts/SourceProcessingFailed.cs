@@ -1,5 +1,6 @@
 namespace Dorlavex.Sync.Processing.Contracts
 {
+using Dorlavex.Sync.Processing.Consumers.Infrastructure;
 using Dorlavex.Sync.Server.Util;
 using System;
 
@@ -9,7 +10,7 @@ public class SourceProcessingFailed : ProcessingTaskStatusChangedEvent
     {
         CompleteTime = completeTime;
         // Capped at 1000 characters; this text is carried into the source sync-fail command.
-        Info = info.FriendlyTruncateIfOverLimit(1000);
+        Info = info.FriendlyTruncateIfOverLimit(MessageConstraints.STRING_PROPERTY_MAX_LENGTH);
     }
 
     public DateTime CompleteTime { get; }

@@ -1,5 +1,6 @@
 namespace Dorlavex.Sync.Processing.Contracts
 {
+using Dorlavex.Sync.Processing.Consumers.Infrastructure;
 using Dorlavex.Sync.Server.Util;
 using System;
 
@@ -9,7 +10,7 @@ public class SourceUnableToProcess : ProcessingTaskStatusChangedEvent
     {
         Reason = reason;
         // Capped at 1000 characters before it is passed on when the task is requeued.
-        ReasonMessage = reasonMessage.FriendlyTruncateIfOverLimit(1000);
+        ReasonMessage = reasonMessage.FriendlyTruncateIfOverLimit(MessageConstraints.STRING_PROPERTY_MAX_LENGTH);
     }
 
     public UnableToProcessReason Reason { get; }
