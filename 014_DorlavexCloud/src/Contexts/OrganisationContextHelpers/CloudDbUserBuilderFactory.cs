@@ -1,3 +1,4 @@
+using Dorlavex.Cloud.Constants;
 using Dorlavex.Identity;
 using Dorlavex.Master.Contexts;
 using Dorlavex.Master.Helpers.Installation;
@@ -38,7 +39,7 @@ namespace Dorlavex.Cloud.Contexts.OrganisationContextHelpers
                     string sqlUser = SQL.GenerateSQLLoginName(subdomainString, prefix, loginNameSuffix);
                     // A fresh 32-character password is generated each time, so a new login is
                     // never created twice with the same password.
-                    string password = Shared.PasswordGenerator.PasswordGenerator.GenerateSQLPassword(32);
+                    string password = Shared.PasswordGenerator.PasswordGenerator.GenerateSQLPassword(CloudConstants.GENERATED_SQL_PASSWORD_LENGTH);
 
                     Logger.Info("Creating user {sqlUser} for organisation {organisation}.", sqlUser, subdomainString);
 
