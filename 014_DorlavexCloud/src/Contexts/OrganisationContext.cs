@@ -1059,7 +1059,7 @@ namespace Dorlavex.Cloud.Contexts
 			var entity = GetEntityByID(id);
 
 			var password = PasswordGenerator.Build()
-				.MinLength(32)
+				.MinLength(CloudConstants.GENERATED_DORLAVEX_PASSWORD_LENGTH)
 				.CustomerFacing(true)
 				.UseSpecialCharacters(true)
 				.Generate();
