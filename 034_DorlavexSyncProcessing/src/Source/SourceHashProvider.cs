@@ -50,8 +50,7 @@ namespace Dorlavex.Sync.Processing.Source
             var stringData = stringToHash.ToString();
             var data = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(stringData));
             // Returns 64 uppercase hex characters with no separators.
-            var sBuilder = BitConverter.ToString(data).Replace("-", "");
-            return sBuilder;
+            return BitConverter.ToString(data).Replace("-", "");
         }
     }
 }
