@@ -235,7 +235,7 @@ namespace Dorlavex.Database.Metadata
 			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Value FROM Options").Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
-					var row = (DataRow)dr.Current;
+					var row = dr.Current;
 					Options.Add((string)row["ID"], (string)row["Value"]);
 				}
 
@@ -282,7 +282,7 @@ namespace Dorlavex.Database.Metadata
 			using (var dr = databaseSqlConnection.DataTable("SELECT ID, Name FROM Scalar").Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
-					var row = (DataRow)dr.Current;
+					var row = dr.Current;
 					Scalars.Add(new Scalar((int)row["ID"], (string)row["Name"]));
 				}
 
@@ -300,7 +300,7 @@ namespace Dorlavex.Database.Metadata
 			using (var dr = globalPeriodTypesTable.Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
-					var row = (DataRow)dr.Current;
+					var row = dr.Current;
 
 					PeriodTypes.Add(new PeriodType
 					{
@@ -317,7 +317,7 @@ namespace Dorlavex.Database.Metadata
 			using (var dr = databaseSqlConnection.DataTable(sql).Rows.Cast<DataRow>().GetEnumerator())
 				while (dr.MoveNext())
 				{
-					var row = (DataRow)dr.Current;
+					var row = dr.Current;
 
 					// Single throws if a period references a period type filtered out above or
 					// listed twice.
