@@ -27,7 +27,7 @@ namespace Dorlavex.Sync.Processing.Partitioning
         {
             // With a limit of 4, counter values 7, 8, 9 give partitions 3, 0, 1. A limit of zero
             // throws on division.
-            return (long) (Counter.Increment() % ConcurrencyLimit);
+            return Counter.Increment() % ConcurrencyLimit;
         }
     }
 }
