@@ -125,7 +125,7 @@ namespace Dorlavex.Sync.Processing.Item.ProcessItemCommand
                 var requestStartMoment = maybeItemMetadata.Map(m => m.UploadEndMoment).GetValueOrDefault() ?? DateTime.UtcNow;
                 var moment = SnapshotMomentCalculator.CalculateMoment(
                     endMomentUtc: requestStartMoment,
-                    snapShotDayEnd: ((IFlattenedLoadConfigData)item).SnapshotDayEnd);
+                    snapShotDayEnd: item.SnapshotDayEnd);
                 // The moment must be set before staging and loading so the load from staging can
                 // use it.
                 dataLoadSession.SnapshotMoment = moment;
