@@ -116,7 +116,7 @@ namespace Dorlavex.CRM.Contexts
             var activity = CreateModelFromEntity(efActivity);
             if (populateCustomFieldValues)
                 CustomisationUtilities.PopulateCustomFieldValues(id, "Activity",
-                    activity as ICustomisable, CRM.Entities.EFCustomisations, CRM.SqlConnection);
+                    activity, CRM.Entities.EFCustomisations, CRM.SqlConnection);
 
             return activity;
         }
