@@ -786,16 +786,16 @@ namespace Dorlavex.Rebates.Contexts
                     bracketHeader.CalculationTypeID = 2;
 
                     // These 2 values are not relevant to tempate rebates, so we'll make sure they null.
-                    bracketHeader.ReferencePeriodStartMonth = (DateTime?)null;
-                    bracketHeader.ReferencePeriodEndMonth = (DateTime?)null;
+                    bracketHeader.ReferencePeriodStartMonth = null;
+                    bracketHeader.ReferencePeriodEndMonth = null;
                 }
                 else if (model.PreviousYearBasedOn == PreviousPeriodType.TransactionStartEnd)
                 {
                     bracketHeader.CalculationTypeID = 3;
 
                     // These 2 values are not relevant to tempate rebates, so we'll make sure they null.
-                    bracketHeader.ReferencePeriodStartMonth = (DateTime?)null;
-                    bracketHeader.ReferencePeriodEndMonth = (DateTime?)null;
+                    bracketHeader.ReferencePeriodStartMonth = null;
+                    bracketHeader.ReferencePeriodEndMonth = null;
                 }
                 else
                 {
