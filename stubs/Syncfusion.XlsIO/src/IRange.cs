@@ -228,13 +228,13 @@ namespace Syncfusion.XlsIO
         public int LastColumn => XL?.RangeAddress.LastAddress.ColumnNumber ?? 0;
 
         public IRange[] Rows => XL == null ? new IRange[0]
-            : Enumerable.Range(Row, LastRow - Row + 1).Select(r => (IRange)Sheet[r, Column, r, LastColumn]).ToArray();
+            : Enumerable.Range(Row, LastRow - Row + 1).Select(r => Sheet[r, Column, r, LastColumn]).ToArray();
 
         public IRange[] Columns => XL == null ? new IRange[0]
-            : Enumerable.Range(Column, LastColumn - Column + 1).Select(c => (IRange)Sheet[Row, c, LastRow, c]).ToArray();
+            : Enumerable.Range(Column, LastColumn - Column + 1).Select(c => Sheet[Row, c, LastRow, c]).ToArray();
 
         public IRange[] Cells => XL == null ? new IRange[0]
-            : XL.Cells(false).Select(c => (IRange)Sheet[c.Address.RowNumber, c.Address.ColumnNumber]).ToArray();
+            : XL.Cells(false).Select(c => Sheet[c.Address.RowNumber, c.Address.ColumnNumber]).ToArray();
 
         public void BorderAround(ExcelLineStyle lineStyle)
         {

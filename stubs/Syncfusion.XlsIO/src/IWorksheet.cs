@@ -95,7 +95,7 @@ namespace Syncfusion.XlsIO
                 }
                 var lastRow = used.RangeAddress.LastAddress.RowNumber;
                 return Enumerable.Range(1, used.RangeAddress.LastAddress.ColumnNumber)
-                    .Select(c => (IRange)this[1, c, lastRow, c]).ToArray();
+                    .Select(c => this[1, c, lastRow, c]).ToArray();
             }
         }
 
@@ -111,7 +111,7 @@ namespace Syncfusion.XlsIO
                 }
                 var lastColumn = used.RangeAddress.LastAddress.ColumnNumber;
                 return Enumerable.Range(1, used.RangeAddress.LastAddress.RowNumber)
-                    .Select(r => (IRange)this[r, 1, r, lastColumn]).ToArray();
+                    .Select(r => this[r, 1, r, lastColumn]).ToArray();
             }
         }
 
