@@ -240,9 +240,9 @@ namespace Dorlavex.CRM.Contexts
             {
                 if (model.Start.Value > model.End.Value)
                 {
-                    var propertyName1 = "End";
+                    var propertyName = "End";
                     var message = $"MUST_BE_AFTER:{nameof(model.Start)}";
-                    messages.Add(new Message(propertyName1, message));
+                    messages.Add(new Message(propertyName, message));
                 }
             }
 
