@@ -89,7 +89,7 @@ namespace Dorlavex.Sync.Client.DataItems.DBExtraction
                     DbCommand = querySqlWithParameters.CommandForConnection(DbConnection);
                     // The long timeout covers slow full extracts; the column resolvers use only 5
                     // seconds.
-                    DbCommand.CommandTimeout = 3600; // 1 hour in seconds.
+                    DbCommand.CommandTimeout = Dorlavex.Constants.Sync.Constants.DB_EXTRACT_QUERY_TIMEOUT; // 1 hour in seconds.
 
                     DbDataReader = DbCommand.ExecuteReader();
                     break;
