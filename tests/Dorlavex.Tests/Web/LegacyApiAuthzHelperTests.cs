@@ -5,7 +5,7 @@ using Xunit;
 namespace Dorlavex.Tests.Web
 {
     /// <summary>
-    /// The authorisation gate of the legacy API endpoints (STAR-380): a refused caller is always
+    /// The authorisation gate of the legacy API endpoints: a refused caller is always
     /// logged, and only turned away while the LegacyApiAuthN feature flag is on.
     /// </summary>
 #pragma warning disable CS0618 // the helper is marked obsolete by the code itself

@@ -236,7 +236,7 @@ namespace Dorlavex.Controllers.API
         /// 'Wrapper' for consistently using the Authz functions in the API whilst normalising our logging around those
         /// </summary>
         /// <remarks>
-        /// Used for STAR-380 whilst we gain confidence in the checks whilst still helping diagnose issues in production
+        /// Used whilst we gain confidence in the checks whilst still helping diagnose issues in production
         /// </remarks>
         [Obsolete("Used for STAR-380, will be removed when endpoints are confirmed to work with AuthZ checks")]
         public static void AuthzWithLogMaybeThrow(

@@ -330,7 +330,7 @@ namespace Dorlavex.Controllers.API
         [CacheControl(int.MaxValue)]
         [LegacyExceptionFilter]
         [Route("name/{username}/databases/{databaseID}/metadata")]
-        [PascalCasing]// STAR-195 This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
+        [PascalCasing]// This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
         public UserDatabaseMetadata GetUserDatabaseMetadataByUsername(string username, int databaseID)
         {
             var ud = master.UserDatabases.Include(ud => ud.Database).Include(ud => ud.User)
@@ -363,7 +363,7 @@ namespace Dorlavex.Controllers.API
 
         [LegacyExceptionFilter]
         [HttpGet, Route("{id}/databases/{databaseID}/fsapp")]
-        [PascalCasing]// STAR-195 This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
+        [PascalCasing]// This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
         public FSAppPayload FSApp(GlobalIdentifier id, int databaseID)
         {
             var resolvedUserId = LookupUserId(id);
@@ -406,7 +406,7 @@ namespace Dorlavex.Controllers.API
 
         [LegacyExceptionFilter]
         [HttpGet, Route("{id}/databases/{databaseID}/queryViewMetadata")]
-        [PascalCasing]// STAR-195 This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
+        [PascalCasing]// This endpoint is being depreciated. Are not allowing users to escape us with a PascalCase(forced by the client solutions). Both binding and result should match.
         public QueryViewMetadata GetQueryViewMetadata(GlobalIdentifier id, int databaseID)
         {
             var resolvedUserId = LookupUserId(id);

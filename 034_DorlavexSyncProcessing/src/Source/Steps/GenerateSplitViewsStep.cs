@@ -115,7 +115,7 @@ namespace Dorlavex.Sync.Processing.Source.Steps
                                          && !i.IsSplitView
                                          && !connection.DoesViewExist(i.ObjectName.DoubleSingleQuotes(), "sync")))
                     {
-                        //Splitview and camera view do match, but view does not exist. This is caused by the user creating camera items with the same in the same source as a splitview, and reconfigure guard has let us through. See PF-354
+                        //Splitview and camera view do match, but view does not exist. This is caused by the user creating camera items with the same in the same source as a splitview, and reconfigure guard has let us through.
                         throw new Exception($"Unable to create split view {dataItemName} for {Source.Name}. An item with the same name already exists.");
                     }
 

@@ -241,7 +241,7 @@ namespace Dorlavex.Controllers.API.Rebates
                 {
                     try
                     {
-                        //DPL-158 Percentage is now based on total amount against transaction amount
+                        //Percentage is now based on total amount against transaction amount
                         row[Language.Percentage] = Convert.ToDecimal(row["TotalAmount"]) / (Convert.ToDecimal(row["TransactionAmount"]));
                     }
                     catch (Exception)
