@@ -35,7 +35,7 @@ namespace Dorlavex.Master.Helpers.CustomAction
         }
 
         /// <summary>
-        /// ALIOSS-790: note injecting dependency on DirectUploadProcessor is just a side effect while resolving the ambiguity between the ctor overloads.
+        /// Note: injecting dependency on DirectUploadProcessor is just a side effect while resolving the ambiguity between the ctor overloads.
         /// Currently if we created both ctor overloads, we cannot resolve the ambiguity by using AutoFac cuz both ctor overload has MasterContext variable.
         /// </summary>
         /// <param name="masterContext"></param>
