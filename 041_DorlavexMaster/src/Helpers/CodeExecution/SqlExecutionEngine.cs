@@ -54,7 +54,7 @@ namespace Dorlavex.Master.Helpers.CodeExecution
 
 					// Cancelling the token cancels the running command, not just the next batch.
 					using (cancellationToken.Register(cmd.Cancel))
-					using (var adapter = new SqlDataAdapter(cmd as SqlCommand))
+					using (var adapter = new SqlDataAdapter(cmd))
 					{
 						// GO must sit on its own line after a newline, so a GO on the very first
 						// line is not treated as a separator.
