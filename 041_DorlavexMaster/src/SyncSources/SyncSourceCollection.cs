@@ -119,7 +119,7 @@ public sealed class SyncSourceCollection : NamedModelCollection<SyncSource>
     {
         // The indexer returns null for an unknown ID, so the Name comparison below would throw if
         // the ID is not already in the collection.
-        SyncSource originalSourceWithMatchingId = this[(SyncSourceId)source.ID];
+        SyncSource originalSourceWithMatchingId = this[source.ID];
         List<Message> sourceErrors = new();
 
         //Keeping the Name and Type unchanged means we can assume any new added sources have a matching template and items are valid references:

@@ -92,7 +92,7 @@ namespace Dorlavex.Master.SyncSources
 
         public Result<SyncItem> GetItemById(SyncItemId id)
         {
-            return _itemEntities.Find((int)id.Value).AsMaybe().ToResult($"Item with id: {id} not found").MapTry(item => item.ToModel());
+            return _itemEntities.Find(id.Value).AsMaybe().ToResult($"Item with id: {id} not found").MapTry(item => item.ToModel());
         }
 
         public Result<SyncSource, MessageCollection> Save(SyncSource parentSource)
