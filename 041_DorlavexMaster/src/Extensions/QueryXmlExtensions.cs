@@ -61,8 +61,8 @@ public static class QueryXmlExtensions
                 return builder.ToString();
             case CriteriaType.Property:
                 // First() throws when a property criterion has no properties.
-                var s = criteria.Properties.First().Name;
-                return "\t" + string.Format("{0} ({1} {2} '{3}')", "Properties", s, criteria.SearchType, criteria.Search1);
+                var propertyName = criteria.Properties.First().Name;
+                return "\t" + string.Format("{0} ({1} {2} '{3}')", "Properties", propertyName, criteria.SearchType, criteria.Search1);
             case CriteriaType.DataPoint:
                 
                 // Variance is checked before the base data point because a variance summary also
@@ -70,19 +70,19 @@ public static class QueryXmlExtensions
                 if (criteria.DataPointVariance != null)
                 {
                     // "%" marks a percentage variance, "-" an absolute difference.
-                    var s2 = criteria.PercentageVariance ? "%" : "-";
-                    return "\t" + string.Format("{0} (({1} {2} {3}) {4} {5})", "Variance", criteria.DataPointBase.Measure.Name, s2, criteria.DataPointVariance.Measure.Name,
+                    var varianceSign = criteria.PercentageVariance ? "%" : "-";
+                    return "\t" + string.Format("{0} (({1} {2} {3}) {4} {5})", "Variance", criteria.DataPointBase.Measure.Name, varianceSign, criteria.DataPointVariance.Measure.Name,
                         criteria.Condition, criteria.Value);
                 }
                 if (criteria.DataPointBase != null)
                 {
-                    var s3 = criteria.DataPointBase.Measure.Name;
-                    return "\t" + string.Format("{0} ({1} {2} {3})", "Measure", s3, criteria.Condition, criteria.Value);
+                    var measureName = criteria.DataPointBase.Measure.Name;
+                    return "\t" + string.Format("{0} ({1} {2} {3})", "Measure", measureName, criteria.Condition, criteria.Value);
                 }
                 if (criteria.Measures.Count > 0)
                 {
-                    var s4 = criteria.Measures[0].Name;
-                    return "\t" + string.Format("{0} ({1} {2} {3})", "Measure", s4, criteria.Condition, criteria.Value);
+                    var measureName = criteria.Measures[0].Name;
+                    return "\t" + string.Format("{0} ({1} {2} {3})", "Measure", measureName, criteria.Condition, criteria.Value);
                 }
                 // With no data point and no measure, only the condition and value are printed.
                 return "\t" + string.Format("{0} ({1} {2})", "Measure",  criteria.Condition, criteria.Value);
