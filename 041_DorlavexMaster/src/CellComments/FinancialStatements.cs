@@ -221,24 +221,24 @@ namespace Dorlavex.Master.CellComments
 		{
 			// End is truncated to the start of its day. Min and Max below throw when there are no
 			// moments.
-			var faleMoments = moments.Select(m => new Moment
+			var truncatedMoments = moments.Select(m => new Moment
 			{
 				Start = m.Start,
 				End   = m.End.StartOfDay()
 			}).ToArray();
 			var summaryMoment = new Moment
 			{
-				Start = faleMoments.Min(p => p.Start),
-				End   = faleMoments.Max(p => p.End)
+				Start = truncatedMoments.Min(p => p.Start),
+				End   = truncatedMoments.Max(p => p.End)
 			};
 			// A null query or one with a matrix gets only the summary moment.
 			return queryXml?.HasMatrix() != false
 				? new[] { summaryMoment }
 				: queryXml.View switch
 				{
-					{ IncludeLastPeriod                 : true              } => new[] { faleMoments.Aggregate(faleMoments.First(), (max, m) => max.End > m.End ? max : m), summaryMoment },
-					{ IncludePeriods                    : true, HideTotal: true} => faleMoments.ToArray(),
-					{ IncludePeriods                    : true, HideTotal: false} => new[] { summaryMoment }.Concat(faleMoments).ToArray(),
+					{ IncludeLastPeriod                 : true              } => new[] { truncatedMoments.Aggregate(truncatedMoments.First(), (max, m) => max.End > m.End ? max : m), summaryMoment },
+					{ IncludePeriods                    : true, HideTotal: true} => truncatedMoments.ToArray(),
+					{ IncludePeriods                    : true, HideTotal: false} => new[] { summaryMoment }.Concat(truncatedMoments).ToArray(),
 					_ => new[] { summaryMoment }.ToArray()
 				};
 		}
