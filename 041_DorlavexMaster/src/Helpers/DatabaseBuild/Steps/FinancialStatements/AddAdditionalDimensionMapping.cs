@@ -103,11 +103,11 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Steps.FinancialStatements
             
             var doesNotEqualAccountId = !lowerCaseColumnName.Equals("AccountId".ToLower());
             
-            var doesNotEqualImportCodeId = !lowerCaseColumnName.Equals("Mapping".ToLower());
+            var doesNotEqualMapping = !lowerCaseColumnName.Equals("Mapping".ToLower());
 
             var doesNotStartWithTildaTildha = !lowerCaseColumnName.StartsWith("~~");
 
-            return doesNotEqualAccountId && doesNotEqualImportCodeId && doesNotStartWithTildaTildha;
+            return doesNotEqualAccountId && doesNotEqualMapping && doesNotStartWithTildaTildha;
         }
 
         private static void IncrementOtherDimensionPositions(List<Dimension> dimensions, int countOfAddedDimensions, Dimension accountDimension)
