@@ -26,7 +26,7 @@ namespace Dorlavex.Master.Helpers.CodeExecution
 		{
 			// Previews get a fixed one-hour timeout; other runs use the system setting, in
 			// seconds.
-			Timeout = isSyncScriptPreview ? 3600 : systemSettingsRepository.Custom_Action_Timeout;
+			Timeout = isSyncScriptPreview ? Dorlavex.Constants.CodeExecution.DEFAULT_TIMEOUT : systemSettingsRepository.Custom_Action_Timeout;
 			CoreDatabasePlaceholderResolver = coreDatabasePlaceholderResolver;
 		}
 
