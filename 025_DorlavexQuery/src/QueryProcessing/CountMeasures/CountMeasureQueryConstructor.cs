@@ -11,7 +11,6 @@ using Dorlavex.Database.Metadata;
 
 namespace Dorlavex.Query.QueryProcessing.CountMeasures
 {
-	// AL-4364
 	internal class CountMeasureQueryConstructor
 	{
 		private IWrappedDBConnection DBConnection { get; }

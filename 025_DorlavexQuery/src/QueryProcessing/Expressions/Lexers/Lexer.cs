@@ -25,7 +25,7 @@ namespace Dorlavex.Query.QueryProcessing.Expressions.Lexers
 		/// Braces are matched literally. Only letters and underscores are allowed inside, so "{a1}"
 		/// does not lex as a placeholder.
 		/// </summary>
-		private static readonly Regex s_placeholderMatcher = new Regex(@"^{[a-zA-Z_]+}"); // al-4125 added support for {MyDatasetName} within metadata functions only (within functions user defined metadata names are swapped for a {placeholder})
+		private static readonly Regex s_placeholderMatcher = new Regex(@"^{[a-zA-Z_]+}"); // support for {MyDatasetName} within metadata functions only (within functions user defined metadata names are swapped for a {placeholder})
 
 		/// <summary>
 		/// A fractional part needs digits on both sides of the dot, so ".5" and "5." fail at the
@@ -131,7 +131,7 @@ namespace Dorlavex.Query.QueryProcessing.Expressions.Lexers
 		}
 
 		/*
-		* AL-4125 Added Placeholder ({}) support for metadata metrics or dimensions
+		* Placeholder ({}) support for metadata metrics or dimensions
 		* Placeholders are used to swap metadata metric/dimension names for variable arguments required by the columns functions
 		*
 		* E.g. Given the following metric definition:
