@@ -318,7 +318,7 @@ namespace Dorlavex.Query.QueryProcessing
                     Exception exception;
                     // Error -2 is the SqlClient client-side timeout. 8618 and 8623 are server
                     // errors for a query that is too large or complex, which get the single retry.
-                    if (sqlException.Number == -2)
+                    if (sqlException.Number == Shared.Sql.SqlExceptionDetails.TimeoutErrorNumber)
                     {
                         exception = new Exception($"The query has exceeded {timeout} seconds and has timed out.", sqlException);
                     }
