@@ -126,9 +126,9 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.Selections
         /// </summary>
         public override bool Equals(object obj)
         {
-            var controller = obj as DimensionSelection;
-            return controller != null &&
-                   EqualityComparer<DimensionSelectionIdentifier>.Default.Equals(Identifier, controller.Identifier);
+            var other = obj as DimensionSelection;
+            return other != null &&
+                   EqualityComparer<DimensionSelectionIdentifier>.Default.Equals(Identifier, other.Identifier);
         }
 
         public override int GetHashCode()
