@@ -5,7 +5,7 @@ using Dorlavex.Database.Metadata;
 using Dorlavex.QueryModels;
 using Shared.Exceptions;
 using Measure = Dorlavex.QueryModels.QueryXml.Measure;
-using Pmodel = Dorlavex.Database.Metadata.Measure;
+using MetadataMeasure = Dorlavex.Database.Metadata.Measure;
 
 namespace Dorlavex.Query.QueryProcessing.Transactions
 {
@@ -15,11 +15,11 @@ namespace Dorlavex.Query.QueryProcessing.Transactions
     /// </summary>
     public class TransFunctionGuard
     {
-        private readonly List<Pmodel> _scalars;
-        private readonly List<Pmodel> _calculatedMeasures;
+        private readonly List<MetadataMeasure> _scalars;
+        private readonly List<MetadataMeasure> _calculatedMeasures;
         private readonly List<Measure> _measuresInQuery;
         private readonly List<TransFunction> _transFunctionsInQuery;
-        private readonly List<Pmodel> _calculatedMeasuresInQuery;
+        private readonly List<MetadataMeasure> _calculatedMeasuresInQuery;
 
         /// <summary>
         /// Matches bare "trans" at the end, before whitespace, in parentheses, or inside braces.
@@ -34,13 +34,13 @@ namespace Dorlavex.Query.QueryProcessing.Transactions
         private readonly Regex _complexTransMatcher =
             new Regex("trans\\[\\[([^\\[\\]]+)\\]\\]|^.*{trans\\[\\[([^\\[\\]]+)\\]\\]}", RegexOptions.IgnoreCase);
 
-        private readonly List<Pmodel> _allMeasuresInMetadata = new List<Pmodel>();
+        private readonly List<MetadataMeasure> _allMeasuresInMetadata = new List<MetadataMeasure>();
 
         public TransFunctionGuard()
         {
-            _scalars = new List<Pmodel>();
-            _calculatedMeasures = new List<Pmodel>();
-            _calculatedMeasuresInQuery = new List<Pmodel>();
+            _scalars = new List<MetadataMeasure>();
+            _calculatedMeasures = new List<MetadataMeasure>();
+            _calculatedMeasuresInQuery = new List<MetadataMeasure>();
             _measuresInQuery = new List<Measure>();
             _transFunctionsInQuery = new List<TransFunction>();
         }
@@ -67,7 +67,7 @@ namespace Dorlavex.Query.QueryProcessing.Transactions
         /// </summary>
         private void SetAllMeasuresInMetadata(DatabaseMetadata metadata)
         {
-            _allMeasuresInMetadata.AddRange(metadata.Measures.Select(measure => new Pmodel
+            _allMeasuresInMetadata.AddRange(metadata.Measures.Select(measure => new MetadataMeasure
             {
                 Name = measure.Name,
                 Source = measure.Source,
@@ -198,7 +198,7 @@ namespace Dorlavex.Query.QueryProcessing.Transactions
             }
         }
 
-        private void ClearScalarsFromSource(Pmodel measure)
+        private void ClearScalarsFromSource(MetadataMeasure measure)
         {
             foreach (var scalar in _scalars)
             {
@@ -206,7 +206,7 @@ namespace Dorlavex.Query.QueryProcessing.Transactions
             }
         }
 
-        private void AddTransFunctionUsagesForMatcher(Pmodel measure, Regex transMatcher)
+        private void AddTransFunctionUsagesForMatcher(MetadataMeasure measure, Regex transMatcher)
         {
             foreach (Match match in transMatcher.Matches(measure.Source))
             {
