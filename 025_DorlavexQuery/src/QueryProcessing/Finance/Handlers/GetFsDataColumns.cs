@@ -77,7 +77,7 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
             if (IsHybridStreamsEnabled)
             {
                 // A period starting after the stream's last data date lies wholly in the future.
-                bool isCurrentPeriodInPastBelongs(Moment period)
+                bool isCurrentPeriodWhollyInFuture(Moment period)
                 {
                     return period.Start.Date > mainStream.MaxDate;
                 }
@@ -96,7 +96,7 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
                     return period.End.Date >= mainStream.MaxDate;
                 }
 
-                bool isCurrentPeriodInPastBelongs2(Moment period)
+                bool isCurrentPeriodInPastBelongs(Moment period)
                 {
                     // Strict comparison keeps only periods fully before MaxDate as current; a
                     // period ending exactly on MaxDate becomes forecast, not current.
@@ -105,13 +105,13 @@ namespace Dorlavex.Query.QueryProcessing.Finance.Handlers
 
                 // The split only happens when at least one period lies fully after MaxDate;
                 // otherwise all periods stay current and no forecast or partial columns appear.
-                if (currentPeriods.Any(isCurrentPeriodInPastBelongs))
+                if (currentPeriods.Any(isCurrentPeriodWhollyInFuture))
                 {
                     // SingleOrDefault throws if two periods both contain MaxDate, so current
                     // periods must not overlap each other.
                     pastMoment = currentPeriods.SingleOrDefault(isCurrentPeriodOverlaps);
                     forecastPeriods = currentPeriods.Where(isCurrentPeriodInFutureBelongs).ToArray();
-                    currentPeriods = currentPeriods.Where(isCurrentPeriodInPastBelongs2).ToArray();
+                    currentPeriods = currentPeriods.Where(isCurrentPeriodInPastBelongs).ToArray();
                 }
             }
 
