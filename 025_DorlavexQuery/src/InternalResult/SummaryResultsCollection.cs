@@ -11,7 +11,7 @@ namespace Dorlavex.Query.InternalResult
         /// and gives null if none has it.
         /// </summary>
         [JsonIgnore]
-        public SummaryResult TopLevelResult => SummaryResultList.SingleOrDefault(res => res.Level == 1);
+        public SummaryResult TopLevelResult => SummaryResultList.SingleOrDefault(res => res.Level == Constants.TopLevel);
         public List<SummaryResult> SummaryResultList { get; } = new List<SummaryResult>();
     }
 }
