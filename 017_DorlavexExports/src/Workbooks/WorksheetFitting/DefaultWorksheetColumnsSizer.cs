@@ -26,7 +26,7 @@ namespace Dorlavex.Exports.Workbooks.WorksheetFitting
 				// When measuring the character '0's, which have huge variation in how useful a size measurement of
 				// a single character is (characters range from 7 pixels to 13 pixels wide), the ratio of characters to columns can range from 1:3 to 1:11.
 				// Sticking with 255 to be absolutely conservative, but it's very possible this could be higher.
-				column.ColumnWidth = Math.Min(255, column.ColumnWidth + 3);
+				column.ColumnWidth = Math.Min(SizingConstants.MAX_COLUMN_WIDTH, column.ColumnWidth + SizingConstants.CELL_PADDING);
 			}
 		}
 	}

@@ -19,7 +19,7 @@ namespace Dorlavex.Exports.Workbooks.WorksheetFitting
 				// at 409, for example 408 becomes 409.
 				if (r.RowHeight != 0.0)
 				{
-					r.RowHeight = Math.Min(409, r.RowHeight + 3);
+					r.RowHeight = Math.Min(SizingConstants.MAX_ROW_HEIGHT, r.RowHeight + SizingConstants.CELL_PADDING);
 				}
 			}
 		}
