@@ -96,7 +96,7 @@ namespace Dorlavex.Exports.Workbooks.Handlers
 			currentSheet[titleRowIndex, columnIndex].IndentLevel = 1;
 			if (fileType == WorkbookExportFileType.PDF)
 			{
-				currentSheet[titleRowIndex, columnIndex].RowHeight = 23.5;
+				currentSheet[titleRowIndex, columnIndex].RowHeight = WorkbookExporter.ROW_HEIGHT;
 			}
 
 			// Font and alignment are set before the text is written and bold after it; all end up
@@ -137,7 +137,7 @@ namespace Dorlavex.Exports.Workbooks.Handlers
 			currentSheet[subTitleRowIndex, columnIndex].IndentLevel = 1;
 			if (fileType == WorkbookExportFileType.PDF)
 			{
-				currentSheet[subTitleRowIndex, columnIndex].RowHeight = 23.5;
+				currentSheet[subTitleRowIndex, columnIndex].RowHeight = WorkbookExporter.ROW_HEIGHT;
 			}
 
 			currentSheet.AddText(subTitleRowIndex, columnIndex, subTitleValue);
@@ -155,7 +155,7 @@ namespace Dorlavex.Exports.Workbooks.Handlers
 			if (fileType == WorkbookExportFileType.PDF)
 			{
 				// PDF output gets a fixed row height; spreadsheet rows keep their default height.
-				cell.RowHeight = 23.5;
+				cell.RowHeight = WorkbookExporter.ROW_HEIGHT;
 			}
 		}
 
