@@ -24,7 +24,7 @@ namespace Dorlavex.Query.QueryProcessing.CountMeasures.QueryBuilderImplementatio
         /// </summary>
         public bool ForPeriod(OverallQueryPeriod period)
         {
-            if (period.PeriodTypeId != -2)
+            if (period.PeriodTypeId != PeriodRange.PeriodTypes.Month)
                 return false;
 
             if (!period.IsMonthToDate)
