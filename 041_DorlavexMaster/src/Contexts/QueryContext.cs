@@ -502,7 +502,7 @@ namespace Dorlavex.Master.Contexts
         public void UpdateFromDatabaseHistory(QueryXml queryXml, int databaseID)
         {
             // Errors are logged and not rethrown, so the query stays unchanged on failure.
-            EFDatabase database = (EFDatabase)DatabaseRepository.GetEntityByID(databaseID);
+            EFDatabase database = DatabaseRepository.GetEntityByID(databaseID);
             try
             {
                 queryXml.UpdateWithLatestHistory(database.DatabaseHistories.AsQueryable());

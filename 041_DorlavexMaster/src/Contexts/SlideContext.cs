@@ -89,7 +89,7 @@ namespace Dorlavex.Master.Contexts
         /// </summary>
         private void Validate(Dorlavex.Master.Models.Slide model)
         {
-            var result = ValidateModel((Dorlavex.Master.Models.Slide)model);
+            var result = ValidateModel(model);
             if (result.Any())
             {
                 throw new NotValidException(new Report("Slide", model.ID.ToString(), result));
