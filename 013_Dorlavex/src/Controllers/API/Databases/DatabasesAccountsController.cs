@@ -125,6 +125,7 @@ namespace Dorlavex.Controllers.API.Databases
         {
             var databaseIdentifier = LookupDatabaseOrdinalId(databaseID);
             Authorise(databaseIdentifier);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseIdentifier.Value);
             Validate(statementID);
 
             var sourceName = GetSyncSourceName(databaseIdentifier);
