@@ -1,5 +1,6 @@
 using System;
 using Dorlavex.Controllers.API.Databases;
+using Dorlavex.FS.Models;
 using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
@@ -26,6 +27,14 @@ namespace Dorlavex.Tests.Web.Controllers
             var controller = new DatabasesAccountsController(ReadOnly(), licence, null, null, null);
 
             Assert.Throws<UnauthorizedAccessException>(() => controller.Update(new Identifier<DatabaseId, DatabaseGuid>.Ordinal(DatabaseId.From(3)), 4, new UpdateAccountMappingRequest()));
+        }
+
+        [Fact]
+        public void A_reader_cannot_save_the_statements()
+        {
+            var databases = new Fake<IDatabaseRepository>().On("DoesDatabaseExistByID", _ => true).Object;
+
+            Assert.Throws<UnauthorizedAccessException>(() => new DatabasesStatementsController(ReadOnly(), databases).SaveStatementsForDatabase(3, new Statement[0]));
         }
     }
 }

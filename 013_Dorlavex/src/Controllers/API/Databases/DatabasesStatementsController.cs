@@ -99,7 +99,7 @@ namespace Dorlavex.Controllers.API.Databases
                 throw new NotFoundException(typeof(Dorlavex.Master.Models.Database));
             }
 
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             var databaseDimensionNames = new GetDimensionNamesForDatabase(AppContext).GetDimensionNames(databaseID);
 
