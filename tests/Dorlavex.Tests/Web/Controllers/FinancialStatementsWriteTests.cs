@@ -1,9 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Dorlavex.Controllers.API.Databases;
+using Dorlavex.Controllers.API.StatementsControllerUtilities;
+using Dorlavex.FS;
+using Dorlavex.FS.Handlers.GetDetailsByStatementID;
+using Dorlavex.FS.Handlers.GetStatementByID;
 using Dorlavex.FS.Models;
 using Dorlavex.Identity;
 using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Contexts;
+using Shared.CQS;
 using Xunit;
 
 namespace Dorlavex.Tests.Web.Controllers
@@ -36,5 +44,22 @@ namespace Dorlavex.Tests.Web.Controllers
 
             Assert.Throws<UnauthorizedAccessException>(() => new DatabasesStatementsController(ReadOnly(), databases).SaveStatementsForDatabase(3, new Statement[0]));
         }
+
+        [Fact]
+        public void A_reader_cannot_update_a_statements_details()
+        {
+            var statements = (StatementsService)FormatterServices.GetUninitializedObject(typeof(StatementsService));
+            var getStatement = AutoFake.Of<IQueryHandler<GetStatementByIDQuery, Statement>>().On("Handle", _ => new Statement { ID = 4, DatabaseID = 3 }).As<IQueryHandler<GetStatementByIDQuery, Statement>>();
+            var getDetails = AutoFake.Of<IQueryHandler<GetDetailsByStatementIDQuery, IEnumerable<StatementDetail>>>().As<IQueryHandler<GetDetailsByStatementIDQuery, IEnumerable<StatementDetail>>>();
+            Field(statements, "LazyGetStatementByID").SetValue(statements, new Lazy<IQueryHandler<GetStatementByIDQuery, Statement>>(() => getStatement));
+            Field(statements, "LazyGetDetailsByStatementID").SetValue(statements, new Lazy<IQueryHandler<GetDetailsByStatementIDQuery, IEnumerable<StatementDetail>>>(() => getDetails));
+            var appContext = (Dorlavex.AppContext)FormatterServices.GetUninitializedObject(typeof(Dorlavex.AppContext));
+            typeof(Dorlavex.AppContext).GetProperty("StatementsService").SetValue(appContext, statements);
+
+            Assert.Throws<UnauthorizedAccessException>(() => new UpdateStatementDetails(appContext, ReadOnly()).Handle(new UpdateStatementDetailsQuery { StatementID = 4, StatementDetails = new StatementDetail[0] }));
+        }
+
+        private static FieldInfo Field(object target, string property) =>
+            target.GetType().GetField($"<{property}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
     }
 }

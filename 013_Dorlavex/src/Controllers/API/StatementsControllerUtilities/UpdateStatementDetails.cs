@@ -41,7 +41,7 @@ namespace Dorlavex.Controllers.API.StatementsControllerUtilities
         IEnumerable<StatementDetail> UpdateDetails(
             int statementID, int databaseID, IEnumerable<StatementDetail> statementDetails)
         {
-            DatabaseAuthoriser.AuthoriseReadByID(databaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
 
             AppContext.StatementsService.ReplaceStatementDetailsForStatement.Handle(
                 new ReplaceStatementDetailsForStatementCommand(statementID, statementDetails));
