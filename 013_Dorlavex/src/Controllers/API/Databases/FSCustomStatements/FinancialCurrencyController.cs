@@ -6,6 +6,7 @@ using Dorlavex.Master.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Web.Http;
 using OpenFeature;
@@ -99,8 +100,11 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
 
         [HttpDelete]
         [Route("{financialCurrencyID}")]
-        public void Delete([FromUri] int financialCurrencyID)
+        public void Delete(int databaseID, [FromUri] int financialCurrencyID)
         {
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
+            if (GetByDatabaseID(databaseID)?.ID != financialCurrencyID)
+                throw new HttpResponseException(HttpStatusCode.NotFound);
             var deleteCommand = new DeleteFinancialCurrencyCommand
             {
                 FinancialCurrencyID = financialCurrencyID
