@@ -66,5 +66,21 @@ namespace Dorlavex.Tests.Web.Controllers
             Assert.Throws<UnauthorizedAccessException>(() => Controller<FinancialCurrencyController>().Delete(7, 8));
             Assert.Throws<HttpResponseException>(() => Controller<FinancialCurrencyController>().Delete(3, 9));
         }
+
+        [Fact]
+        public void An_update_does_not_reach_the_currency_of_another_database()
+        {
+            Assert.Throws<HttpResponseException>(() => Controller<FinancialCurrencyController>().Update(3, new FinancialCurrency { ID = 9, DatabaseID = 7 }));
+
+            Assert.Empty(_update.Calls);
+        }
+
+        [Fact]
+        public void A_currency_is_created_in_the_database_it_is_posted_to()
+        {
+            Controller<FinancialCurrencyController>().Create(3, new FinancialCurrency { DatabaseID = 7 });
+
+            Assert.Equal(3, ((CreateNewFinancialCurrencyCommand)_create.Calls.Single().Args[0]).FinancialCurrency.DatabaseID);
+        }
     }
 }

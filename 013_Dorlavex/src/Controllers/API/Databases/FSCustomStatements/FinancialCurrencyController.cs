@@ -37,6 +37,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         public FinancialCurrency Create(int databaseID, [FromBody] FinancialCurrency financialCurrency)
         {
             DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
+            financialCurrency.DatabaseID = databaseID;
 
             var createCommand = new CreateNewFinancialCurrencyCommand
             {
@@ -53,6 +54,9 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
         public FinancialCurrency Update(int databaseID, [FromBody] FinancialCurrency financialCurrency)
         {
             DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(databaseID);
+            if (GetByDatabaseID(databaseID)?.ID != financialCurrency.ID)
+                throw new HttpResponseException(HttpStatusCode.NotFound);
+            financialCurrency.DatabaseID = databaseID;
 
             var command = new UpdateFinancialCurrencyCommand
             {
