@@ -82,5 +82,11 @@ namespace Dorlavex.Tests.Web.Controllers
 
             Assert.Equal(3, ((CreateNewFinancialCurrencyCommand)_create.Calls.Single().Args[0]).FinancialCurrency.DatabaseID);
         }
+
+        [Fact]
+        public void A_statements_sort_order_is_not_shown_to_one_who_may_not_read_its_database()
+        {
+            Assert.Throws<UnauthorizedAccessException>(() => Controller<CustomSortOrderController>().Get(5, "Region").ToList());
+        }
     }
 }

@@ -1,7 +1,9 @@
 using Dorlavex.FS.Handlers.GetCustomSortOrderByStatementID;
+using Dorlavex.FS.Handlers.GetStatementByID;
 
 using Dorlavex.FS.Models;
 
+using Dorlavex.Master.Authorisers.Databases;
 using Dorlavex.Master.Models;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -14,6 +16,13 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
     [RoutePrefix("api/statement/{statementID}/customsortorder")]
     public class CustomSortOrderController : BaseApiController
     {
+        private IDatabaseAuthoriser DatabaseAuthoriser { get; }
+
+        public CustomSortOrderController(IDatabaseAuthoriser databaseAuthoriser)
+        {
+            DatabaseAuthoriser = databaseAuthoriser;
+        }
+
         [HttpGet]
         [Route("")]
         [Description("Retrieves custom sort order for a statement's custom dimension")]
@@ -24,6 +33,7 @@ namespace Dorlavex.Controllers.API.Databases.FSCustomStatements
                 return new List<CustomSortOrder>();
             }
 
+            DatabaseAuthoriser.AuthoriseReadByID(AppContext.StatementsService.GetStatementByID.Handle(new GetStatementByIDQuery(statementID)).DatabaseID);
             return AppContext.StatementsService.GetCustomSortOrderByStatementID.Handle(new GetCustomSortOrderByStatementIDQuery { StatementID = statementID }).Where(thing=>thing.DimensionName == dimensionName);
         }
     }
