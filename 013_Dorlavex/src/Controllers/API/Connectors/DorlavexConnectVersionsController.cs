@@ -166,6 +166,8 @@ namespace Dorlavex.Controllers.API.Connectors
         [Description("Runs a specific version of the Connector.")]
         public DorlavexConnectRunDto RunSpecificVersion(int dorlavexConnectID, int version, bool runWithDebug = false)
         {
+            AuthoriseRunPermission();
+
             var run = new DorlavexConnectRun
             {
                 DorlavexConnectVersionID = DorlavexConnectVersionContext.GetByVersionOrThrow(dorlavexConnectID, version).ID,
