@@ -200,15 +200,15 @@ namespace Dorlavex.Controllers
                 var limited = false;
                 var limit = 100;
 
+                var database = master.Databases.Find(id);
+
+                if (!database.IsAuthorised(master.User) && !master.User.IsAdministrator)
+                    throw new Exception(Dorlavex.MultiLingual.LanguageResources.Language.YouAreNotAuthorisedToViewThisDatabase);
+
                 var values = AppContext.Cache.DatabasePropertiesCache.RetrieveValues(id, dimension, property);
 
                 if (values == null)
                 {
-                    var database = master.Databases.Find(id);
-
-                    if (!database.IsAuthorised(master.User) && !master.User.IsAdministrator)
-                        throw new Exception(Dorlavex.MultiLingual.LanguageResources.Language.YouAreNotAuthorisedToViewThisDatabase);
-
                     var userDatabase = master.User.UserDatabases.Single(udb => udb.DatabaseID == id);
                     var databaseMetadata = AppContext.Cache.DatabaseMetadataCache.GetOrGenerateValue(userDatabase.Database.Name);
                     var userDatabaseMetadata = AppContext.Cache.UserDatabaseMetadataCache.GetOrGenerateValue(userDatabase);
