@@ -188,6 +188,7 @@ namespace Dorlavex.Controllers.API
             AllowedContentType("application/json");
 
             var commentEntity = CommentsController.CommentDtoToEntity(model);
+            commentEntity.CreatedByID = master.User.ID;
             var favourite = master.Favourites.Find(id);
             if (favourite == null)
             {
@@ -239,6 +240,7 @@ namespace Dorlavex.Controllers.API
             AllowedContentType("application/json");
 
             var commentEntity = CommentsController.CommentDtoToEntity(model);
+            commentEntity.CreatedByID = master.User.ID;
             var dashboard = master.Dashboards.Find(id);
             if (dashboard == null)
             {
