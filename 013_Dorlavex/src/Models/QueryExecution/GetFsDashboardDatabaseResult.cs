@@ -58,6 +58,11 @@ namespace Dorlavex.Models.QueryExecution
                     throw new Exception(Language.YouAreNotAuthorisedToViewThisDashboard);
                 }
 
+                if (AppContext.Master.DashboardRepository.GetByWidgetId(widget.ID)?.ID != dashboard.ID)
+                {
+                    throw new Exception(Language.YouAreNotAuthorisedToViewThisWidget);
+                }
+
                 if(!Widgets.IsWidgetQueryMatchPersistedWidget(resultQuery.Query, widget))
                 {
                     throw new Exception(Language.UnauthorisedQueryModification);
