@@ -50,7 +50,7 @@ namespace Dorlavex.Models.QueryExecution
                     levelFilters = query.LevelFilters,
                     useCustomSortOrder = query.UseCustomSortOrder
                 };
-                var queryHandler = QueryHandler(this.AppContext, this.Master, query.Query, query.DatabaseID, tableRequest);
+                var queryHandler = QueryHandler(this.AppContext, this.Master, query.Query, favourite.DatabaseID, tableRequest);
 
                 if (queryHandler.Result.Succeeded)
                 {
