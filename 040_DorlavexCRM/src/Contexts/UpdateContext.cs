@@ -276,12 +276,11 @@ namespace Dorlavex.CRM.Contexts
             CurrentUpdateID = updateID;
             OverwriteExistingValues = overwriteExistingValues;
             CancellationToken = cancellationToken;
+            CRM.AuthoriseAdministrator();
             var updateEntity = GetEntityByID(CurrentUpdateID);
 
             try
             {
-                CRM.AuthoriseAdministrator();
-
                 // The status is saved before the first cancellation check, so the catch and
                 // finally blocks always have a persisted update row to mark Cancelled or Failed.
                 // Logs from any earlier run of this update are cleared at the same time.
