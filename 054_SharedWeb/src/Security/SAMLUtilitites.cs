@@ -100,6 +100,8 @@ namespace Shared.Web.Security
                 options.IdentityProviders.Remove(entityID);
             }
 
+            // A provider left from an earlier entity ID is dropped too, so only the configured one stays trusted.
+            options.IdentityProviders.Clear();
             identityProvider = this.CreateIdentityProvider(entityID, singleSignOnServiceURI, x509Cert, options.SPOptions);
             options.IdentityProviders.Add(identityProvider);
         }
