@@ -392,7 +392,11 @@ namespace Dorlavex.Models.Master
         public DorlavexMaster(string connectionString)
             : base(Dorlavex.Master.Entities.MasterEntities.ProviderConnectionString(connectionString))
         {
+            // Kept for the error logger: once the connection opens, its ConnectionString drops the password.
+            ProviderConnectionString = Dorlavex.Master.Entities.MasterEntities.ProviderConnectionString(connectionString);
         }
+
+        private string ProviderConnectionString { get; }
 
         public string OrganisationName { get; private set; }
 
@@ -1149,7 +1153,7 @@ namespace Dorlavex.Models.Master
 
         public int LogError(string username, string type, string detail)
         {
-            return LogError(username, type, detail, Database.Connection.ConnectionString);
+            return LogError(username, type, detail, ProviderConnectionString);
         }
 
         public int LogException(string username, string type, Exception exception)
