@@ -32,7 +32,7 @@ namespace Dorlavex.Models.Master.UserPartials
             this["Email"] = user.Email;
             this["IsAdministrator"] = user.IsAdministrator;
             this["Name"] = user.Name;
-            this["Profile"] = user.Name;
+            this["Profile"] = profile.Name;
             this["Timezone"] = user.TimezoneOrDefault;
             this["Username"] = user.Username.Trim();
             this["Group"] = user.GroupName;
