@@ -27,8 +27,8 @@ namespace Dorlavex.FluentSql.DataManipulation
 
         public UpdateStatement Set(params AssignmentExpression[] assignmentExpressions)
         {
-            // The CTE list is not passed on, so UpdateStatement always starts with no CTEs.
-            return new UpdateStatement(_top, _tableSource, assignmentExpressions);
+            // The CTE list is passed on, so the WITH clause stays ahead of the UPDATE.
+            return new UpdateStatement(_ctes, _top, _tableSource, assignmentExpressions);
         }
     }
 

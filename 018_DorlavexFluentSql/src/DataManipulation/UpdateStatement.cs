@@ -8,16 +8,17 @@ using System.Collections.Generic;
 namespace Dorlavex.FluentSql.DataManipulation
 {
     /// <summary>
-    /// UPDATE with SET assignments but no WHERE clause; its CTE list is always empty.
+    /// UPDATE with SET assignments but no WHERE clause.
     /// </summary>
     public class UpdateStatement : UpdateStatementCore
     {
         internal UpdateStatement(
+            IEnumerable<CommonTableExpression> ctes,
             Maybe<TopClause> top,
             ITableSource tableSource,
             IEnumerable<AssignmentExpression> assignmentExpressions
         )
-            : base(new List<CommonTableExpression>(), top, tableSource, assignmentExpressions, Maybe<WhereClause>.None)
+            : base(ctes, top, tableSource, assignmentExpressions, Maybe<WhereClause>.None)
         {
         }
     }
