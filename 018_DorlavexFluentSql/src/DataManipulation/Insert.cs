@@ -42,9 +42,8 @@ namespace Dorlavex.FluentSql.DataManipulation
                 return InsertWithTableValue.RowValueExpressionListCantBeEmpty;
             }
 
-            // The check compares the number of rows passed with the number of columns, not the
-            // width of each row. With two columns, exactly two rows must be passed. It applies
-            // only when columns were listed.
+            // The values passed make one row, so the check compares that row's width with the
+            // number of columns. It applies only when columns were listed.
             if (_columnNames.Count > 0 && expressions.Length != _columnNames.Count)
             {
                 return InsertWithTableValue.RowValueExpressionListMustMatchSize;
