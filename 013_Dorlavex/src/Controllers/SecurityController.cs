@@ -660,10 +660,9 @@ namespace Dorlavex.Controllers
                 }
                 ViewBag.Username = username;
 
-                // The reset email is sent only to users with an email address, and only when an
-                // application URL is configured to build its link from. Others get the same page
-                // with no message.
-                if (!string.IsNullOrWhiteSpace(user.Email) && !string.IsNullOrWhiteSpace(AppContext.ApplicationUrl))
+                // The reset email is sent only to users with an email address. Others get the same
+                // page with no message.
+                if (!string.IsNullOrWhiteSpace(user.Email))
                 {
                     int expiryHours;
                     // The expiry hours come from settings and default to 24 when missing or not an
@@ -683,6 +682,7 @@ namespace Dorlavex.Controllers
                     var applicationUrl = AppContext.ApplicationUrl;
                     // The link base is the configured application URL only: the request's host is
                     // sent by the client, so a link built from it could carry the token elsewhere.
+                    // With no URL configured this fails, and the page shows the error.
                     var baseUri = new Uri(applicationUrl);
                     var relativeUri = new Uri(Url.Action("ResetPassword", new { Token = resetToken.ToString() }), UriKind.Relative);
                     var resetUrl = new Uri(baseUri, relativeUri).ToString();
