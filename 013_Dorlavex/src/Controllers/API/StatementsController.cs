@@ -61,7 +61,7 @@ namespace Dorlavex.Controllers.API
 		[HttpPost]
 		public Statement Create(Statement model)
 		{
-			DatabaseAuthoriser.AuthoriseReadByID(model.DatabaseID);
+			DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(model.DatabaseID);
 
 			var command = new CreateNewStatementCommand { Statement = model };
 			new CreateNewStatement(AppContext, AppContext.StatementsService).Handle(command);
@@ -75,7 +75,7 @@ namespace Dorlavex.Controllers.API
 		public void Delete(int statementID)
 		{
 			var statement = AppContext.StatementsService.GetStatementByID.Handle(new GetStatementByIDQuery(statementID));
-			DatabaseAuthoriser.AuthoriseReadByID(statement.DatabaseID);
+			DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(statement.DatabaseID);
 
 			var deleteStatementCommand = new DeleteStatementCommand(statement);
 			AppContext.StatementsService.DeleteStatement.Handle(deleteStatementCommand);

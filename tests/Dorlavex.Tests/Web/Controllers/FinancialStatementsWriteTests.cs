@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Dorlavex.Controllers.API;
 using Dorlavex.Controllers.API.Databases;
 using Dorlavex.Controllers.API.StatementsControllerUtilities;
 using Dorlavex.FS;
@@ -17,7 +18,7 @@ using Xunit;
 namespace Dorlavex.Tests.Web.Controllers
 {
     /// <summary>
-    /// Saving a database's statements, a statement's details or its account mappings changes them,
+    /// Creating or saving a database's statements, a statement's details or its account mappings changes them,
     /// so it needs the right to manage the database's custom statements; read rights are not enough.
     /// </summary>
     public class FinancialStatementsWriteTests
@@ -43,6 +44,12 @@ namespace Dorlavex.Tests.Web.Controllers
             var databases = new Fake<IDatabaseRepository>().On("DoesDatabaseExistByID", _ => true).Object;
 
             Assert.Throws<UnauthorizedAccessException>(() => new DatabasesStatementsController(ReadOnly(), databases).SaveStatementsForDatabase(3, new Statement[0]));
+        }
+
+        [Fact]
+        public void A_reader_cannot_create_a_statement()
+        {
+            Assert.Throws<UnauthorizedAccessException>(() => new StatementsController(ReadOnly(), null).Create(new Statement { DatabaseID = 3 }));
         }
 
         [Fact]

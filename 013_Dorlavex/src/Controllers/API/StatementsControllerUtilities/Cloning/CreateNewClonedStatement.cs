@@ -27,7 +27,7 @@ namespace Dorlavex.Controllers.API.StatementsControllerUtilities.Cloning
         {
             var sourceStatement = GetSourceStatementWithDetails(query.StatementID);
 
-            DatabaseAuthoriser.AuthoriseReadByID(sourceStatement.Statement.DatabaseID);
+            DatabaseAuthoriser.AuthoriseManageFinanceCustomStatementsByID(sourceStatement.Statement.DatabaseID);
 
             var clonedStatement = PerformClone(
                 query.CloneStatement.UsesExistingTLD,
