@@ -55,10 +55,11 @@ namespace Dorlavex.Areas.Administration.Controllers
         private Shared.DateTimeProvider.IDateTimeProvider DateTimeProvider { get; }
         public Shared.GuidProvider.IGuidProvider GuidProvider { get; }
 
-        public DatabaseController(IDatabaseAuthoriser databaseAuthoriser, IVersionContext versionContext, IMasterSqlConnectionCache masterSqlConnectionCache, IDatabaseStore databaseStore, IDatabaseRepository databaseRepository, IApplicationErrorLogger applicationErrorLogger, IGlobalIdentifierLookup globalIdentifierLookup, IAuthorisationRequestor authorisationRequestor, Shared.DateTimeProvider.IDateTimeProvider dateTimeProvider, Shared.GuidProvider.IGuidProvider guidProvider)
+        public DatabaseController(IDatabaseAuthoriser databaseAuthoriser, IVersionContext versionContext, IVersionCreationContext versionCreationContext, IMasterSqlConnectionCache masterSqlConnectionCache, IDatabaseStore databaseStore, IDatabaseRepository databaseRepository, IApplicationErrorLogger applicationErrorLogger, IGlobalIdentifierLookup globalIdentifierLookup, IAuthorisationRequestor authorisationRequestor, Shared.DateTimeProvider.IDateTimeProvider dateTimeProvider, Shared.GuidProvider.IGuidProvider guidProvider)
         {
             DatabaseAuthoriser = databaseAuthoriser;
             VersionContext = versionContext;
+            VersionCreationContext = versionCreationContext;
             MasterSqlConnectionCache = masterSqlConnectionCache;
             DatabaseStore = databaseStore;
             DatabaseRepository = databaseRepository;
