@@ -7,6 +7,7 @@ using Dorlavex.Areas.Administration.Controllers;
 using Dorlavex.Master;
 using Dorlavex.Models.Master;
 using Xunit;
+using CustomPeriodType = Dorlavex.Master.Models.CustomPeriodType;
 using DatabaseProjectVersion = Dorlavex.Master.Models.DatabaseProjectVersion;
 
 namespace Dorlavex.Tests.Web.Controllers
@@ -46,6 +47,18 @@ namespace Dorlavex.Tests.Web.Controllers
 
             var created = (DatabaseProjectVersion)versions.Calls.Single(c => c.Member == "Create").Args[0];
             Assert.Equal((7, 1), (created.DatabaseID, created.Number));
+        }
+
+        [Fact]
+        public void The_custom_period_type_grid_lists_the_custom_period_types()
+        {
+            var types = AutoFake.Of<Dorlavex.Master.Contexts.Interfaces.ICustomPeriodTypeContext>()
+                .On("AsEnumerable", _ => new List<CustomPeriodType> { new CustomPeriodType { ID = 3, Name = "Season" }, new CustomPeriodType { ID = 5, Name = "Quarter" } });
+
+            var result = Controller<HomeController>(new Dictionary<Type, AutoFake> { [typeof(Dorlavex.Master.Contexts.Interfaces.ICustomPeriodTypeContext)] = types })
+                .CustomPeriodTypeGrid(new Dorlavex.Extensions.Table.Request { KeysOnly = true });
+
+            Assert.Equal(new[] { "3", "5" }, ((Dorlavex.Extensions.Table.Response)result.Data).Keys);
         }
     }
 }

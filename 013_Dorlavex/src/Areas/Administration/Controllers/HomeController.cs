@@ -45,7 +45,8 @@ namespace Dorlavex.Areas.Administration.Controllers {
             Dorlavex.Master.Contexts.IDatabaseRepository databaseRepository,
             Dorlavex.Identity.IGlobalIdentifierLookup globalIdentifierLookup,
             Dorlavex.Master.Contexts.IUserContext userContext,
-            Dorlavex.Master.Connectors.Permissions.IConnectorPermissions connectorPermissions) {
+            Dorlavex.Master.Connectors.Permissions.IConnectorPermissions connectorPermissions,
+            Dorlavex.Master.Contexts.Interfaces.ICustomPeriodTypeContext customPeriodTypeContext) {
             AuthorisationRequestor = authorisationRequestor;
             this.Calendar = calendarContext;
             this.DatabaseAuthoriser = databaseAuthoriser;
@@ -63,6 +64,7 @@ namespace Dorlavex.Areas.Administration.Controllers {
             this.GlobalIdentifierLookup = globalIdentifierLookup;
             this.UserContext = userContext;
             this.ConnectorPermissions = connectorPermissions;
+            this.CustomPeriodTypeContext = customPeriodTypeContext;
         }
 
         public HomeController(Dorlavex.Master.Contexts.Interfaces.ICustomPeriodTypeContext customPeriodTypeContext,
