@@ -20,7 +20,7 @@ namespace Dorlavex.Models
 {
     public class QueryViewModel
     {
-        private readonly Dorlavex.Master.Contexts.Database.Cube.IFailSafeCubeProxyFactory _failSafeCubeProxyFactory;
+        private readonly Dorlavex.Master.Contexts.Database.Cube.IFailSafeCubeProxyFactory _failSafeCubeProxyFactory = new Dorlavex.Master.Contexts.Database.Cube.FailSafeCubeProxyFactory();
         public QueryViewModel(DorlavexMaster master, Cache.Cache cache, UserDatabase userDatabase, QueryXml queryXml, string querySource, ICalendarContext calendarContext, IDatabaseAuthoriser databaseAuthoriser, NextGenModesSetting nextGenModesSetting, IGlobalIdentifierLookup globalIdentifierLookup, string title = "", bool initialQueryIsAlert = false, FSAppFavouriteModel fsAppFavourite = null, GenieViewModel genie = null, IApplicationErrorLogger errorLogger = null)
         {
             {
