@@ -21,7 +21,7 @@ namespace Dorlavex.FluentSql.Function
         }
 
         /// <summary>
-        /// Renders FORMAT(x, 'fmt') or FORMAT(x, 'fmt', 'culture').
+        /// Renders FORMAT(x, N'fmt') or FORMAT(x, N'fmt', N'culture').
         /// </summary>
         public override string SQL => $"FORMAT({_stringExpression.SQL}, {_format.SQL}" + (_culture == null ? string.Empty : ", " + _culture.SQL) + ")";
 

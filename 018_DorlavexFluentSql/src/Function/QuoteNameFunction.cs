@@ -19,7 +19,7 @@ namespace Dorlavex.FluentSql.Function
         }
 
         /// <summary>
-        /// Renders QUOTENAME('name') or QUOTENAME('name', 'q').
+        /// Renders QUOTENAME(N'name') or QUOTENAME(N'name', N'q').
         /// </summary>
         public override string SQL => $"QUOTENAME({_stringExpression.SQL}" + (_quoteString == null ? string.Empty : ", " + _quoteString.SQL) + ")";
 

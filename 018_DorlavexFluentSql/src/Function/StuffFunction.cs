@@ -23,7 +23,7 @@ namespace Dorlavex.FluentSql.Function
         }
 
         /// <summary>
-        /// Example: STUFF(x, 2, 3, 'ab').
+        /// Example: STUFF(x, 2, 3, N'ab').
         /// </summary>
         public override string SQL => $"STUFF({_stringExpression.SQL}, {_start.SQL}, {_length.SQL}, {_replacement.SQL})";
 

@@ -13,10 +13,11 @@ namespace Dorlavex.FluentSql.Expression.Literal
         {
             get
             {
-                // Each single quote is doubled, so O'Brien renders as 'O''Brien'. A null string
-                // renders as NULL rather than an empty string.
+                // Each single quote is doubled, so O'Brien renders as N'O''Brien'; the N keeps
+                // characters outside the database code page. A null string renders as NULL rather
+                // than an empty string.
                 if (_value != null)
-                    return "'" + _value.Replace("'", "''") + "'";
+                    return "N'" + _value.Replace("'", "''") + "'";
 
                 return Null.Value.SQL;
             }
