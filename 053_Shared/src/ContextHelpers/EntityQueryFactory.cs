@@ -48,10 +48,16 @@ namespace Shared.ContextHelpers
 
         /// <summary>
         /// totalCount covers the filtered, sorted rows before Skip and Take. A zero skip or take
-        /// leaves that step out, so take 0 means no limit.
+        /// leaves that step out, so take 0 means no limit. Entity Framework skips only ordered
+        /// rows, so a skip with no sort column, over a query the caller has not ordered, orders by ID.
         /// </summary>
         public (IQueryable<EntityType> q, int totalCount) GetEntityPageQueryWithTotalCount(IQueryable<EntityType> queryToPaginate = null, string sortColumn = null, bool sortDescending = false, int skip = 0, int take = 0)
         {
+            if (skip != 0 && string.IsNullOrWhiteSpace(sortColumn) && !IsOrdered(queryToPaginate?.Expression))
+            {
+                sortColumn = "ID";
+            }
+
             var query = GetEntityQueryWithSorting(queryToPaginate, sortColumn, sortDescending);
             var totalCount = query.Count();
 
@@ -149,6 +155,15 @@ namespace Shared.ContextHelpers
             }
 
             return expressionResult;
+        }
+
+        /// <summary>
+        /// True when an OrderBy or ThenBy lies under the query's filters, e.g. Where over OrderBy.
+        /// </summary>
+        internal static bool IsOrdered(Expression expression)
+        {
+            return expression is MethodCallExpression call && call.Arguments.Count > 0
+                && (call.Method.Name.StartsWith("OrderBy") || call.Method.Name.StartsWith("ThenBy") || IsOrdered(call.Arguments[0]));
         }
 
         private IQueryable<EntityType> GetEntityQueryWithSorting(IQueryable<EntityType> queryToSort = null, string sortColumn = null, bool sortDescending = false)

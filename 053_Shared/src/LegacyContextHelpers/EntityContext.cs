@@ -197,6 +197,12 @@ namespace Shared.LegacyContextHelpers
                 query = EntitiesDelegate?.Invoke().Set<EntityType>().AsQueryable();
             }
 
+            // Entity Framework skips only ordered rows, so an unordered skip orders by ID.
+            if (skip > 0 && string.IsNullOrWhiteSpace(sortColumn) && !EntityQueryFactory<EntityType>.IsOrdered(query.Expression))
+            {
+                sortColumn = "ID";
+            }
+
             if (!string.IsNullOrWhiteSpace(sortColumn))
             {
                 if (inMemorySort)

@@ -37,6 +37,14 @@ namespace Dorlavex.Tests.Shared
             Assert.Equal(5, total);
         }
 
+        [Fact]
+        public void A_page_without_a_sort_column_is_ordered_by_ID_before_the_skip()
+        {
+            var (query, _) = new EntityQueryFactory<Row>(null).GetEntityPageQueryWithTotalCount(Rows().Reverse(), new PageRequest(null, false, 1, 2));
+
+            Assert.Equal(new[] { 2, 3 }, query.Select(r => r.ID).ToArray());
+        }
+
         [Theory]
         [InlineData("Name", new[] { 4, 3 })]
         [InlineData("NoSuchColumn", new[] { 2, 3 })]
