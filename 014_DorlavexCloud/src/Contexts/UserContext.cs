@@ -181,9 +181,11 @@ namespace Dorlavex.Cloud.Contexts
 
         public Models.User GetByUsername(string username)
         {
-            // If no user has that name, entity is null and entity.ID throws before any
-            // authorisation runs.
+            // If no user has that name, NotFoundException is thrown before any authorisation
+            // runs.
             var entity = UnauthenticatedUserContext.FindEntityByUsername(username);
+            if (entity == null)
+                throw new NotFoundException(typeof(Models.User), username);
             AuthoriseRead(entity.ID);
             return CreateModelFromEntity(entity);
         }
