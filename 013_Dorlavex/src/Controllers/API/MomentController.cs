@@ -29,7 +29,7 @@ namespace Dorlavex.Controllers.API
 
         [LegacyExceptionFilter]
         [HttpPost]
-        [Route("")]
+        [Route("bulk")]
         public void CreateMultiplePeriodTypeMoments(int periodTypeId,
             [FromBody] List<Dorlavex.Models.WebApi.Moment> moments)
         {
