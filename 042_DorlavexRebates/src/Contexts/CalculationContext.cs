@@ -54,7 +54,7 @@ namespace Dorlavex.Rebates.Contexts
         /// <param name="rebateID"></param>
         public void CancelRebateLevelCalculation(Calculation model, int rebateID)
         {
-            DeleteFromCalculationMasterHeader(model.ID);
+            DeleteFromCalculationMasterHeader(new List<int> { rebateID }, model.ID);
             Rebates.UnpostedTransactions.DeleteAllUnpostedTransactionsForRebate(rebateID, model.ID, deleteOnlyIfNoUnpostedTransactions: true, deleteOnlyIfNoPostedTransactions: true);
             model.RebateIDs.Clear();
             Update(model);
