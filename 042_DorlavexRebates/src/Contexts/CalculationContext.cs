@@ -281,7 +281,7 @@ namespace Dorlavex.Rebates.Contexts
             {
                 foreach (var id in rebateIds)
                 {
-                    if (!rebateIds.Contains(id))
+                    if (!model.RebateIDs.Contains(id))
                     {
                         model.RebateIDs.Add(id);
                     }
