@@ -171,11 +171,10 @@ namespace Dorlavex.Rebates.Contexts
 
         public Calculation GetByRebateID(int rebateID)
         {
-            // Max on an empty sequence of int throws InvalidOperationException. A rebate with no
-            // live links fails here instead of returning null.
-            int calculationID = RBTCalculationMasterHeadersNotDeleted
+            // A rebate with no live links gives a null Max, which matches no calculation below.
+            int? calculationID = RBTCalculationMasterHeadersNotDeleted
                 .Where(cmh => cmh.MasterHeaderID == rebateID)
-                .Select(cmh => cmh.CalculationID)
+                .Select(cmh => (int?)cmh.CalculationID)
                 .Max();
             
             // The winning link may belong to a soft-deleted calculation, and then null is
