@@ -53,7 +53,7 @@ namespace Dorlavex.Rebates.Entities
 
         /// <summary>
         /// Constructor used when auditing is needed; the parameterless one leaves the user unset,
-        /// so audit entries then fail when the user ID is read.
+        /// so its saves record no audit entries.
         /// </summary>
         public RebatesEntities(string entityConnectionString, User user)
             : base(ProviderConnectionString(entityConnectionString))
@@ -95,13 +95,13 @@ namespace Dorlavex.Rebates.Entities
         /// <summary>
         ///     Save changes to the database and log any changes
         /// </summary>
-        /// <param name="logChanges">Specifies whether changes will be logged</param>
+        /// <param name="logChanges">Specifies whether changes will be logged (only with a user)</param>
         /// <returns>The number of state entries written to the database</returns>
         public new int SaveChanges(bool logChanges = true)
         {
             // Changes are scanned before saving so the audit rows land in the same save as the
             // data.
-            if (logChanges)
+            if (logChanges && _user != null)
             {
                 CheckForRebateChangesAndLog();
             }
