@@ -105,9 +105,9 @@ namespace Dorlavex.Rebates.Data
         /// </summary>
         public async Task InvokeInSessionAsync(Func<Task> function)
         {
+            await BeginAsync();
             try
             {
-                await BeginAsync();
                 await function.Invoke();
                 Commit();
             }
@@ -121,9 +121,9 @@ namespace Dorlavex.Rebates.Data
 
         public async Task<T> InvokeInSessionAsync<T>(Func<Task<T>> function)
         {
+            await BeginAsync();
             try
             {
-                await BeginAsync();
                 var result = await function.Invoke();
                 Commit();
                 return result;

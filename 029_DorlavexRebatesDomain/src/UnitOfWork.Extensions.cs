@@ -26,11 +26,10 @@ namespace Dorlavex.Rebates.Domain
         {
             var results = new List<Result<TOutput, IList<Error>>>();
 
+            // This outer step is the one that the final Commit or Rollback below closes.
+            await unitOfWork.BeginAsync();
             try
             {
-                // This outer step is the one that the final Commit or Rollback below closes.
-                await unitOfWork.BeginAsync();
-
                 foreach (var input in inputs)
                 {
                     try
@@ -58,8 +57,9 @@ namespace Dorlavex.Rebates.Domain
             }
             catch (Exception exception)
             {
-                // Failures outside the per-item handler, such as the outer BeginAsync, roll back
-                // and rethrow instead of being reported as results.
+                // Failures outside the per-item handler roll back and rethrow instead of being
+                // reported as results. A failed outer BeginAsync has nothing to roll back and
+                // throws before this.
                 Logger.Error(exception);
                 unitOfWork.Rollback();
                 throw;
@@ -96,10 +96,9 @@ namespace Dorlavex.Rebates.Domain
         {
             var results = new List<UnitResult<IList<Error>>>();
 
+            await unitOfWork.BeginAsync();
             try
             {
-                await unitOfWork.BeginAsync();
-
                 foreach (var input in inputs)
                 {
                     try
