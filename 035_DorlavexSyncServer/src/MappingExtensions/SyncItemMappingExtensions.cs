@@ -91,6 +91,7 @@ namespace Dorlavex.Sync.Server.MappingExtensions
                         byKeyConfig.IncrementalKeyColumnNames
                             .Select(colName => colName.Value)
                             .ToList());
+                    itemEntity.HwmColumn = byKeyConfig.HwmColumn.Map(colName => colName.Value).GetValueOrDefault();
                     break;
                 case IncrementalByRealTimeConfig realTimeConfig:
                     itemEntity.IncrementalProcessType = "RealTime";
@@ -98,6 +99,7 @@ namespace Dorlavex.Sync.Server.MappingExtensions
                         realTimeConfig.IncrementalKeyColumnNames
                             .Select(colName => colName.Value)
                             .ToList());
+                    itemEntity.HwmColumn = realTimeConfig.HwmColumn.Map(colName => colName.Value).GetValueOrDefault();
                     break;
                 // A full load keeps every load-type column null, which is what DecideLoadType
                 // later reads back as Full.
