@@ -11,7 +11,7 @@ namespace Dorlavex.Sync.Processing.Source.Steps
 {
     /// <summary>
     /// Refreshes the metadata of every view item after a sync. It is skipped when the source hash
-    /// is unchanged since the last refresh.
+    /// is unchanged since the last refresh, unless this instance has already refreshed.
     /// </summary>
     internal class RefreshViewsForAllSourcesStep : Step
     {
@@ -32,21 +32,23 @@ namespace Dorlavex.Sync.Processing.Source.Steps
         private EFSource Source { get; }
         private IDbSet<EFItem> AllItems { get; }
         private NLog.ILogger Logger { get; }
+        private bool HasRefreshed { get; set; }
 
         protected override void StepImplementation()
         {
             var currentSourceHash = SourceHashProvider.GetSourceHash(Source);
 
             // An unchanged hash means the views were already refreshed for this state of the
-            // source. A second run of this step in the same pipeline therefore does nothing unless
-            // the hash has moved.
-            if (Source.SourceHash == currentSourceHash)
+            // source. A second run of this step in the same pipeline refreshes again if the first
+            // run did, as the post-sync scripts between them may have changed what the views use.
+            if (Source.SourceHash == currentSourceHash && !HasRefreshed)
                 return;
 
             // The new hash is stored on the tracked entity before the refreshes run. Failures
             // below still leave it recorded, so a later run with the same hash will not retry
             // them.
             Source.SourceHash = currentSourceHash;
+            HasRefreshed = true;
 
             using (var sqlConnection = SyncSqlConnectionFactory.CreateSqlConnection())
             {

@@ -67,8 +67,8 @@ namespace Dorlavex.Sync.Processing.Source.Steps
                 SyncEntities, SyncEntities.SyncScriptLogs, EventBus, CoreDatabasePlaceholderResolver, StagingActionRunner);
 
             // Post-sync scripts may create or change objects, so the view creation and refresh run
-            // again. On the second pass the refresh step is skipped if the source hash still
-            // matches the value it stored on the first pass.
+            // again. On the second pass the refresh step runs again if it refreshed on the first
+            // pass, and is skipped only if the source hash was unchanged on both.
             yield return createNonExistentViewsForAllSourcesStep;
             yield return refreshViewsForAllSourcesStep;
             // Custom period types and budget flags are updated last, so they read the views in
