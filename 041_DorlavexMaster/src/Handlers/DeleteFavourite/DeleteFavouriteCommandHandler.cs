@@ -76,7 +76,7 @@ namespace Dorlavex.Master.Handlers.DeleteFavourite
                 {
                     if (command.DeleteShareIfNotTheOwner)
                     {
-                        RemoveShareCommandHandler.Handle(new RemoveShareCommand {FavouriteID = command.FavouriteID});
+                        RemoveShareCommandHandler.Handle(new RemoveShareCommand {FavouriteID = command.FavouriteID, UserID = idOfUserToDeleteFor});
                         return;
                     }
 

@@ -10,8 +10,8 @@ using Shared.CQS;
 namespace Dorlavex.Master.Handlers.RemoveShare
 {
 	/// <summary>
-	/// Removes only the current user's link, subscription, default view setting and bookmarks for a
-	/// shared favourite; it does not save.
+	/// Removes only the command's user's (by default the current user's) link, subscription, default
+	/// view setting and bookmarks for a shared favourite; it does not save.
 	/// </summary>
 	public class RemoveShareCommandHandler : ICommandHandler<RemoveShareCommand>
 	{
@@ -40,30 +40,32 @@ namespace Dorlavex.Master.Handlers.RemoveShare
 
 		public void Handle(RemoveShareCommand command)
 		{
+			var userID = command.UserID ?? User.ID;
 			var usrFavQuery = from usrFav in DbUserFavourites
-							  where usrFav.FavouriteID == command.FavouriteID && usrFav.UserID == User.ID
+							  where usrFav.FavouriteID == command.FavouriteID && usrFav.UserID == userID
 							  select usrFav;
 
 			DbUserFavourites.RemoveRange(usrFavQuery);
 
 			var subQuery = from sub in DbSubscribes
-						   where sub.FavouriteID == command.FavouriteID && sub.UserID == User.ID
+						   where sub.FavouriteID == command.FavouriteID && sub.UserID == userID
 						   select sub;
 
 			DbSubscribes.RemoveRange(subQuery);
 
 			RemoveDefaultViewSettingsThatReferenceFavourite(command);
 
-			// Bookmark cleanup is limited to the current user.
-			BookmarkContext.CleanupBookmarksForEntityAndUsers("Favourite", command.FavouriteID.ToString(), new List<int> { User.ID });
+			// Bookmark cleanup is limited to that user.
+			BookmarkContext.CleanupBookmarksForEntityAndUsers("Favourite", command.FavouriteID.ToString(), new List<int> { userID });
 		}
 
 		private void RemoveDefaultViewSettingsThatReferenceFavourite(RemoveShareCommand command)
 		{
-			// Default-view settings are matched by name and the favourite ID as text, for the current
-			// user only.
+			// Default-view settings are matched by name and the favourite ID as text, for that user
+			// only.
+			var userID = command.UserID ?? User.ID;
 			IQueryable<EFSetting> settingsQuery = from setting in DbSettings
-												  where setting.Name == "UserDefaultView" && setting.Value == command.FavouriteID.ToString() && setting.UserID == User.ID
+												  where setting.Name == "UserDefaultView" && setting.Value == command.FavouriteID.ToString() && setting.UserID == userID
 												  select setting;
 
 			DbSettings.RemoveRange(settingsQuery);
