@@ -39,11 +39,14 @@ namespace Dorlavex.Master.RealTime
             BuiltDatabase.DedicatedDBConnection.StartNewTransaction();
 
             var latestSequenceNumberStoredInDatabase = BuiltDatabase.LatestRealTimeSequence(ItemID).GetValue();
-            // The method returns without committing if no sequence has been stored yet, or if the
-            // database already holds data up to the accepted sequence. For example, if 42 is
-            // stored and 42 has been accepted, nothing is written.
-            if (latestSequenceNumberStoredInDatabase == null) return;
-            if (latestSequenceNumberStoredInDatabase >= LatestSequenceForAcceptedData) return;
+            // The method releases the transaction and returns without committing if no sequence has
+            // been stored yet, or if the database already holds data up to the accepted sequence.
+            // For example, if 42 is stored and 42 has been accepted, nothing is written.
+            if (latestSequenceNumberStoredInDatabase == null || latestSequenceNumberStoredInDatabase >= LatestSequenceForAcceptedData)
+            {
+                BuiltDatabase.DedicatedDBConnection.DisposeTransaction();
+                return;
+            }
             var databaseBuilder = StreamDataBuildContext.CreateRealTimeDatabaseBuilder(
                 PendingUpdateDatabase.Name,
                 PendingUpdateDatabase.IsFinance,
