@@ -120,6 +120,18 @@ namespace Dorlavex.Tests.MasterBuild
         }
 
         [Fact]
+        public void Transaction_company_day_view_sums_the_dimension_rows_per_stream_period_and_moment()
+        {
+            var executed = new List<string>();
+            new PeriodSummaryCompanyViewsCreator(SummaryType.Transaction, new MTDTimes(new DateTimeOffset(2024, 3, 15, 13, 0, 0, TimeSpan.Zero)), executed.Add,
+                "sum([Scalar_1]) as [Scalar_1]", false, "[Scalar_1]").Create(new SummaryPeriodType(-3, "Year", 0), false);
+
+            var day = executed.Single(sql => sql.StartsWith("create view [Summary_Year_Company_Day]"));
+            Assert.Contains("sum([Scalar_1]) as [Scalar_1]", day);
+            Assert.EndsWith("group by [StreamsID], [PeriodIndex], [Moment]", day);
+        }
+
+        [Fact]
         public void A_data_item_sub_select_is_a_derived_table_the_insert_reads_as_item()
         {
             var subSelect = new SubSelectStatement(new[] { "[Amount] as [Amount]", " " }, "[sync].[Sales_Orders]", Maybe<string>.From("[Date] between '2001-01-01' and '2090-09-18'"));

@@ -95,7 +95,7 @@ namespace Dorlavex.Master.Helpers.DatabaseBuild.Summarising.Periods
                 $"select [StreamsID], pm.[PeriodIndex], pm.[Moment], {SumOfScalarTitlesJoined}, count(*) as [RecordCount] from [Quanta] inner join [PeriodIndex_{period.NameOrID}] pm on pm.[Moment] = [Quanta].[Moment] group by [StreamsID], pm.[PeriodIndex], pm.[Moment]"
                 :
                 // ReSharper disable once StringLiteralTypo
-                $"select [StreamsID], [PeriodIndex], [Moment], {ScalarTitlesJoined}, [RecordCount] from [Transaction_{period.NameOrID}_ALL_Day]";
+                $"select [StreamsID], [PeriodIndex], [Moment], {SumOfScalarTitlesJoined}, sum([RecordCount]) as [RecordCount] from [Transaction_{period.NameOrID}_ALL_Day] group by [StreamsID], [PeriodIndex], [Moment]";
 
             if (!IncludeQuantaBInViews)
             {
