@@ -22,8 +22,8 @@ namespace Shared.Sql
 
         public void Create(IndexInformation index)
         {
-            // No index wanted: nothing to create.
-            if (index.Type == IndexType.None)
+            // No index wanted, or no columns to index (a full-load item): nothing to create.
+            if (index.Type == IndexType.None || index.Columns == null || index.Columns.Count == 0)
             {
                 return;
             }

@@ -5,9 +5,12 @@ using CSharpFunctionalExtensions;
 using Dorlavex.Constants.ETL;
 using Dorlavex.Sync.CrossRuntime.ColumnContract;
 using Dorlavex.Sync.DataLoad;
+using Dorlavex.Sync.DataLoad.Item;
 using Dorlavex.Sync.DataLoad.SessionColumns;
+using Dorlavex.Sync.DataLoad.Tables;
 using Dorlavex.Sync.Entities;
 using Dorlavex.Sync.Processing.Item;
+using Dorlavex.Tests.Database;
 using Shared.Time;
 using Xunit;
 
@@ -78,6 +81,19 @@ namespace Dorlavex.Tests.DataLoad
                 DateTime.Parse(utc), dayEnd == null ? (TimeSpan?)null : TimeSpan.Parse(dayEnd), TimeZoneInfo.Utc);
 
             Assert.Equal(DateTime.Parse(expected), moment);
+        }
+
+        [Fact]
+        public void A_full_load_item_table_is_created_without_an_index_over_no_columns()
+        {
+            var database = new FakeSqlConnection { Answer = (method, args) => method == "DoesTableExist" ? (object)false : method == "ExecuteSqlCommand" ? (object)0 : null };
+            var item = new EFItem { ID = 7, Name = "Orders", Source = new EFSource { Name = "Erp" } };
+            var table = new PersistedTable(item, false, DataCompressionType.None, new List<IColumnContract> { new ColumnContract("Id", "N") });
+
+            new CreateItemTableStep(database.Connection, table).Execute();
+
+            Assert.Contains(database.Calls, call => call.Method == "CreateTable");
+            Assert.DoesNotContain(database.Calls, call => call.Method == "ExecuteSqlCommand");
         }
 
         private static DataLoadSession NewSession()
